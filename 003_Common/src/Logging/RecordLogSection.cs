@@ -1,0 +1,6 @@
+namespace Common.Logging
+{
+    public class RecordLogSection
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Settings.Adapters
+{
+    public class TextBoxAdapter
+    {
+        public TextBoxAdapter()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Torsalin.Interfaces.Environment;
+
+namespace Torsalin.Interfaces.Logging
+{
+    /// <summary>
+    /// Flags enum: values can be combined, with None as zero.
+    /// </summary>
+    [Flags]
+    public enum LogOptions
+    {
+        None = 0,
+
+        StackTrace = 1,
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Windows.Forms;
+
+namespace Interfaces
+{
+    /// <summary>
+    /// Flags, so buttons combine with |, e.g. Add | Edit = 0x003.
+    /// </summary>
+    [Flags]
+    public enum DToolBoxButton
+    {
+        None    = 0x000,
+        Add     = 0x001,
+        Edit    = 0x002,
+        Remove  = 0x004,
+        Refresh = 0x008,
+        Preview = 0x010,
+        Print   = 0x020,
+        Filter  = 0x040,
+    }
+    /// <summary>
+    /// Values are single bits like the flags above, though the enum is not marked [Flags].
+    /// </summary>
+    public enum DToolNavigateBoxButton
+    {
+        None  = 0x000,
+        Begin = 0x001,
+        Up    = 0x002,
+        Down  = 0x004,
+        End   = 0x008,
+    }
+
+    public interface ICommonPage
+    {
+        void BeforeGettingActive();
+        void BeforeLostActive();
+        void DoApply();
+    }
+
+}
