@@ -13,7 +13,6 @@ using Debuger;
 using Torsalin;
 using Torsalin.Common;
 using Torsalin.Exceptions;
-using Torsalin.Interfaces.Common.Architecture;
 using Torsalin.Interfaces.Environment;
 using Torsalin.Interfaces.Logging;
 using Torsalin.ReferenceCollector;

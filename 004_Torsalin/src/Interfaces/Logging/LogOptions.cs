@@ -12,5 +12,9 @@ namespace Torsalin.Interfaces.Logging
         None = 0,
 
         StackTrace = 1,
+
+        IncludeCommonInfo = 2,
+
+        NoNotify = 4,
     }
 }
