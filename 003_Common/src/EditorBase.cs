@@ -8,7 +8,7 @@ using System.Drawing;
 using Sets;
 using Common.Forms;
 using Interfaces;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 using DataBaseSQLite;
 
 namespace Common

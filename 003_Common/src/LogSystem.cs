@@ -15,7 +15,7 @@ using Common.Filter.FilterElements;
 using Common.Filter;
 using Common.MyXML;
 using Interfaces;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 namespace Common
 {
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 
 namespace Common
 {

@@ -6,6 +6,7 @@ namespace Common
     using System.Windows.Forms;
     using DataBaseSQLite;
     using Interfaces;
+    using static Interfaces.CommonEnums;
 
     /// <summary>
     /// Date-only row editor. It starts cleared, and GetValue returns null until the user opens the

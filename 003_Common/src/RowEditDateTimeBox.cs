@@ -7,6 +7,7 @@ namespace Common
     using Common;
     using DataBaseSQLite;
     using Interfaces;
+    using static Interfaces.CommonEnums;
 
     /// <summary>
     /// Date-and-time row editor. It follows the same clear and relative-value rules as the

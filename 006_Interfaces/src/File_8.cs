@@ -17,6 +17,25 @@ namespace Interfaces
         Preview = 0x010,
         Print   = 0x020,
         Filter  = 0x040,
+        Expand  = 0x080,
+        OK      = 0x100,
+        Cancel  = 0x200,
+        // Те же кнопки под другими именами
+        Del       = Remove,
+        xNone     = None,
+        xAdd      = Add,
+        xEdit     = Edit,
+        edt       = Edit,
+        xDel      = Remove,
+        xView     = Preview,
+        xPrint    = Print,
+        btPrint   = Print,
+        xRefresh  = Refresh,
+        btRefresh = Refresh,
+        xFilter   = Filter,
+        dtbFilter = Filter,
+        btExpand  = Expand,
+        xAll      = Add | Edit | Remove | Refresh | Preview | Print | Filter | Expand | OK | Cancel,
     }
     /// <summary>
     /// Values are single bits like the flags above, though the enum is not marked [Flags].
@@ -28,6 +47,13 @@ namespace Interfaces
         Up    = 0x002,
         Down  = 0x004,
         End   = 0x008,
+        // Те же кнопки под другими именами
+        xNone     = None,
+        xFirstRec = Begin,
+        xPrevRec  = Up,
+        xNextRec  = Down,
+        xLastRec  = End,
+        xAll      = Begin | Up | Down | End,
     }
 
     public interface ICommonPage

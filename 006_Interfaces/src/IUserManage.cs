@@ -24,7 +24,19 @@ namespace Interfaces
         /// <summary>
         /// зпрет доступа для всех
         /// </summary>
-        Nope = -1
+        Nope = -1,
+        /// <summary>
+        /// Те же типы под другими именами
+        /// </summary>
+        Administrator = Admin,
+        ADMIN = Admin,
+        notLogined = Nope,
+        NotArmitage = Nope,
+        Unauthorized = Nope,
+        /// <summary>
+        /// Консультант
+        /// </summary>
+        Consultant_ACT = 3
 
     }
     /// <summary>

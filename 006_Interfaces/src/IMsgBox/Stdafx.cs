@@ -16,7 +16,36 @@ namespace Interfaces.IMsgBox
         Подтверждение = 0,
         Уведомление = 1,
         Ошибка = 2,
-        Предупреждение = 3
+        Предупреждение = 3,
+        // Те же типы под другими именами
+        Question = Подтверждение,
+        Confirmation = Подтверждение,
+        YesNo = Подтверждение,
+        YesNoCancel = Подтверждение,
+        Info = Уведомление,
+        Information = Уведомление,
+        INFORMATION = Уведомление,
+        Default = Уведомление,
+        Ok = Уведомление,
+        OK = Уведомление,
+        OkOnly = Уведомление,
+        OKOnly = Уведомление,
+        MsgBoxOk = Уведомление,
+        MmbOk = Уведомление,
+        Error = Ошибка,
+        ERROR = Ошибка,
+        ErrorOk = Ошибка,
+        mbError = Ошибка,
+        MbError = Ошибка,
+        mbtError = Ошибка,
+        msgbtnErr = Ошибка,
+        btAcceptErr = Ошибка,
+        syserror = Ошибка,
+        Critical = Ошибка,
+        Stop = Ошибка,
+        GrayCross = Ошибка,
+        Warning = Предупреждение,
+        Exclamation = Предупреждение
     }
 
     /// <summary>
@@ -38,7 +67,16 @@ namespace Interfaces.IMsgBox
         mbRetry = 0x0020,
         mbIgnore = 0x0040,
         mbContinue = 0x0080,
-        mbExitApp = 0x0100
+        mbExitApp = 0x0100,
+        // Те же кнопки и их наборы под другими именами
+        OK = mbOk,
+        Ok = mbOk,
+        No = mbNo,
+        Cancel = mbCancel,
+        YesNo = mbYes | mbNo,
+        YesNoCancel = mbYes | mbNo | mbCancel,
+        OKCancel = mbOk | mbCancel,
+        Ok_Cancel = mbOk | mbCancel
     }
 
     /// <summary>
@@ -60,7 +98,12 @@ namespace Interfaces.IMsgBox
         mbrRetry = 6,
         mbrIgnore = 7,
         mbrContinue = 8,
-        mbrExitApp = 9
+        mbrExitApp = 9,
+        // Те же результаты под другими именами
+        OK = mbrOk,
+        Yes = mbrYes,
+        No = mbrNo,
+        Cancel = mbrCancel
     }
 
     #endregion // Типы

@@ -39,7 +39,15 @@ namespace Interfaces.Plugin
         /// </summary>
         Success = 2,
         Fail = 4,
-        Info = 8
+        Info = 8,
+        Warning = 16,
+        Service = 32,
+        System = 64,
+        // Те же типы под другими именами
+        OK = Success,
+        NotOk = Fail,
+        Exception = Fail,
+        Common = Info
 
     } // enum LogRecordType
 
@@ -99,7 +107,9 @@ namespace Interfaces.Plugin
         /// <summary>
         /// Серверный режим
         /// </summary>
-        ServerContext = 1
+        ServerContext = 1,
+        Client = ClientContext,
+        Server = ServerContext
 
     } // .... Plugin context
     #endregion // Типы

@@ -1,6 +1,6 @@
 using Common;
 using Common.Forms;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;

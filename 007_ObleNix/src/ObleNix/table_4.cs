@@ -5,7 +5,7 @@ using Common.Forms;
 using Common.Controls;
 using Common.DataBases;
 using Common.Filter;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 using ObleNix.Forms.User;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

@@ -4,7 +4,7 @@ namespace ObleNix
     using Common;
     using Common.Forms;
     using Interfaces;
-    using Interfaces.CommonEnums;
+    using static Interfaces.CommonEnums;
     using ObleNix.Forms.User;
     using System.Drawing;
     using System.Diagnostics.CodeAnalysis;

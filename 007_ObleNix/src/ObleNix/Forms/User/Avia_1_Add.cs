@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Common;
 using Interfaces.Figures;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 using Interfaces.Components;
 using DataBaseSQLite;
 using ObleNix;

@@ -1,7 +1,7 @@
 using Common;
 using Common.Forms;
 using DataBaseSQLite;
-using Interfaces.CommonEnums;
+using static Interfaces.CommonEnums;
 using System;
 using System.Collections;
 using System.Collections.Generic;
