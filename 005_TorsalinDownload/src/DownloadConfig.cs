@@ -31,9 +31,9 @@ namespace Torsalin.Download
 			ObjectName = objectName;
 		}
 
-		public object DownloadRemoteQuery { get; private set; }
+		public dynamic DownloadRemoteQuery { get; private set; }
 
-		public object DownloadLocalQuery { get; private set; }
+		public dynamic DownloadLocalQuery { get; private set; }
 
 		public Delegate ConvertAction { get; private set; }
 

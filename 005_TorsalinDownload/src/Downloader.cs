@@ -4,7 +4,7 @@ using System.Data.Objects;
 using System.Linq;
 using System.Linq.Expressions;
 using Torsalin.Common;
-using Torsalin.Common.Torsalin.Common.Persistence;
+using Torsalin.Common.Persistence;
 using Torsalin.Exceptions;
 
 namespace Torsalin.Download {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 
 using Torsalin.Common.Extensions;
-using Torsalin.Common.Torsalin.Statistic;
 using Torsalin.Exceptions;
 using Torsalin.Interfaces.Logging;
 using Torsalin.Interfaces.Statistic;

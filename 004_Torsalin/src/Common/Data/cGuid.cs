@@ -277,7 +277,7 @@ namespace Torsalin.Common.Data
             // Free space is part of the sum, so the id can change between runs on the same
             // machine.
             string fullSerialNumberVolume = s_FreeSpace + (string)disk.Properties["VolumeSerialNumber"].Value
-                            + Environment.MachineName + " # " + Environment.UserName;
+                            + System.Environment.MachineName + " # " + System.Environment.UserName;
             int i = 0;
             for (int ii = 0; ii < fullSerialNumberVolume.Length; ii++)
               i += fullSerialNumberVolume[ii];

@@ -12,7 +12,7 @@ namespace Torsalin.Common.Extensions
             string res=ex.Message;
             for (Exception exception = ex.InnerException; exception != null; exception = exception.InnerException)
             {
-                res += Environment.NewLine + exception.Message;
+                res += System.Environment.NewLine + exception.Message;
             }
             return res;
         }

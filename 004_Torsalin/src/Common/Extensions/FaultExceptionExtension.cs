@@ -61,7 +61,7 @@ namespace Torsalin.Common.Extensions
             string res = ""; 
             for (; ex != null; ex = ex.InnerException)
             {
-                res += Environment.NewLine + ex.Message;
+                res += System.Environment.NewLine + ex.Message;
             }
             return res;
         }

@@ -1,5 +1,5 @@
 using System;
-using Torsalin.Common.Torsalin.Common.Persistence;
+using Torsalin.Common.Persistence;
 
 namespace Torsalin.Common.Logging
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Torsalin.Common.Torsalin.Common.Persistence;
+using Torsalin.Common.Persistence;
 
 namespace Torsalin.Common.Logging
 {

@@ -60,7 +60,7 @@ namespace Torsalin.Common.Logging
 		{
 			// Appends " ::", a newline and error.ToString(), which includes the stack trace. error
 			// must not be null.
-			Debug(message+" ::"+Environment.NewLine+error.ToString(), eventID);
+			Debug(message+" ::"+System.Environment.NewLine+error.ToString(), eventID);
 		}
 
 
@@ -76,7 +76,7 @@ namespace Torsalin.Common.Logging
 
 		public void Info(string message, Exception error, int eventID = 0)
 		{
-			Info(message+" ::"+Environment.NewLine+error.ToString(), eventID);
+			Info(message+" ::"+System.Environment.NewLine+error.ToString(), eventID);
 		}
 
 		public void Warning(string message, int eventID = 0)
@@ -91,7 +91,7 @@ namespace Torsalin.Common.Logging
 
 		public void Warning(string message, Exception error, int eventID = 0)
 		{
-			Warning(message+" ::"+Environment.NewLine+error.ToString(), eventID);
+			Warning(message+" ::"+System.Environment.NewLine+error.ToString(), eventID);
 		}
 
 		public void Error(string message, int eventID = 0)
@@ -106,7 +106,7 @@ namespace Torsalin.Common.Logging
 		
 		public void Error(string message, Exception error, int eventID = 0)
 		{
-			Error(message+" ::"+Environment.NewLine+error.ToString(), eventID);
+			Error(message+" ::"+System.Environment.NewLine+error.ToString(), eventID);
 		}
 
 		public void Log(string message, LoggingLevel loggingLevel,int eventID)

@@ -23,9 +23,7 @@ using Torsalin.Common.WCF;
 using System.ServiceModel.Description;
 using Torsalin.Interfaces.Environment;
 using Torsalin.Interfaces.Logging;
-using Torsalin.Interfaces.Querying;
 using System.Threading;
-using Torsalin.MetaData.Interfaces.DTO;
 using System.Runtime.Serialization;
 using Torsalin.Common.Environment;
 
@@ -558,7 +556,7 @@ namespace Torsalin.Common.Querying
         private void ApplyHeadersToContext()
         {
             if (_currentUser != null)
-            { string sessionId = _currentUser.SessionId; } // Проверяем наличие SessionId
+            { Guid sessionId = _currentUser.SessionId; } // Проверяем наличие SessionId
             else
             {
                 throw new ClientContextException("Вы не авторизованы. Доступ к данным закрыт.");

@@ -159,7 +159,7 @@ namespace Torsalin.Common.Reporting
                     if (cells.First().DataType == CellValues.SharedString)
                         return this.GetSharedString(cells.First().CellValue.InnerXml);
                     else if (cells.First().DataType == CellValues.InlineString)
-                        return cells.First().InlineString.ToString();
+                        return cells.First().InlineString.InnerText;
                     else if (cells.First().CellValue != null)
                         return cells.First().CellValue.Text;
                 }
@@ -976,10 +976,10 @@ namespace Torsalin.Common.Reporting
             this.CheckStyleSheetState();
 
             Border border = new Border();
-            LeftBorder lBorder = new LeftBorder() { Style = left };
-            RightBorder rBorder = new RightBorder() { Style = right };
-            TopBorder tBorder = new TopBorder() { Style = top };
-            BottomBorder bBorder = new BottomBorder() { Style = bottom };
+            LeftBorder lBorder = new LeftBorder() { Style = (BorderStyleValues)left };
+            RightBorder rBorder = new RightBorder() { Style = (BorderStyleValues)right };
+            TopBorder tBorder = new TopBorder() { Style = (BorderStyleValues)top };
+            BottomBorder bBorder = new BottomBorder() { Style = (BorderStyleValues)bottom };
             DiagonalBorder dBorder = new DiagonalBorder();
 
             // Child order follows the border schema: left, right, top, bottom, diagonal.
@@ -1109,9 +1109,9 @@ namespace Torsalin.Common.Reporting
             {
                 var alignment = new Alignment();
                 if (horizontalAlignment.HasValue)
-                    alignment.Horizontal = horizontalAlignment.Value;
+                    alignment.Horizontal = (HorizontalAlignmentValues)horizontalAlignment.Value;
                 if (verticalAlignment.HasValue)
-                    alignment.Vertical = verticalAlignment.Value;
+                    alignment.Vertical = (VerticalAlignmentValues)verticalAlignment.Value;
 
                 cellFormat.ApplyAlignment = true;
                 cellFormat.Append(alignment);
@@ -1194,7 +1194,7 @@ namespace Torsalin.Common.Reporting
             }
 
             // A break already at this row is left alone, so repeated calls add nothing.
-            var breakValues = pageBreaks.Descendants<Break>().FirstOrDefault(b => (int)b.Id == row);
+            var breakValues = pageBreaks.Descendants<Break>().FirstOrDefault(b => (int)b.Id.Value == row);
             if (breakValues == null)
             {
                 breakValues = new Break();
@@ -1341,7 +1341,7 @@ namespace Torsalin.Common.Reporting
 
             // Only an entry whose Min equals the column is found. A template entry covering a
             // range that starts there is returned and changed for the whole range.
-            var result = columns.Descendants<Column>().FirstOrDefault(c => (int)c.Min == column);
+            var result = columns.Descendants<Column>().FirstOrDefault(c => (int)c.Min.Value == column);
             if (result == null)
             {
                 result = new Column()

@@ -227,7 +227,7 @@ namespace Torsalin.Common.Threading
 			}
 
 			// удаление списка рабочих потоков
-			int tickCount = Environment.TickCount;
+			int tickCount = System.Environment.TickCount;
 			// Stopping the control thread first means no new workers appear while the pool is
 			// being drained.
 			StopInternalThread( waitTimeout );
@@ -494,7 +494,7 @@ namespace Torsalin.Common.Threading
 		// возвращает разницу по времени между заданным моментом и текущим моментом
 		private int GetTicksFrom(int t)
 		{
-			int ticks = Environment.TickCount;
+			int ticks = System.Environment.TickCount;
 			// Returns the milliseconds elapsed since t. The second branch covers a start value
 			// above the current tick count.
 			if (t <= ticks)

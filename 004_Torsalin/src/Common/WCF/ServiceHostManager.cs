@@ -27,7 +27,7 @@ namespace Torsalin.Common.WCF
     /// <summary>
     /// Предоставляет услуги управления службами WCF.
     /// </summary>
-    public class ServiceHostManager : IDisposable, IServiceHostManager, global::Torsalin.Common.Torsalin.Common.WCF.IBindingResolver
+    public class ServiceHostManager : IDisposable, IServiceHostManager, IBindingResolver
     {
 
         /// <summary>

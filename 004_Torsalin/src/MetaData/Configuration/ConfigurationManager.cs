@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Torsalin.MetaData.Configuration.UI.Visualizers;
 using Torsalin.MetaData.Helpers;
-using ExpressionBuilder.MetaData;
 using System.Xml.Linq;
 using Torsalin.Exceptions;
 using Torsalin.Environment;

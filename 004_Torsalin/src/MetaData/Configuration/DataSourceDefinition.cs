@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using ExpressionBuilder.MetaData;
 using Torsalin.MetaData.Configuration.UI.Visualizers;
 using Torsalin.MetaData.Interfaces;
 using Torsalin.Common.Querying.Filters;

@@ -19,7 +19,7 @@ namespace Torsalin.MetaData.Helpers
     /// <summary>
     /// Класс является вспомогательным и содержит методы, облегчающие разборку конфигурационных файлов.
     /// </summary>
-    class PropertyHelper
+    static class PropertyHelper
     {
         /// <summary>
         /// Получает тип свойства объекта по имени с учетом вложенности.
@@ -179,7 +179,7 @@ namespace Torsalin.MetaData.Helpers
             return obj;
         }
 
-        public static string GetObligatoryAttribute(XElement node, string name)
+        public static string GetObligatoryAttribute(this XElement node, string name)
         {
             // A missing attribute counts the same as a null value and throws
             // GenUIConfigurationException naming the attribute.

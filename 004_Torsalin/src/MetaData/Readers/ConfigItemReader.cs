@@ -2,7 +2,6 @@ using Torsalin.Common.Extensions;
 using Torsalin.MetaData.Configuration;
 using Torsalin.MetaData.Helpers;
 using Torsalin.MetaData.Configuration.UI;
-using Torsalin.MetaData.Intefaces.Customizer;
 using System.Xml.Linq;
 using Torsalin.MetaData.Interfaces;
 using Torsalin.ReferenceCollector;

@@ -168,7 +168,7 @@ namespace Torsalin.MetaData.Readers
                 var propName = item.Attribute(CONST_NAME).SafeValue("");
                 if (string.IsNullOrWhiteSpace(propName))
                 {
-                    throw new GenUIConfigurationException("Attribute Name is expected{0}Element:{1}".f(Environment.NewLine, item.ToString()));
+                    throw new GenUIConfigurationException("Attribute Name is expected{0}Element:{1}".f(System.Environment.NewLine, item.ToString()));
                 }
 
                 var propInfo = (PropertyInfo)null;
@@ -181,11 +181,11 @@ namespace Torsalin.MetaData.Readers
                 }
                 catch (Exception ex)
                 {
-                    throw new GenUIConfigurationException("Свойство '{1}' не найдено{0}{2}{0}{3}".f(Environment.NewLine, propName, item.ToString(), ex.Message));
+                    throw new GenUIConfigurationException("Свойство '{1}' не найдено{0}{2}{0}{3}".f(System.Environment.NewLine, propName, item.ToString(), ex.Message));
                 }
                 if (propInfo == null)
                 {
-                    throw new GenUIConfigurationException("Свойство '{1}' не найдено{0}{2}".f(Environment.NewLine, propName, item.ToString()));
+                    throw new GenUIConfigurationException("Свойство '{1}' не найдено{0}{2}".f(System.Environment.NewLine, propName, item.ToString()));
                 }
 
                 retP.Type = propInfo.PropertyType;
@@ -200,7 +200,7 @@ namespace Torsalin.MetaData.Readers
                 }
                 catch (Exception e)
                 {
-                    throw new GenUIConfigurationException(string.Format("One or more rules is setted incorrectly.{0}{1}{0}{2}", Environment.NewLine, item.ToString(), e.Message));
+                    throw new GenUIConfigurationException(string.Format("One or more rules is setted incorrectly.{0}{1}{0}{2}", System.Environment.NewLine, item.ToString(), e.Message));
                 }
 
                 dod.Properties.Add(retP);

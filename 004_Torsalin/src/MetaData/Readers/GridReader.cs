@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Torsalin.Common.MetaData.Configuration.Grid;
 using Torsalin.Common.Querying.Filters;
 using Torsalin.Interfaces.Logging;
 using Torsalin.MetaData.Configuration;
@@ -52,7 +51,7 @@ namespace Torsalin.MetaData.Readers
             }
             catch (Exception e)
             {
-                throw new GenUIConfigurationException("Grid Columns parser error:{0}{1}".f(Environment.NewLine, e.Message));
+                throw new GenUIConfigurationException("Grid Columns parser error:{0}{1}".f(System.Environment.NewLine, e.Message));
             }
 
             retGriDef.UIFilters.AddRange(readFilters(elem.Element("UIFilters"), dod, dodView, retGriDef));
@@ -181,7 +180,7 @@ namespace Torsalin.MetaData.Readers
                 {
                     // Wraps any failure with the offending Action element so the broken entry can
                     // be found.
-                    throw new GenUIConfigurationException("incorrect action:{0}{1}{0}{2}".f(Environment.NewLine, actionNode.ToString(), ex.Message));
+                    throw new GenUIConfigurationException("incorrect action:{0}{1}{0}{2}".f(System.Environment.NewLine, actionNode.ToString(), ex.Message));
                 }
             }
             return actions;

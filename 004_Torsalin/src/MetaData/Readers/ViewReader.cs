@@ -8,7 +8,6 @@ using Torsalin.MetaData.Configuration.UI;
 using Torsalin.MetaData.Interfaces;
 using Torsalin.MetaData.Configuration;
 using Torsalin.MetaData.Configuration.UI.Visualizers;
-using Torsalin.MetaData.Configuration.UI.Visualizers.Validator;
 using Torsalin.MetaData.Helpers;
 using Torsalin.Common.Extensions;
 
@@ -78,7 +77,7 @@ namespace Torsalin.MetaData.Readers
 
 				if (string.IsNullOrWhiteSpace(propertyName))
 				{
-					throw new GenUIConfigurationException("Attribute Name is expected{0}Element:{1}".f(Environment.NewLine, propertyElem.ToString()));
+					throw new GenUIConfigurationException("Attribute Name is expected{0}Element:{1}".f(System.Environment.NewLine, propertyElem.ToString()));
 				}
 
 				// The view's Name, Type and PrimaryKey always come from the DOD property; the XML

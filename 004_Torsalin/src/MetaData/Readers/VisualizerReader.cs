@@ -7,7 +7,6 @@ using Torsalin.MetaData.Configuration.DOD;
 using Torsalin.MetaData.Configuration.DOD.Rules;
 using Torsalin.MetaData.Configuration.UI;
 using Torsalin.MetaData.Configuration.UI.Visualizers;
-using Torsalin.MetaData.Configuration.UI.Visualizers.Validator;
 using Torsalin.MetaData.Interfaces;
 using Torsalin.ReferenceCollector;
 using Torsalin.Common.Extensions;
@@ -226,7 +225,7 @@ namespace Torsalin.MetaData.Readers
 						break;
 					default:
 						// Placeholder {1} is the Name; {0}, the newline, is not used in the text.
-						throw new GenUIConfigurationException("Visualiser Name='{1}' isn't supported.".f(Environment.NewLine, visElem.Attribute("Name").SafeValue("")));
+						throw new GenUIConfigurationException("Visualiser Name='{1}' isn't supported.".f(System.Environment.NewLine, visElem.Attribute("Name").SafeValue("")));
 				}
 
 				// Every visualizer read from XML is assigned to Grid; other consumers are filled
@@ -259,7 +258,7 @@ namespace Torsalin.MetaData.Readers
 			{
 				// All errors, including configuration ones, are wrapped again with the
 				// visualizer's XML, so nested messages are chained.
-				throw new GenUIConfigurationException(string.Format("Problem with Visualiser parsing.{0}Element:{0}{1}{0}Error:{0}{2}", Environment.NewLine, visElem.ToString(), chainDataPopulateExp.Message));
+				throw new GenUIConfigurationException(string.Format("Problem with Visualiser parsing.{0}Element:{0}{1}{0}Error:{0}{2}", System.Environment.NewLine, visElem.ToString(), chainDataPopulateExp.Message));
 			}
 
 			return visualizer;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Torsalin.Security.Dongle.Interfaces;
-using Torsalin.Data.Dongle.Model;
+using Data.Dongle.Model;
 using Torsalin.Interfaces.Logging;
 using Torsalin.Exceptions;
 using System.Threading;

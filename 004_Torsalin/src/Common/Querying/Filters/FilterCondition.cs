@@ -40,7 +40,13 @@ namespace Torsalin.Common.Querying.Filters
         [EnumMember]
         StartsWith,
         [EnumMember]
-        In
+        In,
+        /// <summary>
+        /// Имена, под которыми условия задают элементы фильтров Common: равенство и диапазон с
+        /// включёнными границами.
+        /// </summary>
+        EqualsTo = Equal,
+        InRange = EqualBetweenEqual
     }
 
 }

@@ -2,7 +2,7 @@ using System;
 using System.ServiceModel;
 using System.Linq.Expressions;
 
-namespace Torsalin.Common.Torsalin.Statistic
+namespace Torsalin.Statistic
 {
 	/// <summary>
 	/// Элемент статистики - обертка над датой и событием.

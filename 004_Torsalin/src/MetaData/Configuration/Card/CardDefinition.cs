@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 
 using Torsalin.Common;
 using Torsalin.Common.Extensions;
-using Torsalin.Common.Reflection;
 using Torsalin.Exceptions;
 using Torsalin.MetaData.Configuration.DOD;
 using Torsalin.MetaData.Configuration.UI.Visualizers;

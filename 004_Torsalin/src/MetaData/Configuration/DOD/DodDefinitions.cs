@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Torsalin.Common;
-using Torsalin.Common.MetaData;
 using Torsalin.MetaData.Configuration.DOD.Rules;
 using Torsalin.MetaData.Configuration.Grid;
 using Torsalin.MetaData.Interfaces;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Torsalin.Common.MetaData.Configuration.Grid;
 using Torsalin.MetaData.Configuration.DOD;
 using Torsalin.MetaData.Configuration.Grid;
 using Torsalin.MetaData.Interfaces;

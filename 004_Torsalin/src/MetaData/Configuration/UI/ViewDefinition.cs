@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Torsalin.Common;
-using Torsalin.Common.MetaData;
 using Torsalin.MetaData.Configuration.DOD;
 using Torsalin.MetaData.Configuration.UI.Visualizers;
 using Torsalin.MetaData.Interfaces;

@@ -1,4 +1,4 @@
-namespace Torsalin.Common.Torsalin.Common.Persistence
+namespace Torsalin.Common.Persistence
 {
     /// <summary>
     /// The entity carries its own change state; a field never set reads as Unchanged.

@@ -1,4 +1,4 @@
-namespace Torsalin.Common.Torsalin.Common.Persistence
+namespace Torsalin.Common.Persistence
 {
     /// <summary>
     /// Unchanged is the zero member, so a fresh value reads as Unchanged, not Added.

@@ -1,6 +1,6 @@
 using System.ServiceModel;
 
-namespace Torsalin.Common.Torsalin.Common.WCF
+namespace Torsalin.Common.WCF
 {
     /// <summary>
     /// Синхронный резолвер именованного binding

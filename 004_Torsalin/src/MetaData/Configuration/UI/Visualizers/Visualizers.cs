@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using Torsalin.Common.MetaData;
 using Torsalin.MetaData.Configuration.DOD;
 using Torsalin.MetaData.Configuration.DOD.Rules;
 using Torsalin.MetaData.Configuration.Grid;

@@ -1,0 +1,80 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using Torsalin.Common.Reporting;
+using Xunit;
+using HorizontalAlignment = Torsalin.Common.Reporting.HorizontalAlignment;
+using BorderStyle = Torsalin.Common.Reporting.BorderStyle;
+
+namespace ObleNix.Tests.Torsalin
+{
+    public class ExcelTests
+    {
+        public class Report { public string Name { get; set; } public int Year { get; set; } }
+
+        [Fact]
+        public void ExcelWriterWritesWorkbookThatOpenXmlReadsBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var manager = new ExcelManager();
+            string template = Path.Combine(dir, "template.xlsx");
+            using (var writer = manager.CreateNew(template))
+            {
+                writer.SetCellValue("A", 1, "Отчёт {{r.Name}} за {{r.Year}}");
+                writer.SetCellValue("B", 2, "{{r.Year}}");
+                writer.SetCellValue("A", 3, 2.5);
+                writer.SetCellValue("B", 3, 4);
+                writer.SetCellFormula("C", 3, "A3+B3");
+                writer.SetCellValue("A", 5, "шаблон");
+                uint font = writer.CreateFontStyle("Arial", 12, isBold: true);
+                uint border = writer.CreateBorderStyle(BorderStyle.Thin, BorderStyle.Double);
+                uint style = writer.CreateStyle(font, null, border, null, HorizontalAlignment.Center);
+                writer.SetCellStyle("A", 1, style);
+                writer.MergeCells("A", 1, 3, 1);
+                writer.Save();
+            }
+
+            string report;
+            using (var writer = manager.OpenTemplate(template, Path.Combine(dir, "out")))
+            {
+                report = writer.FileName;
+                Assert.Equal("шаблон", writer.GetCellValue("A", 5));
+                var table = new DataTable();
+                table.Columns.Add("Код", typeof(int));
+                table.Columns.Add("Имя", typeof(string));
+                table.Rows.Add(1, "один");
+                table.Rows.Add(2, "два");
+                writer.InsertSmallTable("A", 5, table);
+                writer.ReplaceMarks(new Report { Name = "МЧС", Year = 2024 }, "r");
+                writer.Save();
+            }
+            Assert.Equal(Path.Combine(dir, "out", "template.xlsx"), report);
+
+            using (var doc = SpreadsheetDocument.Open(report, false))
+            {
+                var sheet = doc.WorkbookPart.WorksheetParts.First().Worksheet;
+                Func<string, Cell> cell = r => sheet.Descendants<Cell>().Single(c => c.CellReference == r);
+                Assert.Equal("Отчёт МЧС за 2024", cell("A1").InnerText);
+                Assert.Equal("2024", cell("B2").CellValue.Text);
+                Assert.Equal("A3+B3", cell("C3").CellFormula.Text);
+                Assert.Equal("2.5", cell("A3").CellValue.Text);
+                Assert.Equal(new[] { "1", "один", "2", "два" },
+                    new[] { cell("A5").CellValue.Text, cell("B5").InnerText, cell("A6").CellValue.Text, cell("B6").InnerText });
+                Assert.Equal("A1:C1", sheet.Descendants<MergeCell>().Single().Reference.Value);
+
+                var styles = doc.WorkbookPart.WorkbookStylesPart.Stylesheet;
+                var format = (CellFormat)styles.CellFormats.ElementAt((int)cell("A1").StyleIndex.Value);
+                Assert.Equal(HorizontalAlignmentValues.Center, format.Alignment.Horizontal.Value);
+                var f = (Font)styles.Fonts.ElementAt((int)format.FontId.Value);
+                Assert.NotNull(f.Bold);
+                var b = (Border)styles.Borders.ElementAt((int)format.BorderId.Value);
+                Assert.Equal(BorderStyleValues.Thin, b.TopBorder.Style.Value);
+                Assert.Equal(BorderStyleValues.Double, b.BottomBorder.Style.Value);
+            }
+        }
+    }
+}

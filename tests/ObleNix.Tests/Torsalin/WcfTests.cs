@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Objects;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Xml;
+using Torsalin.Common.Environment;
+using Torsalin.Common.Net;
+using Torsalin.Common.Querying;
+using Torsalin.Common.WCF;
+using Torsalin.Interfaces.Environment;
+using Torsalin.Interfaces.Logging;
+using Torsalin.ReferenceCollector;
+using Xunit;
+
+namespace ObleNix.Tests.Torsalin.Wcf
+{
+    // Сервер, которого в программе нет: контракты и прокси в том виде, в каком их создаёт генератор
+    // клиентов WCF; ClientAuthentication и ClientContext вызывают их по именам через отражение.
+    [DataContract(Namespace = "ns")]
+    public class Item
+    {
+        [DataMember] public int Id { get; set; }
+        [DataMember] public int Year { get; set; }
+    }
+
+    [ServiceContract(Namespace = "ns")]
+    public interface IAuthService
+    {
+        [OperationContract]
+        LoginResponse Login(LoginRequest request);
+    }
+
+    [MessageContract]
+    public class LoginRequest
+    {
+        [MessageBodyMember] public string login;
+        [MessageBodyMember] public string password;
+        public LoginRequest() { }
+        public LoginRequest(string login, string password) { this.login = login; this.password = password; }
+    }
+
+    [MessageContract]
+    public class LoginResponse
+    {
+        [MessageBodyMember] public User LoginResult;
+    }
+
+    [ServiceContract(Namespace = "ns")]
+    public interface IContextService
+    {
+        [OperationContract]
+        PingResponse Ping(PingRequest request);
+
+        [OperationContract]
+        [FaultContract(typeof(AuthenticationFault))]
+        GetObjectsResponse GetObjects(GetObjectsRequest request);
+    }
+
+    [MessageContract]
+    public class PingRequest
+    {
+        [MessageBodyMember] public UserInfo user;
+        [MessageBodyMember] public int val;
+        public PingRequest() { }
+        public PingRequest(UserInfo user, int val) { this.user = user; this.val = val; }
+    }
+
+    [MessageContract]
+    public class PingResponse
+    {
+        [MessageBodyMember] public int PingResult;
+    }
+
+    // Mono's client ignores ServiceKnownType for message contract bodies, so the list of objects
+    // travels in data contracts that name their known types.
+    [DataContract(Namespace = "ns")]
+    public class GetObjectsRequest
+    {
+        [DataMember] public UserInfo user;
+        [DataMember] public string typeName;
+        [DataMember] public byte[] query;
+        public GetObjectsRequest() { }
+        public GetObjectsRequest(UserInfo user, string typeName, byte[] query) { this.user = user; this.typeName = typeName; this.query = query; }
+    }
+
+    [DataContract(Namespace = "ns")]
+    [KnownType(typeof(Item))]
+    public class GetObjectsResponse
+    {
+        [DataMember] public List<object> GetObjectsResult;
+    }
+
+    public class AuthClient : ClientBase<IAuthService>, IAuthService
+    {
+        public AuthClient(Binding binding, EndpointAddress address) : base(binding, address) { }
+        public LoginResponse Login(LoginRequest request) { return Channel.Login(request); }
+    }
+
+    public class ContextClient : ClientBase<IContextService>, IContextService
+    {
+        public ContextClient(Binding binding, EndpointAddress address) : base(binding, address) { }
+        public PingResponse Ping(PingRequest request) { return Channel.Ping(request); }
+        public GetObjectsResponse GetObjects(GetObjectsRequest request) { return Channel.GetObjects(request); }
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    public class Server : IAuthService, IContextService
+    {
+        public readonly Guid Session = Guid.NewGuid();
+        public readonly List<Item> Items = new List<Item> { new Item { Id = 1, Year = 2023 }, new Item { Id = 2, Year = 2024 }, new Item { Id = 3, Year = 2024 } };
+
+        public LoginResponse Login(LoginRequest request)
+        {
+            var user = request.login == "ias" && request.password == "secret" ? new User { Login = request.login, SessionId = Session } : null;
+            return new LoginResponse { LoginResult = user };
+        }
+
+        public PingResponse Ping(PingRequest request) { return new PingResponse { PingResult = request.val }; }
+
+        public GetObjectsResponse GetObjects(GetObjectsRequest request)
+        {
+            if (OperationContext.Current.IncomingMessageHeaders.GetHeader<Guid>("Guid", "ns") != Session)
+                throw new FaultException<AuthenticationFault>(new AuthenticationFault(new Exception("session")));
+            var query = (LambdaExpression)SerializeManager.DeserializeFromJson(request.query);
+            var source = Expression.Constant(Items.AsQueryable());
+            var body = new Replace { From = query.Parameters[0], To = source }.Visit(query.Body);
+            var result = Expression.Lambda<Func<IQueryable<Item>>>(body).Compile()();
+            return new GetObjectsResponse { GetObjectsResult = result.Cast<object>().ToList() };
+        }
+
+        private class Replace : ExpressionVisitor
+        {
+            public ParameterExpression From;
+            public Expression To;
+            protected override Expression VisitParameter(ParameterExpression node) { return node == From ? To : node; }
+        }
+    }
+
+    public class WcfTests
+    {
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void ClientAuthenticatesAndQueriesServiceHostedByServiceHostManager()
+        {
+            // Mono's net.tcp listener does not share a port between hosts: each service gets its own.
+            int tcp = FreePort(), tcp2 = FreePort(), http = FreePort(), http2 = FreePort();
+            var doc = new XmlDocument();
+            doc.LoadXml(@"<root><configuration><system.serviceModel><bindings><netTcpBinding>
+  <binding name='tcp' maxReceivedMessageSize='1000000'><security mode='None'/></binding>
+</netTcpBinding></bindings></system.serviceModel></configuration></root>");
+            var server = new Server();
+            RC.Register<ILog>(new MetadataTests.CapturingLog());
+            using (var hosts = new ServiceHostManager())
+            {
+                hosts.Configuration = doc.DocumentElement;
+                hosts.Start();
+                hosts.ServiceUrl = string.Format("net.tcp://localhost:{0}/X;http://localhost:{1}/X", tcp, http);
+                hosts.PublishEndpoint(typeof(IAuthService), server, "tcp", "", "Auth");
+                hosts.ServiceUrl = string.Format("net.tcp://localhost:{0}/X;http://localhost:{1}/X", tcp2, http2);
+                hosts.PublishEndpoint(typeof(IContextService), server, "tcp", "", "Context");
+                try
+                {
+                    string root = string.Format("net.tcp://localhost:{0}/X", tcp);
+                    Assert.True(NetLib.CheckAddressAvailability(root, 10000));
+                    IUser user;
+                    using (var auth = new ClientAuthentication(typeof(AuthClient), root + "/Auth/Auth"))
+                        user = auth.Authenticate("ias", "secret");
+                    Assert.Equal(server.Session, user.SessionId);
+
+                    string contextRoot = string.Format("net.tcp://localhost:{0}/X", tcp2);
+                    using (var context = new ClientContext(typeof(ContextClient), contextRoot + "/Context/Context", user, null, (UserInfo)null, false))
+                    {
+                        int year = 2024;
+                        var items = context.GetList<Item>(q => q.Where(i => i.Year == year).OrderByDescending(i => i.Id));
+                        Assert.Equal(new[] { 3, 2 }, items.Select(i => i.Id).ToArray());
+                    }
+                }
+                finally
+                {
+                    hosts.CloseEndpoint("Auth");
+                    hosts.CloseEndpoint("Context");
+                    hosts.Stop();
+                }
+            }
+        }
+    }
+}
