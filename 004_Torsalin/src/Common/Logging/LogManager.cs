@@ -360,7 +360,7 @@ namespace Torsalin.Common.Logging
 			// in, so null is returned.
 			if(loggerConfiguration!=null)
 			{
-				if(!loggerConfiguration.LogResivers.ContainsKey(defaultLogResiverName))
+				if(!loggerConfiguration.LogResivers.ContainsKey(defaultLogResiver.Name))
 				{
 					retValue = new LogResiverInfo();
 					retValue.Name = defaultLogResiver.Name;
@@ -377,7 +377,7 @@ namespace Torsalin.Common.Logging
 				}
 				else
 				{
-					retValue = (LogResiverInfo)loggerConfiguration.LogResivers[defaultLogResiverName];
+					retValue = (LogResiverInfo)loggerConfiguration.LogResivers[defaultLogResiver.Name];
 				}
 			}
 			return retValue;
