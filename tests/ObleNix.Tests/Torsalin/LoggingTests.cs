@@ -84,11 +84,14 @@ namespace ObleNix.Tests.Torsalin
                 logger.Info("started", 7);
                 logger.Debug("hidden");
                 logger.Error("failed");
+                // источник, которого нет в конфигурации, пишет в получатель по умолчанию
+                new Logger("unconfigured").Warning("по умолчанию");
 
                 string plain = ReadAll(Path.Combine(dir, "plain"), "*.txt");
                 Assert.Contains("Info:7:started", plain);
                 Assert.Contains("Error:0:failed", plain);
                 Assert.DoesNotContain("hidden", plain);
+                Assert.Contains("Warning:0:по умолчанию", plain);
                 Assert.Contains("failed", ReadAll(Path.Combine(dir, "ext"), "* Error.txt"));
                 Assert.Contains("Info | started", ReadAll(Path.Combine(dir, "ext"), "* Log.txt"));
                 Assert.Contains("logging-writer name=\"jobs\" level=\"Info\"", LogManager.Configuration.OuterXml);

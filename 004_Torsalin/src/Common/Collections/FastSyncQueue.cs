@@ -323,7 +323,7 @@ namespace Torsalin.Common.Collections
 					}
 
 					// поиск первого равного элемента и удаление
-					for (UInt32 ti = beginIndex; ti != freeIndex; ti = IncIndexInternal(ti))
+					for (UInt32 ti = beginIndex, n = 0; n < count; ti = IncIndexInternal(ti), n++)
 					{
 						// Only the first equal item, counted from the head, is removed.
 						if (item.Equals(items[ti]))
@@ -367,7 +367,7 @@ namespace Torsalin.Common.Collections
 					}
 
 					// поиск первого равного элемента и удаление
-					for (uint ti = beginIndex; ti != freeIndex; ti = IncIndexInternal(ti))
+					for (uint ti = beginIndex, n = 0; n < count; ti = IncIndexInternal(ti), n++)
 					{
 						// The condition runs while both locks are held, so other threads using the
 						// queue wait until it returns.

@@ -19,7 +19,8 @@ namespace Torsalin.Common.Querying
             return new Evaluator(nominator.Candidates).Visit(expression);
         }
 
-        // Отмечает узлы, в поддереве которых нет параметров.
+        // Отмечает узлы, в поддереве которых нет параметров. Конструктор (New) остаётся узлом
+        // выражения: MemberInit требует его на своём месте.
         private class Nominator : ExpressionVisitor
         {
             public readonly HashSet<Expression> Candidates = new HashSet<Expression>();
@@ -34,7 +35,7 @@ namespace Torsalin.Common.Querying
                 base.Visit(node);
                 if (node.NodeType == ExpressionType.Parameter)
                     dependent = true;
-                else if (!dependent && node.NodeType != ExpressionType.Lambda && node.NodeType != ExpressionType.Quote)
+                else if (!dependent && node.NodeType != ExpressionType.Lambda && node.NodeType != ExpressionType.Quote && node.NodeType != ExpressionType.New)
                     Candidates.Add(node);
                 dependent |= parentDependent;
                 return node;
