@@ -97,9 +97,9 @@ namespace Common
         {
             SaveFileDialog sfd = new SaveFileDialog();
 
-            DataBaseSQLite.Dumper.MyCodeIdentifier = Sets.GlobSet.TheSystemIDs["main_id"];
-            DataBaseSQLite.Dumper.XMLPath = Sets.GlobSet.XMLSPath;
-            DataBaseSQLite.Dumper.ConnectionString = Sets.GlobSet.ConnStr;
+            Dumper.Dumper2.MyCodeIdentifier = Sets.GlobSet.TheSystemIDs["main_id"];
+            Dumper.Dumper2.XMLPath = Sets.GlobSet.XMLSPath;
+            Dumper.Dumper2.ConnectionString = Sets.GlobSet.ConnStr;
 
             sfd.Title = "Выберите файл резервной копии..";
             sfd.Filter = "Файл резервной копии|*.bak";

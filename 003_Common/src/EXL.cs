@@ -42,6 +42,16 @@ namespace Common
         [DllImport("User32.dll")]
         private static extern bool SetForegroundWindow(IntPtr hWnd);
 
+        /// <summary>
+        /// Releases the COM wrapper; the objects of the Excel stand-in are plain .NET objects and
+        /// have none.
+        /// </summary>
+        private static void ReleaseComObject(object o)
+        {
+            if (Marshal.IsComObject(o))
+                Marshal.ReleaseComObject(o);
+        }
+
         [DllImport("User32.dll")]
         private static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
 
@@ -364,7 +374,8 @@ namespace Common
             {
                 try
                 {
-                    objClassType = Type.GetTypeFromProgID("Excel.Application");
+                    // No Excel registered: the Excel stand-in (stubs/Office).
+                    objClassType = Type.GetType("Office.ExcelObject, Office");
                 }
                 catch { }
             }
@@ -806,7 +817,7 @@ namespace Common
             Temp = Range.GetType().InvokeMember("Value",
                                     BindingFlags.GetProperty, null, Range, null);
             // Маршалим освобождение RCW
-            Marshal.ReleaseComObject(Range);
+            ReleaseComObject(Range);
             // The cast needs a range of more than one cell. For a single cell Excel returns a
             // plain value, and the cast throws.
             return (object[,])Temp;
@@ -829,8 +840,8 @@ namespace Common
             Parameters[0] = BORDER_WEIGHT_THICK;
             oBorder.GetType().InvokeMember("Weight",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
-            Marshal.ReleaseComObject(oBorder);
-            Marshal.ReleaseComObject(oRange);
+            ReleaseComObject(oBorder);
+            ReleaseComObject(oRange);
         }
 
         // Метод для поиска ячеек и диапазонов по значению. При первом нахождении заданной ячейки
@@ -892,27 +903,27 @@ namespace Common
                 // to null so a second Dispose releases nothing again.
                 if (oWorksheet != null)
                 {
-                    Marshal.ReleaseComObject(oWorksheet);
+                    ReleaseComObject(oWorksheet);
                     oWorksheet = null;
                 }
                 if (oWorksheets != null)
                 {
-                    Marshal.ReleaseComObject(oWorksheets);
+                    ReleaseComObject(oWorksheets);
                     oWorksheets = null;
                 }
                 if (oWorkbook != null)
                 {
-                    Marshal.ReleaseComObject(oWorkbook);
+                    ReleaseComObject(oWorkbook);
                     oWorkbook = null;
                 }
                 if (oWorkbooks != null)
                 {
-                    Marshal.ReleaseComObject(oWorkbooks);
+                    ReleaseComObject(oWorkbooks);
                     oWorkbooks = null;
                 }
                 if (oExcel != null)
                 {
-                    Marshal.ReleaseComObject(oExcel);
+                    ReleaseComObject(oExcel);
                     oExcel = null;
                 }
             }
@@ -983,8 +994,8 @@ namespace Common
                                  BindingFlags.InvokeMethod, null, objSheets, Parameters);
 
             // Маршалим освобождение RCW
-            Marshal.ReleaseComObject(objSheets);
-            Marshal.ReleaseComObject(objActiveSheet);
+            ReleaseComObject(objSheets);
+            ReleaseComObject(objActiveSheet);
         }
 
         // Метод для переименования листа
@@ -1011,8 +1022,8 @@ namespace Common
             objActiveSheet.GetType().InvokeMember("Name",
                 BindingFlags.SetProperty, null, objActiveSheet, new object[] { NameSheet });
 
-            Marshal.ReleaseComObject(objSheets);
-            Marshal.ReleaseComObject(objActiveSheet);
+            ReleaseComObject(objSheets);
+            ReleaseComObject(objActiveSheet);
         }
 
         // Метод для копирования листа
@@ -1052,7 +1063,7 @@ namespace Common
                                  BindingFlags.InvokeMethod, null, objActiveSheet, Parameters);
 
             // Маршалим освобождение RCW
-            Marshal.ReleaseComObject(objSheets);
+            ReleaseComObject(objSheets);
         }
 
         /// <summary>
@@ -1280,7 +1291,7 @@ namespace Common
                                BindingFlags.SetProperty, null, objRange, Parameters, ci);
 
             // Маршалим освобождение RCW
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
         }
 
         public void SetCellTextFormat(String Range)
@@ -1294,7 +1305,7 @@ namespace Common
             Parameters[0] = "@";
             objRange.GetType().InvokeMember("NumberFormat", BindingFlags.SetProperty, null, objRange, Parameters, ci);
             // Маршалим освобождение RCW
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
         }
 
         // Метод для вставки массива значений
@@ -1315,7 +1326,7 @@ namespace Common
 
             objRange.GetType().InvokeMember("Value", System.Reflection.BindingFlags.SetProperty, null, objRange, new object[] { data }, ci);
 
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
         }
 
         public void InsData(String Range, DataTable data)
@@ -1497,7 +1508,7 @@ namespace Common
                                          objRows,
                                          null, ci);
                         }
-                        Marshal.ReleaseComObject(objRows);
+                        ReleaseComObject(objRows);
 
                         objRows = oWorksheet.GetType().InvokeMember("Rows",
                                                                     BindingFlags.GetProperty,
@@ -1518,9 +1529,9 @@ namespace Common
                                              null,
                                              objRows,
                                              new object[] { objRows2 }, ci);
-                            Marshal.ReleaseComObject(objRows2);
+                            ReleaseComObject(objRows2);
                         }
-                        Marshal.ReleaseComObject(objRows);
+                        ReleaseComObject(objRows);
                         return;
                     }
             }
@@ -1553,19 +1564,19 @@ namespace Common
                     double dImtop = Convert.ToDouble(objCells.GetType().InvokeMember("Top", BindingFlags.GetProperty, null, objCells, null));
                     objShapes.GetType().InvokeMember("AddPicture", BindingFlags.InvokeMethod, null, objShapes, new object[] { FileName, true, true, dImLeft, dImtop, dImWight, dImHight });
                 }
-                Marshal.ReleaseComObject(objCells);
-                Marshal.ReleaseComObject(objShapes);
+                ReleaseComObject(objCells);
+                ReleaseComObject(objShapes);
                 return;
             }
 
-            Marshal.ReleaseComObject(objCells);
+            ReleaseComObject(objCells);
 
             // Other versions insert through Pictures at the selected cell, at the picture's own
             // size.
             object objPicture = oWorksheet.GetType().InvokeMember("Pictures", BindingFlags.GetProperty, null, oWorksheet, new object[] { });
             objPicture.GetType().InvokeMember("Insert", BindingFlags.InvokeMethod, null, objPicture, new object[] { FileName });
 
-            Marshal.ReleaseComObject(objPicture);
+            ReleaseComObject(objPicture);
         }
 
 
@@ -1591,8 +1602,8 @@ namespace Common
                     object dImtop = objCells.GetType().InvokeMember("Top", BindingFlags.GetProperty, null, objCells, new object[] { });
                     objShapes.GetType().InvokeMember("AddPicture", BindingFlags.InvokeMethod, null, objShapes, new object[] { FileName, true, true, (double)dImLeft + X, (double)dImtop + Y, dImWight, dImHight });
                 }
-                Marshal.ReleaseComObject(objCells);
-                Marshal.ReleaseComObject(objShapes);
+                ReleaseComObject(objCells);
+                ReleaseComObject(objShapes);
                 return;
             }
 
@@ -1614,8 +1625,8 @@ namespace Common
                                             BindingFlags.InvokeMethod, null, oShapeRange, new object[] { Y });
 
 
-            Marshal.ReleaseComObject(objCells);
-            Marshal.ReleaseComObject(objPicture);
+            ReleaseComObject(objCells);
+            ReleaseComObject(objPicture);
         }
         /// <summary>
         /// Inserts the picture at the range through Pictures, then runs the macro PictBorder to
@@ -1629,12 +1640,12 @@ namespace Common
 
             objCells.GetType().InvokeMember("Select", BindingFlags.InvokeMethod, null, objCells, new object[] { });
 
-            Marshal.ReleaseComObject(objCells);
+            ReleaseComObject(objCells);
 
             object objPicture = oWorksheet.GetType().InvokeMember("Pictures", BindingFlags.GetProperty, null, oWorksheet, new object[] { });
             objPicture.GetType().InvokeMember("Insert", BindingFlags.InvokeMethod, null, objPicture, new object[] { FileName });
 
-            Marshal.ReleaseComObject(objPicture);
+            ReleaseComObject(objPicture);
 
             //подгоняем размер и места вставки рисунка макросом
             CallMacro("PictBorder");
@@ -1652,7 +1663,7 @@ namespace Common
                                        oWorkbook,
                                        new object[] { Name });
             object result = objDoc.GetType().InvokeMember("Value", BindingFlags.GetProperty, null, objDoc, new object[] { });
-            Marshal.ReleaseComObject(objDoc);
+            ReleaseComObject(objDoc);
             return result;
         }
 
@@ -1692,7 +1703,7 @@ namespace Common
                                              null,
                                              objRows,
                                              new object[] { objRows2 }, ci);
-            Marshal.ReleaseComObject(objRows);
+            ReleaseComObject(objRows);
         }
 
         public void CallMacro(string MacroName)
@@ -1740,8 +1751,8 @@ namespace Common
 
             object o2 = o.GetType().InvokeMember("Columns", BindingFlags.GetProperty, null, o, null);
             o2.GetType().InvokeMember("AutoFit", BindingFlags.InvokeMethod, null, o2, null);
-            Marshal.ReleaseComObject(o2);
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(o2);
+            ReleaseComObject(o);
         }
 
         //Узнать ширину столбца
@@ -1751,7 +1762,7 @@ namespace Common
                                                         BindingFlags.GetProperty, null, oWorksheet, new object[] { Range });
 
             double res = Convert.ToDouble(o.GetType().InvokeMember("ColumnWidth", BindingFlags.GetProperty, null, o, null).ToString());
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(o);
             return res;
         }
 
@@ -1761,7 +1772,7 @@ namespace Common
             object o = oWorksheet.GetType().InvokeMember("Range",
                                                         BindingFlags.GetProperty, null, oWorksheet, new object[] { Range });
             o.GetType().InvokeMember("ColumnWidth", BindingFlags.SetProperty, null, o, new object[] { Width.ToString() });
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(o);
         }
 
         public void SetRowHeight(string Range, double Height)
@@ -1769,7 +1780,7 @@ namespace Common
             object o = oWorksheet.GetType().InvokeMember("Range",
                                                         BindingFlags.GetProperty, null, oWorksheet, new object[] { Range });
             o.GetType().InvokeMember("RowHeight", BindingFlags.SetProperty, null, o, new object[] { Height.ToString() });
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(o);
         }
 
         /// <summary>
@@ -1780,7 +1791,7 @@ namespace Common
             object o = oWorksheet.GetType().InvokeMember("Range",
                                                         BindingFlags.GetProperty, null, oWorksheet, new object[] { Range });
             o.GetType().InvokeMember(Property, BindingFlags.SetProperty, null, o, new object[] { Value });
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(o);
         }
 
         // Метод для установки размера шрифта
@@ -1792,8 +1803,8 @@ namespace Common
             object oFnt = o.GetType().InvokeMember("Font", BindingFlags.GetProperty, null, o, null);
             // и устанавливаем его свойству Size значение Size
             oFnt.GetType().InvokeMember("Size", BindingFlags.SetProperty, null, oFnt, new object[] { Size });
-            Marshal.ReleaseComObject(o);
-            Marshal.ReleaseComObject(oFnt);
+            ReleaseComObject(o);
+            ReleaseComObject(oFnt);
         }
 
         // Метод для установки жирного типа
@@ -1805,8 +1816,8 @@ namespace Common
             object oFnt = o.GetType().InvokeMember("Font", BindingFlags.GetProperty, null, o, null);
             // и устанавливаем его свойству Bold значение Bold
             oFnt.GetType().InvokeMember("Bold", BindingFlags.SetProperty, null, oFnt, new object[] { Bold });
-            Marshal.ReleaseComObject(o);
-            Marshal.ReleaseComObject(oFnt);
+            ReleaseComObject(o);
+            ReleaseComObject(oFnt);
         }
 
 
@@ -1820,8 +1831,8 @@ namespace Common
             // ColorIndex is an index into the workbook palette, not a color value; BGColor2007
             // sets a color value.
             oInt.GetType().InvokeMember("ColorIndex", BindingFlags.SetProperty, null, oInt, new object[] { ColorIndex });
-            Marshal.ReleaseComObject(oInt);
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(oInt);
+            ReleaseComObject(o);
         }
 
         public void BGColor2007(string Range, string ColorIndex)
@@ -1834,8 +1845,8 @@ namespace Common
 
             // Color takes an RGB value, unlike ColorIndex in BGColor.
             oInt.GetType().InvokeMember("Color", BindingFlags.SetProperty, null, oInt, new object[] { ColorIndex });
-            Marshal.ReleaseComObject(oInt);
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(oInt);
+            ReleaseComObject(o);
 
         }
 
@@ -1852,8 +1863,8 @@ namespace Common
             object oInt = o.GetType().InvokeMember("Interior", BindingFlags.GetProperty, null, o, null);
             // Returns the palette index; GetBGColor2007 reads the RGB color instead.
             int res = Convert.ToInt32(oInt.GetType().InvokeMember("ColorIndex", BindingFlags.GetProperty, null, oInt, null).ToString());
-            Marshal.ReleaseComObject(oInt);
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(oInt);
+            ReleaseComObject(o);
             return res;
         }
 
@@ -1867,8 +1878,8 @@ namespace Common
             object oInt = o.GetType().InvokeMember("Interior", BindingFlags.GetProperty, null, o, null);
 
             int res = Convert.ToInt32(oInt.GetType().InvokeMember("Color", BindingFlags.GetProperty, null, oInt, null).ToString());
-            Marshal.ReleaseComObject(oInt);
-            Marshal.ReleaseComObject(o);
+            ReleaseComObject(oInt);
+            ReleaseComObject(o);
             return res;
         }
 
@@ -1883,7 +1894,7 @@ namespace Common
             Cell.GetType().InvokeMember("NumberFormat",
                                         BindingFlags.SetProperty, null, Cell,
                                         new object[] { CellFormat }, ci);
-            Marshal.ReleaseComObject(Cell);
+            ReleaseComObject(Cell);
         }
 
 
@@ -1936,7 +1947,7 @@ namespace Common
             {
                 result = objValue.ToString();
             }
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
             return result;
         }
 
@@ -1960,7 +1971,7 @@ namespace Common
             {
                 result = objValue.ToString();
             }
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
             return result;
         }
 
@@ -2001,9 +2012,9 @@ namespace Common
                                                  null,
                                                  objRange,
                                                  new object[] { objRange2 }, ci);
-                Marshal.ReleaseComObject(objRange2);
+                ReleaseComObject(objRange2);
             }
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
         }
 
         // Метод для копирования диапазона по строкам указанное колличество количество ()раз
@@ -2040,9 +2051,9 @@ namespace Common
                                                  null,
                                                  objRange,
                                                  new object[] { objRange2 }, ci);
-                Marshal.ReleaseComObject(objRange2);
+                ReleaseComObject(objRange2);
             }
-            Marshal.ReleaseComObject(objRange);
+            ReleaseComObject(objRange);
         }
 
         // Функция для копирования диапазона по строкам большое указанное колличество количество от 0 до 1000!!!!
@@ -2132,26 +2143,26 @@ namespace Common
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
-            Marshal.ReleaseComObject(oBorder);
+            ReleaseComObject(oBorder);
             Parameters[0] = (int)9;
             oBorder = oRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, oRange, Parameters);
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
-            Marshal.ReleaseComObject(oBorder);
+            ReleaseComObject(oBorder);
             Parameters[0] = (int)10;
             oBorder = oRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, oRange, Parameters);
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
-            Marshal.ReleaseComObject(oBorder);
+            ReleaseComObject(oBorder);
             Parameters[0] = (int)8;
             oBorder = oRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, oRange, Parameters);
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
-            Marshal.ReleaseComObject(oBorder);
-            Marshal.ReleaseComObject(oRange);
+            ReleaseComObject(oBorder);
+            ReleaseComObject(oRange);
         }
 
         public void SetOuterInnerBorders(String range, int? colorIndex = null)
@@ -2181,9 +2192,9 @@ namespace Common
                         BindingFlags.SetProperty, null, oBorder, parameters);
                 }
 
-                Marshal.ReleaseComObject(oBorder);
+                ReleaseComObject(oBorder);
             }
-            Marshal.ReleaseComObject(oRange);
+            ReleaseComObject(oRange);
         }
 
 
@@ -2197,7 +2208,7 @@ namespace Common
             oRange.GetType().InvokeMember(Property,
                             BindingFlags.SetProperty, null, oRange, new object[] { Value });
 
-            Marshal.ReleaseComObject(oRange);
+            ReleaseComObject(oRange);
         }
         #endregion
         #endregion
@@ -2237,10 +2248,10 @@ namespace Common
             }
             catch (Exception)
             {
-                // Any other failure, such as no active object being registered, falls back to
-                // starting a new Excel.
+                // Any other failure, such as no active object being registered or no COM
+                // activation, falls back to the Excel stand-in (stubs/Office).
                 Type objClassType;
-                objClassType = Type.GetTypeFromProgID("Excel.Application");
+                objClassType = Type.GetType("Office.ExcelObject, Office");
                 if (objClassType == null)
                 {
                     throw new Torsalin.Exceptions.ExcelException("Не обнаружен Excel. Установите необходимое программное обеспечение.");
@@ -2310,7 +2321,7 @@ namespace Common
             object oPageSetup = oWorksheet.GetType().InvokeMember("PageSetup", BindingFlags.GetProperty, null,
                 oWorksheet, null);
             oPageSetup.GetType().InvokeMember(sProp, BindingFlags.SetProperty, null, oPageSetup, Parameters);
-            Marshal.ReleaseComObject(oPageSetup);
+            ReleaseComObject(oPageSetup);
         }
 
         public void SetPageSetupProperty(int PageNumber, string sProp, string sVal)
@@ -2339,8 +2350,8 @@ namespace Common
             object oPageSetup = oSheet.GetType().InvokeMember("PageSetup", BindingFlags.GetProperty, null,
                 oSheet, null);
             oPageSetup.GetType().InvokeMember(sProp, BindingFlags.SetProperty, null, oPageSetup, Parameters);
-            Marshal.ReleaseComObject(oPageSetup);
-            Marshal.ReleaseComObject(oSheet);
+            ReleaseComObject(oPageSetup);
+            ReleaseComObject(oSheet);
         }
 
         public int GetPageCount()
@@ -2367,8 +2378,8 @@ namespace Common
             Object[] Parameters = new Object[0];
             object oPageSetup = oSheet.GetType().InvokeMember("PageSetup", BindingFlags.GetProperty, null, oSheet, null);
             object Res = oPageSetup.GetType().InvokeMember(sProp, BindingFlags.GetProperty, null, oPageSetup, Parameters);
-            Marshal.ReleaseComObject(oPageSetup);
-            Marshal.ReleaseComObject(oSheet);
+            ReleaseComObject(oPageSetup);
+            ReleaseComObject(oSheet);
             return Res;
         }
 
@@ -2380,7 +2391,7 @@ namespace Common
                 oWorksheet, null);
             object Res = oPageSetup.GetType().InvokeMember(sProp, BindingFlags.GetProperty, null,
                 oPageSetup, Parameters);
-            Marshal.ReleaseComObject(oPageSetup);
+            ReleaseComObject(oPageSetup);
             return Res;
         }
 
@@ -2509,7 +2520,7 @@ namespace Common
                     // Получаем указатель на текущую страницу таблицы, который будет использоваться при работе с другими методами
                     object[] Parameters = new Object[1];
                     Parameters[0] = sysSheetNumber;
-                    Marshal.ReleaseComObject(oWorksheet);
+                    ReleaseComObject(oWorksheet);
                     oWorksheet = oWorksheets.GetType().InvokeMember("Item", BindingFlags.GetProperty, null, oWorksheets, Parameters);
                 }
             }
@@ -2580,5 +2591,15 @@ namespace Common
             get { return oExcel == null; }
         }
         #endregion
+    }
+
+    /// <summary>
+    /// Режим пересчёта формул Excel
+    /// </summary>
+    public enum ECalculationType
+    {
+        Automatic,
+        Manual,
+        Semiautomatic
     }
 }

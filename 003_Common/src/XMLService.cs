@@ -1,6 +1,5 @@
 namespace Common
 {
-    using Data.Gis.Model;
     using Torsalin.ReferenceCollector;
     using Interfaces;
     using Microsoft.Win32;
@@ -40,7 +39,7 @@ namespace Common
             {
                 string UserDataPath = string.Empty;
                 UserDataPath = Application.LocalUserAppDataPath;
-                UserDataPath = UserDataPath.Substring(0, UserDataPath.LastIndexOf('\\'));
+                UserDataPath = Path.GetDirectoryName(UserDataPath);
                 foreach (DictionaryEntry d in _XMLS)
                 {
                     // Keys that contain a backslash are full paths and are saved in place. Other
@@ -128,7 +127,7 @@ namespace Common
                 userDataPath = Application.LocalUserAppDataPath;
                 // Drops the last folder of LocalUserAppDataPath, which is the version folder, so
                 // every version of the program reads the same user folder.
-                userDataPath = userDataPath.Substring(0, userDataPath.LastIndexOf('\\'));
+                userDataPath = Path.GetDirectoryName(userDataPath);
 
 
                 // файлы для попытки загрузки
@@ -250,9 +249,8 @@ namespace Common
         /// <returns></returns>
         public static bool IsFileWasModified(string Path)
         {
-            // A path whose second character is not ':' is treated as relative to the application
-            // folder. Path must be at least two characters long.
-            if ((Path != null) && (Path[1] != ':'))
+            // A path that is not rooted is treated as relative to the application folder.
+            if ((Path != null) && !System.IO.Path.IsPathRooted(Path))
             {
                 Path = GlobSet.AppPath + Path;
             }
@@ -317,7 +315,7 @@ namespace Common
         /// <param name="Path"></param>
         public static void SaveDateToCache(string Path)
         {
-            if ((Path != null) && (Path[1] != ':'))
+            if ((Path != null) && !System.IO.Path.IsPathRooted(Path))
             {
                 Path = GlobSet.AppPath + Path;
             }
@@ -341,8 +339,7 @@ namespace Common
         /// <param name="Doc2">Сравниваемый документ</param>
         public static bool CompareDocuments(string Path1, XmlDocument Doc2)
         {
-            // Relative paths are rejected here, so the AppPath prefix below applies only to rooted
-            // paths without a drive letter.
+            // Relative paths are rejected here.
             if (!System.IO.Path.IsPathRooted(Path1))
                 throw new ArgumentException("Необходимо передавать полный путь к файлу!");
 
@@ -350,7 +347,7 @@ namespace Common
             {
                 return true;
             }
-            if ((Path1 != null) && (Path1[1] != ':'))
+            if ((Path1 != null) && !System.IO.Path.IsPathRooted(Path1))
             {
                 Path1 = GlobSet.AppPath + Path1;
             }

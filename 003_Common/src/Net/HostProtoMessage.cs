@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using Common.UserHelper;
 using System.Data.SQLite;
-using Common.Data;
 using Common.Plugin;
 using Interfaces.Plugin;
 

@@ -16,7 +16,6 @@ using Interfaces;
 using Interfaces.Plugin;
 using Sets;
 using DataBaseSQLite;
-using Vacab = Torsalin.Common.Vacab;
 
 #endregion
 
@@ -365,6 +364,9 @@ namespace Common.Net
 			{
 				byte[] btSend = PrepareCommandBytes(p_sign, CommandType, p_bts);
 
+				// The server answers the client at p_point; a client always sends to its server.
+				if (WorkingType == NetCoreWorkingTypeEnum.AsServer && p_point != null)
+					return _serverSocket.SendTo(p_point, btSend);
 				if (ClientSocket.Send(btSend))
 				{
 					return true;

@@ -1,4 +1,5 @@
 using System.Text;
+using CSocketComponents;
 
 namespace Common.Net
 {

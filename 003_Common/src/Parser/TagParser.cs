@@ -5,6 +5,8 @@ using Common.AccessManage;
 
 namespace Common.Parser
 {
+	public delegate object TagParserDelegate(string InTag);
+
 	public class TagParser
 	{
 		private Hashtable ParsMethods;

@@ -7,17 +7,12 @@ using DataBaseSQLite;
 using System.Xml;
 using System.IO;
 using System.Windows.Forms;
-using Torsalin.Reports;
 using Common.Filter;
-using Quasalia.Controls.SQLite.Generator.XMLHelper;
-using Torsalin.Services;
 using System.Threading;
 using Interfaces;
-using Torsalin.Reports.Express;
 using Common.Reporting;
 using Sets;
 using System.Reflection;
-using Torsalin.Common.Printing;
 using System.Reflection.Emit;
 
 namespace Common.Reporting

@@ -167,6 +167,7 @@ namespace Common.Reporting
                 for (int i = 0; i < lessp.Length; i++)
                     lessp[i] = p.Params[i];
                 p.Method.Invoke(p.InvokingObject, lessp);
+                ((ReportLog)p.Params[p.Params.Length - 1]).End(null, null);
                 e.Result = null;
                 e.Cancel = false;
             }

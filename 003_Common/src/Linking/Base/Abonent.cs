@@ -73,4 +73,10 @@ namespace Linking.Base {
             }
         }
     }
+
+    /// <summary>
+    /// Тип абонента (_Abonent.nAboType хранит его номер)
+    /// </summary>
+    public enum AbonentTypeEnum {
+    }
 }

@@ -15,7 +15,7 @@ namespace Common.Logging.RecDiffLog
 
 
         Panel pnlMain;
-        public RecDiffWeb recDiffView1;
+        public RecDiffViewEx recDiffView1;
         private ImageList imgs;
         private TreeView tvMain;
 
@@ -212,7 +212,7 @@ namespace Common.Logging.RecDiffLog
             System.Windows.Forms.TreeNode treeNode4 = new System.Windows.Forms.TreeNode("Журнал событий");
             this.imgs = new System.Windows.Forms.ImageList(this.components);
             this.pnlMain = new System.Windows.Forms.Panel();
-            this.recDiffView1 = new Common.Logging.RecDiffLog.RecDiffWeb();
+            this.recDiffView1 = new Common.Logging.RecDiffLog.RecDiffViewEx();
             this.tvMain = new System.Windows.Forms.TreeView();
             this.pnlMain.SuspendLayout();
             this.SuspendLayout();

@@ -11,7 +11,6 @@ using DataBaseSQLite;
 using Common.Filter;
 using System.ComponentModel;
 using Sets;
-using Common.Misc.Zend;
 using Common.Logging.RecDiffLog;
 
 namespace Common.Logging.RecDiffLog

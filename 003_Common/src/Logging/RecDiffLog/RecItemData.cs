@@ -12,7 +12,6 @@ using Common.AccessManage;
 
 using DataBaseSQLite;
 using Sets;
-using Common.My;
 using Common.Filter.FilterElements;
 using Interfaces;
 using Common.MyXML;
