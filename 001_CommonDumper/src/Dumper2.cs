@@ -11,7 +11,6 @@ using System.IO;
 using System.IO.Compression;
 using DataBaseSQLite;
 using Interfaces;
-using Interfaces.Dump;
 using Sets;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
@@ -114,7 +113,8 @@ namespace Common.Dumper
             Global = 0x10,
             Local = 0x20,
             Data = 0x40,
-            System = 0x80
+            System = 0x80,
+            ALLNodel_Tables = Global | Local | Data
         }
 
         public enum DumpOperations
@@ -665,7 +665,7 @@ namespace Common.Dumper
             Type[] types = new Type[columns.Length];
             lock (lockSqlServer)
             {
-                SqlDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select TOP 1 * from " + tablename);
+                IDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select * from " + tablename + " limit 1");
                 for (int i = 0; i < columns.Length; i++)
                 {
                     types[i] = rd.GetFieldType(rd.GetOrdinal(columns[i]));
@@ -680,7 +680,7 @@ namespace Common.Dumper
             string[] types = new string[columns.Length];
             lock (lockSqlServer)
             {
-                SqlDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select TOP 1 * from " + tablename);
+                IDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select * from " + tablename + " limit 1");
                 for (int i = 0; i < columns.Length; i++)
                 {
                     types[i] = rd.GetFieldType(rd.GetOrdinal(columns[i])).Name;
@@ -695,7 +695,7 @@ namespace Common.Dumper
             string[] types = new string[columns.Length];
             lock (lockSqlServer)
             {
-                SqlDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select TOP 1 * from " + tablename);
+                IDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select * from " + tablename + " limit 1");
                 for (int i = 0; i < columns.Length; i++)
                 {
                     types[i] = rd.GetFieldType(rd.GetOrdinal(columns[i])).FullName;
@@ -709,7 +709,7 @@ namespace Common.Dumper
         {
             lock (lockSqlServer)
             {
-                using (SqlDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select TOP 1 * from " + tablename))
+                using (IDataReader rd = sqlServer.ConnectionContext.ExecuteReader("select * from " + tablename + " limit 1"))
                 {
                     columnnames = new string[rd.FieldCount];
                     columntypes = new string[rd.FieldCount];
@@ -979,14 +979,14 @@ namespace Common.Dumper
                 {
                     try
                     {
-                        SqlConnection cn = new SqlConnection(VDB.ConnectionString);
+                        System.Data.SQLite.SQLiteConnection cn = new System.Data.SQLite.SQLiteConnection(VDB.ConnectionString);
                         sqlServer = new Server(cn.DataSource);
                         sqlServer.ConnectionContext.ConnectionString = VDB.ConnectionString;
                         sqlTables = sqlServer.Databases[cn.Database].Tables;
                         cn.Dispose();
                         lock (lockSqlServer)
                         {
-                            sqlServer.ConnectionContext.ExecuteScalar("set dateformat mdy set datefirst 7");
+                            sqlServer.ConnectionContext.Connect();
                         }
                         IsBroken = false;
                     }
@@ -1522,7 +1522,7 @@ namespace Common.Dumper
             Collection<TableDescriptor> TableDescriptors = new Collection<TableDescriptor>();
 
             MyDataTable extendedPropery;
-            extendedPropery = VDB.SQLExec("            SELECT\tOBJECT_NAME(i.id) AS [Name], \n\t\tCONVERT(numeric(15,0),SUM(i.reserved)) * (SELECT low FROM master.dbo.spt_values (NOLOCK) WHERE number = 1 AND type = 'E') as Size,\n\t\t(Select value FROM sys.extended_properties A WHERE A.major_id = i.id and minor_id = 0 and name = 'Caption') as Caption,\n\t\t(Select value FROM sys.extended_properties A WHERE A.major_id = i.id and minor_id = 0 and name = 'DumpType') as DumpType,\n\t\t(Select value FROM sys.extended_properties A WHERE A.major_id = i.id and minor_id = 0 and name = 'TableType') as TableType\n\tFROM\tsysindexes i (NOLOCK)\n\t\t\tINNER JOIN \n\t\tsysobjects o (NOLOCK) \n\t\t\tON \n\t\ti.id = o.id AND \n\t\t((o.type IN ('U', 'S')) OR o.type = 'U') AND \n\t\t((OBJECTPROPERTY(i.id, 'IsMSShipped') = 0))\n\tWHERE\tindid IN (0, 1, 255)\n   GROUP BY\ti.id\n");
+            extendedPropery = VDB.SQLExec("            SELECT\tm.name AS [Name], \n\t\t(SELECT coalesce(SUM(s.pgsize), 0) FROM dbstat s WHERE s.name = m.name OR s.name IN (SELECT x.name FROM sqlite_master x WHERE x.type = 'index' AND x.tbl_name = m.name)) as Size,\n\t\tNULL as Caption,\n\t\tNULL as DumpType,\n\t\tNULL as TableType\n\tFROM\tsqlite_master m\n\tWHERE\tm.type = 'table' AND m.name NOT LIKE 'sqlite%'\n");
 
             foreach (string rcont in AllTableNames)
             {
@@ -1662,58 +1662,13 @@ namespace Common.Dumper
             return m_Termination;
         }
 
+        /// <summary>
+        /// Подставляет значения параметров (@имя) в текст запроса: в SQLite нет declare/set
+        /// </summary>
         public static string GetCommandLine(string Template, Hashtable Params)
         {
-            string res = null;
-            Hashtable Alls = new Hashtable();
-            foreach (DictionaryEntry de in Params)
-            { 
-              string key = de.Key.ToString();
-              if (Template.Contains(key))
-              {
-                if(de.Value != null)
-                {
-                    if (de.Value.GetType() == typeof(Byte[]))
-                    { 
-                      Alls[key] = de.Value;
-                      continue;
-                    }
-                    if (de.Value.GetType() != typeof(string))
-                    { 
-                      res += "declare " + key + " varchar(50)\n Set " + key + " = ";
-                    }
-                    else
-                    {
-                        if (de.Value.ToString().Length < 8000)
-                        { 
-                            res += "declare " + key + " varchar(" + (de.Value.ToString().Length + 5) + ")\n Set " + key + " = ";
-                        }
-                        else
-                        { 
-                           Alls[de.Key] = de.Value;
-                           continue;
-                        }
-                    }
-                    res += VDB.GetString(de.Value);
-                }
-                else
-                {
-                    res += "declare " + key + " varchar(50)\n Set " + key + " = ";
-                    res += "NULL";
-                }    
-                res += "\n";
-              }
-            }
-            string RestOfTemplate = Template;
-            if (Alls.Count > 0)
-            {
-                foreach (DictionaryEntry de in Alls)
-                {
-                    RestOfTemplate = RestOfTemplate.Replace(de.Key.ToString(), VDB.GetString(de.Value));
-                }
-            }
-            res += RestOfTemplate;
-            return res;
+            return System.Text.RegularExpressions.Regex.Replace(Template, @"@\w+",
+                m => Params.ContainsKey(m.Value) ? VDB.GetString(Params[m.Value]) : m.Value);
         }        
         #endregion AbortOperation
 
@@ -1870,10 +1825,8 @@ namespace Common.Dumper
                                     if (setvalues.EndsWith(",")) setvalues = setvalues.Substring(0, setvalues.Length - 1);
                                     #endregion ParamMiss
 
-                                    sqlinsert = @"if exists(select * from " + TableName + " where " + keystring + ")\n" +
-                                        " update " + TableName + " Set " + setvalues + " Where " + keystring + " \n" +
-                                        "else\n" +
-                                        "insert into " + TableName + " (" + strcolumnnames + ") VALUES (" + values + ")";
+                                    sqlinsert = @"update " + TableName + " Set " + setvalues + " Where " + keystring + ";\n" +
+                                        "insert into " + TableName + " (" + strcolumnnames + ") select " + values + " where not exists(select * from " + TableName + " where " + keystring + ")";
 
                                     #region commands
                                     sqlremove = @"delete from " + TableName + " where " + keystring;
@@ -2211,10 +2164,8 @@ namespace Common.Dumper
                                     KeyDataType = GetColumnTypes(TableName, TableKeys);
                                 if (setvalues.EndsWith(",")) setvalues = setvalues.Substring(0, setvalues.Length - 1);
 
-                                sqlinsert = @"if exists(select * from " + TableName + " where " + keystring + ")\n" +
-                                    " update " + TableName + " Set " + setvalues + " Where " + keystring + " \n" +
-                                    "else\n" +
-                                    "insert into " + TableName + " (" + strcolumnnames + ") VALUES (" + values + ")";
+                                sqlinsert = @"update " + TableName + " Set " + setvalues + " Where " + keystring + ";\n" +
+                                    "insert into " + TableName + " (" + strcolumnnames + ") select " + values + " where not exists(select * from " + TableName + " where " + keystring + ")";
                                 sqlremove = @"delete from " + TableName + " where " + keystring;
 
                                 if (Array.IndexOf(ReadColumnNames, "id") >= 0)
@@ -3687,7 +3638,7 @@ namespace Common.Dumper
         //Проверяет в таблице _MessageType наличие описания всех таблиц и дополняет его недостоющими
         public static void CheckDescribedTables()
         {
-            MyDataTable dt = VDB.SQLExec("SELECT     sys.sysobjects.name, sys.sysobjects.refdate, _MessageType.*\nFROM         sys.sysobjects LEFT OUTER JOIN\n_MessageType ON sys.sysobjects.name = _MessageType.cTable\nWHERE     (sys.sysobjects.xtype = 'U') order by sys.sysobjects.refdate");
+            MyDataTable dt = VDB.SQLExec("SELECT     sqlite_master.name, _MessageType.*\nFROM         sqlite_master LEFT OUTER JOIN\n_MessageType ON sqlite_master.name = _MessageType.cTable\nWHERE     (sqlite_master.type = 'table' and sqlite_master.name not like 'sqlite%') order by sqlite_master.rowid");
             MyDataTable described;
             for (int cont = 0; cont < dt.Rows.Count; cont++)
             {
@@ -3727,7 +3678,7 @@ namespace Common.Dumper
 
         public static void KillTriggers(DBOperationCallBack callBack)
         {
-            MyDataTable dt = VDB.SQLExec("select name from sysobjects where xtype='TA' or left(name,13)='Dump_Trigger_' or left(name,14)='Event_Trigger_'");
+            MyDataTable dt = VDB.SQLExec("select name from sqlite_master where type='trigger' and (substr(name,1,13)='Dump_Trigger_' or substr(name,1,14)='Event_Trigger_')");
             int[] handle = new int[2];
             if (dt != null && dt.Rows.Count > 0)
             {

@@ -81,6 +81,15 @@ namespace DataBaseSQLite
         }
     }
 
+    [SQLiteFunction(Name = "getdate", Arguments = 0, FuncType = FunctionType.Scalar)]
+    public class GetDate : SQLiteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            return DateTime.Now;
+        }
+    }
+
     [SQLiteFunction(Name = "IfnullCustom", Arguments = 2, FuncType = FunctionType.Scalar)]
     public class IFNULL : SQLiteFunction
     {

@@ -354,17 +354,14 @@ namespace DataBaseSQLite
         }
 
         /// <summary>
-        /// The data source is rewritten only when it contains the lowercase text "specialfolder".
-        /// The "${basedir}" and "${tempdir}" forms are passed through unchanged.
+        /// A leading "${basedir}", "${specialfolder=Name}" or "${tempdir}" in the data source is
+        /// expanded first.
         /// </summary>
         public static string GetConnString(string p_dataSource, string p_initialCatalog, string p_failoverPartner,
             int p_timeOut,
             string p_login, string p_pass, int p_uselp)
         {
-            if (p_dataSource.Contains("specialfolder"))
-            {
-                p_dataSource = ResolveSpecialfolderPath(p_dataSource);
-            }
+            p_dataSource = ResolveSpecialfolderPath(p_dataSource);
             return VDBSQLite.GetConnString(p_dataSource, p_initialCatalog, p_failoverPartner, p_timeOut, p_login, p_pass, p_uselp);
         }
 
@@ -588,7 +585,7 @@ namespace DataBaseSQLite
 
         /// <summary>
         /// Renders a value as an SQL literal. Null and DBNull become NULL, a NaN double becomes
-        /// NULL, and byte arrays become unquoted 0x hex.
+        /// NULL, and byte arrays become X'..' blob literals.
         /// </summary>
         public static string GetString(object obj)
         {
@@ -606,13 +603,13 @@ namespace DataBaseSQLite
             if (obj.GetType() == typeof(System.String))
                 return "'" + Escape(((String)obj).TrimEnd().Trim('\'')) + "'";
             if (obj.GetType() == typeof(System.DateTime))
-                return "'" + ((DateTime)obj).ToString("yyyyMMdd HH:mm:ss.fff") + "'";
+                return "'" + ((DateTime)obj).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
             if (obj.GetType() == typeof(Byte[]))
             {
-                StringBuilder temp = new StringBuilder("0x");
+                StringBuilder temp = new StringBuilder("X'");
                 foreach (byte b in ((Byte[])obj))
                     temp.Append(b.ToString("X2"));
-                return temp.ToString();
+                return temp.Append('\'').ToString();
             }
             // Other types fall back to ToString, with no escaping.
             return "'" + obj.ToString() + "'";

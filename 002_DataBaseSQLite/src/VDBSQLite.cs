@@ -441,7 +441,7 @@ namespace DataBaseSQLite
                 MyDataTable dt = VDB.SQLExec("select getdate()");
                 if (dt != null)
                 {
-                    return (DateTime)dt.Rows[0][0];
+                    return Convert.ToDateTime(dt.Rows[0][0]);
                 }
             }
             return null;
@@ -1000,15 +1000,15 @@ namespace DataBaseSQLite
             else if (obj.GetType() == typeof(string))
                 return "'" + VDB.Escape(obj.ToString().TrimEnd(null).Trim(new char[] { '\'' })) + "'";
             else if (obj.GetType() == typeof(DateTime))
-                return "'" + ((DateTime)obj).ToString("MM/dd/yyyy HH:mm:ss.fff") + "'";
+                return "'" + ((DateTime)obj).ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "'";
             else if (obj.GetType() == typeof(byte[]))
             {
-                StringBuilder sb = new StringBuilder("0x");
+                StringBuilder sb = new StringBuilder("X'");
                 foreach (byte b in (byte[])obj)
                 {
                     sb.Append(b.ToString("X2"));
                 }
-                return sb.ToString();
+                return sb.Append('\'').ToString();
             }
             return "'" + VDB.Escape(obj.ToString()) + "'";
 

@@ -36,7 +36,11 @@ namespace Interfaces
         /// <summary>
         /// Консультант
         /// </summary>
-        Consultant_ACT = 3
+        Consultant_ACT = 3,
+        /// <summary>
+        /// Каталог отчетов читается из локального файла
+        /// </summary>
+        Константа = 4
 
     }
     /// <summary>

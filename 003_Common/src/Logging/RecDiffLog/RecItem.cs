@@ -125,7 +125,7 @@ namespace Common.Logging.RecDiffLog
             StringCollection[] res = new StringCollection[] { null, null };
             Collection<StringCollection> Parent = null;
             Collection<StringCollection> Child = null;
-            StringCollection resJoin = Dumper2.GetChildTables(ParentTable, ref Parent, ref Child);
+            StringCollection resJoin = Dumper2.GetChildTables(ParentTable, out Parent, out Child);
 
             // Ищем нужный индекс таблицы в конфиге
             int index = -1;
@@ -207,7 +207,7 @@ namespace Common.Logging.RecDiffLog
                                 // joins and ColChild are parallel lists. The index of this
                                 // record's table in joins selects the child field that holds the
                                 // parent key.
-                                StringCollection joins = Dumper2.GetChildTables(ParentAliase, ref ColParent, ref ColChild);
+                                StringCollection joins = Dumper2.GetChildTables(ParentAliase, out ColParent, out ColChild);
                                 // Ищем нужный индекс таблицы в конфиге
                                 int index = -1;
                                 for (int i = 0; i < joins.Count; i++)

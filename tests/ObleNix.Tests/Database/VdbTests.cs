@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using System.Data.SQLite;
+using System.IO;
+using System.Threading;
+using DataBaseSQLite;
+using Xunit;
+
+namespace ObleNix.Tests.Database
+{
+    public class VdbTests
+    {
+        private const string FlightsTable = "create table Flights (id varchar(10) primary key, cName varchar(50), dDate datetime, nHours numeric(10,2))";
+
+        [Fact]
+        public void InitInstanceOpensTheFileItsBasedirPathNames()
+        {
+            string file = SampleDatabase.Open("vdb_init");
+
+            Assert.True(File.Exists(file));
+            Assert.True(VDB.IsConnectionOK);
+        }
+
+        [Fact]
+        public void InsertedAndUpdatedRowsReadBackWithTheirTypes()
+        {
+            SampleDatabase.Open("vdb_rows", FlightsTable);
+            DateTime date = new DateTime(2013, 5, 17, 14, 30, 5);
+            string id = cGuid.Guid();
+
+            Hashtable row = new Hashtable { { "id", id }, { "cName", "Ан-2" }, { "dDate", date }, { "nHours", 12.5m } };
+            Assert.True(VDB.InsertInto("Flights", ref row));
+            Assert.Equal(id, VDB.getLastId());
+            Hashtable change = new Hashtable { { "nHours", 14.25m } };
+            Assert.True(VDB.UpdateItem("Flights", ref change, id));
+            Hashtable missing = new Hashtable { { "id", cGuid.Guid() }, { "cName", "Ми-8" }, { "dDate", date.AddDays(1) } };
+            Assert.True(VDB.UpdateItemWhere("Flights", ref missing, "cName = 'Ми-8'"));
+
+            MyDataTable dt = VDB.SQLExec("select * from Flights order by dDate");
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal(date, dt.Rows[0]["dDate"]);
+            Assert.Equal(14.25m, dt.Rows[0]["nHours"]);
+            Assert.Equal("Ми-8", dt.GCstring(1, "cName"));
+            Assert.Equal(date.AddDays(1), dt.Rows[1]["dDate"]);
+        }
+
+        [Fact]
+        public void RollbackDropsAndCommitKeepsTheTransactionsRows()
+        {
+            SampleDatabase.Open("vdb_tran", FlightsTable);
+
+            VDB.begin();
+            Assert.True(VDB.IsInTransaction);
+            VDB.SQLDMLExec("insert into Flights (id, cName) values ('1', 'Ан-2')");
+            VDB.rollback();
+            VDB.begin();
+            VDB.SQLDMLExec("insert into Flights (id, cName) values ('2', 'Ми-8')");
+            VDB.commit();
+
+            MyDataTable dt = VDB.SQLExec("select id from Flights");
+            Assert.False(VDB.IsInTransaction);
+            Assert.Equal(1, dt.Rows.Count);
+            Assert.Equal("2", dt.GCstring(0, "id"));
+        }
+
+        [Fact]
+        public void EachThreadGetsItsOwnConnection()
+        {
+            SampleDatabase.Open("vdb_threads", FlightsTable);
+            SQLiteConnection main = VDB.SystemSQLConnection;
+            SQLiteConnection other = null;
+            int rows = -1;
+
+            Thread thread = new Thread(() =>
+            {
+                rows = VDB.SQLExec("select * from Flights").Rows.Count;
+                other = VDB.SystemSQLConnection;
+            });
+            thread.Start();
+            thread.Join();
+
+            Assert.Equal(0, rows);
+            Assert.NotNull(other);
+            Assert.NotSame(main, other);
+        }
+
+        [Fact]
+        public void SqlCacheExecAnswersFromTheCacheUntilTheTableIsMarkedUnactual()
+        {
+            SampleDatabase.Open("vdb_cache", FlightsTable);
+            const string sql = "select * from Flights where cName = 'cached'";
+
+            Assert.Equal(0, VDB.SQLCacheExec(sql).Rows.Count);
+            VDB.SQLDMLExec("insert into Flights (id, cName) values ('1', 'cached')");
+            Assert.Equal(0, VDB.SQLCacheExec(sql).Rows.Count);
+            VDB.CacheContext.SetTableUnactual("Flights");
+            Assert.Equal(1, VDB.SQLCacheExec(sql).Rows.Count);
+        }
+    }
+}
