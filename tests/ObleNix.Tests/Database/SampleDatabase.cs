@@ -16,10 +16,6 @@ namespace ObleNix.Tests.Database
     {
         public static string Open(string name, params string[] ddl)
         {
-            // An earlier test can leave an ambient System.Transactions transaction on this thread
-            // (seen after the WCF test under Mono); a connection opened under it is enlisted in it
-            // and never commits.
-            System.Transactions.Transaction.Current = null;
             RC.Register<ILog>(new Nlogger());
             string file = Path.Combine(Path.GetDirectoryName(typeof(VDB).Assembly.Location), name + ".db");
             File.Delete(file);

@@ -194,6 +194,9 @@ namespace ObleNix.Tests.Torsalin.Wcf
                     hosts.CloseEndpoint("Auth");
                     hosts.CloseEndpoint("Context");
                     hosts.Stop();
+                    // Mono's ServiceHost.Open leaves an ambient transaction on this thread; a SQLite
+                    // connection a later test opens here would enlist in it and never commit.
+                    System.Transactions.Transaction.Current = null;
                 }
             }
         }
