@@ -7,13 +7,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Interfaces;
 using Sets;
-using Sets.ModuleInfoService;
-using Common.FilterBar;
 using WeifenLuo.WinFormsUI.Docking;
 using Common.Filter;
-using Common.Types;
 using Common.Plugin;
-namespace Common
+namespace Common.Forms
 {
     public class BaseForm : Form, IDockContent
     {
@@ -469,6 +466,22 @@ namespace Common
         #endregion  AttachToControlPanel & DetachFromControlPanel
 
         #region Advanced docking settings
+
+        void IDockContent.OnActivated(EventArgs e)
+        {
+            this.OnActivated(e);
+        }
+
+        void IDockContent.OnDeactivate(EventArgs e)
+        {
+            this.OnDeactivate(e);
+        }
+
+        void IContextMenuStripHost.ApplyTheme()
+        {
+            if (DockPanel != null && TabPageContextMenuStrip != null)
+                DockPanel.Theme.ApplyTo(TabPageContextMenuStrip);
+        }
 
         ///
         ///Не изменялся из <see cref="DockContent.DockHandler"/>

@@ -913,7 +913,7 @@ namespace Common
 
 			// EM_CHARFROMPOS converts the caret's pixel position into a character index. That
 			// index is kept in bufferIndex so DontDoIt can restore the caret.
-			uint F=Common.NumEdit.User32.SendMessage(Handle, EM_CHARFROMPOS, IntPtr.Zero, Common.NumEdit.Common.MakeLParam(ppp.x,ppp.y));
+			uint F=(uint)Common.NumEdit.User32.SendMessage(Handle, EM_CHARFROMPOS, IntPtr.Zero, Common.NumEdit.Common.MakeLParam(ppp.x,ppp.y));
 			bufferIndex = (int)F;
 		}
 
@@ -1140,5 +1140,14 @@ namespace Common
 			this._Length=Math.Max(l1,l2);
 		}
 		public event TimeElementValueChanged OnTimeElemenVlaueChanged ;
+	}
+
+	/// <summary>
+	/// Часы и минуты поля времени
+	/// </summary>
+	public struct TimeStruct
+	{
+		public TimeElement Hours;
+		public TimeElement Mins;
 	}
 }

@@ -500,7 +500,7 @@ namespace Common
                 e.Cancel = true;
                 _msg = pointer != null ? pointer.getMessage() : null;
                 //Разработчику на всякий случай отладочная инфо
-                ReferenceCollector.RC.Get<ILog>().Error(ex);
+                Torsalin.ReferenceCollector.RC.Get<ILog>().Error(ex);
             }
         }
 

@@ -8,9 +8,7 @@ using Common.Filter;
 using Sets;
 using Common.Properties;
 using System.Collections;
-using Common.DataBase;
 using Torsalin.ReferenceCollector;
-using Torsalin.Interfaces.Basic;
 
 using Torsalin.Interfaces.Logging;
 using static System.String;
@@ -125,7 +123,7 @@ namespace Common
                     strBox.ReadOnly = true;
                     strBox.Text = MyComboBox.Text;
                     strBox.Parent = fromControl.Parent;
-                    strBox.BackColor = MainPanel.BackColor = Settings.Default.ColorDisabledRowEdit;
+                    strBox.BackColor = MainPanel.BackColor = Properties.Settings.Default.ColorDisabledRowEdit;
                     strBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
                 }
                 else

@@ -13,7 +13,6 @@ using Common.MyXML;
 using Torsalin.ReferenceCollector;
 using Interfaces;
 using System.Collections.Generic;
-using Torsalin.Interfaces.CommonTemplates;
 using System.Xml.Serialization;
 using Sets;
 using System.Text;

@@ -10,7 +10,6 @@ namespace Common {
 	using Common.MsgBox;
 	using Sets;
 	using Interfaces;
-	using Common.AutoComplete; 
 
 	public class RowView : RowEdit {
 		private System.ComponentModel.IContainer components = null;

@@ -10,16 +10,14 @@ namespace Common {
 	using System.Xml;
 	using Common;
 	using Common.CustomControls;
-	using Common.CustomDataGrid;
 	using DataBaseSQLite;
 	using Common.MyXML;
 	using Common.Forms;
 	using Common.MsgBox;
 	using Sets;
-	using Torsalin.BaseObjects;
 	using Interfaces;
-	using Data.TypeSetService;
 
+	using IMsgBox = Interfaces.IMsgBox;
 	public class TypeSetEditor : EditorBase {
 		#region Private variables
 		private string CurrentAliase;

@@ -1,4 +1,5 @@
 using System;
+using IMsgBox = Interfaces.IMsgBox;
 using System.Windows.Forms;
 using Sets;
 

@@ -236,7 +236,7 @@ namespace Common.Filter
 
         protected static string ParseFromGlobSet(string name)
         {
-            return Convert.ToString(Sets.GlobSet.ParseGetSetting(name));
+            return Convert.ToString(Sets.GlobSet.ParseGetSetting(name, Interfaces.CommonEnums.RowEditorState.SERCH));
         }
 
         protected string ParseParents(string name)
@@ -383,6 +383,14 @@ namespace Common.Filter
                 MessageBox.Show(GlobSet.CMFC.TheForm, "Фильтр " + m_FilterName + " не найден!");
             }
             IsReady = true;
+        }
+
+        /// <summary>
+        /// Загружает фильтр таблицы с именем p_filterName из Filters
+        /// </summary>
+        public void LoadFilter(string p_filterName)
+        {
+            LoadFilter(p_filterName, FilterTypes.TableFilter);
         }
 
         public void LoadFilter(string p_filterName, FilterTypes p_filterType)

@@ -19,6 +19,7 @@ using Common.Dumper;
 using DataBaseSQLite;
 using System.Reflection;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Common.AccessManage;
 
 using WeifenLuo.WinFormsUI;

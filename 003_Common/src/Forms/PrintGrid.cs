@@ -11,6 +11,7 @@ using Data.Gis.Model.BaseObject;
 using System.Data;
 using System.Collections.Generic;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Common.MsgBox;
 
 namespace Common.Forms

@@ -9,6 +9,7 @@ namespace Common.Forms
    using DataBaseSQLite;
    using Torsalin.ReferenceCollector;
    using Interfaces;
+   using IMsgBox = Interfaces.IMsgBox;
    using Torsalin.Interfaces.Logging;
    using Sets;
 

@@ -4,9 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Interfaces;
 using Sets;
-using Common.FilterBar;
 using WeifenLuo.WinFormsUI.Docking;
-using Common.Types;
 namespace Common.Forms
 {
     public class SimpleGridForm : SimpleForm
@@ -318,7 +316,7 @@ namespace Common.Forms
             this.myDataGridComplex1.Panel2MinSize = 0;
             this.myDataGridComplex1.ReadOnly = false;
             this.myDataGridComplex1.ReqKey = null;
-            this.myDataGridComplex1.ReqType = Common.Types.MyColumnTypes.ctCheckBox;
+            this.myDataGridComplex1.ReqType = Common.MyColumnTypes.ctCheckBox;
             this.myDataGridComplex1.ShowCaption = true;
             this.myDataGridComplex1.Size = new System.Drawing.Size(448, 246);
             this.myDataGridComplex1.SplitterDistance = 245;

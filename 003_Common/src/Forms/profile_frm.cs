@@ -5,6 +5,7 @@ using DataBaseSQLite;
 using Sets;
 using Interfaces;
 
+using IMsgBox = Interfaces.IMsgBox;
 namespace Common.Forms
 {
 	/// <summary>

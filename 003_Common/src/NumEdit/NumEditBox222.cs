@@ -8,7 +8,7 @@ using Common.Win32Forms;
 
 namespace Common.NumEdit
 {
-    public class NumEditBox222 : TextBox
+    public class NumEditBox : TextBox
     {
         private string bufferText = "";
 
@@ -81,8 +81,26 @@ namespace Common.NumEdit
         private const string PATTERN = @"^[0-9]?\d+(?+:,\d*)?$";
 
 
-        public NumEditBox222()
+        public NumEditBox()
         {
+        }
+
+        /// <summary>
+        /// Число знаков после запятой (то же, что AfterPoint)
+        /// </summary>
+        public int DecimalLength
+        {
+            get { return AfterPoint; }
+            set { AfterPoint = value; }
+        }
+
+        /// <summary>
+        /// Разрешены отрицательные числа (то же, что CanNagetive)
+        /// </summary>
+        public bool AllowNegative
+        {
+            get { return CanNagetive; }
+            set { CanNagetive = value; }
         }
 
         /// <summary>

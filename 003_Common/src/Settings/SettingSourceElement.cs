@@ -9,6 +9,7 @@ using System.Data.Common;
 using System.Resources;
 using System.Xml.Serialization;
 using Torsalin.ReferenceCollector;
+using Interfaces;
 
 
 

@@ -5,6 +5,7 @@ using Common;
 using Common.CustomControls;
 using Common.Settings;
 using Sets;
+using Interfaces;
 using System.Collections.ObjectModel;
 namespace Common.Settings
 {

@@ -6,10 +6,9 @@ using System.Security.Policy;
 using System.Windows.Forms;
 using System.Xml;
 using DataBaseSQLite;
-using Torsalin.Common.Serialization;
 using Torsalin.ReferenceCollector;
 using Sets;
-using Fenredor.PropertyObject;
+using Interfaces;
 namespace Common.Settings
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Common.Constants;
-using Common.TemplateProc;
 using Common;
 using System.Drawing.Drawing2D;
 using System.Xml;
@@ -536,7 +534,7 @@ namespace Common.Filter.FilterElements
             base.OnPaint(e);
         }
 
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData)
         {
             if (keyData == Keys.F5)
             {

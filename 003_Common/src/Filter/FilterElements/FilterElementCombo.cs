@@ -9,7 +9,6 @@ using System.Drawing;
 using Torsalin.Common.Querying.Filters;
 using Torsalin.Interfaces.Logging;
 using Torsalin.ReferenceCollector;
-using Common.Professional;
 using Interfaces;
 
 namespace Common.Filter.FilterElements

@@ -40,7 +40,7 @@ namespace Common.Filter.FilterElements
 		public override void LoadFromXml(XmlNode node, FilterTypes fType, ReportStruct rs)
 		{
 			// The report struct is not passed on, so the base class loads this element without it.
-			base.LoadFromXml(node, fType, null);
+			base.LoadFromXml(node, fType, new ReportStruct());
 			// A DateTime element returns early, so CompareOperator, Mask and UseMaskWithoutValue
 			// are never read for it.
 			if (node.Attributes["Type"] != null && node.Attributes["Type"].Value == "DateTime")

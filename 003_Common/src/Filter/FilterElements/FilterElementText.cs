@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using Common.MsgBox;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
 
 namespace Common.Filter.FilterElements

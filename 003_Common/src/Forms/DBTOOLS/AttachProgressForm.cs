@@ -67,6 +67,47 @@ namespace Common.Forms.DBTOOLS
             }
         }
 
+        /// <summary>
+        /// Отключает базу данных, заменяет ее файл файлом PathToDB и подключает снова; после ошибки
+        /// шага следующие шаги не выполняются
+        /// </summary>
+        private void Worker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            string conStr = DataBaseSQLite.VDB.ConnectionString;
+            string dbPath = null;
+            try
+            {
+                dbPath = new System.Data.SQLite.SQLiteConnectionStringBuilder(conStr).DataSource;
+                DataBaseSQLite.VDB.ClearInstance();
+                Worker.ReportProgress(10);
+            }
+            catch (Exception ex)
+            {
+                Worker.ReportProgress(11, ex);
+                return;
+            }
+            try
+            {
+                System.IO.File.Copy(PathToDB, dbPath, true);
+                Worker.ReportProgress(20);
+            }
+            catch (Exception ex)
+            {
+                Worker.ReportProgress(21, ex);
+                return;
+            }
+            try
+            {
+                if (!DataBaseSQLite.VDB.InitInstance(conStr))
+                    throw DataBaseSQLite.VDB.getLastError() ?? new Exception("Не удалось подключиться к базе данных");
+                Worker.ReportProgress(30);
+            }
+            catch (Exception ex)
+            {
+                Worker.ReportProgress(31, ex);
+            }
+        }
+
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Cancelled)

@@ -7,6 +7,7 @@ using Interfaces.Plugin;
 using Common.CustomControls.IC_ctrl;
 using Common.Properties;
 using Sets;
+using Common.Settings;
 
 namespace Common.Plugin.CommonPages
 {
