@@ -11,6 +11,7 @@ using System.IO;
 using System.Windows.Forms;
 using Torsalin.Exceptions;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Torsalin.ReferenceCollector;
 using Torsalin.Interfaces.Logging;
 using Torsalin.Common;

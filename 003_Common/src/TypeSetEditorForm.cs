@@ -153,7 +153,7 @@ namespace Common
 
             // Re-centres the form on the working area of the screen that holds it, replacing the
             // CenterParent placement after the resize.
-            System.Drawing.Rectangle ScreenRect = Screen.GetWorkingArea(Location);
+            System.Drawing.Rectangle ScreenRect = System.Windows.Forms.Screen.GetWorkingArea(Location);
 
             Location = new System.Drawing.Point(ScreenRect.X + (ScreenRect.Width - Width) / 2, 
                 ScreenRect.Y + (ScreenRect.Height - Height) / 2);

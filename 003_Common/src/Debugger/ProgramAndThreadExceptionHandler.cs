@@ -6,6 +6,7 @@ using System.Threading;
 using Common.MsgBox;
 using Sets;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Interfaces.Plugin;
 
 

@@ -38,8 +38,21 @@ namespace Common.MsgBox
 
         public static MsgBoxResult Show(Form MsgParent, string MsgText, MsgBoxType MsgType, MsgBoxBtns MsgBtns)
         {
+            return Show(MsgParent, MsgText, MsgType, MsgBtns, MsgBoxBtns.mbNone, null);
+        }
+
+        /// <summary>
+        /// DefaultBtn - кнопка по умолчанию (Enter), Picture - картинка вместо значка типа сообщения
+        /// </summary>
+        public static MsgBoxResult Show(Form MsgParent, string MsgText, MsgBoxType MsgType, MsgBoxBtns MsgBtns, MsgBoxBtns DefaultBtn, Image Picture)
+        {
             using (MsgBox box = new MsgBox(MsgText, MsgType, MsgBtns))
             {
+                Control[] def = box.Controls.Find(DefaultBtn.ToString(), true);
+                if (def.Length > 0)
+                    box.AcceptButton = (Button)def[0];
+                if (Picture != null)
+                    ((PictureBox)box.Controls[0]).Image = Picture;
                 if (MsgParent != null && MsgParent.IsHandleCreated && !MsgParent.IsDisposed)
                     box.ShowDialog(MsgParent);
                 else

@@ -24,7 +24,7 @@ namespace Common.Net
 			{
 				for (int i = 0; i < this.Count; i++)
 				{
-					if (this[i].EndPoint == point)
+					if (Equals(this[i].EndPoint, point))
 					{
 						return this[i];
 					}

@@ -7,6 +7,7 @@ using System.Xml;
 using DataBaseSQLite;
 using Common.MsgBox;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
 
 

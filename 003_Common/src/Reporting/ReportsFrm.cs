@@ -15,6 +15,7 @@ using Common.Filter.FilterElements;
 using Common.Forms;
 using DataBaseSQLite;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
 using System.Xml;
 

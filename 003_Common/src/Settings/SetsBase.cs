@@ -14,6 +14,15 @@ namespace Common.Settings
     {
         /// <summary> метка группы значений настроек страницы </summary>
         public string SetsSign = "0000000000";
+
+        public SetsBase()
+        {
+        }
+
+        /// <summary> страница настроек серверного приложения (LogPage сервера сопряжения) </summary>
+        public SetsBase(Interfaces.ISyncServerMainForm p_serverForm)
+        {
+        }
         /// <summary> картинка страницы в дереве настроек </summary>
         public Image Image;
         /// <summary> контролы страницы привязаны к источнику настроек </summary>

@@ -128,7 +128,7 @@ namespace Common.Logging.RecDiffLog
                 
                 // Enough displayers to cover the screen plus one partly visible. A 1040-pixel
                 // working area with 80-pixel displayers gives 14.
-                int i = Screen.PrimaryScreen.WorkingArea.Height / RecItemDisplayer.InitSize.Height + 1;
+                int i = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height / RecItemDisplayer.InitSize.Height + 1;
                 Displayers = new RecItemDisplayer[i];
                 for (int j = 0; j < i; j++)
                 {

@@ -637,7 +637,7 @@ namespace Common.Logging.RecDiffLog
                                     MyDataGrid dg = null;
 
                                     // Получение всех объектов для описания xml
-                                    parser.FillMyValCollection(DataSourse.GC(0, "cTableAliase").ToString(), Mmmm, out dg);
+                                    parser.FillMyValCollection(DataSourse.GC(0, "cTableAliase").ToString(), Mmmm, ref dg);
                                     MyValCollection AppendMmmm = new MyValCollection();
 
                                     BinaryFormatter bfm = new BinaryFormatter();
@@ -1146,7 +1146,7 @@ namespace Common.Logging.RecDiffLog
                     MyDataGrid outValDataGrid = null;
 
                     //Запоняем массив контролами и управляющими командами xlm'a
-                    parser.FillMyValCollection(TableName, myColControls, out outValDataGrid);
+                    parser.FillMyValCollection(TableName, myColControls, ref outValDataGrid);
                     Collection<string[]> Indxs = Dumper2.GetTableIndexes(TableName);
 
                     for (int i = 0; i < myColControls.Count; i++)
@@ -1187,7 +1187,7 @@ namespace Common.Logging.RecDiffLog
                         if (myval.ColumnType == MyColumnTypes.ctComboBox)
                         {
                             string s = null;
-                            if ((int)myval.ComboType == (int)MyComboTypes.ctSrvTable)
+                            if (myval.ComboType == RowEditComboBoxType.ComboQuery)
                             {
                                 string sql = null;
 

@@ -421,9 +421,9 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                         {
                             MyValCollection mvc_filldData = new MyValCollection(),
                                 mvc_main = new MyValCollection();
-                            MyDataGrid MainGrid;
+                            MyDataGrid MainGrid = null;
 
-                            LocInstance.FillMyValCollection(CurRow["cTableAliase"].ToString(), mvc_filldData, out MainGrid);
+                            LocInstance.FillMyValCollection(CurRow["cTableAliase"].ToString(), mvc_filldData, ref MainGrid);
 
                             BinaryFormatter formatter = new BinaryFormatter();
                             MemoryStream ms = new MemoryStream();
@@ -552,7 +552,7 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                                     mvc_main.AddMyVal(mcm);
                                     mvc_main.AddMyVal(mcm_Old);
 
-                                    if (mcm.ColumnType == MyColumnTypes.ctComboBox && mcm.ComboType == QueryTypes.SQLSource)
+                                    if (mcm.ColumnType == MyColumnTypes.ctComboBox && mcm.ComboType == RowEditComboBoxType.ComboQuery)
                                     {
                                         mcm.ComboQuery = PrepareComboSql(mcm.ComboQuery, ht);
                                         mcm_Old.ComboQuery = PrepareComboSql(mcm_Old.ComboQuery, ht);
@@ -812,8 +812,8 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                     //список первичных и гуручих ключей
                     XMLTableParser Instance = XMLTableParser.GetInstance();
                     MyValCollection MyVColl = new MyValCollection();
-                    MyDataGrid MainDG;
-                    Instance.FillMyValCollection(cTableName2, MyVColl, out MainDG);
+                    MyDataGrid MainDG = null;
+                    Instance.FillMyValCollection(cTableName2, MyVColl, ref MainDG);
 
                     //храним индексы
                     Collection<string[]> arr = Dumper2.GetTableIndexes(cTableName2);
@@ -865,7 +865,7 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                         if (mdc.ColumnType == MyColumnTypes.ctComboBox)
                         {
                             string str = null;
-                            if (mdc.ComboType == QueryTypes.SQLSource)
+                            if (mdc.ComboType == RowEditComboBoxType.ComboQuery)
                             {
                                 string query = mdc.ComboQuery;
                                 Common.Filter.FilterElements.ParsedRelationString PR = FilterElementBase.ParseString(mdc.ComboQuery);

@@ -251,7 +251,7 @@ namespace Common.Logging.RecDiffLog
             this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
             this.просмотрИсторииЭтойЗаписиToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.flowChilds = new System.Windows.Forms.FlowLayoutPanel();
-            this.rowView = new Common.Logging.RecDiffLog.RowEditor();
+            this.rowView = new Common.RowEditor();
             this.contextMenuStrip1.SuspendLayout();
             this.SuspendLayout();
             // 

@@ -1,0 +1,99 @@
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Common.Plugin;
+using Interfaces.Plugin;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace ObleNix.Tests.CommonServices
+{
+    public class PluginTests
+    {
+        const string PluginSource = @"
+using System;
+using System.Drawing;
+using Common.Plugin;
+using Interfaces.Plugin;
+
+namespace TestPlugins
+{
+    public class EchoPlugin : PluginBase
+    {
+        class Info : IPluginBaseInfo
+        {
+            public string Name { get { return ""Эхо""; } }
+            public string GUID { get { return ""0000000001""; } }
+            public string Manufacturer { get { return ""Тест""; } }
+            public Version ModuleVersion { get { return new Version(1, 2); } }
+            public string Information { get { return ""Повторяет приветствие""; } }
+            public Image Picture { get { return null; } }
+            public PluginUserManageMode UserManageMode { get { return PluginUserManageMode.CanBeStarted; } }
+            public Type PluginType { get { return typeof(EchoPlugin); } }
+        }
+        readonly Info _info = new Info();
+        public string Greeting;
+        public override IPluginBaseInfo PluginInformation { get { return _info; } }
+        public override void DoApplySettings()
+        {
+            Greeting = (string)PluginBaseAdtTabBody.GetSetsHTVal(GetSettingsHashTable(), ""Greeting"", ""нет"");
+        }
+    }
+}";
+
+        /// <summary>Compiles the plugin source into folder/Echo/Echo.ipl against the program's assemblies.</summary>
+        static string BuildPlugin(string folder)
+        {
+            string bin = System.AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory(Path.Combine(folder, "Echo"));
+            var parameters = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll",
+                Path.Combine(bin, "Common.dll"), Path.Combine(bin, "Interfaces.dll") })
+            {
+                OutputAssembly = Path.Combine(folder, "Echo", "Echo.ipl")
+            };
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, PluginSource);
+            Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>().Select(e => e.ErrorText)));
+            return folder;
+        }
+
+        [Fact]
+        public void APluginFromAFolderIsLoadedStartedItsSettingsStoredAndListed()
+        {
+            string appPath = ServicesEnvironment.Create();
+            string folder = BuildPlugin(Path.Combine(appPath, "Plugins"));
+            XmlDocument ini = new XmlDocument();
+            ini.LoadXml(@"<All><Plugins><Plugin Name=""Эхо"" LoadMode=""AutoStart""><Settings><Setting Name=""Greeting"" Value=""Привет"" /></Settings></Plugin></Plugins></All>");
+
+            PluginManager.InitPluginManager(folder, ini, PluginContext.Client);
+
+            PluginBase plugin = PluginManager.PluginArrayList.Cast<PluginBase>().Single(p => p.GetPluginInfo().Name == "Эхо");
+            Assert.True(plugin.IsInitialized);
+            Assert.Equal(PluginLoadMode.AutoStart, plugin.LoadMode);
+            Assert.Equal("Привет", plugin.GetType().GetField("Greeting").GetValue(plugin));
+
+            PluginManager.StartAutomaticPlugins();
+            Assert.Equal(PluginState.Enabled, plugin.CurrentState);
+
+            plugin.GetSettingsHashTable()["Greeting"] = "Здравствуйте";
+            PluginManager.SavePluginToXml(plugin);
+            Assert.Equal("Здравствуйте", ini.SelectSingleNode("All/Plugins/Plugin[@Name='Эхо']/Settings/Setting[@Name='Greeting']/@Value").Value);
+            Assert.Equal("AutoStart", ini.SelectSingleNode("All/Plugins/Plugin[@Name='Эхо']/@LoadMode").Value);
+
+            PluginListBox list = Find<PluginListBox>(PluginManager._pluginManagerForm).Single();
+            Assert.Contains(plugin, list.Items.Cast<object>());
+        }
+
+        internal static System.Collections.Generic.IEnumerable<T> Find<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T)
+                    yield return (T)c;
+                foreach (T inner in Find<T>(c))
+                    yield return inner;
+            }
+        }
+    }
+}
