@@ -625,6 +625,31 @@ namespace Common
                 Refresh();
         }
 
+        /// <summary>
+        /// Значения новой записи - значения по умолчанию колонок (атрибут Value): GetSetting[] -
+        /// значение настройки, GetParent[колонка] - значение текущей строки родительского грида
+        /// </summary>
+        private void SetNewRecordValues()
+        {
+            MyDataGrid parent = null;
+            if (!string.IsNullOrEmpty(ParentAliaseName) && AllMyDataGrids != null)
+                parent = AllMyDataGrids[ParentAliaseName] as MyDataGrid;
+            for (int i = 0; i < _ValCollect.Count; i++)
+            {
+                MyVal mv = _ValCollect.ByIndex(i);
+                object val = mv.defVal;
+                string s = val as string;
+                if (s != null && s.Contains("GetSetting["))
+                    val = GlobSet.ParseGetSetting(s, CommonEnums.RowEditorState.Insert);
+                else if (s != null && s.StartsWith("GetParent["))
+                {
+                    string col = s.Substring(10, s.IndexOf(']') - 10);
+                    val = parent != null && parent.CurrentRow != null && parent.Columns.Contains(col) ? parent.CurrentRow.Cells[col].Value : null;
+                }
+                mv.Value = val;
+            }
+        }
+
         private RowEditForm CreateEditForm(CommonEnums.RowEditorState state)
         {
             RowEditForm form = new RowEditForm(state, GlobSet.ClassEd);
@@ -654,6 +679,7 @@ namespace Common
                     RefreshAfterChange(DToolBoxButton.Add);
                 return;
             }
+            SetNewRecordValues();
             using (RowEditForm form = CreateEditForm(CommonEnums.RowEditorState.Insert))
             {
                 if (ShowEditForm(form) == DialogResult.OK)

@@ -451,7 +451,8 @@ namespace Common
                         InfoPanel = Panel2;
                         DataPanel = Panel1;
                         Panel2MinSize = 0;
-                        SplitterDistance = Height;
+                        // Mono's SplitContainer refuses a distance past the end instead of clamping it
+                        SplitterDistance = Math.Max(Panel1MinSize, Height - Panel2MinSize - SplitterWidth);
                         SplitterWidth = 1;
                         FixedPanel = FixedPanel.Panel2;
                         Panel2.Hide();

@@ -121,6 +121,7 @@ namespace Common.MsgBox
                 MsgBtns = MsgBoxBtns.mbOk;
 
             string[] captions = { "ОК", "Да", "Нет", "Отмена", "Прервать", "Повтор", "Пропустить", "Продолжить", "Выход" };
+            string[] names = { "mbOk", "mbYes", "mbNo", "mbCancel", "mbAbort", "mbRetry", "mbIgnore", "mbContinue", "mbExitApp" };
             Button last = null;
             for (int bit = 0; bit < captions.Length; bit++)
             {
@@ -128,7 +129,7 @@ namespace Common.MsgBox
                 if ((MsgBtns & btnFlag) == 0)
                     continue;
                 Button btn = new Button();
-                btn.Name = btnFlag.ToString();
+                btn.Name = names[bit];
                 btn.Text = captions[bit];
                 btn.Tag = (MsgBoxResult)(bit + 1);
                 btn.Click += Btn_Click;
