@@ -322,7 +322,7 @@ CREATE TABLE avia_14 (
     nYear int NULL,
     ter char(10) NULL,
     FIO varchar(500) NULL,
-    nDrYear int NULL,
+    nDrYear datetime NULL,
     dVypusk datetime NULL,
     cDolg varchar(255) NULL,
     nClass int NULL,

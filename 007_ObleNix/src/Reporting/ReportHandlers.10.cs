@@ -4,17 +4,16 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Windows.Forms;
 using Common.MsgBox;
-using Common.TableUtils;
 using DataBaseSQLite;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using ObleNix.CustomReports.View.ReportFilterSettings;
-using ObleNix.Excel;
 using Sets;
 
 namespace Reporting
 {
     [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
-    public class ReportHandlers
+    public partial class ReportHandlers
     {
         [SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]
         public void Report_table_2(int year)

@@ -5,10 +5,10 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Common;
 using Common.MsgBox;
 using DataBaseSQLite;
-using DataBaseSQLite.AntForestFires;
 using Sets;
 
 namespace Reporting

@@ -392,15 +392,6 @@ namespace Reporting
             return dname;
         }
 
-        /// <summary>
-        /// Single quotes are doubled for use inside a quoted SQL literal, so a'b becomes a''b. Null
-        /// is returned unchanged. Year values are ints and are formatted directly without this.
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
 
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
         public void CharterFlightReport(int year)

@@ -41,7 +41,7 @@ ParachuteProp.Name as ParachuteProp_display,
 table_11_12_2012.PrimaryRefusalCount,
 table_11_12_2012.PrimaryRefusalInfo,
 table_11_12_2012.SecondaryUseCount,
-cast(SecondaryRefusalCount as varchar) + char(13) + char(10) + cast(SecondaryRefusalInfo as varchar),
+cast(SecondaryRefusalCount as varchar) || char(13) || char(10) || cast(SecondaryRefusalInfo as varchar),
 table_11_12_2012.id,
 table_11_12_2012.TerId
 from table_11_12_2012

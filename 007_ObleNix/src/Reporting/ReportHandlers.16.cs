@@ -4,6 +4,7 @@ using DataBaseSQLite;
 using Common;
 using System.Data;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
 using Sets;

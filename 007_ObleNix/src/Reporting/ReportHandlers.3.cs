@@ -4,9 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 using Data.SellaBex.Model;
 using Data.GalnoLin.Model;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
-using Commands;
-using Torsalin.SQLite;
 // ReSharper disable RedundantStringFormatCall
 // ReSharper disable RedundantToStringCall
 // ReSharper disable LoopCanBeConvertedToQuery

@@ -4,7 +4,6 @@ using Interfaces.IMsgBox;
 using System.Diagnostics.CodeAnalysis;
 using System.Data;
 using Common;
-using Common.Downloader;
 using DataBaseSQLite;
 using System.Threading;
 using Data.GalnoLin.Model;

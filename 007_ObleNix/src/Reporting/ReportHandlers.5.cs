@@ -2,6 +2,7 @@ using Common.MsgBox;
 using DataBaseSQLite;
 using Torsalin.Common;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;

@@ -6,16 +6,13 @@ using DataBaseSQLite;
 using System.Threading;
 using System.Diagnostics.CodeAnalysis;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Common.MsgBox;
 
 using System.Xml.Serialization;
 using Torsalin.Common;
 using Common;
 using Microsoft.VisualBasic;
-using Common.Entity;
-using Common.download_and_send;
-using Common.Download;
-using Common.MsgBox.old_msgbox;
 using Sets;
 
 namespace Reporting

@@ -1,6 +1,7 @@
 using Common;
 using DataBaseSQLite;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
 using System;
 using System.Data;

@@ -6,6 +6,7 @@ using Common;
 using Common.MsgBox;
 using DataBaseSQLite;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 using Sets;
 
 namespace Reporting

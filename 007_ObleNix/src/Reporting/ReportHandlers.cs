@@ -15,7 +15,7 @@ namespace Reporting
 {
     [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
 
-    public class ReportHandlers
+    public partial class ReportHandlers
     {
         #region Common functions
 
