@@ -477,9 +477,9 @@ namespace Common
                                 {
                                     //всегда получим значения, так как новый метод получения колонок
                                     ActHT["id_journal"] = logSection.ActionID;
-                                    // Field ids come from the SQL Server catalog views sys.columns
-                                    // and sys.objects, looked up by column and table name.
-                                    MyDataTable fieldIDs = VDB.SQLExec(string.Format("select column_id from sys.columns where name = '{0}' and object_id =  (select object_id from sys.objects where name='{1}')",
+                                    // The field id is the column's position (from 1) in the table,
+                                    // looked up by column and table name.
+                                    MyDataTable fieldIDs = VDB.SQLExec(string.Format("select cid + 1 as column_id from pragma_table_info('{1}') where name = '{0}'",
                                         SqlText(re.Name), SqlText(editor.RECI.EditTable)));
                                     // A changed field whose column id is not found is skipped
                                     // without any message.
@@ -541,7 +541,7 @@ namespace Common
                     ActHT["id_journal"] = idJournal;
                     // The alias is used as the table name for the catalog lookup, so it has to
                     // match the database object name.
-                    MyDataTable fieldIDs = VDB.SQLExec(string.Format("select column_id from sys.columns where name = '{0}' and object_id =  (select object_id from sys.objects where name='{1}')",
+                    MyDataTable fieldIDs = VDB.SQLExec(string.Format("select cid + 1 as column_id from pragma_table_info('{1}') where name = '{0}'",
                                         SqlText(dc.ColumnName), SqlText(tableAliase)));
                     if (fieldIDs != null && fieldIDs.Rows.Count > 0)
                     {

@@ -1,11 +1,9 @@
-using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Common.Plugin;
 using Interfaces.Plugin;
-using Microsoft.CSharp;
 using Xunit;
 
 namespace ObleNix.Tests.CommonServices
@@ -43,18 +41,9 @@ namespace TestPlugins
     }
 }";
 
-        /// <summary>Compiles the plugin source into folder/Echo/Echo.ipl against the program's assemblies.</summary>
         static string BuildPlugin(string folder)
         {
-            string bin = System.AppDomain.CurrentDomain.BaseDirectory;
-            Directory.CreateDirectory(Path.Combine(folder, "Echo"));
-            var parameters = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll",
-                Path.Combine(bin, "Common.dll"), Path.Combine(bin, "Interfaces.dll") })
-            {
-                OutputAssembly = Path.Combine(folder, "Echo", "Echo.ipl")
-            };
-            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, PluginSource);
-            Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>().Select(e => e.ErrorText)));
+            ServicesEnvironment.Compile(PluginSource, Path.Combine(folder, "Echo", "Echo.ipl"));
             return folder;
         }
 

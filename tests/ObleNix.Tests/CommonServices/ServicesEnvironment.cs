@@ -3,7 +3,13 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using System.CodeDom.Compiler;
+using System.Linq;
 using Common;
+using Common.Forms;
+using DataBaseSQLite;
+using Microsoft.CSharp;
+using Xunit;
 using Torsalin.Interfaces.Logging;
 using Torsalin.Logging.Nlog;
 using Torsalin.ReferenceCollector;
@@ -43,6 +49,50 @@ namespace ObleNix.Tests.CommonServices
         public static Hashtable LoadedXmls
         {
             get { return (Hashtable)typeof(XMLService).GetField("_XMLS", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+        }
+
+        /// <summary>
+        /// The program as main_frm sets it up: a fresh database, the main component on a shown
+        /// form, the administrator signed in. The XMLS files are the program's own, those given
+        /// replace them. The current folder is the program folder.
+        /// </summary>
+        public static Form Program(params string[] xmlNamesAndTexts)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            var files = new System.Collections.Generic.List<string>();
+            foreach (string f in Directory.GetFiles(Path.Combine(bin, "XMLS"), "*.xml"))
+            {
+                string name = Path.GetFileNameWithoutExtension(f);
+                if (Array.IndexOf(xmlNamesAndTexts, name) % 2 != 0)
+                    files.AddRange(new[] { name, File.ReadAllText(f) });
+            }
+            files.AddRange(xmlNamesAndTexts);
+            string appPath = Create(files.ToArray());
+            Environment.CurrentDirectory = appPath;
+            TestDatabase.Open();
+            Form host = new Form { IsMdiContainer = true };
+            CommonMainFormComponent cmfc = new CommonMainFormComponent();
+            Sets.GlobSet.CMFC = cmfc;
+            VDB.CMFC = cmfc;
+            host.Show();
+            cmfc.TheForm = host;
+            cmfc.CurrentUser = Common.AccessManage.ObleNixUser.GetUserByGUID("0000000001");
+            return host;
+        }
+
+        /// <summary>Compiles C# source into a library at path against the program's assemblies.</summary>
+        public static string Compile(string source, string path)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var parameters = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll", "System.Drawing.dll", "System.Windows.Forms.dll",
+                Path.Combine(bin, "Common.dll"), Path.Combine(bin, "Interfaces.dll"), Path.Combine(bin, "DataBaseSQLite.dll") })
+            {
+                OutputAssembly = path
+            };
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
+            Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>().Select(e => e.ErrorText)));
+            return path;
         }
 
         public const string Ini =
