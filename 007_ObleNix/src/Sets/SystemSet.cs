@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Design;
 using Common.Settings;
-using Interfaces.Helper;
 
 namespace Sets
 {
