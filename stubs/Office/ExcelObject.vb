@@ -65,7 +65,22 @@ Public Class ExcelObject
     Public ReadOnly Property Hinstance As Integer = 0
     Public ReadOnly Property Version As String = "16.0"
     Public ReadOnly Property ActivePrinter As String = String.Empty
+    ''' <summary>Applications made visible, oldest first: the workbooks a finished report leaves on the
+    ''' user's screen (Excel's running objects).</summary>
+    Public Shared ReadOnly Shown As New List(Of ExcelObject)
+
+    Private _visible As Object
     Public Property Visible As Object
+        Get
+            Return _visible
+        End Get
+        Set(value As Object)
+            _visible = value
+            SyncLock Shown
+                If CBool(value) AndAlso Not Shown.Contains(Me) Then Shown.Add(Me)
+            End SyncLock
+        End Set
+    End Property
     Public Property Interactive As Boolean = True
     Public Property Calculation As Object
 

@@ -66,7 +66,6 @@ namespace Reporting
                 }
                 catch (Exception ex)
                 {
-                    if (ex is System.Threading.ThreadAbortException) throw;
                     done.ErrorMessage = (ex.InnerException ?? ex).Message;
                 }
                 ReportsFrm.DoUpdateReportFilterElement(done);
