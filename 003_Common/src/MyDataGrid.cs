@@ -156,7 +156,7 @@ namespace Common
         /// </summary>
         public string XMLName
         {
-            get { return _XMLName; }
+            get { return _XMLName ?? "Tables"; }
             set { _XMLName = value; }
         }
 
@@ -305,7 +305,7 @@ namespace Common
         /// Перечитывает данные грида. При асинхронном наполнении, если наполнение уже идет,
         /// bForceUpdate прерывает его и запускает заново, иначе вызов пропускается.
         /// </summary>
-        public void ExecFillQuery(bool bForceUpdate)
+        public void ExecFillQuery(bool bForceUpdate = false)
         {
             if (CustomExecFillQury || string.IsNullOrEmpty(MyFillQurey) || !GlobSet.ISRUNTIME)
                 return;

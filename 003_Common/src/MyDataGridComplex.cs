@@ -39,7 +39,9 @@ namespace Common
             Right,
             Left,
             Top,
-            Bottom
+            Bottom,
+            AsTitle,
+            Horizontal
         }
 
         public delegate void InfoPlaceOrientationChangedDelegate(object sender, InfoPlaceOrientationEnum orientation);
@@ -647,7 +649,7 @@ namespace Common
             MainHeader.Refresh();
         }
 
-        public void ExecFillQuery(bool bForceUpdate)
+        public void ExecFillQuery(bool bForceUpdate = false)
         {
             MainDataGrid.ExecFillQuery(bForceUpdate);
         }

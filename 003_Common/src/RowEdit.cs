@@ -21,7 +21,7 @@ namespace Common
         public MyVal SrcVal;
 
         public Panel MainPanel;
-        public Label FieldCaption;
+        public NorlafenLabel FieldCaption;
         public ABevel bBottomBorder;
         protected ToolTip toolTip;
         protected PoupUpMn SysPoupUp;
@@ -152,6 +152,13 @@ namespace Common
         public virtual object GetValue(Type ExpectedType)
         {
             return GetValue();
+        }
+
+        /// <summary> значение, приведенное к типу T (default(T), если поле пусто) </summary>
+        public T GetValue<T>()
+        {
+            object value = GetValue(typeof(T));
+            return value == null ? default(T) : (T)Convert.ChangeType(value, typeof(T));
         }
 
         /// <summary> загрузка поля: набор параметров зависит от вида поля </summary>
@@ -291,7 +298,7 @@ namespace Common
         {
             this.components = new System.ComponentModel.Container();
             this.MainPanel = new System.Windows.Forms.Panel();
-            this.FieldCaption = new System.Windows.Forms.Label();
+            this.FieldCaption = new NorlafenLabel();
             this.bBottomBorder = new Common.CustomControls.ABevel();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
             this.MainPanel.SuspendLayout();

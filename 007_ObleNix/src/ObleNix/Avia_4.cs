@@ -8,6 +8,8 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
+using IMsgBox = Interfaces.IMsgBox;
+using MsgBox = Common.MsgBox;
 
 namespace ObleNix
 {

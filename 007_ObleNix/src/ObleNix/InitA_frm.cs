@@ -4,6 +4,7 @@ using DataBaseSQLite;
 using Common.MsgBox;
 using Interfaces;
 using Sets;
+using IMsgBox = Interfaces.IMsgBox;
 
 namespace ObleNix
 {
@@ -43,7 +44,7 @@ namespace ObleNix
                     // Any active row whose code starts with the two-character prefix is accepted,
                     // and the first row returned wins. That need not be the base row ending in
                     // "0000".
-                    return Convert.ToString(VDB.SQLExec("select * from alo where act=1 and left(alo_bzo, 2)= '" + bzo.Replace("'", "''") + "'").Rows[0][sAlo_BZO]);
+                    return Convert.ToString(VDB.SQLExec("select * from alo where act=1 and substr(alo_bzo, 1, 2)= '" + bzo.Replace("'", "''") + "'").Rows[0][sAlo_BZO]);
                 }
             }
         }
@@ -92,7 +93,7 @@ namespace ObleNix
         {
             KZTbl = new MyDataTable();
             //Загружаем таблицу всех АБ и АО
-            all_Tbl = VDB.SQLExec(@"select * from alo where act=1 and right(alo_bzo, 4) = '0000' order by alo_name");
+            all_Tbl = VDB.SQLExec(@"select * from alo where act=1 and substr(alo_bzo, -4) = '0000' order by alo_name");
             // Placeholder text is shown while no unit is chosen. It is replaced once the list is
             // bound to a table.
             KZComboBox.Items.Add(sKZ);
@@ -129,7 +130,7 @@ namespace ObleNix
                     //Тепрь отделяем первые 2 символа обозначающие авиабазу.
                     string ab_bzo = SystemSet.Prinad.Remove(2);
                     //Запрашиваем таблицу в которой данные об авиабазе.
-                    Tbl = VDB.SQLExec(@"select * from alo where act=1 and right(alo_bzo, 4) = '0000' and left(alo_bzo, 2) = '" + ab_bzo.Replace("'", "''") + "' order by alo_name");
+                    Tbl = VDB.SQLExec(@"select * from alo where act=1 and substr(alo_bzo, -4) = '0000' and substr(alo_bzo, 1, 2) = '" + ab_bzo.Replace("'", "''") + "' order by alo_name");
                     //Переменная, хранящая имя Авиабазы, для сравнения.
                     _s_name = ((MyDataTable)Tbl).Rows[0][sAlo_Name].ToString();
                     //Отрисовка фичи
@@ -216,8 +217,8 @@ namespace ObleNix
                 _cg = Convert.ToString(all_Tbl.Rows[index]["alo_bzo"]).Remove(2);
                 // Lists the active units under the chosen base, meaning codes with that prefix
                 // whose last four characters are not "0000".
-                KZTbl = VDB.SQLExec(@"select * from alo where left(alo_bzo, 2) = '"
-                    + _cg.Replace("'", "''") + @"' and right(alo_bzo, 4) <> '0000' and act=1 order by alo_name");
+                KZTbl = VDB.SQLExec(@"select * from alo where substr(alo_bzo, 1, 2) = '"
+                    + _cg.Replace("'", "''") + @"' and substr(alo_bzo, -4) <> '0000' and act=1 order by alo_name");
                 //Устанавливаем источник данных.
                 KZComboBox.DataSource = KZTbl;
                 KZComboBox.DataSource = KZTbl;

@@ -2,8 +2,6 @@ using System;
 using TorsalinLoader = Torsalin.Common;
 using Common;
 using Common.Forms;
-using Common.Controls;
-using Common.DataBases;
 using Common.Filter;
 using static Interfaces.CommonEnums;
 using ObleNix.Forms.User;

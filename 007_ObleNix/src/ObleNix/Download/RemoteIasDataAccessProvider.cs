@@ -7,17 +7,13 @@ using System.Linq.Expressions;
 using Data.GalnoLin.Client.WcfAuthenticationGalretia;
 using Data.GalnoLin.Client.WcfGalretiaEntities;
 using Data.GalnoLin.Model;
-using Data.GalnoLin.Model.DAL;
-using Data.GalnoLin.Model.DbSetModels;
 using Torsalin.Common.Environment;
 using Torsalin.Common.Net;
 using Torsalin.Common.Querying;
 using Torsalin.Download;
 using Torsalin.Exceptions;
-using Torsalin.Exceptions.DbExceptions;
 using Torsalin.Interfaces.Environment;
 using Torsalin.ReferenceCollector;
-using Torsalin.SQLite;
 
 namespace ObleNix.Download
 {

@@ -7,6 +7,7 @@ using Common.MsgBox;
 using ObleNix.Forms.User;
 using Interfaces;
 using Sets;
+using IMsgBox = Interfaces.IMsgBox;
 
 namespace ObleNix.Download
 {

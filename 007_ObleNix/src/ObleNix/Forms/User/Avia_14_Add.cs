@@ -6,7 +6,6 @@ using System.Collections;
 using Common;
 using Common.Forms;
 using DataBaseSQLite;
-using Torsalin.SQLite;
 using System.Data;
 using System.Data.SQLite;
 using Interfaces;

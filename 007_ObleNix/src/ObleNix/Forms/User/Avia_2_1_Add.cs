@@ -96,7 +96,7 @@ namespace ObleNix.Forms.User
 
         /// <summary>
         /// Recomputes the five consistency rules, repaints the captions of the fields involved,
-        /// syncs the rule messages in TheErrors and enables Save only when the list is empty.
+        /// syncs the rule messages in bw and enables Save only when the list is empty.
         /// </summary>
         private void Avia_2_1_LogControl2(object sender, EventArgs e)
         {
@@ -232,16 +232,16 @@ namespace ObleNix.Forms.User
                 {
                     // The handler runs on every change, so the Contains check keeps each message
                     // in the list once.
-                    if (!TheErrors.Contains(q12))
+                    if (!bw.Contains(q12))
                     {
-                        TheErrors.Add(q12);
+                        bw.Add(q12);
                     }
                 }
                 else
                 {
                     if (q12_ok)
                     {
-                        TheErrors.Remove(q12);
+                        bw.Remove(q12);
                     }
                 }
                 // Errors_Change is called after some rules only, so the shown list can lag until
@@ -251,16 +251,16 @@ namespace ObleNix.Forms.User
                 string q13 = "гр.1 >= гр.3";
                 if (!q13_ok)
                 {
-                    if (!TheErrors.Contains(q13))
+                    if (!bw.Contains(q13))
                     {
-                        TheErrors.Add(q13);
+                        bw.Add(q13);
                     }
                 }
                 else
                 {
                     if (q13_ok)
                     {
-                        TheErrors.Remove(q13);
+                        bw.Remove(q13);
                     }
                 }
                 Errors_Change();
@@ -268,54 +268,54 @@ namespace ObleNix.Forms.User
                 string q14 = "гр.8 >= гр.9";
                 if (!q14_ok)
                 {
-                    if (!TheErrors.Contains(q14))
+                    if (!bw.Contains(q14))
                     {
-                        TheErrors.Add(q14);
+                        bw.Add(q14);
                     }
                 }
                 else
                 {
                     if (q14_ok)
                     {
-                        TheErrors.Remove(q14);
+                        bw.Remove(q14);
                     }
                 }
 
                 string q15 = "гр.10 >= гр.11";
                 if (!q15_ok)
                 {
-                    if (!TheErrors.Contains(q15))
+                    if (!bw.Contains(q15))
                     {
-                        TheErrors.Add(q15);
+                        bw.Add(q15);
                     }
                 }
                 else
                 {
                     if (q15_ok)
                     {
-                        TheErrors.Remove(q15);
+                        bw.Remove(q15);
                     }
                 }
 
                 string q16 = "если гр.1 <> 0, то гр.8 <> 0 или гр.10 <> 0 или гр.12 <> 0 или гр.13 <> 0";
                 if (!q16_ok)
                 {
-                    if (!TheErrors.Contains(q16))
+                    if (!bw.Contains(q16))
                     {
-                        TheErrors.Add(q16);
+                        bw.Add(q16);
                     }
                 }
                 else
                 {
                     if (q16_ok)
                     {
-                        TheErrors.Remove(q16);
+                        bw.Remove(q16);
                     }
                 }
                 Errors_Change();
-                // Save is gated on the whole list, so any message left in TheErrors keeps the
+                // Save is gated on the whole list, so any message left in bw keeps the
                 // button disabled.
-                SaveBtn.Enabled = (TheErrors.Count == 0);
+                SaveBtn.Enabled = (bw.Count == 0);
             }
         }
         #endregion

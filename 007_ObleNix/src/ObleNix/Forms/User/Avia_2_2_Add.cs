@@ -154,15 +154,15 @@ namespace ObleNix.Forms.User
       bool isNul8 = false;
       // The ownership error is added once. The Contains check stops a duplicate message on
       // repeated changes.
-      if ((this.FireEditor.RECI.MyControls["pri_kpri"] as RowEdit).GetValue() == null && !this.__errors.Contains((object) "Необходимо заполнить значение поля \"Принадлежность\""))
+      if ((this.FireEditor.RECI.MyControls["pri_kpri"] as RowEdit).GetValue() == null && !this.bw.Contains("Необходимо заполнить значение поля \"Принадлежность\""))
       {
-        this.__errors.Add((object) "Необходимо заполнить значение поля \"Принадлежность\"");
+        this.bw.Add("Необходимо заполнить значение поля \"Принадлежность\"");
         this.Errors_Change();
       }
       // Clears the ownership error as soon as a value is present.
-      if ((this.FireEditor.RECI.MyControls["pri_kpri"] as RowEdit).GetValue() != null && this.__errors.Contains((object) "Необходимо заполнить значение поля \"Принадлежность\""))
+      if ((this.FireEditor.RECI.MyControls["pri_kpri"] as RowEdit).GetValue() != null && this.bw.Contains("Необходимо заполнить значение поля \"Принадлежность\""))
       {
-        this.__errors.Remove((object) "Необходимо заполнить значение поля \"Принадлежность\"");
+        this.bw.Remove("Необходимо заполнить значение поля \"Принадлежность\"");
         this.Errors_Change();
       }
       decimal[] nums;
@@ -257,58 +257,58 @@ namespace ObleNix.Forms.User
       // Each message is added or removed according to the flag it is tested with below. The
       // Contains check keeps each message at most once.
       string str1 = "если гр.1 <> 0, то гр.2 <> 0 и гр.3 <> 0 и наоборот";
-      if (!isNul1 && !this.__errors.Contains((object) str1))
-        this.__errors.Add((object) str1);
+      if (!isNul1 && !this.bw.Contains(str1))
+        this.bw.Add(str1);
       else if (isNul1)
-        this.__errors.Remove((object) str1);
+        this.bw.Remove(str1);
       // Errors_Change is called after every message update so the shown list follows the current
       // state.
       this.Errors_Change();
       string str2 = "если гр.4 <> 0, то гр.5 <> 0 и гр.6 <> 0 и наоборот";
-      if (!isNul7 && !this.__errors.Contains((object) str2))
-        this.__errors.Add((object) str2);
+      if (!isNul7 && !this.bw.Contains(str2))
+        this.bw.Add(str2);
       else if (isNul7)
-        this.__errors.Remove((object) str2);
+        this.bw.Remove(str2);
       this.Errors_Change();
       string str3 = "если гр.7 <> 0, то гр.8 <> 0 и гр.9 <> 0 и наоборот";
-      if (!isNul2 && !this.__errors.Contains((object) str3))
-        this.__errors.Add((object) str3);
+      if (!isNul2 && !this.bw.Contains(str3))
+        this.bw.Add(str3);
       else if (isNul2)
-        this.__errors.Remove((object) str3);
+        this.bw.Remove(str3);
       this.Errors_Change();
       string str4 = "если гр.10 <> 0, то гр.11 <> 0 и гр.12 <> 0 и наоборот";
-      if (!isNul3 && !this.__errors.Contains((object) str4))
-        this.__errors.Add((object) str4);
+      if (!isNul3 && !this.bw.Contains(str4))
+        this.bw.Add(str4);
       else if (isNul3)
-        this.__errors.Remove((object) str4);
+        this.bw.Remove(str4);
       this.Errors_Change();
       string str5 = "если гр.13 <> 0, то гр.14 <> 0 и гр.15 <> 0 и наоборот";
-      if (!isNul4 && !this.__errors.Contains((object) str5))
-        this.__errors.Add((object) str5);
+      if (!isNul4 && !this.bw.Contains(str5))
+        this.bw.Add(str5);
       else if (isNul4)
-        this.__errors.Remove((object) str5);
+        this.bw.Remove(str5);
       this.Errors_Change();
       string str6 = "если гр.16 <> 0, то гр.17 <> 0 и гр.18 <> 0 и наоборот";
-      if (!isNul8 && !this.__errors.Contains((object) str6))
-        this.__errors.Add((object) str6);
+      if (!isNul8 && !this.bw.Contains(str6))
+        this.bw.Add(str6);
       else if (isNul8)
-        this.__errors.Remove((object) str6);
+        this.bw.Remove(str6);
       this.Errors_Change();
       string str7 = "если гр.19 <> 0, то гр.20 <> 0 и гр.21 <> 0 и наоборот";
-      if (!isNul5 && !this.__errors.Contains((object) str7))
-        this.__errors.Add((object) str7);
+      if (!isNul5 && !this.bw.Contains(str7))
+        this.bw.Add(str7);
       else if (isNul5)
-        this.__errors.Remove((object) str7);
+        this.bw.Remove(str7);
       this.Errors_Change();
       string str8 = "если гр.22 <> 0, то гр.23 <> 0 и гр.24 <> 0 и наоборот";
-      if (!isNul6 && !this.__errors.Contains((object) str8))
-        this.__errors.Add((object) str8);
+      if (!isNul6 && !this.bw.Contains(str8))
+        this.bw.Add(str8);
       else if (isNul6)
-        this.__errors.Remove((object) str8);
+        this.bw.Remove(str8);
       this.Errors_Change();
       // Save is enabled only when the error count equals the count left by the last failed save,
       // which is 0 until a save fails.
-      this.SaveBtn.Enabled = this.__errors.Count - this.saveErrorscount == 0;
+      this.SaveBtn.Enabled = this.bw.Count - this.saveErrorscount == 0;
       this.Errors_Change();
       (this.FireEditor.RECI.MyControls["nNalAll"] as RowEdit).SetValue((object) (nums[1] + nums[4] + nums[7] + nums[10] + nums[13] + nums[16] + nums[19] + nums[22]));
     }
@@ -320,7 +320,7 @@ namespace ObleNix.Forms.User
     {
       // The error list is emptied first, so only errors found by this save decide whether it
       // proceeds.
-      this.__errors.Clear();
+      this.bw.Clear();
       this.Errors_Change();
       // Sum over the groups of the amount, converted to int, times the tariff. Convert.ToInt32
       // rounds the amount to the nearest whole number with ties to even and treats null as 0.
@@ -338,15 +338,15 @@ namespace ObleNix.Forms.User
       // A zero or negative total skips the check.
       if (num1 > 0.0 && num3 > 0.0 && str1.Length - str2.Length < 2)
       {
-        if (!this.__errors.Contains((object) "Проверьте разрядность затрат и тарифов"))
-          this.__errors.Add((object) "Проверьте разрядность затрат и тарифов");
+        if (!this.bw.Contains("Проверьте разрядность затрат и тарифов"))
+          this.bw.Add("Проверьте разрядность затрат и тарифов");
         this.Errors_Change();
       }
       // Remembers how many errors blocked this save, which is the count the live check compares
       // against when enabling Save.
-      if (this.__errors.Count != 0)
+      if (this.bw.Count != 0)
       {
-        this.saveErrorscount = this.__errors.Count;
+        this.saveErrorscount = this.bw.Count;
       }
       else
       {

@@ -360,81 +360,81 @@ namespace ObleNix.Forms.User
                 {
                     UslColor(11, newColor11);
                 }
-                // The header text is the key in lErrors. It is added once while the rule is broken
+                // The header text is the key in bw. It is added once while the rule is broken
                 // and removed once the rule holds, so the same string must be used for both.
                 // Changing the wording here while an old entry is still in the list would leave
                 // that old entry behind.
                 string header = "гр. 11 >= гр. 13";
-                if (!res1 && !lErrors.Contains(header))
-                    lErrors.Add(header);
+                if (!res1 && !bw.Contains(header))
+                    bw.Add(header);
                 else if (res1)
-                    lErrors.Remove(header);
+                    bw.Remove(header);
                 // The error display is refreshed after each rule, so the list on screen follows
-                // lErrors as it changes.
+                // bw as it changes.
                 Errors_Change();
                 string header2 = "гр. 12 >= гр. 14";
-                if (!res2 && !lErrors.Contains(header2))
-                    lErrors.Add(header2);
+                if (!res2 && !bw.Contains(header2))
+                    bw.Add(header2);
                 else if (res2)
-                    lErrors.Remove(header2);
+                    bw.Remove(header2);
                 Errors_Change();
                 string header3 = "гр. 8 >= гр. 9";
-                if (!res3 && !lErrors.Contains(header3))
-                    lErrors.Add(header3);
+                if (!res3 && !bw.Contains(header3))
+                    bw.Add(header3);
                 else if (res3)
-                    lErrors.Remove(header3);
+                    bw.Remove(header3);
                 Errors_Change();
                 string header4 = "если гр.2 <> 0, то гр.3 <> 0 и наоборот";
-                if (!res4 && !lErrors.Contains(header4))
-                    lErrors.Add(header4);
+                if (!res4 && !bw.Contains(header4))
+                    bw.Add(header4);
                 else if (res4)
-                    lErrors.Remove(header4);
+                    bw.Remove(header4);
                 Errors_Change();
                 string header5 = "если гр.4 <> 0, то гр.5 <> 0 и наоборот";
-                if (!res5 && !lErrors.Contains(header5))
-                    lErrors.Add(header5);
+                if (!res5 && !bw.Contains(header5))
+                    bw.Add(header5);
                 else if (res5)
-                    lErrors.Remove(header5);
+                    bw.Remove(header5);
                 Errors_Change();
                 string header6 = "гр. 1 >= гр. 12";
-                if (!res6 && !lErrors.Contains(header6))
-                    lErrors.Add(header6);
+                if (!res6 && !bw.Contains(header6))
+                    bw.Add(header6);
                 else if (res6)
-                    lErrors.Remove(header6);
+                    bw.Remove(header6);
                 Errors_Change();
                 string header7 = "гр. 1 >= гр. 8";
-                if (!res7 && !lErrors.Contains(header7))
-                    lErrors.Add(header7);
+                if (!res7 && !bw.Contains(header7))
+                    bw.Add(header7);
                 else if (res7)
-                    lErrors.Remove(header7);
+                    bw.Remove(header7);
                 Errors_Change();
                 string header8 = "если гр.8 <> 0, то гр.7 <> 0 и наоборот";
-                if (!res8 && !lErrors.Contains(header8))
-                    lErrors.Add(header8);
+                if (!res8 && !bw.Contains(header8))
+                    bw.Add(header8);
                 else if (res8)
-                    lErrors.Remove(header8);
+                    bw.Remove(header8);
                 Errors_Change();
                 string header9 = "если гр.12 <> 0, то гр.11 <> 0 и наоборот";
-                if (!res9 && !lErrors.Contains(header9))
-                    lErrors.Add(header9);
+                if (!res9 && !bw.Contains(header9))
+                    bw.Add(header9);
                 else if (res9)
-                    lErrors.Remove(header9);
+                    bw.Remove(header9);
                 Errors_Change();
                 string header10 = "если гр.14 <> 0, то гр.13 <> 0 и наоборот";
-                if (!res10 && !lErrors.Contains(header10))
-                    lErrors.Add(header10);
+                if (!res10 && !bw.Contains(header10))
+                    bw.Add(header10);
                 else if (res10)
-                    lErrors.Remove(header10);
+                    bw.Remove(header10);
                 Errors_Change();
                 string header11 = "если гр.16 <> 0, то гр.15 <> 0 и наоборот";
-                if (!res11 && !lErrors.Contains(header11))
-                    lErrors.Add(header11);
+                if (!res11 && !bw.Contains(header11))
+                    bw.Add(header11);
                 else if (res11)
-                    lErrors.Remove(header11);
+                    bw.Remove(header11);
                 Errors_Change();
-                // Saving is allowed only while lErrors is empty, so any entry in the list, from
+                // Saving is allowed only while bw is empty, so any entry in the list, from
                 // these rules or from anywhere else that fills it, keeps the button disabled.
-                SaveBtn.Enabled = (lErrors.Count == 0);
+                SaveBtn.Enabled = (bw.Count == 0);
                 Errors_Change();
             }
         }

@@ -8,6 +8,7 @@ using Common;
 using Common.MsgBox;
 
 using Interfaces;
+using Interfaces.IMsgBox;
 
 using DataBaseSQLite;
 

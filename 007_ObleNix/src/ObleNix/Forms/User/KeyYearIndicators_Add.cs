@@ -10,7 +10,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
 using System.Collections.Generic;
-using ObleNix.Forms.Reporting;
+using Reporting;
 
 namespace ObleNix.Forms.User {
     [SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]

@@ -13,7 +13,6 @@ using Common.MediaResource;
 using Common.MsgBox;
 using Common.MyXML;
 using Common.Properties;
-using Common.Utils;
 using DataBaseSQLite;
 using Interfaces;
 using Interfaces.IMsgBox;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Interfaces;
-using ObleNix.Code;
 using Common;
 using DataBaseSQLite;
 using System.Collections;
@@ -9,6 +8,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Common.MsgBox;
 using Reporting;
+using IMsgBox = Interfaces.IMsgBox;
 
 namespace ObleNix.Forms.User
 {

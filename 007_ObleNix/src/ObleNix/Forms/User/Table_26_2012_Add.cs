@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Interfaces;
-using ObleNix.Code;
 using Common;
 using DataBaseSQLite;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using Common.MsgBox;
+using IMsgBox = Interfaces.IMsgBox;
 
 namespace ObleNix.Forms.User
 {

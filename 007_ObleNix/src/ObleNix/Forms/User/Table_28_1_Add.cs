@@ -192,7 +192,7 @@ namespace ObleNix.Forms.User
 
         /// <summary>
         /// Recomputes all 15 consistency rules from the current field values, marks the captions of
-        /// fields in failing rules, keeps Errors in step with those rules, and enables saving only
+        /// fields in failing rules, keeps bw in step with those rules, and enables saving only
         /// when nothing fails.
         /// </summary>
         void table_28_1_LogControl3(object sender, System.EventArgs e)
@@ -351,56 +351,56 @@ namespace ObleNix.Forms.User
                     // A failing rule is added only if it is not already listed, so repeated edits
                     // never add duplicates. A passing rule is removed, which does nothing if it
                     // was never listed.
-                    if (!fl_USL1 && !Errors.Contains(USL_1)) Errors.Add(USL_1); else if (fl_USL1) Errors.Remove(USL_1);
+                    if (!fl_USL1 && !bw.Contains(USL_1)) bw.Add(USL_1); else if (fl_USL1) bw.Remove(USL_1);
                     // Errors_Change runs after every update, so the shown list follows each rule
                     // as it changes.
                     Errors_Change();
                     string USL_2 = "гр.1.1 >= гр.4.1";
-                    if (!fl_USL2 && !Errors.Contains(USL_2)) Errors.Add(USL_2); else if (fl_USL2) Errors.Remove(USL_2);
+                    if (!fl_USL2 && !bw.Contains(USL_2)) bw.Add(USL_2); else if (fl_USL2) bw.Remove(USL_2);
                     Errors_Change();
                     string USL_3 = "гр.1.1 >= гр.4.3";
-                    if (!fl_USL3 && !Errors.Contains(USL_3)) Errors.Add(USL_3); else if (fl_USL3) Errors.Remove(USL_3);
+                    if (!fl_USL3 && !bw.Contains(USL_3)) bw.Add(USL_3); else if (fl_USL3) bw.Remove(USL_3);
                     Errors_Change();
                     string USL_4 = "гр.1.1 >= гр.5.1";
-                    if (!fl_USL4 && !Errors.Contains(USL_4)) Errors.Add(USL_4); else if (fl_USL4) Errors.Remove(USL_4);
+                    if (!fl_USL4 && !bw.Contains(USL_4)) bw.Add(USL_4); else if (fl_USL4) bw.Remove(USL_4);
                     Errors_Change();
                     string USL_5 = "гр.1.1 >= гр.5.3";
-                    if (!fl_USL5 && !Errors.Contains(USL_5)) Errors.Add(USL_5); else if (fl_USL5) Errors.Remove(USL_5);
+                    if (!fl_USL5 && !bw.Contains(USL_5)) bw.Add(USL_5); else if (fl_USL5) bw.Remove(USL_5);
                     Errors_Change();
                     string USL_6 = "гр.1.1 >= гр.7.1";
-                    if (!fl_USL6 && !Errors.Contains(USL_6)) Errors.Add(USL_6); else if (fl_USL6) Errors.Remove(USL_6);
+                    if (!fl_USL6 && !bw.Contains(USL_6)) bw.Add(USL_6); else if (fl_USL6) bw.Remove(USL_6);
                     Errors_Change();
                     string USL_7 = "гр.1.1 >= гр.7.2";
-                    if (!fl_USL7 && !Errors.Contains(USL_7)) Errors.Add(USL_7); else if (fl_USL7) Errors.Remove(USL_7);
+                    if (!fl_USL7 && !bw.Contains(USL_7)) bw.Add(USL_7); else if (fl_USL7) bw.Remove(USL_7);
                     Errors_Change();
                     string USL_8 = "если гр.1.1 не равно 0, то гр.1.2 не равно 0 и наоборот";
-                    if (!fl_USL8 && !Errors.Contains(USL_8)) Errors.Add(USL_8); else if (fl_USL8) Errors.Remove(USL_8);
+                    if (!fl_USL8 && !bw.Contains(USL_8)) bw.Add(USL_8); else if (fl_USL8) bw.Remove(USL_8);
                     Errors_Change();
                     string USL_9 = "если гр.1.3 не равно 0, то гр.1.4 не равно 0 и наоборот";
-                    if (!fl_USL9 && !Errors.Contains(USL_9)) Errors.Add(USL_9); else if (fl_USL9) Errors.Remove(USL_9);
+                    if (!fl_USL9 && !bw.Contains(USL_9)) bw.Add(USL_9); else if (fl_USL9) bw.Remove(USL_9);
                     Errors_Change();
                     string USL_10 = "если гр.1.5 не равно 0, то гр.1.6 не равно 0 и наоборот";
-                    if (!fl_USL10 && !Errors.Contains(USL_10)) Errors.Add(USL_10); else if (fl_USL10) Errors.Remove(USL_10);
+                    if (!fl_USL10 && !bw.Contains(USL_10)) bw.Add(USL_10); else if (fl_USL10) bw.Remove(USL_10);
                     Errors_Change();
                     string USL_11 = "если гр.1.7 не равно 0, то гр.1.8 не равно 0 и наоборот";
-                    if (!fl_USL11 && !Errors.Contains(USL_11)) Errors.Add(USL_11); else if (fl_USL11) Errors.Remove(USL_11);
+                    if (!fl_USL11 && !bw.Contains(USL_11)) bw.Add(USL_11); else if (fl_USL11) bw.Remove(USL_11);
                     Errors_Change();
                     string USL_12 = "если гр.4.1 не равно 0, то гр.4.2 не равно 0 и наоборот";
-                    if (!fl_USL12 && !Errors.Contains(USL_12)) Errors.Add(USL_12); else if (fl_USL12) Errors.Remove(USL_12);
+                    if (!fl_USL12 && !bw.Contains(USL_12)) bw.Add(USL_12); else if (fl_USL12) bw.Remove(USL_12);
                     Errors_Change();
                     string USL_13 = "если гр.4.3 не равно 0, то гр.4.4 не равно 0 и наоборот";
-                    if (!fl_USL13 && !Errors.Contains(USL_13)) Errors.Add(USL_13); else if (fl_USL13) Errors.Remove(USL_13);
+                    if (!fl_USL13 && !bw.Contains(USL_13)) bw.Add(USL_13); else if (fl_USL13) bw.Remove(USL_13);
                     Errors_Change();
                     string USL_14 = "если гр.5.1 не равно 0, то гр.5.2 не равно 0 и наоборот";
-                    if (!fl_USL14 && !Errors.Contains(USL_14)) Errors.Add(USL_14); else if (fl_USL14) Errors.Remove(USL_14);
+                    if (!fl_USL14 && !bw.Contains(USL_14)) bw.Add(USL_14); else if (fl_USL14) bw.Remove(USL_14);
                     Errors_Change();
                     string USL_15 = "если гр.5.3 не равно 0, то гр.5.4 не равно 0 и наоборот";
-                    if (!fl_USL15 && !Errors.Contains(USL_15)) Errors.Add(USL_15); else if (fl_USL15) Errors.Remove(USL_15);
+                    if (!fl_USL15 && !bw.Contains(USL_15)) bw.Add(USL_15); else if (fl_USL15) bw.Remove(USL_15);
                     Errors_Change();
 
-                    // Saving is possible only while Errors is empty, so every failing rule blocks
+                    // Saving is possible only while bw is empty, so every failing rule blocks
                     // it.
-                    SaveBtn.Enabled = Errors.Count == 0;
+                    SaveBtn.Enabled = bw.Count == 0;
                     Errors_Change();
                 }
             }

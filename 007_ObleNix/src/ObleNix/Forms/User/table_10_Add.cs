@@ -25,7 +25,7 @@ namespace ObleNix.Forms.User
         /// <param name="EditState">Состояние грида SelectState - выбор, AddState - добавление, ChangeState - изменение</param>
         /// <param name="table_10">Форма, из которой вызывается форма добавления</param>
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]
-        public table_10_Add(Forms.User.table_10 table_10, Interfaces.CommonEnums.RowEditorState EditState) :
+        public table_10_Add(table_10 table_10, Interfaces.CommonEnums.RowEditorState EditState) :
             base(table_10, EditState)
         {
             // The handler is called directly here, so the captions are styled and the value

@@ -9,13 +9,13 @@ namespace ObleNix.Forms.User
     using Common;
     using Interfaces;
     using Common.MsgBox;
-    using Interfaces.Properties;
     using System.Windows.Forms;
     using Common.Forms;
     using System.ComponentModel;
     using Common.Properties;
     using System.Drawing;
     using System.Linq;
+    using IMsgBox = Interfaces.IMsgBox;
 
     /// <summary>
     /// Form for crew missions sent to help other regions; checks year, mission dates and

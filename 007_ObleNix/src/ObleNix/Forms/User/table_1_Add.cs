@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
 using Interfaces;
 using Common;
+using IMsgBox = Interfaces.IMsgBox;
+using MsgBox = Common.MsgBox;
 
 namespace ObleNix.Forms.User
 {

@@ -13,6 +13,7 @@ namespace ObleNix.Forms.User
     using System.Drawing;
     using System.Linq;
     using System.Windows.Forms;
+    using IMsgBox = Interfaces.IMsgBox;
 
     /// <summary>
     /// Entry form for one table_5 record. Marks nYear, ter, alo and nOsmPl as required and checks

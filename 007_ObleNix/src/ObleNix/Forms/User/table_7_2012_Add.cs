@@ -9,12 +9,12 @@ namespace ObleNix.Forms.User
     using Common;
     using Interfaces;
     using Common.MsgBox;
-    using Interfaces.Properties;
     using System.Windows.Forms;
     using Common.Forms;
     using System.ComponentModel;
     using Common.Properties;
     using System.Drawing;
+    using IMsgBox = Interfaces.IMsgBox;
 
     [SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]
     public partial class table_7_2012_Add : SellaBex_Add

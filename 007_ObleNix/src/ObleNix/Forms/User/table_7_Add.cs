@@ -14,6 +14,7 @@ namespace ObleNix.Forms.User
     using System.Drawing;
     using System.Linq;
     using System.Windows.Forms;
+    using IMsgBox = Interfaces.IMsgBox;
 
     /// <summary>
     /// Entry form for one table_7 record. Requires nYear, ter and cVed and validates the year

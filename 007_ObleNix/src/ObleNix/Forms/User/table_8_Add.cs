@@ -14,6 +14,7 @@ namespace ObleNix.Forms.User
     using System.Drawing;
     using System.Linq;
     using System.Windows.Forms;
+    using IMsgBox = Interfaces.IMsgBox;
 
     /// <summary>
     /// Entry form for one table_8 record of equipment counts. Only nYear and ter are required, and

@@ -10,6 +10,7 @@ using Common.MsgBox;
 using DataBaseSQLite;
 using ObleNix.Properties;
 using Interfaces;
+using IMsgBox = Interfaces.IMsgBox;
 
 namespace ObleNix.Forms.User
 {

@@ -13,6 +13,7 @@ using Interfaces;
 using System.Collections.Generic;
 
 using System.Collections.Specialized;
+using IMsgBox = Interfaces.IMsgBox;
 
 namespace ObleNix.Forms.User
 {

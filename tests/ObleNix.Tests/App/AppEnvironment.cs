@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Common;
+using DataBaseSQLite;
+using ObleNix.Tests.CommonServices;
+using Sets;
+
+namespace ObleNix.Tests.App
+{
+    /// <summary>
+    /// The program started as Program.Main starts it, in a temp program folder with the program's
+    /// XMLS and Templates: ini.xml points at a fresh database (TestDatabase) and remembers the
+    /// administrator's login; the affiliation is the given one ("" - first start).
+    /// </summary>
+    public static class AppEnvironment
+    {
+        public static main_frm Start(string prinad = "010000")
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string db = TestDatabase.Create();
+            var files = new List<string>();
+            foreach (string f in Directory.GetFiles(Path.Combine(bin, "XMLS"), "*.xml"))
+                files.AddRange(new[] { Path.GetFileNameWithoutExtension(f), File.ReadAllText(f) });
+            int ini = files.IndexOf("ini") + 1;
+            files[ini] = files[ini].Replace("${basedir}/ObleNix.db", db)
+                .Replace("<ini Prinad=\"\" />", "<ini Prinad=\"" + prinad + "\" />")
+                .Replace("<settings />", "<settings /><KeptLogin Login=\"admin\" Pwd=\"" + GlobSet.encode("admin") + "\" />");
+            string appPath = ServicesEnvironment.Create(files.ToArray());
+            Directory.CreateDirectory(appPath + "Templates");
+            foreach (string t in Directory.GetFiles(Path.Combine(bin, "Templates")))
+                File.Copy(t, appPath + "Templates/" + Path.GetFileName(t));
+            File.Copy(Path.Combine(bin, "Data.SellaBex.Importer.dll"), appPath + "Data.SellaBex.Importer.dll");
+            Environment.CurrentDirectory = appPath;
+            VDB.MainThread = Thread.CurrentThread;
+            XMLService.InitInstance();
+            if (!GlobSet.TheSystemIDs.ContainsKey("prinad"))
+                SystemSet.InitInstance();
+            var frm = new main_frm(appPath.TrimEnd('/'));
+            frm.Show();
+            Application.DoEvents();
+            return frm;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using Common;
+using DataBaseSQLite;
+using Interfaces;
+using ObleNix.Forms.User;
+using Sets;
+using Xunit;
+
+namespace ObleNix.Tests.App
+{
+    public class DataEntryTests
+    {
+        private static void WaitFilled(MyDataGrid grid)
+        {
+            var sw = Stopwatch.StartNew();
+            while (grid.AsyncFillingState == AsyncFillingStateEnum.Filling && sw.ElapsedMilliseconds < 10000)
+                Application.DoEvents();
+            Application.DoEvents();
+        }
+
+        private static void Reference()
+        {
+            VDB.SQLExec("insert into Ter (id, year, name, cod) values ('T000000001', " + SystemSet.CurrentYear + ", 'Субъект', '01')");
+            VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Руководители', '1', " + SystemSet.CurrentYear + ")");
+        }
+
+        [Fact]
+        public void GridOpenedByAliasShowsTheRowsWithReferenceNames()
+        {
+            using (AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5)");
+                var form = (table_1)GlobSet.CMFC.CallFormByName("table_1", null);
+                WaitFilled(form.HeadGrid);
+                Assert.Equal(1, form.HeadGrid.Rows.Count);
+                Assert.Equal("Субъект", form.HeadGrid.Rows[0].Cells["ter_display"].Value);
+                Assert.Equal("Руководители", form.HeadGrid.Rows[0].Cells["nKat_display"].Value);
+            }
+        }
+    
+        [Fact]
+        public void EditorSavesTheRowItWasGiven()
+        {
+            using (AppEnvironment.Start())
+            {
+                Reference();
+                var grid = (table_1)GlobSet.CMFC.CallFormByName("table_1", null);
+                WaitFilled(grid.HeadGrid);
+                using (var editor = new table_1_Add(grid, CommonEnums.RowEditorState.Insert))
+                {
+                    editor.Show();
+                    Application.DoEvents();
+                    ((RowEdit)editor.FireEditor.RECI.MyControls["ter"]).SetValue("T000000001");
+                    ((RowEdit)editor.FireEditor.RECI.MyControls["nKat"]).SetValue("K000000001");
+                    ((RowEdit)editor.FireEditor.RECI.MyControls["nThisPlan"]).SetValue(12);
+                    editor.SaveBtn.PerformClick();
+                    Assert.Equal(DialogResult.OK, editor.DialogResult);
+                }
+                var row = VDB.SQLExec("select nYear, ter, nKat, nThisPlan from table_1");
+                Assert.Equal(1, row.Rows.Count);
+                Assert.Equal(SystemSet.CurrentYear.ToString(), row.GC(0, "nYear").ToString());
+                Assert.Equal("T000000001", row.GC(0, "ter").ToString());
+                Assert.Equal("K000000001", row.GC(0, "nKat").ToString());
+                Assert.Equal(12m, Convert.ToDecimal(row.GC(0, "nThisPlan")));
+            }
+        }
+    }
+}

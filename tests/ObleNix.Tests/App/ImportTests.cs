@@ -1,0 +1,50 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using DataBaseSQLite;
+using ObleNix.Forms.User;
+using Xunit;
+
+namespace ObleNix.Tests.App
+{
+    public class ImportTests
+    {
+        private static void Run(Import_SellaBex form, string file)
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            ((TextBox)typeof(Import_SellaBex).GetField("tbPath", flags).GetValue(form)).Text = file;
+            var worker = (BackgroundWorker)typeof(Import_SellaBex).GetField("bgw", flags).GetValue(form);
+            typeof(Import_SellaBex).GetMethod("bImport_Click", flags).Invoke(form, new object[] { null, EventArgs.Empty });
+            var sw = Stopwatch.StartNew();
+            while (worker.IsBusy && sw.ElapsedMilliseconds < 20000)
+                Application.DoEvents();
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void ImportAddsAndUpdatesTheRowsOfTheFile()
+        {
+            using (AppEnvironment.Start())
+            {
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nThis) values ('R000000001', 2024, 'T000000001', 1)");
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+                File.WriteAllText(file, @"<?xml version=""1.0"" encoding=""utf-8""?>
+<root><Ter>T000000001</Ter><year>2024</year>
+<table name=""table_1""><row id=""R000000001"" nYear=""2024"" ter=""T000000001"" nThis=""7"" /><row id=""R000000002"" nYear=""2024"" ter=""T000000001"" nThis=""2,5"" /></table>
+</root>");
+                using (var form = new Import_SellaBex())
+                {
+                    form.Show();
+                    Run(form, file);
+                }
+                var rows = VDB.SQLExec("select id, nThis from table_1 order by id");
+                Assert.Equal(2, rows.Rows.Count);
+                Assert.Equal(7m, Convert.ToDecimal(rows.GC(0, "nThis")));
+                Assert.Equal(2.5m, Convert.ToDecimal(rows.GC(1, "nThis")));
+            }
+        }
+    }
+}
