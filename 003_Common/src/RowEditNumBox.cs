@@ -179,7 +179,9 @@ namespace Common
                 else
                 {
                 decimal d = 0;
-                if (decimal.TryParse(MyTextBox.Text, out d))
+                // NumEditBox writes ',' as its decimal point (it pads "5" to "5,00"): both marks
+                // are read as the system's separator, as MyTextBox_Leave reads them.
+                if (decimal.TryParse(MyTextBox.Text.Replace(',', GlobSet.SystemNumberSeparator).Replace('.', GlobSet.SystemNumberSeparator), out d))
                 {
                     return d;
                 }

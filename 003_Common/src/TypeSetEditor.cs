@@ -262,6 +262,9 @@ namespace Common {
 									} else {
 										value.Value = null;
 									}
+									// RowPrepare shows Value only to a new record and defVal
+									// otherwise: the stored value is both.
+									value.defVal = value.Value;
 
 									RowEdit TBre = null;
 

@@ -226,7 +226,7 @@ namespace Common.Forms
 			if (user_id == String.Empty)
 			{
 				ht.Add("status", _status);
-				ht.Add("is_active", "True");
+				ht.Add("is_active", "true");
 			}
 			else if (isEditable)
 				ht.Add("status", _status);
@@ -281,7 +281,7 @@ namespace Common.Forms
                         // that lookup to one account when the login box is enabled.
                         MyDataTable tbl_id = VDB.SQLExec("SELECT id FROM _users WHERE login='" + tb_login.Text.Replace("'", "''") + "'");
                         // Only the first matching template row is copied to the new user.
-                        MyDataTable tbl_xml = VDB.SQLExec("SELECT xml FROM _XML_Reports where LEFT(id_user,6)='system'");
+                        MyDataTable tbl_xml = VDB.SQLExec("SELECT xml FROM _XML_Reports where substr(id_user,1,6)='system'");
                         if (tbl_xml.Rows.Count != 0)
                         {
                             Hashtable ht2 = new Hashtable();

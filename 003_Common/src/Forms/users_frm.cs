@@ -230,7 +230,7 @@ namespace Common.Forms
                 // Deactivation keeps the row: is_active becomes 'false' and the login is cut to 24
                 // characters plus a "deleted" suffix with the current time, so the old login no
                 // longer matches and can be reused.
-                VDB.SQLExec(String.Format("update _users set is_active='false', login = substring(login,1,24) + 'deleted{0}' where {1}", DateTime.Now.ToString(), Condition));
+                VDB.SQLExec(String.Format("update _users set is_active='false', login = substring(login,1,24) || 'deleted{0}' where {1}", DateTime.Now.ToString(), Condition));
 
                 // List rows are removed and the transaction committed only when the update reports
                 // no error; otherwise nothing is removed from the list.

@@ -425,9 +425,9 @@ namespace Common.Filter.FilterElements
                         }
 
 
-                // Single quotes are doubled so the value stays inside its N'' literal, e.g. O'Neil
-                // becomes N'O''Neil'.
-                var res = ReturnColumn + " " + op + " N'" + tempStr.Replace("'", "''") + "'";
+                // Single quotes are doubled so the value stays inside its literal, e.g. O'Neil
+                // becomes 'O''Neil' (SQLite has no N'' literals).
+                var res = ReturnColumn + " " + op + " '" + tempStr.Replace("'", "''") + "'";
 
                 if (CanBeNull) res = "((" + res + ") or " + ReturnColumn + " IS NULL)";
 
