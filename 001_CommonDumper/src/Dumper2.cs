@@ -3020,6 +3020,7 @@ namespace Common.Dumper
                 for (int cont = 0; cont < dt.Rows.Count; cont++)
                 {
                     writedBytes += WriteObject(gzip, (Byte)DumpOperations.InsertData, true);
+                    LastDumpStatistics[LastDumpStatistics.Count - 1].Inserted++;
                     for (int cont2 = 0; cont2 < dt.Columns.Count; cont2++)
                     {
                         if (!(nulls[cont * dt.Columns.Count + cont2]))

@@ -53,7 +53,7 @@ namespace ObleNix.Tests.CommonServices
 
         /// <summary>
         /// The program as main_frm sets it up: a fresh database, the main component on a shown
-        /// form, the administrator signed in. The XMLS files are the program's own, those given
+        /// form, the administrator signed in, the dumper ready. The XMLS files are the program's own, those given
         /// replace them. The current folder is the program folder.
         /// </summary>
         public static Form Program(params string[] xmlNamesAndTexts)
@@ -70,6 +70,8 @@ namespace ObleNix.Tests.CommonServices
             string appPath = Create(files.ToArray());
             Environment.CurrentDirectory = appPath;
             TestDatabase.Open();
+            // The UI thread's context, as Application.Run has it: background workers report back here.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Form host = new Form { IsMdiContainer = true };
             CommonMainFormComponent cmfc = new CommonMainFormComponent();
             Sets.GlobSet.CMFC = cmfc;
@@ -77,6 +79,9 @@ namespace ObleNix.Tests.CommonServices
             host.Show();
             cmfc.TheForm = host;
             cmfc.CurrentUser = Common.AccessManage.ObleNixUser.GetUserByGUID("0000000001");
+            Common.Dumper.Dumper2._IsReady = false;
+            Common.Dumper.Dumper2.InitDumpAsync(host);
+            Assert.True(NetCoreTests.Pump(() => Common.Dumper.Dumper2.IsReady));
             return host;
         }
 

@@ -47,5 +47,43 @@ namespace ObleNix.Tests.CommonServices
             ServicesEnvironment.LoadedXmls.Remove("ini");
             Assert.Equal("user.db", new XMLIniFile("ini").readString("app", "ConStr", "DataSource"));
         }
+
+        const string Tables = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Tables>
+  <Table Aliase=""Appraisal"" Name=""Appraisal"" Caption=""Оценки"" MainSize=""400;300"" FillQuery=""select Appraisal.* from Appraisal where GetFilter[]"" Filter=""*"">
+    <Column Name=""id"" Caption=""Код"" Type=""ctTextBox"" Key=""true"" Show=""false"" Edit=""false"" />
+    <Column Name=""Name"" Caption=""Наименование"" Type=""ctTextBox"" Show=""true"" Edit=""true"" Width=""150"" />
+    <Column Name=""Code"" Caption=""Шифр"" Type=""ctTextBox"" Show=""true"" Edit=""true"" Width=""80"" />
+  </Table>
+</Tables>";
+
+        [Fact]
+        public void TableDescriptionsAreReadAndColumnValuesSaved()
+        {
+            using (ServicesEnvironment.Program("Tables", Tables))
+            {
+                Common.MyXML.XMLTableParser parser = new Common.MyXML.XMLTableParser("Tables");
+                Assert.Equal("Appraisal", parser.GetTableName("Appraisal"));
+                Assert.Equal("Оценки", parser.GetTableCaption("Appraisal"));
+                Assert.Equal(new System.Drawing.Size(400, 300), parser.GetMainSize("Appraisal"));
+                Assert.Equal("Оценки", GlobSet.CMFC.HTNamesWithCaption["Appraisal"]);
+
+                MyValCollection columns = new MyValCollection();
+                MyDataGrid grid = null;
+                parser.FillMyValCollection("Appraisal", columns, ref grid);
+                Assert.True(columns.ByName("id").Key);
+                Assert.Equal("Наименование", columns.ByName("Name").Caption);
+                Assert.True(columns.ByName("Name").Edit);
+                Assert.Equal(150, columns.ByName("Name").Width);
+
+                columns.ByName("Name").systemValue = "Отлично";
+                parser.SaveMyValsToXml("Appraisal", columns);
+                XMLService.SaveXMLS();
+
+                XmlDocument saved = new XmlDocument();
+                saved.Load(Path.Combine(ServicesEnvironment.UserXmlFolder, "Tables.xml"));
+                Assert.Equal("Отлично", saved.SelectSingleNode("Tables/Table[@Aliase='Appraisal']/Column[@Name='Name']/@Value").Value);
+            }
+        }
     }
 }

@@ -41,8 +41,9 @@ namespace Common.Logging.RecDiffLog
         {
             string eAffectedProperty = e.AffectedProperty;
             // A "Parent" layout event is raised when a control joins the panel; only that event
-            // places a row, and all other layout events are ignored.
-            if (eAffectedProperty == "Parent")
+            // places a row, and all other layout events are ignored. Mono also raises it without a
+            // joining control.
+            if (eAffectedProperty == "Parent" && e.AffectedControl != null && e.AffectedControl.Parent == this)
             {
                 e.AffectedControl.Location = LastPoint;
                 e.AffectedControl.Width = this.Width;

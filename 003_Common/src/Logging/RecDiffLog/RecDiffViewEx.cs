@@ -357,7 +357,7 @@ namespace Common.Logging.RecDiffLog
 
                     if (dataRows != null && dataRows.Length > 0)
                     {
-                        LoadCustom(aCollection, ref sessionRow);
+                        LoadCustom(aCollection, dataRows, ref sessionRow);
                     }
                     // Cancellation is checked after each session as well as inside LoadCustom.
                     if (workerLoad.CancellationPending)
@@ -381,7 +381,7 @@ namespace Common.Logging.RecDiffLog
         }
     }
 
-        private void LoadCustom(StringCollection ActionCollection,ref int iCurrentRow)
+        private void LoadCustom(StringCollection ActionCollection, DataRow[] ActionRows, ref int iCurrentRow)
         {
             int num = 0;
             while (!Dumper2.IsReady)
@@ -393,6 +393,8 @@ namespace Common.Logging.RecDiffLog
                 RecItemData recItemData = new RecItemData();
                 recItemData.OnFormatDescription += this.OnFormatDescription;
                 recItemData.OnFindItemRequested += item_OnFindItemRequested;
+                // LoadByID takes the item's id, and the ids it covers, out of ActionCollection.
+                recItemData.LoadByID(ActionCollection[0], ActionCollection, null, ActionRows);
                 if (recItemData.cID != null)
                 {
                     DataItems.Add(recItemData);
@@ -491,7 +493,7 @@ namespace Common.Logging.RecDiffLog
                 SetHeaders();
               
                 iCurrentRow = 1;
-                LoadCustom(aCollection, ref  iCurrentRow);
+                LoadCustom(aCollection, translogTransInfo.Select(), ref  iCurrentRow);
                 MakeSizes();
                 OnSizeChanged(null);
             }

@@ -1,0 +1,73 @@
+using System.Collections;
+using Common;
+using DataBaseSQLite;
+using Xunit;
+
+namespace ObleNix.Tests.CommonServices
+{
+    public class JournalTests
+    {
+        [Fact]
+        public void AnEditIsJournaledWithTheChangedFieldsOnly()
+        {
+            using (ServicesEnvironment.Program())
+            {
+                RecordLogSession session = LogSystem.NewLogSection("Data.Session.Start");
+                MyDataTable oldValues = VDB.SQLExec("select * from Appraisal where id = '0000000001'");
+                Hashtable newValues = new Hashtable { { "id", "0000000001" }, { "Name", "Отлично" }, { "Code", "1" } };
+
+                string id = LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID, "Хорошо", oldValues, newValues);
+
+                MyDataTable journal = VDB.SQLExec("select * from _Journal where id = '" + id + "'");
+                Assert.Equal("2", journal.GC(0, "nOperationType").ToString());
+                Assert.Equal("Appraisal", journal.GC(0, "cTableAliase").ToString());
+                Assert.Equal("0000000001", journal.GC(0, "cID").ToString());
+                Assert.Equal(session.SessionID, journal.GC(0, "cSessionID").ToString());
+                Assert.Equal("Data.Edit", journal.GC(0, "cJournalTemplate").ToString());
+                Assert.Equal("0000000001", journal.GC(0, "cUserID").ToString());
+
+                MyDataTable diff = VDB.SQLExec("select * from _JournalRecDiff where id_journal = '" + id + "'");
+                Assert.Equal(1, diff.Rows.Count);
+                Assert.Equal("2", diff.GC(0, "nFieldID").ToString());
+                Assert.Equal("Хорошо", diff.GC(0, "cOldValue").ToString());
+                Assert.Equal("Отлично", diff.GC(0, "cNewValue").ToString());
+                Assert.Equal("System.String", diff.GC(0, "cNewValueType").ToString());
+
+                // Nothing changed: no journal row.
+                int rows = VDB.SQLExec("select * from _Journal").Rows.Count;
+                LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID, "Хорошо", oldValues,
+                    new Hashtable { { "Name", "Хорошо" }, { "Code", "1" } });
+                Assert.Equal(rows, VDB.SQLExec("select * from _Journal").Rows.Count);
+            }
+        }
+
+        const string Filters = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Filter>
+  <FilterForm table=""RecordDifference"">
+    <Parameter Name=""Тип данных"" Caption=""Тип данных"" InputType=""MultiSelect"" Type=""Int32"" ColumnToDisplay=""cName"" ColumnToReturn=""id"" ShowAllOption=""true"">
+      <Source Type=""Query"">select id, cName from _MessageType</Source>
+    </Parameter>
+  </FilterForm>
+</Filter>";
+
+        [Fact]
+        public void RecDiffFormShowsTheJournaledEdit()
+        {
+            using (System.Windows.Forms.Form host = ServicesEnvironment.Program("CommonFilters", Filters))
+            {
+                RecordLogSession session = LogSystem.NewLogSection("Data.Session.Start");
+                MyDataTable oldValues = VDB.SQLExec("select * from Appraisal where id = '0000000001'");
+                LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID,
+                    LogSystem.EncodeKeyValuesForLogStore("Appraisal", "0000000001"), oldValues, new Hashtable { { "Name", "Отлично" }, { "Code", "1" } });
+
+                var form = new Common.Logging.RecDiffLog.RecDiffForm { MdiParent = host };
+                form.Show();
+                var items = (System.Collections.Generic.IList<Common.Logging.RecDiffLog.RecItemData>)typeof(Common.Logging.RecDiffLog.RecDiffViewEx)
+                    .GetField("DataItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form.recDiffView1);
+                Assert.True(NetCoreTests.Pump(() => items.Count > 0));
+                Assert.Equal("0000000001", items[0].cID);
+                Assert.Equal(Interfaces.CommonEnums.RowEditorState.Modify, items[0].EditType);
+            }
+        }
+    }
+}
