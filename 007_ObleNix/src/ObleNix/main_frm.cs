@@ -71,6 +71,8 @@ namespace ObleNix
 
         /// <summary>
         /// Строка подключения из ini.xml (app/ConStr); путь к базе может начинаться с ${basedir}.
+        /// Потоки программы (заполнение гридов, импорт) работают с базой каждый своим
+        /// подключением, поэтому занятую другим подключением базу ждут TimeOut секунд.
         /// </summary>
         private static string ConnectionString()
         {
@@ -82,7 +84,8 @@ namespace ObleNix
                 ini.readInteger("app", "ConStr", "TimeOut", 5),
                 ini.readString("app", "ConStr", "login"),
                 ini.readString("app", "ConStr", "pass"),
-                ini.readInteger("app", "ConStr", "uselp", 1));
+                ini.readInteger("app", "ConStr", "uselp", 1))
+                + ";BusyTimeout=" + ini.readInteger("app", "ConStr", "TimeOut", 5) * 1000;
         }
 
         /// <summary>

@@ -14,8 +14,9 @@ namespace ObleNix.Tests.App
     {
         private static void WaitFilled(MyDataGrid grid)
         {
+            // The fill starts on another thread: wait for it to begin and to end.
             var sw = Stopwatch.StartNew();
-            while (grid.AsyncFillingState == AsyncFillingStateEnum.Filling && sw.ElapsedMilliseconds < 10000)
+            while (sw.ElapsedMilliseconds < 500 || (grid.AsyncFillingState == AsyncFillingStateEnum.Filling && sw.ElapsedMilliseconds < 10000))
                 Application.DoEvents();
             Application.DoEvents();
         }
@@ -47,7 +48,9 @@ namespace ObleNix.Tests.App
             using (AppEnvironment.Start())
             {
                 Reference();
-                var grid = (table_1)GlobSet.CMFC.CallFormByName("table_1", null);
+                // The grid form as the editor's owner, loaded without being shown (one fill).
+                var grid = new table_1();
+                grid.DoLoad(false);
                 WaitFilled(grid.HeadGrid);
                 using (var editor = new table_1_Add(grid, CommonEnums.RowEditorState.Insert))
                 {

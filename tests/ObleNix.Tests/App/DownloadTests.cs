@@ -3,27 +3,14 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using Data.GalnoLin.Model.Old;
 using DataBaseSQLite;
 using ObleNix.Download;
-using Torsalin.Download;
 using Xunit;
 
 namespace ObleNix.Tests.App
 {
     public class DownloadTests
     {
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static void Exec(string database, string sql)
         {
             using (var connection = new SQLiteConnection("Data Source=" + database))
@@ -42,7 +29,7 @@ namespace ObleNix.Tests.App
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IasServer.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
-            var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "\"" + database + "\" " + port + " IAS pw")
+            var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "\"" + database + "\" " + port + " IAS \"<remote-password>\"")
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -58,36 +45,27 @@ namespace ObleNix.Tests.App
         {
             string remote = TestDatabase.Create();
             Exec(remote, "insert into Okrug (id, year, name) values ('0000000001', 2024, 'Северо-Западный'), ('0000000002', 2024, 'Южный'), ('0000000003', 2023, 'Прошлый')");
-            string local = TestDatabase.Open();
-            Exec(local, "insert into Okrug (id, year, name) values ('0000000001', 2024, 'Старое имя')");
-            int port = FreePort();
-            using (Process server = StartServer(remote, port))
+            Exec(remote, "insert into Ter (id, year, name, cod) values ('T000000001', 2024, 'Субъект', '01')");
+            using (AppEnvironment.Start())
             {
-                try
+                VDB.SQLExec("insert into Okrug (id, year, name) values ('0000000001', 2024, 'Старое имя')");
+                // The program's settings point at this machine, port 8733.
+                using (Process server = StartServer(remote, 8733))
                 {
-                    using (var downloader = new Downloader(null))
+                    try
                     {
-                        downloader.LocalDataProvider = new LocalDbContextProvider { ConnectionString = "Data Source=" + local };
-                        downloader.RemoteDataProvider = new RemoteIasDataAccessProvider("127.0.0.1", "127.0.0.1", port.ToString(), "net.tcp://{0}:{1}/",
-                            "IAS", "pw", "WcfAuthentication", "WcfContextDataService");
-                        int year = 2024;
-                        downloader.Register<Okrug, Data.SellaBex.Model.Okrug>(q => q.Where(x => x.year == year), x => x.year == year,
-                            rem => new Data.SellaBex.Model.Okrug { id = rem.id, year = rem.year, name = rem.name },
-                            (x, y) => x.id == y.id, (newObj, locObj) => newObj.id = locObj.id, "Округ");
-                        downloader.Download();
+                        using (var downloader = new GalnoLinDownloader())
+                            downloader.GetTer(2024).Wait();
+                    }
+                    finally
+                    {
+                        server.Kill();
                     }
                 }
-                finally
-                {
-                    server.Kill();
-                    // Mono's WCF client leaves an ambient transaction on this thread (as its
-                    // ServiceHost does, see WcfTests); a connection a later test opens here would
-                    // enlist in it and never commit.
-                    System.Transactions.Transaction.Current = null;
-                }
+                var names = VDB.SQLExec("select name from Okrug order by id");
+                Assert.Equal(new[] { "Северо-Западный", "Южный" }, names.Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray());
+                Assert.Equal("Субъект", VDB.SQLExec("select name from Ter where id = 'T000000001'").GC(0, 0).ToString());
             }
-            var names = VDB.SQLExec("select name from Okrug order by id");
-            Assert.Equal(new[] { "Северо-Западный", "Южный" }, names.Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray());
         }
     }
 }

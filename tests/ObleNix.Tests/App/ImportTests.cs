@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DataBaseSQLite;
@@ -35,13 +36,15 @@ namespace ObleNix.Tests.App
 <root><Ter>T000000001</Ter><year>2024</year>
 <table name=""table_1""><row id=""R000000001"" nYear=""2024"" ter=""T000000001"" nThis=""7"" /><row id=""R000000002"" nYear=""2024"" ter=""T000000001"" nThis=""2,5"" /></table>
 </root>");
+                string log;
                 using (var form = new Import_SellaBex())
                 {
                     form.Show();
                     Run(form, file);
+                    log = string.Join("\n", ((ListBox)typeof(Import_SellaBex).GetField("lbLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Items.Cast<object>());
                 }
                 var rows = VDB.SQLExec("select id, nThis from table_1 order by id");
-                Assert.Equal(2, rows.Rows.Count);
+                Assert.True(2 == rows.Rows.Count, log);
                 Assert.Equal(7m, Convert.ToDecimal(rows.GC(0, "nThis")));
                 Assert.Equal(2.5m, Convert.ToDecimal(rows.GC(1, "nThis")));
             }
