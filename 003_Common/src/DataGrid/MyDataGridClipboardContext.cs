@@ -42,6 +42,15 @@ namespace Common.DataGrid
         /// </summary>
         public void OnPaste(MyDataGrid grid)
         {
+            // Re-parenting follows the foreign keys that the dumper reads from the database
+            // (main_frm starts it with Dumper2.InitDumpAsync). Until it has read them there is
+            // nothing to follow; asking IsReady starts the reading if nothing has.
+            if (!Dumper.Dumper2.IsReady)
+            {
+                Common.MsgBox.MsgBox.Show(Sets.GlobSet.CMFC.TheForm, "Структура базы данных еще загружается. Повторите вставку немного позже.",
+                    Interfaces.IMsgBox.MsgBoxType.Information);
+                return;
+            }
 
             // ClipBoardXmlTableAliase is stored by OnCopy as "XMLName\AliaseName". The part before
             // the last backslash picks the XML parser and the rest is the table alias. With no

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class ColumnCalcTests
+    public class ColumnCalcTests : UiTest
     {
         private static void Choose(MyDataGrid grid, int operation)
         {

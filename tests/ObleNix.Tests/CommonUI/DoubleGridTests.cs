@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class DoubleGridTests
+    public class DoubleGridTests : UiTest
     {
         private const string Tables = @"<Tables>
   <Table Aliase='ui_group' Name='ui_group' Caption='Группы' FillQuery='select ui_group.* from ui_group where GetFilter[] order by name'>
@@ -30,7 +30,9 @@ namespace ObleNix.Tests.CommonUI
             VDB.SQLDMLExec("insert into ui_group values ('g1', 'Первая'), ('g2', 'Вторая')");
             VDB.SQLDMLExec("insert into ui_part values ('p1', 'g1', 'Ось'), ('p2', 'g1', 'Втулка'), ('p3', 'g2', 'Шкив')");
             UiHost.SetXml("UiParts", Tables);
-            // the main window starts the dumper, which knows the tables' foreign keys
+            // the main window starts the dumper, which knows the tables' foreign keys (ready
+            // again once it has read this database's)
+            Common.Dumper.Dumper2._IsReady = false;
             Common.Dumper.Dumper2.InitDumpAsync(UiHost.Main);
             UiHost.Until(() => Common.Dumper.Dumper2.IsReady);
 

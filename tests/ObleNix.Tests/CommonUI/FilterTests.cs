@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class FilterTests
+    public class FilterTests : UiTest
     {
         [Fact]
         public void FilterBarAndFilterFormNarrowTheGrid()

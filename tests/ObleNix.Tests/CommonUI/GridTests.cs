@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class GridTests
+    public class GridTests : UiTest
     {
         private const string Tables = @"<Tables>
   <Table Aliase='ui_item' Name='ui_item' Caption='Изделия' FillQuery='select ui_item.* from ui_item where GetFilter[] order by name' Filter='UiFilters\ui_item' ToolButtons='Add,Edit,Remove'>

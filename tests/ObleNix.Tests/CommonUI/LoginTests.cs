@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class LoginTests
+    public class LoginTests : UiTest
     {
         private static void SignIn(logon_frm f, string login, string pwd)
         {

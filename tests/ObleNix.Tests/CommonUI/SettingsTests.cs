@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class SettingsTests
+    public class SettingsTests : UiTest
     {
         public static class Holder
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ObleNix.Tests.CommonUI
 {
-    public class TypeSetTests
+    public class TypeSetTests : UiTest
     {
         private static string Stored(string name)
         {

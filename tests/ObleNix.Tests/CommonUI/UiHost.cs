@@ -28,6 +28,14 @@ namespace ObleNix.Tests.CommonUI
 
         public static void Start()
         {
+            // The program's UI thread hands a BackgroundWorker's completion (the grids' async
+            // fill, the dumper) to itself when it pumps, as WinForms' context does. Left with
+            // xunit's context, a worker still running when the test returns makes xunit wait for
+            // a completion posted to a queue nobody pumps any more; UiTest.Dispose pumps until
+            // every started operation has ended instead.
+            if (Context == null || Context.Thread != System.Threading.Thread.CurrentThread)
+                Context = new UiContext();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Context);
             GlobSet.AppPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
             TestDatabase.Open();
             // the program's ini.xml, not a copy that another run left in the user's folder
@@ -42,12 +50,7 @@ namespace ObleNix.Tests.CommonUI
                 _timer.Start();
             }
             if (Main == null || Main.IsDisposed)
-            {
-                Main = new Form { IsMdiContainer = true, Width = 1000, Height = 700 };
-                CMFC.TheToolBox = new DToolBox();
-                Main.Controls.Add(CMFC.TheToolBox.PanelControl);
-                Main.Show();
-            }
+                MakeMainWindow();
             CMFC.TheForm = Main;
             // other tests set up their own main component: this one is the program's again
             GlobSet.CMFC = CMFC;
@@ -63,6 +66,56 @@ namespace ObleNix.Tests.CommonUI
             Answers.Clear();
             Failure = null;
             SignIn(ObleNixUserType.Admin);
+        }
+
+        /// <summary>
+        /// The main window as main_frm makes it (survey "Main-window contract"): MDI container,
+        /// tool box, forms bar, extended tool box, status strip with its labels and clock, and a
+        /// menu whose items carry V tags (Menu["Admin"] for administrators, Menu["All"] for all).
+        /// </summary>
+        private static void MakeMainWindow()
+        {
+            Main = new Form { IsMdiContainer = true, Width = 1000, Height = 700 };
+            CMFC.TheForm = Main;
+            CMFC.TheToolBox = new DToolBox();
+            Main.Controls.Add(CMFC.TheToolBox.PanelControl);
+            Common.CustomControls.FormsControllerBar bar = new Common.CustomControls.FormsControllerBar { Dock = DockStyle.Top, Height = 24 };
+            Main.Controls.Add(bar);
+            CMFC.TheFormController = bar;
+            CMFC.TheExtToolBox = new Common.ToolBox.ExtendedToolBox();
+
+            StatusStrip status = new StatusStrip();
+            CMFC.TheStatusStrip = status;
+            CMFC.TheStatusLabel = Label(status);
+            CMFC.TheProgressBar = new ToolStripProgressBar();
+            status.Items.Add(CMFC.TheProgressBar);
+            CMFC.TheImgLable = Label(status);
+            CMFC.TheStateLabel = Label(status);
+            CMFC.TheServerLabel = Label(status);
+            CMFC.TheUserLabel = Label(status);
+            CMFC.TheRowCounterLabel = Label(status);
+            CMFC.TheClockLabel = Label(status);
+            Main.Controls.Add(status);
+
+            Menu = new MenuStrip();
+            ToolStripMenuItem service = new ToolStripMenuItem("Сервис") { Tag = "{V(a;o;g)}" };
+            service.DropDownItems.Add(new ToolStripMenuItem("Пользователи") { Name = "Admin", Tag = "{V(a)}" });
+            service.DropDownItems.Add(new ToolStripMenuItem("О программе") { Name = "All", Tag = "{V(a;o;g)}" });
+            Menu.Items.Add(service);
+            Main.MainMenuStrip = Menu;
+            Main.Controls.Add(Menu);
+            CMFC.TheMainMenu = Menu;
+            CMFC.ParseMenuItemsDown(Menu.Items);
+            Main.Show();
+        }
+
+        public static MenuStrip Menu;
+
+        private static ToolStripStatusLabel Label(StatusStrip status)
+        {
+            ToolStripStatusLabel label = new ToolStripStatusLabel();
+            status.Items.Add(label);
+            return label;
         }
 
         public static void SignIn(ObleNixUserType type)
@@ -92,13 +145,32 @@ namespace ObleNix.Tests.CommonUI
             Answers.Enqueue(Tuple.Create(typeof(T), (Action<Form>)(f => act((T)f))));
         }
 
+        private static Form _unexpected;
+        private static DateTime _unexpectedSince;
+
         private static void Answer(object sender, EventArgs e)
         {
-            if (Answers.Count == 0)
-                return;
             Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-            if (top == null || !Answers.Peek().Item1.IsInstanceOfType(top))
+            if (top == null || Answers.Count == 0 || !Answers.Peek().Item1.IsInstanceOfType(top))
+            {
+                // a dialog that no answer waits for would block the test for good: after a few
+                // seconds it fails the test with its text and is closed
+                if (top != _unexpected)
+                {
+                    _unexpected = top;
+                    _unexpectedSince = DateTime.Now;
+                }
+                else if (top != null && DateTime.Now - _unexpectedSince > TimeSpan.FromSeconds(5))
+                {
+                    Failure = new Exception("unexpected dialog " + top.GetType().Name + ": " + top.Text + " / " +
+                        string.Join(" | ", All(top).Where(c => !(c is Button) && !string.IsNullOrEmpty(c.Text)).Select(c => c.Text)));
+                    Answers.Clear();
+                    _unexpected = null;
+                    top.Close();
+                }
                 return;
+            }
+            _unexpected = null;
             Action<Form> act = Answers.Dequeue().Item2;
             top.BeginInvoke((Action)(() =>
             {
@@ -114,6 +186,21 @@ namespace ObleNix.Tests.CommonUI
                     top.Close();
                 }
             }));
+        }
+
+        public static UiContext Context;
+
+        /// <summary> Pumps until the operations started in the UI context (workers) have ended. </summary>
+        public static void Settle()
+        {
+            if (Context == null)
+                return;
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (Context.Operations > 0 && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
         }
 
         /// <summary> Pumps messages until cond holds (or fails after a timeout). </summary>
@@ -214,6 +301,72 @@ namespace ObleNix.Tests.CommonUI
                 foreach (Button b in AllButtons(child))
                     yield return b;
             }
+        }
+    }
+}
+
+namespace ObleNix.Tests.CommonUI
+{
+    /// <summary>
+    /// The UI thread's synchronization context: posts run on the thread that made it when it
+    /// pumps (through a control of its own); counts the asynchronous operations (BackgroundWorker
+    /// runs) that have started and not yet ended.
+    /// </summary>
+    public sealed class UiContext : System.Threading.SynchronizationContext
+    {
+        private readonly Control target = new Control();
+        private int operations;
+        public readonly System.Threading.Thread Thread = System.Threading.Thread.CurrentThread;
+
+        public UiContext()
+        {
+            target.CreateControl();
+        }
+
+        public int Operations
+        {
+            get { return operations; }
+        }
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state)
+        {
+            target.BeginInvoke(d, state);
+        }
+
+        public override void Send(System.Threading.SendOrPostCallback d, object state)
+        {
+            if (target.InvokeRequired)
+                target.Invoke(d, state);
+            else
+                d(state);
+        }
+
+        public override void OperationStarted()
+        {
+            System.Threading.Interlocked.Increment(ref operations);
+        }
+
+        public override void OperationCompleted()
+        {
+            System.Threading.Interlocked.Decrement(ref operations);
+        }
+
+        public override System.Threading.SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+    }
+
+    /// <summary>
+    /// A UI test: once it is over, pumps until the workers it started have handed in their
+    /// completion, so that none stays pending in a queue nobody pumps (and none keeps a shared
+    /// worker such as the dumper's busy for the tests after it).
+    /// </summary>
+    public abstract class UiTest : IDisposable
+    {
+        public void Dispose()
+        {
+            UiHost.Settle();
         }
     }
 }
