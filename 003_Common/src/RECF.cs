@@ -290,6 +290,17 @@ namespace Common
                 }
 
                 FillAllKeyDown(this);
+
+                // Правка из формы: сессия работы с данными формы (одна на форму) и снимок значений
+                // полей, с которым LogSystem.LogAction сравнит сохраненные значения.
+                SimpleForm caller = CallerForm as SimpleForm;
+                if (caller != null)
+                {
+                    if (caller.CurrentLogSession == null)
+                        caller.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
+                    MainEditor.RECI.CurrentSessionID = caller.CurrentLogSession.SessionID;
+                    LogSystem.AttachToEditForm(MainEditor);
+                }
             
         }
 
@@ -432,6 +443,7 @@ namespace Common
                 {
                     (CallerForm as SimpleForm).CurrentLogSession.ActionID = MainEditor.LogActionID;
                     VDB.ClearAdditionalFields();
+                    LogSystem.LogAction(MainEditor, (CallerForm as SimpleForm).CurrentLogSession);
                 }
 
 

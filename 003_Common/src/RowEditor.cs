@@ -760,7 +760,12 @@ namespace Common
                         ParseException(this, ex);
                         s_last_id = null;
                     }
-                    else HasChanges = false;
+                    else
+                    {
+                        HasChanges = false;
+                        // Запись о добавлении в журнал (_Journal); ht сводится к ключевым полям записи
+                        LogActionID = LogSystem.AddRec(LogAboutEditing.AddedRecord, RECI.EditAliase, s_last_id, RECI.CurrentSessionID, LogSystem.EncodeKeyValuesForLogStore(RECI.EditAliase, ht));
+                    }
                     return retVal;
                 case CommonEnums.RowEditorState.Update:
                     if (Btn_SaveUpdate != null) Btn_SaveUpdate.Text = BtnText_Update;
@@ -918,6 +923,8 @@ namespace Common
                     }
 
                     HasChanges = false;
+                    // Запись об изменении в журнал; изменения полей пишет LogSystem.LogAction по LogActionID
+                    LogActionID = LogSystem.AddRec(LogAboutEditing.EditedRecord, RECI.EditAliase, s_last_id, RECI.CurrentSessionID, LogSystem.EncodeKeyValuesForLogStore(RECI.EditAliase, ht));
                     return retVal2;
                 case CommonEnums.RowEditorState.Custom:
                     XMLService.GetXML(RECI.ParentGrid.XMLName);

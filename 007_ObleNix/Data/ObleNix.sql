@@ -95,6 +95,18 @@ CREATE TABLE _AuditExport (
     bCopyMonth bit NULL
 );
 
+-- Журнал формирования отчетов (Common.Reporting.ReportLog, окно AuditReportLog).
+CREATE TABLE _AuditReport (
+    id char(10) NOT NULL PRIMARY KEY,
+    dDate datetime NULL,
+    cReportName varchar(255) NULL,
+    cUserID char(10) NULL,
+    ntime int NULL,
+    lsuccess bit NULL,
+    cerrorlog text NULL,
+    xmlparameters text NULL
+);
+
 CREATE TABLE _Constraints (
     name varchar(100) NOT NULL PRIMARY KEY,
     value text NULL

@@ -482,6 +482,8 @@ namespace Common.Forms
       protected override void OnFormClosed(FormClosedEventArgs e)
          {
          base.OnFormClosed(e);
+         if (_CurrentLogSession != null)
+            LogSystem.CloseLogSession(_CurrentLogSession);
 
          // The handler is removed before HeadGrid is cleared, since after that point there is
          // nothing left to unsubscribe from.

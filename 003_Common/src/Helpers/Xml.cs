@@ -132,7 +132,7 @@ namespace Common.Helpers
 				return;
 			}
 			string str = DataBaseSQLite.VDB.GetString(xReportSet.OuterXml);
-			DataBaseSQLite.VDB.SQLExec(string.Concat("insert _XML_ReportSet  VALUES ('system', ", str, ")"));
+			DataBaseSQLite.VDB.SQLExec(string.Concat("insert into _XML_ReportSet  VALUES ('system', ", str, ")"));
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Common.Plugin
 	}
 
 	/// <summary>
-	/// Режим запуска подключаемого модуля (хранится в ini: All/Plugins/Plugin[@LoadMode])
+	/// Режим запуска подключаемого модуля (хранится в ini: all/Plugins/Plugin[@LoadMode])
 	/// </summary>
 	public enum PluginLoadMode
 	{

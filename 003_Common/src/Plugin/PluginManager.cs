@@ -209,7 +209,7 @@ namespace Common.Plugin
 								// WARNING! - В ЭТОМ МЕСТЕ ПРОИСХОДИТ ПОДПИСКА НА СОБЫТИЕ ЗАГРУЗКИ
 								// ПРИЛОЖЕНИЯ. ФОРМА ПЛАГИНОВ ПОЯВИТСЯ ПЕРВОЙ.
 
-                if (IniXML == null || IniXML.SelectSingleNode("All/Plugins") == null)
+                if (IniXML == null || IniXML.SelectSingleNode("all/Plugins") == null)
                 {
                     Sets.GlobSet.SetSystemEvents.BeforeOnSystemLoaded += SetSystemEvents_BeforeOnSystemLoaded;
                 }
@@ -387,7 +387,7 @@ namespace Common.Plugin
 				{
 						if (_plugin != null && _xDoc != null)
 						{
-								XmlNode plugins = _xDoc.SelectSingleNode("All/Plugins");
+								XmlNode plugins = _xDoc.SelectSingleNode("all/Plugins");
 								if (plugins != null)
 								{
 										foreach (XmlNode plNode in plugins.ChildNodes)
@@ -451,7 +451,7 @@ namespace Common.Plugin
 				{
 						if (_plugin != null && _xDoc != null)
 						{
-								XmlNode plugins = _xDoc.SelectSingleNode("All/Plugins");
+								XmlNode plugins = _xDoc.SelectSingleNode("all/Plugins");
 								if (plugins != null)
 								{
 										foreach (XmlNode plNode in plugins.ChildNodes)
@@ -480,7 +480,7 @@ namespace Common.Plugin
 								// Pulls current values into the plugin table before serialising
 								// it.
 								_plugin.UpdateSettingsHashTable();
-								XmlNode plugins = _xDoc.SelectSingleNode("All/Plugins");
+								XmlNode plugins = _xDoc.SelectSingleNode("all/Plugins");
 								if (plugins != null)
 								{
 										for (int i = 0; i < plugins.ChildNodes.Count; i++)
@@ -500,8 +500,8 @@ namespace Common.Plugin
 								{
 										XmlNode xmlPlugins = _xDoc.CreateElement("Plugins");
 										xmlPlugins.AppendChild(GetPluginNode(_plugin));
-										// Throws if the document has no "All" root element.
-										_xDoc.SelectSingleNode("All").AppendChild(xmlPlugins);
+										// Throws if the document has no "all" root element.
+										_xDoc.SelectSingleNode("all").AppendChild(xmlPlugins);
 										return;
 								}
 								// Reached only when the section exists but holds no node for this

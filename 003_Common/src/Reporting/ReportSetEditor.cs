@@ -67,6 +67,8 @@ namespace Common.Reporting
             reportsInReportSetTree.Nodes.Clear();
             reportsInReportSetLabel.Text = "Список отчетов в наборе ";
 
+            // Сохраненные наборы (строка 'system' в _XML_ReportSet) становятся корнем документа.
+            Helpers.Xml.AddReportSetToReportXml(_reportSetXmlDocument);
             // LoadXmlReportSetNodes accepts a null root and then adds nothing.
             LoadXmlReportSetNodes(_reportSetXmlDocument.SelectSingleNode("ReportSetNode"), reportSetTree.Nodes);
 
@@ -622,7 +624,7 @@ and cName = 'IsOpenReportAfterBuilding'";
                             }
                             break;
                         }
-                        value = ((FilterElementBase)sender).Value as string;
+                        value = Convert.ToString(((FilterElementBase)sender).Value);
                         break;
                     }
                 #region Сохранение данных
@@ -723,7 +725,7 @@ and cName = 'IsOpenReportAfterBuilding'";
                             }
                             break;
                         }
-                        value = tempCont1.Value as string;
+                        value = Convert.ToString(tempCont1.Value);
                         break;
                     }
                 #region Сохранение данных

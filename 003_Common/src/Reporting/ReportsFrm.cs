@@ -98,6 +98,7 @@ namespace Common.Reporting
                 {
                     //Такая запись существует
                     MainReportingXml.LoadXml(MDT.Rows[0]["xml"].ToString());
+                    Helpers.Xml.AddReportSetToReportXml(MainReportingXml, 1);
                     LoadXmlNodes(MainReportingXml.SelectSingleNode("Reporting"), TreeReps.Nodes);
                 }
                 else
@@ -105,6 +106,7 @@ namespace Common.Reporting
                     if (systemMdt.Rows.Count != 0)
                     {
                         MainReportingXml.LoadXml(systemMdt.Rows[0]["xml"].ToString());
+                        Helpers.Xml.AddReportSetToReportXml(MainReportingXml, 1);
                         LoadXmlNodes(MainReportingXml.SelectSingleNode("Reporting"), TreeReps.Nodes);
                     }
             }
@@ -112,6 +114,8 @@ namespace Common.Reporting
             {
                 string xmlContent = File.ReadAllText("XMLS/reporting.xml", System.Text.Encoding.Default);
                 MainReportingXml.LoadXml(xmlContent);
+                // Наборы отчетов - под элементом Reporting (ChildNodes[1], после объявления xml)
+                Helpers.Xml.AddReportSetToReportXml(MainReportingXml, 1);
                 LoadXmlNodes(MainReportingXml.SelectSingleNode("Reporting"), TreeReps.Nodes);
             }
 

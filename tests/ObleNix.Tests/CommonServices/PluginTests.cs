@@ -53,7 +53,7 @@ namespace TestPlugins
             string appPath = ServicesEnvironment.Create();
             string folder = BuildPlugin(Path.Combine(appPath, "Plugins"));
             XmlDocument ini = new XmlDocument();
-            ini.LoadXml(@"<All><Plugins><Plugin Name=""Эхо"" LoadMode=""AutoStart""><Settings><Setting Name=""Greeting"" Value=""Привет"" /></Settings></Plugin></Plugins></All>");
+            ini.LoadXml(@"<all><Plugins><Plugin Name=""Эхо"" LoadMode=""AutoStart""><Settings><Setting Name=""Greeting"" Value=""Привет"" /></Settings></Plugin></Plugins></all>");
 
             PluginManager.InitPluginManager(folder, ini, PluginContext.Client);
 
@@ -67,8 +67,8 @@ namespace TestPlugins
 
             plugin.GetSettingsHashTable()["Greeting"] = "Здравствуйте";
             PluginManager.SavePluginToXml(plugin);
-            Assert.Equal("Здравствуйте", ini.SelectSingleNode("All/Plugins/Plugin[@Name='Эхо']/Settings/Setting[@Name='Greeting']/@Value").Value);
-            Assert.Equal("AutoStart", ini.SelectSingleNode("All/Plugins/Plugin[@Name='Эхо']/@LoadMode").Value);
+            Assert.Equal("Здравствуйте", ini.SelectSingleNode("all/Plugins/Plugin[@Name='Эхо']/Settings/Setting[@Name='Greeting']/@Value").Value);
+            Assert.Equal("AutoStart", ini.SelectSingleNode("all/Plugins/Plugin[@Name='Эхо']/@LoadMode").Value);
 
             PluginListBox list = Find<PluginListBox>(PluginManager._pluginManagerForm).Single();
             Assert.Contains(plugin, list.Items.Cast<object>());

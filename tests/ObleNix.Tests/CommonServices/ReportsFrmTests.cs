@@ -37,12 +37,6 @@ namespace TestReports
   </ReportNode>
 </Reporting>";
 
-        /// <summary>The run audit AuditReportLog shows (until the program's schema has it).</summary>
-        internal static void CreateAuditTable()
-        {
-            VDB.SQLExec("create table if not exists _AuditReport (id char(10) primary key, dDate datetime, cReportName varchar(255), cUserID char(10), ntime int, lsuccess bit, cerrorlog text, xmlparameters text)");
-        }
-
         [Fact]
         public void AReportNodeRunsItsHandlerByReflectionAndTheRunIsAudited()
         {
@@ -50,11 +44,13 @@ namespace TestReports
             string dll = ServicesEnvironment.Compile(Handler.Replace("{0}", result), Path.Combine(Path.GetTempPath(), "TestReports-" + Guid.NewGuid().ToString("N") + ".dll"));
             using (Form host = ServicesEnvironment.Program("reporting", Reporting.Replace("{0}", dll)))
             {
-                ReportsTests.CreateAuditTable();
+                // the report sets that ReportSetEditor stored come after the catalogue's reports
+                VDB.SQLExec("insert into _XML_ReportSet (userId, xml) values ('system', '<ReportSetNode Name=\"Наборы\" Type=\"Container\"><ReportSetNode Name=\"Годовой\" Type=\"ReportSet\" /></ReportSetNode>')");
                 ReportsFrm frm = new ReportsFrm { MdiParent = host };
                 frm.DoConstract();
                 frm.Show();
                 TreeView tree = PluginTests.Find<TreeView>(frm).Single();
+                Assert.Equal("1. Годовой", tree.Nodes[1].Nodes[0].Text);
                 TreeNode report = tree.Nodes[0].Nodes[0];
                 Assert.Equal("1. Отчет за год", report.Text);
                 tree.SelectedNode = report;

@@ -11,12 +11,6 @@ namespace ObleNix.Tests.CommonServices
 {
     public class ReportsTests
     {
-        /// <summary>The run audit AuditReportLog shows (until the program's schema has it).</summary>
-        internal static void CreateAuditTable()
-        {
-            VDB.SQLExec("create table if not exists _AuditReport (id char(10) primary key, dDate datetime, cReportName varchar(255), cUserID char(10), ntime int, lsuccess bit, cerrorlog text, xmlparameters text)");
-        }
-
         [Fact]
         public void AnImportedCatalogueBecomesTheSystemListAndRebuildsTheUsersLists()
         {

@@ -61,6 +61,24 @@ namespace ObleNix.Tests.CommonUI
         }
 
         [Fact]
+        public void AnEditThroughTheRecordEditorIsJournaledWithItsChangedField()
+        {
+            MyDataGrid grid = OpenItems();
+            UiHost.When<RowEditForm>(f => UiHost.FillAndSave(f, "qty", "5"));
+            grid.EditRec();
+            UiHost.Until(() => UiHost.Count("select qty from ui_item") == 5);
+
+            MyDataTable journal = VDB.SQLExec("select * from _Journal where cTableAliase = 'ui_item'");
+            Assert.Equal(1, journal.Rows.Count);
+            Assert.Equal("Data.Edit", journal.GC(0, "cJournalTemplate").ToString());
+            Assert.Equal("0000000001", journal.GC(0, "cID").ToString());
+            MyDataTable diff = VDB.SQLExec("select * from _JournalRecDiff where id_journal = '" + journal.GC(0, "id") + "'");
+            Assert.Equal(1, diff.Rows.Count);
+            Assert.Equal("3", diff.GC(0, "nFieldID").ToString());
+            Assert.Equal("5", diff.GC(0, "cNewValue").ToString());
+        }
+
+        [Fact]
         public void RecordEditorRefusesAnEmptyRequiredField()
         {
             MyDataGrid grid = OpenItems();

@@ -409,8 +409,8 @@ namespace Common.Logging.RecDiffLog
                     {
                         if (RecordDifferences == null)
                             RecordDifferences = VDB.SQLExec(
-                             @"select _JournalRecDiff.*, sys.columns.name as ColumnName from _JournalRecDiff 
-left join sys.columns on nFieldID = sys.columns.column_id and sys.columns.object_id = (select object_id from sys.objects where name = (select cTableAliase from _Journal where id = id_journal) )
+                             @"select _JournalRecDiff.*, C.name as ColumnName from _JournalRecDiff 
+left join pragma_table_info((select cTableAliase from _Journal where id = id_journal)) C on nFieldID = C.cid + 1
 where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
 
                         // Differences for every ID are loaded once into the static cache, then
