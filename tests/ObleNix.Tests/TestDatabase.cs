@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Reflection;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -16,10 +18,16 @@ namespace ObleNix.Tests
     /// </summary>
     public static class TestDatabase
     {
+        /// <summary>
+        /// The tests' folder, where the program's files are copied. The tests run in the test
+        /// host's own application domain (xunit.runner.json), whose base is the host's folder.
+        /// </summary>
+        public static readonly string Bin = Path.GetDirectoryName(typeof(TestDatabase).Assembly.Location) + "/";
+
         /// <summary>Makes the database file and returns its path.</summary>
         public static string Create()
         {
-            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            string baseDir = Bin;
             string path = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N") + ".db");
             var psi = new ProcessStartInfo("sqlite3", "\"" + path + "\" \".read Data/ObleNix.sql\"")
             {
@@ -51,6 +59,22 @@ namespace ObleNix.Tests
             if (!VDB.InitInstance("Data Source=" + path))
                 throw new InvalidOperationException("VDB: " + VDB.getLastError());
             return path;
+        }
+
+        /// <summary>
+        /// Lets the dumper's background start (Dumper2.InitDumpAsync) end, its completion included,
+        /// which the program's UI thread delivers while it pumps. A completion left for a thread
+        /// that pumps no more keeps the worker busy for good, and every later start is skipped:
+        /// such a worker, whose work has ended, is dropped.
+        /// </summary>
+        public static void DumperIdle()
+        {
+            FieldInfo field = typeof(Common.Dumper.Dumper2).GetField("bgWorkerInitDumper", BindingFlags.NonPublic | BindingFlags.Static);
+            var worker = (BackgroundWorker)field.GetValue(null);
+            for (DateTime end = DateTime.Now.AddSeconds(5); worker != null && worker.IsBusy && DateTime.Now < end; Thread.Sleep(10))
+                System.Windows.Forms.Application.DoEvents();
+            if (worker != null && worker.IsBusy)
+                field.SetValue(null, null);
         }
     }
 }

@@ -28,6 +28,8 @@ namespace ObleNix
             Fires_cmplx.MainDataGrid.UpdateMechanism = MyDataGridRefreshMechanism.RefreshData;
             Fires_cmplx.MainDataGrid.OnCustomAdd += MainDataGrid_OnCustomAdd;
             Fires_cmplx.MainDataGrid.OnCustomEdit += MainDataGrid_OnCustomEdit;
+            // Техника - выбранного подразделения (GetParent[id]), как нижний грид DoubleGridForm.
+            Fires_cmplx.ActRowIndexChanged += (sender, e) => Tech_cmplx.ExecFillQuery(true);
             Tech_cmplx.MainDataGrid.UpdateMechanism = MyDataGridRefreshMechanism.RefreshData;
             Tech_cmplx.MainDataGrid.OnCustomAdd += TechDataGrid_OnCustomAdd;
             Tech_cmplx.MainDataGrid.OnCustomEdit += TechDataGrid_OnCustomEdit;

@@ -100,6 +100,8 @@ namespace ObleNix
                 Close();
                 return;
             }
+            // Дампер читает связи таблиц базы (копирование и вставка строк грида, выгрузка).
+            Common.Dumper.Dumper2.InitDumpAsync(this);
             SystemSet.Prinad = AviaIni.Prinad;
             if (string.IsNullOrEmpty(SystemSet.Prinad))
                 ChooseAffiliation();

@@ -17,15 +17,16 @@ namespace ObleNix.Tests.App
     /// </summary>
     public static class AppEnvironment
     {
-        public static main_frm Start(string prinad = "010000")
+        public static main_frm Start(string prinad = "010000", string updateSource = "http://127.0.0.1:8085/ObleNix/version")
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string bin = TestDatabase.Bin;
             string db = TestDatabase.Create();
             var files = new List<string>();
             foreach (string f in Directory.GetFiles(Path.Combine(bin, "XMLS"), "*.xml"))
                 files.AddRange(new[] { Path.GetFileNameWithoutExtension(f), File.ReadAllText(f) });
             int ini = files.IndexOf("ini") + 1;
             files[ini] = files[ini].Replace("${basedir}/ObleNix.db", db)
+                .Replace("http://127.0.0.1:8085/ObleNix/version", updateSource)
                 .Replace("<ini Prinad=\"\" />", "<ini Prinad=\"" + prinad + "\" />")
                 .Replace("<settings />", "<settings /><KeptLogin Login=\"admin\" Pwd=\"" + GlobSet.encode("admin") + "\" />");
             string appPath = ServicesEnvironment.Create(files.ToArray());
@@ -38,9 +39,12 @@ namespace ObleNix.Tests.App
             XMLService.InitInstance();
             if (!GlobSet.TheSystemIDs.ContainsKey("prinad"))
                 SystemSet.InitInstance();
+            TestDatabase.DumperIdle();
             var frm = new main_frm(appPath.TrimEnd('/'));
             frm.Show();
             Application.DoEvents();
+            // main_frm starts the dumper once it is shown
+            TestDatabase.DumperIdle();
             return frm;
         }
     }

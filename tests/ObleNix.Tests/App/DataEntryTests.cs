@@ -43,6 +43,25 @@ namespace ObleNix.Tests.App
         }
     
         [Fact]
+        public void UnitGridShowsTheTechniqueOfItsCurrentUnit()
+        {
+            using (AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into avia_13 (id, nYear, ter, cPodr) values ('U000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'Отряд')");
+                VDB.SQLExec("insert into avia_13_tech (id, id_main, nKolTech) values ('V000000001', 'U000000001', 2), ('V000000002', 'U000000002', 3)");
+                var form = GlobSet.CMFC.CallFormByName("avia_13", null);
+                MyDataGrid units = ((MyDataGridComplex)form.Controls.Find("Fires_cmplx", true)[0]).MainDataGrid;
+                MyDataGrid technique = ((MyDataGridComplex)form.Controls.Find("Tech_cmplx", true)[0]).MainDataGrid;
+                WaitFilled(units);
+                WaitFilled(technique);
+                Assert.Equal(1, units.Rows.Count);
+                Assert.Equal(1, technique.Rows.Count);
+                Assert.Equal(2, Convert.ToInt32(technique.Rows[0].Cells["nKolTech"].Value));
+            }
+        }
+
+        [Fact]
         public void EditorSavesTheRowItWasGiven()
         {
             using (AppEnvironment.Start())

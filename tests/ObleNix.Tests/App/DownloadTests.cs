@@ -27,7 +27,7 @@ namespace ObleNix.Tests.App
         /// </summary>
         private static Process StartServer(string database, int port)
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IasServer.exe");
+            string exe = Path.Combine(TestDatabase.Bin, "IasServer.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
             var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "\"" + database + "\" " + port + " IAS \"<remote-password>\"")
             {

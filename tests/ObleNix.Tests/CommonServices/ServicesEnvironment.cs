@@ -58,7 +58,7 @@ namespace ObleNix.Tests.CommonServices
         /// </summary>
         public static Form Program(params string[] xmlNamesAndTexts)
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string bin = TestDatabase.Bin;
             var files = new System.Collections.Generic.List<string>();
             foreach (string f in Directory.GetFiles(Path.Combine(bin, "XMLS"), "*.xml"))
             {
@@ -79,16 +79,18 @@ namespace ObleNix.Tests.CommonServices
             host.Show();
             cmfc.TheForm = host;
             cmfc.CurrentUser = Common.AccessManage.ObleNixUser.GetUserByGUID("0000000001");
+            TestDatabase.DumperIdle();
             Common.Dumper.Dumper2._IsReady = false;
             Common.Dumper.Dumper2.InitDumpAsync(host);
             Assert.True(NetCoreTests.Pump(() => Common.Dumper.Dumper2.IsReady));
+            TestDatabase.DumperIdle();
             return host;
         }
 
         /// <summary>Compiles C# source into a library at path against the program's assemblies.</summary>
         public static string Compile(string source, string path)
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string bin = TestDatabase.Bin;
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             var parameters = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll", "System.Drawing.dll", "System.Windows.Forms.dll",
                 Path.Combine(bin, "Common.dll"), Path.Combine(bin, "Interfaces.dll"), Path.Combine(bin, "DataBaseSQLite.dll") })

@@ -32,6 +32,7 @@ namespace ObleNix.Tests.CommonUI
             UiHost.SetXml("UiParts", Tables);
             // the main window starts the dumper, which knows the tables' foreign keys (ready
             // again once it has read this database's)
+            TestDatabase.DumperIdle();
             Common.Dumper.Dumper2._IsReady = false;
             Common.Dumper.Dumper2.InitDumpAsync(UiHost.Main);
             UiHost.Until(() => Common.Dumper.Dumper2.IsReady);

@@ -27,11 +27,13 @@ namespace ObleNix.Tests.Database
                 "insert into Airport values ('A1', 'Шереметьево', '1998-03-12 09:15:00', 3700.5, 1, X'0102FF')",
                 "insert into Airport (id, cName) values ('A2', 'Внуково')",
                 "insert into Flight values ('F1', 'A1', 2.75)");
+            TestDatabase.DumperIdle();
             Dumper2._IsReady = false;
             DateTime until = DateTime.Now.AddSeconds(30);
             while (!Dumper2.IsReady && DateTime.Now < until)
                 Thread.Sleep(50);
             Assert.True(Dumper2.IsReady);
+            TestDatabase.DumperIdle();
             return file;
         }
 

@@ -31,7 +31,7 @@ namespace ObleNix.Tests.Reports
         [Fact]
         public void AviaFormListsTheObjectsWithDataAndTheirFigures()
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string bin = TestDatabase.Bin;
             string reporting = File.ReadAllText(Path.Combine(bin, "XMLS", "reporting.xml"))
                 .Replace("ObleNix.exe", Path.GetFileName(typeof(ReportHandlers).Assembly.Location));
             using (Form host = ServicesEnvironment.Program("reporting", reporting))
