@@ -764,7 +764,7 @@ namespace Common
                     {
                         HasChanges = false;
                         // Запись о добавлении в журнал (_Journal); ht сводится к ключевым полям записи
-                        LogActionID = LogSystem.AddRec(LogAboutEditing.AddedRecord, RECI.EditAliase, s_last_id, RECI.CurrentSessionID, LogSystem.EncodeKeyValuesForLogStore(RECI.EditAliase, ht));
+                        LogActionID = JournalSave(LogAboutEditing.AddedRecord, ht);
                     }
                     return retVal;
                 case CommonEnums.RowEditorState.Update:
@@ -924,7 +924,7 @@ namespace Common
 
                     HasChanges = false;
                     // Запись об изменении в журнал; изменения полей пишет LogSystem.LogAction по LogActionID
-                    LogActionID = LogSystem.AddRec(LogAboutEditing.EditedRecord, RECI.EditAliase, s_last_id, RECI.CurrentSessionID, LogSystem.EncodeKeyValuesForLogStore(RECI.EditAliase, ht));
+                    LogActionID = JournalSave(LogAboutEditing.EditedRecord, ht);
                     return retVal2;
                 case CommonEnums.RowEditorState.Custom:
                     XMLService.GetXML(RECI.ParentGrid.XMLName);
@@ -1234,6 +1234,22 @@ namespace Common
         }
         #endregion
         #region Public Members
+
+        /// <summary>
+        /// Запись о сохранении в журнал (_Journal) с ключевыми полями записи. Как в LogSystem.AddRec,
+        /// ошибка журнала (уже записанная в лог) не отменяет сохранения.
+        /// </summary>
+        private string JournalSave(LogAboutEditing editType, Hashtable ht)
+        {
+            try
+            {
+                return LogSystem.AddRec(editType, RECI.EditAliase, s_last_id, RECI.CurrentSessionID, LogSystem.EncodeKeyValuesForLogStore(RECI.EditAliase, ht));
+            }
+            catch (Torsalin.Exceptions.TorsalinException)
+            {
+                return null;
+            }
+        }
 
         /// <summary>
         /// Получить ID последней добавленной записи
