@@ -77,15 +77,16 @@ namespace ObleNix
         private static string ConnectionString()
         {
             var ini = new XMLIniFile("ini");
+            int timeOut = ini.readInteger("app", "ConStr", "TimeOut", 5);
             return VDB.GetConnString(
                 VDB.ResolveSpecialfolderPath(ini.readString("app", "ConStr", "DataSource")),
                 ini.readString("app", "ConStr", "InitialCatalog"),
                 ini.readString("app", "ConStr", "FailoverPartner"),
-                ini.readInteger("app", "ConStr", "TimeOut", 5),
+                timeOut,
                 ini.readString("app", "ConStr", "login"),
                 ini.readString("app", "ConStr", "pass"),
                 ini.readInteger("app", "ConStr", "uselp", 1))
-                + ";BusyTimeout=" + ini.readInteger("app", "ConStr", "TimeOut", 5) * 1000;
+                + ";BusyTimeout=" + timeOut * 1000;
         }
 
         /// <summary>

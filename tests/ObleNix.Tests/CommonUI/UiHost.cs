@@ -36,7 +36,7 @@ namespace ObleNix.Tests.CommonUI
             if (Context == null || Context.Thread != System.Threading.Thread.CurrentThread)
                 Context = new UiContext();
             System.Threading.SynchronizationContext.SetSynchronizationContext(Context);
-            GlobSet.AppPath = TestDatabase.Bin.TrimEnd('/') + "/";
+            GlobSet.AppPath = TestDatabase.Bin;
             TestDatabase.Open();
             // the program's ini.xml, not a copy that another run left in the user's folder
             XmlDocument ini = new XmlDocument();

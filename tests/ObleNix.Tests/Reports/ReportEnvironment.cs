@@ -32,7 +32,7 @@ namespace ObleNix.Tests.Reports
         /// <summary>The rest, on an open database: the program folder is the tests' own (ObleNix, Templates).</summary>
         public static void Prepare()
         {
-            GlobSet.AppPath = TestDatabase.Bin.TrimEnd('/', '\\') + "/";
+            GlobSet.AppPath = TestDatabase.Bin;
             SystemSet.SubjectCode = Subject;
             SystemSet.ControlDepartment = Department;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
