@@ -153,14 +153,14 @@ namespace IasServer
             host = null;
         }
 
-        /// <summary>IasServer.exe database.db [port] [login] [password]</summary>
+        /// <summary>IasServer.exe database.db [port] [login] [password]; serves until the process is ended.</summary>
         public static void Main(string[] args)
         {
             using (var server = new IasServer(args[0], args.Length > 2 ? args[2] : "IAS", args.Length > 3 ? args[3] : "<remote-password>"))
             {
                 server.Start("127.0.0.1", args.Length > 1 ? int.Parse(args[1]) : 8733);
-                Console.WriteLine("IAS stand-in: press Enter to stop.");
-                Console.ReadLine();
+                Console.WriteLine("IAS stand-in is listening");
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
     }

@@ -79,6 +79,7 @@ namespace ObleNix
             // mainMenu
             // 
             this.fileMenu.DropDownItems.Add(Item("Импорт из МФО \"Авиа\"", "importMenu", "{V(a;o)}", this.Import_Click));
+            this.fileMenu.DropDownItems.Add(Item("Сменить пользователя", "logoutMenu", "{V(a;o;g;n)}", this.Logout_Click));
             this.fileMenu.DropDownItems.Add(new System.Windows.Forms.ToolStripSeparator() { Tag = "{V(a;o)}" });
             this.fileMenu.DropDownItems.Add(Item("Выход", "exitMenu", "{V(a;o;g;n)}", this.Exit_Click));
             this.dataMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { this.aviaMenu, this.tablesMenu, this.otherMenu });
@@ -123,11 +124,25 @@ namespace ObleNix
             otherMenu.DropDownItems.Add(Item("Чартерные рейсы", "CharterFlight", "{V(a;o;g)}", OpenForm_Click));
             this.reportsMenu.DropDownItems.Add(Item("Отчеты", "reportsFrmMenu", "{V(a;o;g)}", this.Reports_Click));
             this.reportsMenu.DropDownItems.Add(Item("Проверка данных на несоответствие", "ErrorSearch", "{V(a;o;g)}", this.OpenForm_Click));
+            this.reportsMenu.DropDownItems.Add(Item("Редактор отчетов", "reportEditorMenu", "{V(a)}", this.ReportEditor_Click));
+            this.reportsMenu.DropDownItems.Add(Item("Наборы отчетов", "reportSetEditorMenu", "{V(a)}", this.ReportSetEditor_Click));
             this.serviceMenu.DropDownItems.Add(Item("Настройки", "settingsMenu", "{V(a)}", this.Settings_Click));
             this.serviceMenu.DropDownItems.Add(Item("Принадлежность АРМа", "affiliationMenu", "{V(a)}", this.Affiliation_Click));
             this.serviceMenu.DropDownItems.Add(Item("Пользователи", "usersMenu", "{V(a)}", this.Users_Click));
             this.serviceMenu.DropDownItems.Add(Item("Журнал изменений", "journalMenu", "{V(a)}", this.Journal_Click));
+            this.serviceMenu.DropDownItems.Add(Item("Подключаемые модули", "pluginsMenu", "{V(a)}", this.Plugins_Click));
+            var dbMenu = Item("База данных", "dbMenu", "{V(a)}", null);
+            dbMenu.DropDownItems.Add(Item("Резервная копия", "backupMenu", "{V(a)}", this.Backup_Click));
+            dbMenu.DropDownItems.Add(Item("Восстановление из резервной копии", "restoreMenu", "{V(a)}", this.Restore_Click));
+            dbMenu.DropDownItems.Add(Item("Очистка", "cleanMenu", "{V(a)}", this.Clean_Click));
+            dbMenu.DropDownItems.Add(Item("Копия базы данных", "copyDbMenu", "{V(a)}", this.CopyDb_Click));
+            this.serviceMenu.DropDownItems.Add(dbMenu);
+            this.serviceMenu.DropDownItems.Add(Item("Сборка пакета обновления", "updateMakerMenu", "{V(a)}", this.UpdateMaker_Click));
             this.serviceMenu.DropDownItems.Add(Item("Проверить обновления", "updateMenu", "{V(a;o;g;n)}", this.Update_Click));
+            this.windowMenu.DropDownItems.Add(Item("Каскадом", "cascadeMenu", "{V(a;o;g)}", this.Cascade_Click));
+            this.windowMenu.DropDownItems.Add(Item("Горизонтально", "horizontalMenu", "{V(a;o;g)}", this.TileHorizontal_Click));
+            this.windowMenu.DropDownItems.Add(Item("Вертикально", "verticalMenu", "{V(a;o;g)}", this.TileVertical_Click));
+            this.windowMenu.DropDownItems.Add(Item("Закрыть все окна", "closeAllMenu", "{V(a;o;g)}", this.CloseAll_Click));
             this.mainMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
                 this.fileMenu, this.dataMenu, this.reportsMenu, this.serviceMenu, this.windowMenu });
             this.mainMenu.MdiWindowListItem = this.windowMenu;

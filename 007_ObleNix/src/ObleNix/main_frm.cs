@@ -4,9 +4,12 @@ using System.Windows.Forms;
 using Common;
 using Common.Forms;
 using Common.MyXML;
+using Common.Plugin;
 using Common.Reporting;
 using Common.Settings;
 using DataBaseSQLite;
+using Interfaces.Events;
+using Interfaces.Plugin;
 using ObleNix.Controls.Settings;
 using ObleNix.Download;
 using ObleNix.Forms.User;
@@ -19,7 +22,7 @@ namespace ObleNix
     /// Главное окно программы: MDI-контейнер для форм, меню всех экранов, панель инструментов и
     /// строка состояния, связанные с общей частью через CommonMainFormComponent.
     /// </summary>
-    public partial class main_frm : Form
+    public partial class main_frm : Form, IBaseSystemEvents
     {
         /// <summary>
         /// Общая часть главного окна (пользователь, права, панель инструментов, состояние базы).
@@ -36,6 +39,8 @@ namespace ObleNix
             // AppPath включает ISRUNTIME, поэтому задается до создания общей части.
             GlobSet.AppPath = startupPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? startupPath : startupPath + Path.DirectorySeparatorChar;
             GlobSet.SystemID = "ObleNix";
+            GlobSet.SetSystemEvents = this;
+            WorkOut_OnBaseFormCreating(this);
             cmfc = new CommonMainFormComponent();
             GlobSet.CMFC = cmfc;
             VDB.CMFC = cmfc;
@@ -67,6 +72,8 @@ namespace ObleNix
             MyIni.InitInstance();
             XMLTableParser.GetInstance();
             VDB.InitInstance(ConnectionString());
+            PluginManager.InitPluginManager(GlobSet.AppPath + "Plugins", XMLService.GetXML("ini"), PluginContext.Client);
+            WorkOut_OnBaseFormCreated(this);
         }
 
         /// <summary>
@@ -103,12 +110,23 @@ namespace ObleNix
             }
             // Дампер читает связи таблиц базы (копирование и вставка строк грида, выгрузка).
             Common.Dumper.Dumper2.InitDumpAsync(this);
+            WorkOut_BeforeOnSystemLoaded();
+            PluginManager.StartAutomaticPlugins();
             SystemSet.Prinad = AviaIni.Prinad;
             if (string.IsNullOrEmpty(SystemSet.Prinad))
                 ChooseAffiliation();
             // Настройки (текущий год, субъект) читаются при первом обращении.
             var settings = SystemSet.SettingsDataSource;
+            WorkOut_OnSystemLoaded();
             updater.CheckUpdate(this);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            WorkOut_OnSystemUnloaded();
+            PluginManager.DestroyAllPlugins();
+            PluginManager.DeinitPluginManager();
+            base.OnFormClosed(e);
         }
 
         /// <summary>
@@ -230,5 +248,114 @@ namespace ObleNix
         {
             Close();
         }
+
+        private void Logout_Click(object sender, EventArgs e)
+        {
+            cmfc.CloseCurrentSession(true);
+        }
+
+        private void ReportEditor_Click(object sender, EventArgs e)
+        {
+            using (var frm = new ReportEditor())
+                frm.ShowDialog(this);
+        }
+
+        private void ReportSetEditor_Click(object sender, EventArgs e)
+        {
+            using (var frm = new ReportSetEditor())
+                frm.ShowDialog(this);
+        }
+
+        private void Plugins_Click(object sender, EventArgs e)
+        {
+            PluginManager.ShowPluginManagerForm(this, "");
+        }
+
+        private void Backup_Click(object sender, EventArgs e)
+        {
+            DB_Tools.BackUpDB();
+        }
+
+        private void Restore_Click(object sender, EventArgs e)
+        {
+            DB_Tools.RestoreDB();
+        }
+
+        private void Clean_Click(object sender, EventArgs e)
+        {
+            DB_Tools.CleanDB();
+        }
+
+        private void CopyDb_Click(object sender, EventArgs e)
+        {
+            DB_Tools.CopyDB();
+        }
+
+        private void UpdateMaker_Click(object sender, EventArgs e)
+        {
+            using (var frm = new Common.Versions.UpdateMakerForm())
+                frm.ShowDialog(this);
+        }
+
+        private void Cascade_Click(object sender, EventArgs e)
+        {
+            LayoutMdi(MdiLayout.Cascade);
+        }
+
+        private void TileHorizontal_Click(object sender, EventArgs e)
+        {
+            LayoutMdi(MdiLayout.TileHorizontal);
+        }
+
+        private void TileVertical_Click(object sender, EventArgs e)
+        {
+            LayoutMdi(MdiLayout.TileVertical);
+        }
+
+        private void CloseAll_Click(object sender, EventArgs e)
+        {
+            foreach (Form frm in MdiChildren)
+                frm.Close();
+        }
+
+        #region IBaseSystemEvents: события программы для подключаемых модулей (GlobSet.SetSystemEvents)
+
+        public event SystemEventDelegate OnSystemLoaded;
+        public event SystemEventDelegate BeforeOnSystemLoaded;
+        public event SimpleBaseFormDelegate OnBaseFormCreating;
+        public event SimpleBaseFormDelegate OnBaseFormCreated;
+        public event SystemEventDelegate OnSystemUnloaded;
+
+        public void WorkOut_OnSystemLoaded()
+        {
+            if (OnSystemLoaded != null)
+                OnSystemLoaded();
+        }
+
+        public void WorkOut_BeforeOnSystemLoaded()
+        {
+            if (BeforeOnSystemLoaded != null)
+                BeforeOnSystemLoaded();
+        }
+
+        public void WorkOut_OnBaseFormCreating(Form argFrm)
+        {
+            if (OnBaseFormCreating != null)
+                OnBaseFormCreating(argFrm);
+        }
+
+        public void WorkOut_OnBaseFormCreated(Form argFrm)
+        {
+            if (OnBaseFormCreated != null)
+                OnBaseFormCreated(argFrm);
+        }
+
+        public void WorkOut_OnSystemUnloaded()
+        {
+            if (OnSystemUnloaded != null)
+                OnSystemUnloaded();
+        }
+
+        #endregion
     }
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using System.Diagnostics;
 using System.Windows.Forms;
 using Common;
 using DataBaseSQLite;
 using Interfaces;
 using ObleNix.Forms.User;
+using ObleNix.Tests.CommonServices;
 using Sets;
 using Xunit;
 
@@ -87,6 +89,31 @@ namespace ObleNix.Tests.App
                 Assert.Equal("T000000001", row.GC(0, "ter").ToString());
                 Assert.Equal("K000000001", row.GC(0, "nKat").ToString());
                 Assert.Equal(12m, Convert.ToDecimal(row.GC(0, "nThisPlan")));
+            }
+        }
+
+        [Fact]
+        public void EditorRefusesARowWithoutItsRequiredFields()
+        {
+            using (AppEnvironment.Start())
+            {
+                Reference();
+                // with one subject of the year the editor chooses it itself
+                VDB.SQLExec("insert into Ter (id, year, name, cod) values ('T000000002', " + SystemSet.CurrentYear + ", 'Второй субъект', '02')");
+                var grid = new table_1();
+                grid.DoLoad(false);
+                WaitFilled(grid.HeadGrid);
+                using (var editor = new table_1_Add(grid, CommonEnums.RowEditorState.Insert))
+                using (var driver = new DialogDriver())
+                {
+                    editor.Show();
+                    Application.DoEvents();
+                    ((RowEdit)editor.FireEditor.RECI.MyControls["nKat"]).SetValue("K000000001");
+                    editor.SaveBtn.PerformClick();
+                    Assert.Contains("Не заполнены обязательные поля", driver.Messages.Single());
+                    Assert.NotEqual(DialogResult.OK, editor.DialogResult);
+                }
+                Assert.Equal(0, VDB.SQLExec("select * from table_1").Rows.Count);
             }
         }
     }

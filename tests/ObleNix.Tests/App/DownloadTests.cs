@@ -3,8 +3,10 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using DataBaseSQLite;
-using ObleNix.Download;
+using ObleNix.Controls.Settings;
+using ObleNix.Tests.CommonServices;
 using Xunit;
 
 namespace ObleNix.Tests.App
@@ -32,7 +34,6 @@ namespace ObleNix.Tests.App
             var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "\"" + database + "\" " + port + " IAS \"<remote-password>\"")
             {
                 UseShellExecute = false,
-                RedirectStandardInput = true,
                 RedirectStandardOutput = true
             };
             Process server = Process.Start(psi);
@@ -40,22 +41,39 @@ namespace ObleNix.Tests.App
             return server;
         }
 
+        /// <summary>
+        /// The settings tab's "download regions" brings the year's regions and subjects; its
+        /// "update reference data" then brings the chosen subject's (here its air division).
+        /// </summary>
         [Fact]
-        public void RegionsOfTheYearComeFromTheIasServerIntoTheLocalDatabase()
+        public void RegionsAndTheSubjectsReferenceDataComeFromTheIasServerThroughTheSettingsTab()
         {
+            int year = DateTime.Today.Year;
             string remote = TestDatabase.Create();
-            Exec(remote, "insert into Okrug (id, year, name) values ('0000000001', 2024, 'Северо-Западный'), ('0000000002', 2024, 'Южный'), ('0000000003', 2023, 'Прошлый')");
-            Exec(remote, "insert into Ter (id, year, name, cod) values ('T000000001', 2024, 'Субъект', '01')");
+            Exec(remote, "insert into Okrug (id, year, name) values ('0000000001', " + year + ", 'Северо-Западный'), ('0000000002', " + year + ", 'Южный'), ('0000000003', " + (year - 1) + ", 'Прошлый')");
+            Exec(remote, "insert into Ter (id, year, name, cod, id_alo) values ('T000000001', " + year + ", 'Субъект', '01', 'A000000001')");
+            Exec(remote, "insert into ALO (id, year, name, cod, id_ter) values ('A000000001', " + year + ", 'Авиаотделение субъекта', '020100', 'T000000001')");
             using (AppEnvironment.Start())
             {
-                VDB.SQLExec("insert into Okrug (id, year, name) values ('0000000001', 2024, 'Старое имя')");
+                VDB.SQLExec("insert into Okrug (id, year, name) values ('0000000001', " + year + ", 'Старое имя')");
                 // The program's settings point at this machine, port 8733.
                 using (Process server = StartServer(remote, 8733))
                 {
                     try
                     {
-                        using (var downloader = new GalnoLinDownloader())
-                            downloader.GetTer(2024).Wait();
+                        using (var host = new Form())
+                        {
+                            var settings = new MACommonSets();
+                            host.Controls.Add(settings);
+                            host.Show();
+                            PluginTests.Find<NumericUpDown>(settings).Single().Value = year;
+                            Button regions = PluginTests.Find<Button>(settings).Single(b => b.Name == "DownloadRegionBtn");
+                            Assert.True(regions.Enabled);
+                            regions.PerformClick();
+                            Assert.True(NetCoreTests.Pump(() => PluginTests.Find<ComboBox>(settings).Single().Items.Count == 1));
+                            PluginTests.Find<Button>(settings).Single(b => b.Name == "btnDownloadData").PerformClick();
+                            Assert.True(NetCoreTests.Pump(() => VDB.SQLExec("select name from ALO where id = 'A000000001'").Rows.Count == 1));
+                        }
                     }
                     finally
                     {
@@ -65,6 +83,7 @@ namespace ObleNix.Tests.App
                 var names = VDB.SQLExec("select name from Okrug order by id");
                 Assert.Equal(new[] { "Северо-Западный", "Южный" }, names.Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray());
                 Assert.Equal("Субъект", VDB.SQLExec("select name from Ter where id = 'T000000001'").GC(0, 0).ToString());
+                Assert.Equal("Авиаотделение субъекта", VDB.SQLExec("select name from ALO where id = 'A000000001'").GC(0, 0).ToString());
             }
         }
     }

@@ -1,12 +1,13 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
+using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using ObleNix.Forms.User;
+using ObleNix.Tests.CommonServices;
 using Xunit;
 
 namespace ObleNix.Tests.App
@@ -14,47 +15,55 @@ namespace ObleNix.Tests.App
     public class UpdateTests
     {
         [Fact]
-        public void ANewerVersionAtTheUpdateSourceIsOfferedAtStart()
+        public void ANewerVersionAtTheUpdateSourceIsOfferedAtStartAndTheSameOneIsNot()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            string uri = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/ObleNix/version";
             probe.Stop();
-            using (var http = new HttpListener())
+            string newer = ServicesEnvironment.Compile("[assembly: System.Reflection.AssemblyFileVersion(\"99.0.0.0\")]",
+                Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"), "ObleNix.exe"));
+            // the check answers on the UI thread, as under Application.Run; the offer is modal
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            string offer = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
             {
-                http.Prefixes.Add("http://127.0.0.1:" + port + "/ObleNix/");
-                http.Start();
-                Task.Run(() =>
+                UpdateForm form = Application.OpenForms.OfType<UpdateForm>().FirstOrDefault();
+                if (form != null && form.Visible)
                 {
-                    HttpListenerContext request = http.GetContext();
-                    byte[] version = Encoding.UTF8.GetBytes("99.0.0.0\n");
-                    request.Response.OutputStream.Write(version, 0, version.Length);
-                    request.Response.Close();
-                });
-                // the check answers on the UI thread, as under Application.Run; the offer is modal
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                string offer = null;
-                var timer = new System.Windows.Forms.Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
+                    offer = string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text));
+                    ((Button)form.CancelButton).PerformClick();
+                }
+            };
+            timer.Start();
+            using (var server = new UpdateServer.UpdateServer(newer, uri))
+            {
+                server.Start();
+                using (AppEnvironment.Start(updateSource: uri))
                 {
-                    UpdateForm form = Application.OpenForms.OfType<UpdateForm>().FirstOrDefault();
-                    if (form != null && form.Visible)
-                    {
-                        timer.Stop();
-                        offer = string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text));
-                        ((Button)form.CancelButton).PerformClick();
-                    }
-                };
-                timer.Start();
-                using (AppEnvironment.Start(updateSource: "http://127.0.0.1:" + port + "/ObleNix/version"))
-                {
-                    for (DateTime end = DateTime.Now.AddSeconds(30); offer == null && DateTime.Now < end; Thread.Sleep(20))
-                        Application.DoEvents();
-                    timer.Dispose();
-                    Assert.NotNull(offer);
+                    Assert.True(NetCoreTests.Pump(() => offer != null));
                     Assert.Contains("99.0.0.0", offer);
                 }
             }
+            offer = null;
+            using (var server = new UpdateServer.UpdateServer(Path.Combine(TestDatabase.Bin, "ObleNix.exe"), uri))
+            {
+                server.Start();
+                using (main_frm frm = AppEnvironment.Start(updateSource: uri))
+                using (var driver = new DialogDriver())
+                {
+                    // the check at start is over before the menu's check uses the same client
+                    object updater = typeof(main_frm).GetField("updater", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
+                    var client = (WebClient)updater.GetType().GetField("wc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(updater);
+                    Assert.True(NetCoreTests.Pump(() => !client.IsBusy));
+                    ((ToolStripMenuItem)frm.MainMenuStrip.Items["serviceMenu"]).DropDownItems["updateMenu"].PerformClick();
+                    Assert.True(NetCoreTests.Pump(() => driver.Messages.Any()));
+                    Assert.Equal("Обновление не требуется", driver.Messages[0]);
+                    Assert.Null(offer);
+                }
+            }
+            timer.Dispose();
         }
     }
 }

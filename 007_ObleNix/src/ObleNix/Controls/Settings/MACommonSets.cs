@@ -182,7 +182,9 @@ namespace ObleNix.Controls.Settings
       if (progress < 0 || progress > 100)
         return;
 
-      progrBarDownload.Invoke(new Action(() =>
+      // Invoked on this control, whose handle exists: the hidden bar has none until first shown,
+      // and under Mono its Invoke would then run here and tie the bar to this worker thread.
+      Invoke(new Action(() =>
       {
         // Null progress with text shows a marquee with the text. Null progress with null text
         // hides the indicator and clears it.
