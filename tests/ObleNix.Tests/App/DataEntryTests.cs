@@ -116,5 +116,25 @@ namespace ObleNix.Tests.App
                 Assert.Equal(0, VDB.SQLExec("select * from table_1").Rows.Count);
             }
         }
+
+        [Fact]
+        public void PrintPutsTheGridsCaptionHeadersAndRowsIntoExcel()
+        {
+            using (AppEnvironment.Start())
+            {
+                lock (Office.ExcelObject.Shown)
+                    Office.ExcelObject.Shown.Clear();
+                Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5)");
+                var form = (table_1)GlobSet.CMFC.CallFormByName("table_1", null);
+                WaitFilled(form.HeadGrid);
+                form.PrintForm();
+                Assert.True(NetCoreTests.Pump(() => Reports.ReportEnvironment.Shown == 1));
+                Assert.Equal("Таблица 1: Структура личного состава", Reports.ReportEnvironment.Cell("A1"));
+                Assert.Equal("Субъект РФ", Reports.ReportEnvironment.Cell("B2"));
+                Assert.Equal("Субъект", Reports.ReportEnvironment.Cell("B3"));
+                Assert.Equal(5, Convert.ToInt32(Reports.ReportEnvironment.Cell("D3")));
+            }
+        }
     }
 }

@@ -49,5 +49,29 @@ namespace ObleNix.Tests.App
                 Assert.Equal(2.5m, Convert.ToDecimal(rows.GC(1, "nThis")));
             }
         }
+
+        [Fact]
+        public void ClearingTheYearDeletesItsRowsAndTheirChildRowsOnly()
+        {
+            using (AppEnvironment.Start())
+            {
+                int year = Sets.SystemSet.CurrentYear;
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nThis) values ('R000000001', " + year + ", 'T000000001', 1), ('R000000002', " + (year - 1) + ", 'T000000001', 2)");
+                VDB.SQLExec("insert into avia_13 (id, nYear, cPodr) values ('U000000001', " + year + ", 'Отряд')");
+                VDB.SQLExec("insert into avia_13_tech (id, id_main, nKolTech) values ('V000000001', 'U000000001', 2)");
+                string log;
+                using (var form = new Import_SellaBex())
+                using (var driver = new CommonServices.DialogDriver())
+                {
+                    form.Show();
+                    typeof(Import_SellaBex).GetMethod("bDeleteGodTables_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                    Assert.Equal("Данные из таблиц годовых отчетов удалены.", driver.Messages.Last());
+                    log = string.Join("\n", ((ListBox)typeof(Import_SellaBex).GetField("lbLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Items.Cast<object>());
+                }
+                Assert.Equal(new[] { "R000000002" }, VDB.SQLExec("select id from table_1").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray());
+                Assert.Equal(0, VDB.SQLExec("select * from avia_13_tech").Rows.Count);
+                Assert.Contains("Удалено записей: 1", log);
+            }
+        }
     }
 }
