@@ -40,6 +40,8 @@ namespace ObleNix.Tests.App
             if (!GlobSet.TheSystemIDs.ContainsKey("prinad"))
                 SystemSet.InitInstance();
             TestDatabase.DumperIdle();
+            // a fresh start: the table parser is made again and fills this start's alias tables
+            ((System.Collections.Hashtable)typeof(Common.MyXML.XMLTableParser).GetField("m_Instances", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             var frm = new main_frm(appPath.TrimEnd('/'));
             frm.Show();
             Application.DoEvents();

@@ -128,8 +128,15 @@ namespace ObleNix.Tests.App
                 VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5)");
                 var form = (table_1)GlobSet.CMFC.CallFormByName("table_1", null);
                 WaitFilled(form.HeadGrid);
-                form.PrintForm();
-                Assert.True(NetCoreTests.Pump(() => Reports.ReportEnvironment.Shown == 1));
+                // the export runs on the form's worker; its errors come as message boxes
+                var worker = (System.ComponentModel.BackgroundWorker)typeof(Common.Forms.SimpleForm).GetField("bgw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+                using (var driver = new DialogDriver())
+                {
+                    form.PrintForm();
+                    Assert.True(NetCoreTests.Pump(() => !worker.IsBusy));
+                    Assert.Empty(driver.Messages);
+                }
+                Assert.Equal(1, Reports.ReportEnvironment.Shown);
                 Assert.Equal("Таблица 1: Структура личного состава", Reports.ReportEnvironment.Cell("A1"));
                 Assert.Equal("Субъект РФ", Reports.ReportEnvironment.Cell("B2"));
                 Assert.Equal("Субъект", Reports.ReportEnvironment.Cell("B3"));

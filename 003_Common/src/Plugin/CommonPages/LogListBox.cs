@@ -58,8 +58,10 @@ namespace Common.Plugin.CommonPages
                         {
                             imgType = LogPage.DefineLogImage((LogRecordType)curDataRow[0]);
                             curXPos += e.Bounds.X + XWidthGap;
-                            // With YWidthGap 3, icons sit at Y+2, one pixel above the text.
-                            e.Graphics.DrawImage(imgType, new Rectangle(curXPos, e.Bounds.Y + YWidthGap - 1, 16, 16));
+                            // With YWidthGap 3, icons sit at Y+2, one pixel above the text. A warning
+                            // has no type icon.
+                            if (imgType != null)
+                                e.Graphics.DrawImage(imgType, new Rectangle(curXPos, e.Bounds.Y + YWidthGap - 1, 16, 16));
                         }
 
                         Image imgSender = Resources.gear;
