@@ -33,7 +33,8 @@ namespace ObleNix.Tests.App
             Directory.CreateDirectory(appPath + "Templates");
             foreach (string t in Directory.GetFiles(Path.Combine(bin, "Templates")))
                 File.Copy(t, appPath + "Templates/" + Path.GetFileName(t));
-            File.Copy(Path.Combine(bin, "Data.SellaBex.Importer.dll"), appPath + "Data.SellaBex.Importer.dll");
+            foreach (string file in new[] { "Data.SellaBex.Importer.dll", "ObleNix.exe" })
+                File.Copy(Path.Combine(bin, file), appPath + file);
             Environment.CurrentDirectory = appPath;
             VDB.MainThread = Thread.CurrentThread;
             XMLService.InitInstance();
