@@ -72,6 +72,7 @@ namespace ObleNix
             MyIni.InitInstance();
             XMLTableParser.GetInstance();
             VDB.InitInstance(ConnectionString());
+            // Подключаемые модули - из папки Plugins рядом с программой, их настройки - в ini.xml.
             PluginManager.InitPluginManager(GlobSet.AppPath + "Plugins", XMLService.GetXML("ini"), PluginContext.Client);
             WorkOut_OnBaseFormCreated(this);
         }
@@ -110,6 +111,7 @@ namespace ObleNix
             }
             // Дампер читает связи таблиц базы (копирование и вставка строк грида, выгрузка).
             Common.Dumper.Dumper2.InitDumpAsync(this);
+            // При первом запуске (в ini нет настроек модулей) менеджер модулей показывает свое окно.
             WorkOut_BeforeOnSystemLoaded();
             PluginManager.StartAutomaticPlugins();
             SystemSet.Prinad = AviaIni.Prinad;
