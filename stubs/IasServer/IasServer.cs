@@ -1,7 +1,8 @@
-// Stand-in for the remote IAS server (Галретия), written from ObleNix's callers
-// (Download/RemoteIasDataAccessProvider, Torsalin ClientAuthentication/ClientContext): one net.tcp
-// host with the login service and the data service; rows come from the reference tables of a
-// SQLite file (same schema as ObleNix.db).
+// Stand-in for the remote IAS server that reference data is downloaded from, written from
+// ObleNix's callers (Download/RemoteIasDataAccessProvider, Torsalin ClientAuthentication/
+// ClientContext): one net.tcp host with the login service and the data service; rows come from the
+// reference tables of a SQLite file (same schema as ObleNix.db). Its own small reference data set,
+// IasServer.sql beside this file, is built into IasServer.db next to IasServer.exe.
 using System;
 using System.Collections.Generic;
 using System.Data.Objects;

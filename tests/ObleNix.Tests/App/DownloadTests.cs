@@ -27,11 +27,11 @@ namespace ObleNix.Tests.App
         /// The IAS stand-in in its own process, as the real server is another machine (a net.tcp
         /// host inside the test process also upsets SQLite's file locks under Mono).
         /// </summary>
-        private static Process StartServer(string database, int port)
+        internal static Process StartServer(string database, int port, string password = "<remote-password>")
         {
             string exe = Path.Combine(TestDatabase.Bin, "IasServer.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
-            var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "\"" + database + "\" " + port + " IAS \"<remote-password>\"")
+            var psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "\"" + database + "\" " + port + " IAS \"" + password + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true

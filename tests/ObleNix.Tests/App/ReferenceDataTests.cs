@@ -1,0 +1,106 @@
+using System;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Common;
+using DataBaseSQLite;
+using Interfaces;
+using ObleNix.Controls.Settings;
+using ObleNix.Forms.User;
+using ObleNix.Tests.CommonServices;
+using Sets;
+using Xunit;
+
+namespace ObleNix.Tests.App
+{
+    /// <summary>
+    /// The settings tab's downloads from the IAS stand-in serving its own reference data
+    /// (IasServer.db, built beside the tests), as README's start serves it. The settings tab is
+    /// put away while its server still answers: its connection's close then waits once (60 s).
+    /// </summary>
+    public class ReferenceDataTests
+    {
+        private static readonly string Ias = TestDatabase.Bin + "IasServer.db";
+
+        private static T Find<T>(Control settings, string name = null) where T : Control
+        {
+            return PluginTests.Find<T>(settings).Single(c => name == null || c.Name == name);
+        }
+
+        /// <summary>
+        /// On the settings tab, whose year starts at the first one with subjects (the seed's, last
+        /// year), the year after it is chosen and its subjects are downloaded.
+        /// </summary>
+        private static bool DownloadThisYearsSubjects(MACommonSets settings)
+        {
+            UserInput.Keys(Find<NumericUpDown>(settings), "Up");
+            Find<Button>(settings, "DownloadRegionBtn").PerformClick();
+            return NetCoreTests.Pump(() => Find<ComboBox>(settings).Items.Count == 2);
+        }
+
+        /// <summary>
+        /// The IAS server at the port that the program's ObleNix.exe.config names (changed by the
+        /// user) gives the subjects and the lists: an editor saves a row with a Марка ВС chosen from
+        /// its list. The test host is another program with a .config of its own: the program's
+        /// settings are read from the program folder's ObleNix.exe.config instead, as ObleNix.exe
+        /// reads it.
+        /// </summary>
+        [Fact]
+        public void TheIasServerThatObleNixExeConfigNamesGivesTheListsAnEditorSavesARowFrom()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                string config = Path.Combine(Environment.CurrentDirectory, "ObleNix.exe.config");
+                File.WriteAllText(config, File.ReadAllText(TestDatabase.Bin + "ObleNix.exe.config").Replace("<value>8733</value>", "<value>8734</value>"));
+                var settings = (ApplicationSettingsBase)typeof(MACommonSets).Assembly.GetType("ObleNix.Properties.Settings").GetProperty("Default").GetValue(null);
+                // read once, the settings' provider has its file map
+                Assert.Equal("8733", settings["RemotePort"]);
+                object provider = settings.Providers["LocalFileSettingsProvider"];
+                object impl = provider.GetType().GetField("impl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(provider);
+                var map = (ExeConfigurationFileMap)impl.GetType().GetField("exeMapCurrent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(impl);
+                string own = map.ExeConfigFilename;
+                map.ExeConfigFilename = config;
+                settings.Reload();
+                using (Process server = DownloadTests.StartServer(Ias, 8734))
+                {
+                    try
+                    {
+                        using (var host = new Form())
+                        {
+                            var tab = new MACommonSets();
+                            host.Controls.Add(tab);
+                            host.Show();
+                            Assert.True(DownloadThisYearsSubjects(tab));
+                            Button data = Find<Button>(tab, "btnDownloadData");
+                            data.PerformClick();
+                            Assert.True(NetCoreTests.Pump(() => data.Enabled));
+                        }
+                    }
+                    finally
+                    {
+                        server.Kill();
+                        map.ExeConfigFilename = own;
+                        settings.Reload();
+                    }
+                }
+                UserInput.Menu(frm, "AviationWork");
+                var grid = frm.MdiChildren.OfType<SellaBex_GridForm<AviationWork>>().Single();
+                using (var editor = new AviationWork(grid, CommonEnums.RowEditorState.Insert))
+                {
+                    editor.Show();
+                    Application.DoEvents();
+                    UserInput.Keys((Control)editor.FireEditor.RECI.MyControls["terId"], "Down");
+                    UserInput.Keys((Control)editor.FireEditor.RECI.MyControls["markaId"], "Down");
+                    UserInput.Type((Control)editor.FireEditor.RECI.MyControls["airlinesName"], "Avialesookhrana");
+                    editor.SaveBtn.PerformClick();
+                }
+                MyDataTable row = VDB.SQLExec("select Marka.Name, AviationWork.airlinesName from AviationWork join Marka on Marka.MarkaId = AviationWork.markaId");
+                Assert.Equal("Ан-2", row.GC(0, "Name").ToString());
+                Assert.Equal("Avialesookhrana", row.GC(0, "airlinesName").ToString());
+            }
+        }
+    }
+}
