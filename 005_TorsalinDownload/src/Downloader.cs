@@ -31,6 +31,15 @@ namespace Torsalin.Download {
         }
 
         public void Download() {
+            try {
+                DownloadRegistered();
+            } finally {
+                // However the download ends, types must be registered again before the next one.
+                downloadConfigs.Clear();
+            }
+        }
+
+        private void DownloadRegistered() {
             InitializeProviders();
             // Each registered type gets an equal share of 100%: 30% once its data is fetched, 30%
             // spread over conversion and 40% over saving. With 4 types that is 25 each, split 7.5,
@@ -110,7 +119,7 @@ namespace Torsalin.Download {
                     }
 
                     // The exception is thrown only after every chunk has been tried. It skips the
-                    // remaining types and the Clear below, so registrations survive.
+                    // remaining types.
                     if (exceptionCount > 0) {
                         throw new TorsalinException(string.Format("Для типа {0} было сохранено {1} из {2}", downloadConfig.ObjectName, newData.Count - exceptionCount, newData.Count));
                     }
@@ -119,8 +128,6 @@ namespace Torsalin.Download {
 
             System.Threading.Thread.Sleep(1000);
             Notify(null, null);
-            // Types must be registered again before the next Download.
-            downloadConfigs.Clear();
         }
 
         private void InitializeProviders() {

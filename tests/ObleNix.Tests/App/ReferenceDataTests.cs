@@ -102,5 +102,47 @@ namespace ObleNix.Tests.App
                 Assert.Equal("Avialesookhrana", row.GC(0, "airlinesName").ToString());
             }
         }
+
+        /// <summary>
+        /// A download that the server refuses (another password) shows its error; the next one, of
+        /// another year, brings that year's subjects.
+        /// </summary>
+        [Fact]
+        public void AfterAFailedDownloadTheNextOneOfAnotherYearBringsThatYearsRows()
+        {
+            using (AppEnvironment.Start())
+            using (var driver = new DialogDriver())
+            {
+                using (var host = new Form())
+                {
+                    var tab = new MACommonSets();
+                    host.Controls.Add(tab);
+                    host.Show();
+                    // the first year again, whose subject then stands in the list
+                    UserInput.Keys(Find<NumericUpDown>(tab), "Up", "Down");
+                    using (Process wrong = DownloadTests.StartServer(Ias, 8733, "another password"))
+                    {
+                        Find<Button>(tab, "btnDownloadData").PerformClick();
+                        bool shown = NetCoreTests.Pump(() => driver.Messages.Count == 1);
+                        wrong.Kill();
+                        wrong.WaitForExit();
+                        Assert.True(shown);
+                    }
+                    using (Process server = DownloadTests.StartServer(Ias, 8733))
+                    {
+                        try
+                        {
+                            Assert.True(DownloadThisYearsSubjects(tab));
+                            host.Dispose();
+                        }
+                        finally
+                        {
+                            server.Kill();
+                        }
+                    }
+                }
+                Assert.Equal(2, Convert.ToInt32(VDB.SQLExec("select count(*) from Ter where year = " + DateTime.Today.Year).GC(0, 0)));
+            }
+        }
     }
 }

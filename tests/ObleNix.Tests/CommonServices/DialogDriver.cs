@@ -7,7 +7,7 @@ namespace ObleNix.Tests.CommonServices
 {
     /// <summary>
     /// Answers the program's modal windows while a test waits: file dialogs get the next queued
-    /// file name, message boxes are read and confirmed.
+    /// file name, message boxes (the program's and Mono's) are read and confirmed.
     /// </summary>
     public sealed class DialogDriver : IDisposable
     {
@@ -31,6 +31,12 @@ namespace ObleNix.Tests.CommonServices
                 {
                     Messages.Add(PluginTests.Find<Label>(form).First().Text);
                     ((Button)form.AcceptButton).PerformClick();
+                }
+                else if (form.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm")
+                {
+                    // Mono's MessageBox draws its text itself
+                    Messages.Add((string)form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form));
+                    form.Close();
                 }
                 else if (form.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && _files.Count > 0)
                 {
