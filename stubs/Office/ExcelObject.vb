@@ -1,9 +1,12 @@
 ' Stand-in for Microsoft Excel, the host program that Common.EXL drives through late binding
 ' (Type.InvokeMember), written from EXL's calls. Excel cannot run here; this plain stand-in keeps the
 ' workbooks, sheets and cell values in memory so the reports' code runs, and SaveCopyAs hands the values
-' on to DocumentFormat.OpenXml to write a real workbook. Formatting, printing, pictures, charts and
-' macros are accepted and not rendered. As with COM, where every object has one runtime type, every
-' object here is an ExcelObject: EXL sometimes calls a member through another object's type.
+' on to DocumentFormat.OpenXml to write a real workbook. A workbook the program shows to the user
+' (Visible set true) is written so too, as <template name><number>.xlsx, to the folder that the setting
+' ShownWorkbooksFolder (appSettings of the program's .config) names, by default the user's temporary
+' folder. Formatting, printing, pictures, charts and macros are accepted and not rendered. As with
+' COM, where every object has one runtime type, every object here is an ExcelObject: EXL sometimes
+' calls a member through another object's type.
 Imports System.Collections.Generic
 Imports System.IO
 Imports DocumentFormat.OpenXml
@@ -28,6 +31,7 @@ Public Class ExcelObject
     End Class
 
     Private Class BookData
+        Public Name As String = "Книга"
         Public Sheets As New List(Of SheetData)
         Public Properties As New Dictionary(Of String, Object)
     End Class
@@ -79,8 +83,27 @@ Public Class ExcelObject
             SyncLock Shown
                 If CBool(value) AndAlso Not Shown.Contains(Me) Then Shown.Add(Me)
             End SyncLock
+            If CBool(value) Then
+                For Each book As BookData In _books
+                    WriteBook(book, ShownFile(book.Name))
+                Next
+            End If
         End Set
     End Property
+
+    ''' <summary>A new file for a shown workbook: its name with the first number that no file of the
+    ''' folder has yet (1_avia1.xlsx, 1_avia2.xlsx, ...).</summary>
+    Private Shared Function ShownFile(name As String) As String
+        Dim folder As String = System.Configuration.ConfigurationManager.AppSettings("ShownWorkbooksFolder")
+        If String.IsNullOrEmpty(folder) Then folder = Path.GetTempPath()
+        Directory.CreateDirectory(folder)
+        Dim n As Integer = 1
+        While File.Exists(Path.Combine(folder, name & n & ".xlsx"))
+            n += 1
+        End While
+        Return Path.Combine(folder, name & n & ".xlsx")
+    End Function
+
     Public Property Interactive As Boolean = True
     Public Property Calculation As Object
 
@@ -107,6 +130,7 @@ Public Class ExcelObject
     ''' <summary>Workbooks.Open: an Open XML workbook is read; any other template starts empty.</summary>
     Public Function Open(fileName As Object) As ExcelObject
         Dim book As BookData = ReadBook(CStr(fileName))
+        book.Name = Path.GetFileNameWithoutExtension(CStr(fileName).Replace("\"c, "/"c))
         _books.Add(book)
         Return New ExcelObject(Kind.Workbook, _books, book, Nothing)
     End Function
