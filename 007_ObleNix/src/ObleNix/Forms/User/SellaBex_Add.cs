@@ -221,6 +221,7 @@ namespace ObleNix.Forms.User
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            base.OnFormClosed(e);
         }
 
         /// <summary>

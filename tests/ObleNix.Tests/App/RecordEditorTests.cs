@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Common;
+using Common.NumEdit;
+using DataBaseSQLite;
+using ObleNix.Forms.User;
+using ObleNix.Tests.CommonServices;
+using Sets;
+using Xunit;
+
+namespace ObleNix.Tests.App
+{
+    /// <summary>
+    /// Record editors as a user works them: a screen from the main menu, its grid clicked (a key
+    /// in it), Add on the tool bar, the editor's lists chosen with the Down key, numbers typed,
+    /// Save.
+    /// </summary>
+    public class RecordEditorTests
+    {
+        /// <summary>
+        /// Presses Add for the screen's grid; the editor is modal, so fill runs on it inside its
+        /// loop once it shows.
+        /// </summary>
+        private static void Add(main_frm frm, MyDataGrid grid, Action<SellaBex_Add> fill)
+        {
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    SellaBex_Add editor = Application.OpenForms.OfType<SellaBex_Add>().FirstOrDefault(f => f.Visible);
+                    if (editor == null)
+                        return;
+                    timer.Stop();
+                    fill(editor);
+                    editor.SaveBtn.PerformClick();
+                };
+                timer.Start();
+                UserInput.Keys(grid, "Home");
+                PluginTests.Find<ToolStrip>(frm).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Name == "AddRecBtn").PerformClick();
+                UserInput.Pump(300);
+            }
+        }
+
+        /// <summary> Takes the first entry of each of the editor's lists. </summary>
+        private static void Choose(SellaBex_Add editor)
+        {
+            foreach (ComboBox list in PluginTests.Find<ComboBox>(editor).Where(c => c.Visible && c.Enabled).ToArray())
+                UserInput.Keys(list, "Down");
+        }
+
+        private static void Type(SellaBex_Add editor, string field, string text)
+        {
+            UserInput.Type(PluginTests.Find<NumEditBox>((Control)editor.FireEditor.RECI.MyControls[field]).First(), text);
+        }
+
+        private static MyDataGrid Open(main_frm frm, string alias)
+        {
+            UserInput.Menu(frm, alias);
+            return PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First();
+        }
+
+        private static void Reference()
+        {
+            VDB.SQLExec("insert into Ter (id, year, name, cod) values ('T000000001', " + SystemSet.CurrentYear + ", 'Субъект', '01')");
+            VDB.SQLExec("insert into Prinad (id, name, cod, year) values ('P000000001', 'Лесничество', '01', " + SystemSet.CurrentYear + ")");
+        }
+
+        [Fact]
+        public void TheMainWindowTakesInputAgainAfterEachEditor()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Руководители', '1', " + SystemSet.CurrentYear + ")");
+                MyDataGrid grid = Open(frm, "table_1");
+                Add(frm, grid, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
+                Add(frm, grid, editor => { Choose(editor); Type(editor, "nThis", "34"); });
+                Assert.Equal(2, VDB.SQLExec("select * from table_1").Rows.Count);
+            }
+        }
+    }
+}
