@@ -291,8 +291,7 @@ namespace Common.NumEdit
 
         /// <summary>
         /// Records the current text as last accepted. It also records the caret as a character
-        /// index, using EM_CHARFROMPOS on the caret's pixel position, so DontDoIt can put the caret
-        /// back.
+        /// index (SelectionStart), so DontDoIt can put the caret back.
         /// </summary>
         private void DoIt()
         {
@@ -301,13 +300,7 @@ namespace Common.NumEdit
             else
                 bufferText = this.Text;
 
-            //эта часть кода была взята из функции позиционирования Caret'а
-            //---------------------------------------
-            POINT pt;
-            User32.GetCaretPos(out pt);
-            bufferIndex = (int)User32.SendMessage(this.Handle, WinUser.EM_CHARFROMPOS,
-                                                                IntPtr.Zero, Common.MakeLParam(pt.x, pt.y));
-            //---------------------------------------
+            bufferIndex = SelectionStart;
         }
         protected override void OnTextChanged(EventArgs e)
         {

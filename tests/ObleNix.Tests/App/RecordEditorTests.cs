@@ -79,5 +79,17 @@ namespace ObleNix.Tests.App
                 Assert.Equal(2, VDB.SQLExec("select * from table_1").Rows.Count);
             }
         }
+
+        [Fact]
+        public void ANumberFieldKeepsEveryTypedDigit()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                MyDataGrid grid = Open(frm, "avia_4");
+                Add(frm, grid, editor => { Choose(editor); Type(editor, "nVoznKol", "1234"); });
+                Assert.Equal(1234m, Convert.ToDecimal(VDB.SQLExec("select nVoznKol from avia_4").GC(0, "nVoznKol")));
+            }
+        }
     }
 }
