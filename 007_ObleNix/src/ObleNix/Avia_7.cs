@@ -97,7 +97,6 @@ namespace ObleNix
             this.Fires_cmplx.CustomExecFillQury = false;
             this.Fires_cmplx.Dock = DockStyle.Fill;
             this.Fires_cmplx.FixedPanel = FixedPanel.Panel2;
-            this.Fires_cmplx.InfoPlaceOrientation = MyDataGridComplex.InfoPlaceOrientationEnum.Left;
             this.Fires_cmplx.IsClosedByDoubleClick = false;
             this.Fires_cmplx.IsSplitterFixed = true;
             this.Fires_cmplx.Location = new Point(0, 0);

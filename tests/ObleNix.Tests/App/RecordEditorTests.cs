@@ -91,5 +91,21 @@ namespace ObleNix.Tests.App
                 Assert.Equal(1234m, Convert.ToDecimal(VDB.SQLExec("select nVoznKol from avia_4").GC(0, "nVoznKol")));
             }
         }
+
+        [Fact]
+        public void Forms7_8_14_15ShowTheirGridAndTheRowAdded()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into Zona (id, name, cod, year) values ('Z000000001', 'Зона', '01', " + SystemSet.CurrentYear + ")");
+                foreach (string alias in new[] { "avia_7", "avia_8", "avia_14", "avia_15" })
+                {
+                    MyDataGrid grid = Open(frm, alias);
+                    Add(frm, grid, Choose);
+                    Assert.True(NetCoreTests.Pump(() => grid.DisplayedRowCount(false) == 1), alias);
+                }
+            }
+        }
     }
 }
