@@ -128,6 +128,9 @@ namespace ObleNix
             WorkOut_OnSystemUnloaded();
             PluginManager.DestroyAllPlugins();
             PluginManager.DeinitPluginManager();
+            // Подключения к базе закрываются, пока окно есть: финализатор незакрытого подключения
+            // сообщил бы об отключении уже уничтоженному окну.
+            VDB.ClearInstance();
             base.OnFormClosed(e);
         }
 

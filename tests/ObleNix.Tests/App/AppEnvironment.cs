@@ -17,7 +17,8 @@ namespace ObleNix.Tests.App
     /// </summary>
     public static class AppEnvironment
     {
-        public static main_frm Start(string prinad = "010000", string updateSource = "http://127.0.0.1:8085/ObleNix/version")
+        /// <summary> The program folder with its files, ini.xml as the summary above says. </summary>
+        public static string Folder(string prinad = "010000", string updateSource = "http://127.0.0.1:8085/ObleNix/version")
         {
             string bin = TestDatabase.Bin;
             string db = TestDatabase.Create();
@@ -35,6 +36,12 @@ namespace ObleNix.Tests.App
                 File.Copy(t, appPath + "Templates/" + Path.GetFileName(t));
             foreach (string file in new[] { "Data.SellaBex.Importer.dll", "ObleNix.exe" })
                 File.Copy(Path.Combine(bin, file), appPath + file);
+            return appPath;
+        }
+
+        public static main_frm Start(string prinad = "010000", string updateSource = "http://127.0.0.1:8085/ObleNix/version")
+        {
+            string appPath = Folder(prinad, updateSource);
             Environment.CurrentDirectory = appPath;
             VDB.MainThread = Thread.CurrentThread;
             XMLService.InitInstance();
