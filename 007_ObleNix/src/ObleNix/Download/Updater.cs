@@ -38,7 +38,8 @@ namespace ObleNix.Download
                     {
                         ufm.TopLevel = true;
                         ufm.TopMost = false;
-                        ufm.ShowDialog(mf);
+                        if (ufm.ShowDialog(mf) == DialogResult.OK)
+                            mf.Close();
                     }
                 }
                 else

@@ -64,7 +64,6 @@ namespace ObleNix.Forms.User
             }
             Process.Start(package);
             DialogResult = DialogResult.OK;
-            Application.Exit();
         }
 
         protected override void Dispose(bool disposing)
