@@ -177,7 +177,7 @@ namespace Common.Forms
 			// For these user states the login, full name and role are read-only. The password
 			// stays editable only when the dialog shows the current user's own account.
 			if (GlobSet.CMFC.CurrentUser.UserState == ObleNixUserType.Consultant_ACT||
-				GlobSet.CMFC.CurrentUser.UserState == ObleNixUserType.Administrator ||
+				GlobSet.CMFC.CurrentUser.UserState == ObleNixUserType.Guest ||
 				GlobSet.CMFC.CurrentUser.UserState == ObleNixUserType.Unauthorized)
 			{
 				tb_login.Enabled = false;
