@@ -36,6 +36,9 @@ namespace ObleNix.Controls.Settings
           {
             numYear.Value = now;
           }
+          // The subjects of the bound year are loaded even when binding left the year's value as
+          // it was (the saved year equal to Minimum raises no ValueChanged).
+          numYear_ValueChanged(null, new EventArgs());
 
           _DataSourceElement.SetBindings("SubjectCode", cmbSubject, false);
           // The first region is preselected so the bound SubjectCode is never left unset while
