@@ -28,10 +28,8 @@ namespace Common.Plugin
 		    ShowInTaskbar = false;
 
             _lpLogPage = new LogPage();
-            // The log page is only registered for log output when the shared list exists; it is
-            // still shown on the tab either way.
-            if (AdvLogSystem._logControls != null)
-                AdvLogSystem._logControls.Add(_lpLogPage);
+            // The log page is registered for log output (the log system starts if it has not yet).
+            AdvLogSystem.AddLogControl(_lpLogPage);
             tpLogView.Controls.Add(_lpLogPage);
             _lpLogPage.Dock = DockStyle.Fill;
 
