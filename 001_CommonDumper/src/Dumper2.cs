@@ -1522,7 +1522,7 @@ namespace Common.Dumper
             Collection<TableDescriptor> TableDescriptors = new Collection<TableDescriptor>();
 
             MyDataTable extendedPropery;
-            extendedPropery = VDB.SQLExec("            SELECT\tm.name AS [Name], \n\t\t(SELECT coalesce(SUM(s.pgsize), 0) FROM dbstat s WHERE s.name = m.name OR s.name IN (SELECT x.name FROM sqlite_master x WHERE x.type = 'index' AND x.tbl_name = m.name)) as Size,\n\t\tNULL as Caption,\n\t\tNULL as DumpType,\n\t\tNULL as TableType\n\tFROM\tsqlite_master m\n\tWHERE\tm.type = 'table' AND m.name NOT LIKE 'sqlite%'\n");
+            extendedPropery = VDB.SQLExec("            SELECT\tm.name AS [Name], \n\t\t(SELECT coalesce(SUM(s.pgsize), 0) FROM dbstat s WHERE s.name = m.name OR s.name IN (SELECT x.name FROM sqlite_master x WHERE x.type = 'index' AND x.tbl_name = m.name)) as Size,\n\t\t(SELECT p.Value FROM _ExtendedProperties p WHERE p.TableName = m.name AND p.Name = 'Caption') as Caption,\n\t\t(SELECT p.Value FROM _ExtendedProperties p WHERE p.TableName = m.name AND p.Name = 'DumpType') as DumpType,\n\t\t(SELECT p.Value FROM _ExtendedProperties p WHERE p.TableName = m.name AND p.Name = 'TableType') as TableType\n\tFROM\tsqlite_master m\n\tWHERE\tm.type = 'table' AND m.name NOT LIKE 'sqlite%'\n");
 
             foreach (string rcont in AllTableNames)
             {

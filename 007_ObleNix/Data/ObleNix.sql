@@ -1398,6 +1398,32 @@ CREATE TABLE TipVs (
     nOrder int NULL
 );
 
+-- Updates applied to the program (VersionManager, UpdateMakerForm).
+CREATE TABLE Updates (
+    cVersion varchar(50) NOT NULL,
+    dDate datetime NULL,
+    lCritical bit NOT NULL DEFAULT 0
+);
+
+-- What SQL Server kept in the tables' extended properties: Dumper2 reads it, stubs/Smo reads and
+-- writes it. TableType: D data, L local reference table, G reference table downloaded from the IAS
+-- server, S system table; Caption; DumpType (F, C, N).
+CREATE TABLE _ExtendedProperties (
+    TableName varchar(128) NOT NULL,
+    Name varchar(128) NOT NULL,
+    Value varchar(500) NULL,
+    PRIMARY KEY (TableName, Name)
+);
+
+INSERT INTO _ExtendedProperties (TableName, Name, Value)
+SELECT name, 'TableType', CASE
+    WHEN name LIKE '\_%' ESCAPE '\' OR name = 'Updates' THEN 'S'
+    WHEN name IN ('Okrug', 'Ter', 'ALO', 'Lesnichestva', 'KatDolg', 'KatDolgTable1', 'KatDolgTable2', 'Dolg',
+        'ParachuteProp', 'Prinad', 'Prich', 'Zona', 'Org', 'District', 'Marka') THEN 'G'
+    WHEN name IN ('Appraisal', 'Circumstances', 'education', 'TipVs') THEN 'L'
+    ELSE 'D' END
+FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%';
+
 -- Seed: the administrator account (login admin, password admin; pwd is GlobSet.encode("admin")),
 -- the system values, the journal's dictionaries and the reference rows no download brings.
 INSERT INTO _users (id, login, fio, status, pwd, is_active) VALUES

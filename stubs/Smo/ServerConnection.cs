@@ -78,6 +78,24 @@ namespace Microsoft.SqlServer.Management.Common
             }
         }
 
+        /// <summary>
+        /// Runs a command with parameters given as name, value pairs; used by Table.Alter.
+        /// </summary>
+        internal void Execute(string sqlCommand, params object[] parameters)
+        {
+            lock (this)
+            {
+                Connect();
+                using (SQLiteCommand cmd = SqlConnectionObject.CreateCommand())
+                {
+                    cmd.CommandText = sqlCommand;
+                    for (int i = 0; i < parameters.Length; i += 2)
+                        cmd.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
         internal DataTable Query(string sqlCommand, string name)
         {
             lock (this)

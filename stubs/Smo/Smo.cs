@@ -1,8 +1,9 @@
 // Stand-in for SQL Server Management Objects (Microsoft.SqlServer.Management.Smo), which is not
 // served here, written from the calls Dumper2 makes. It reads the schema of the connected SQLite
 // database: tables from sqlite_master, columns, keys, indexes and foreign keys from the
-// table_info, index_list, index_info and foreign_key_list pragmas, sizes from dbstat. The schema
-// name ("dbo") is not used: a SQLite database has one set of tables.
+// table_info, index_list, index_info and foreign_key_list pragmas, sizes from dbstat; the tables'
+// extended properties from table _ExtendedProperties (TableName, Name, Value), where Alter writes
+// them. The schema name ("dbo") is not used: a SQLite database has one set of tables.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,7 +147,7 @@ namespace Microsoft.SqlServer.Management.Smo
 
     public class ExtendedPropertyCollection : NamedCollection<ExtendedProperty>
     {
-        internal ExtendedPropertyCollection() : base(() => new List<ExtendedProperty>(), p => p.Name) { }
+        internal ExtendedPropertyCollection(Func<List<ExtendedProperty>> load) : base(load, p => p.Name) { }
     }
 
     public class Table
@@ -162,7 +163,7 @@ namespace Microsoft.SqlServer.Management.Smo
             Columns = new ColumnCollection(LoadColumns);
             Indexes = new IndexCollection(LoadIndexes);
             ForeignKeys = new ForeignKeyCollection(LoadForeignKeys);
-            ExtendedProperties = new ExtendedPropertyCollection();
+            ExtendedProperties = new ExtendedPropertyCollection(LoadExtendedProperties);
         }
 
         public string Name { get; private set; }
@@ -171,8 +172,7 @@ namespace Microsoft.SqlServer.Management.Smo
         public ForeignKeyCollection ForeignKeys { get; private set; }
 
         /// <summary>
-        /// SQLite keeps no extended properties: the collection starts empty and what is added
-        /// lives in this object only.
+        /// The table's rows of _ExtendedProperties; what is added or changed is written by Alter.
         /// </summary>
         public ExtendedPropertyCollection ExtendedProperties { get; private set; }
 
@@ -190,10 +190,21 @@ namespace Microsoft.SqlServer.Management.Smo
         }
 
         /// <summary>
-        /// Nothing to write: extended properties have no place in a SQLite database.
+        /// Writes the extended properties into _ExtendedProperties.
         /// </summary>
         public void Alter()
         {
+            foreach (ExtendedProperty property in ExtendedProperties)
+                _connection.Execute("insert or replace into _ExtendedProperties (TableName, Name, Value) values (@table, @name, @value)",
+                    "@table", Name, "@name", property.Name, "@value", property.Value);
+        }
+
+        private List<ExtendedProperty> LoadExtendedProperties()
+        {
+            List<ExtendedProperty> properties = new List<ExtendedProperty>();
+            foreach (DataRow row in _connection.Query("select Name, Value from _ExtendedProperties where TableName = @name", Name).Rows)
+                properties.Add(new ExtendedProperty(this, row["Name"].ToString()) { Value = row["Value"] });
+            return properties;
         }
 
         private double SpaceUsed(string sql)

@@ -14,7 +14,7 @@ namespace ObleNix.Tests.CommonServices
     {
         static int Marker()
         {
-            return VDB.SQLExec("select * from education where id = '0000000009'").Rows.Count;
+            return VDB.SQLExec("select * from avia_13 where id = '0000000009'").Rows.Count;
         }
 
         [Fact]
@@ -22,7 +22,7 @@ namespace ObleNix.Tests.CommonServices
         {
             using (Form host = ServicesEnvironment.Program())
             {
-                VDB.SQLExec("insert into education (id, cName) values ('0000000009', 'Начальное')");
+                VDB.SQLExec("insert into avia_13 (id, nYear, cPodr) values ('0000000009', 2025, 'Начальное')");
                 string backup = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N") + ".bak");
                 using (var driver = new DialogDriver(backup))
                 {
@@ -61,7 +61,7 @@ namespace ObleNix.Tests.CommonServices
                 using (var conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + copy))
                 {
                     conn.Open();
-                    var cmd = new System.Data.SQLite.SQLiteCommand("select cName from education where id = '0000000009'", conn);
+                    var cmd = new System.Data.SQLite.SQLiteCommand("select cPodr from avia_13 where id = '0000000009'", conn);
                     Assert.Equal("Начальное", cmd.ExecuteScalar());
                 }
             }

@@ -21,6 +21,7 @@ namespace ObleNix.Tests.Database
         {
             string file = SampleDatabase.Open(name,
                 "create table _MessageType (id integer primary key, cName varchar(100), cTable varchar(100))",
+                "create table _ExtendedProperties (TableName varchar(128), Name varchar(128), Value varchar(500), primary key (TableName, Name))",
                 "create table Airport (id varchar(10) primary key, cName varchar(50), dOpened datetime, nRunway numeric(10,2), bActive bit, bLogo blob)",
                 "create table Flight (id varchar(10) primary key, Airport_id varchar(10) references Airport(id) on delete cascade, nHours numeric(10,2))",
                 "create unique index IX_Airport_cName on Airport (cName)",
