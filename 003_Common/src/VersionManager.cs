@@ -122,7 +122,7 @@ namespace Common
         /// application path. Returns a "StartProg=&lt;path&gt;;" record for each one stopped, so
         /// the caller can start them again.
         /// </summary>
-        private string KillModuleProcesses()
+        internal string KillModuleProcesses()
         {
             Process[] procceses = null;
             string sReStartPrograms = "";

@@ -397,12 +397,45 @@ namespace Common.Versions
 
         private void btnRemoveFile_Click(object sender, EventArgs e)
         {
-
+            virtualFolder1.Delete();
         }
 
+        /// <summary>
+        /// Applies a package: it is chosen and loaded as "Загрузить" loads it, the module servers
+        /// running from the program folder are stopped while its files are written there and
+        /// started again, and its version is recorded as the last applied update (LastSetUpdate)
+        /// and as a row of Updates.
+        /// </summary>
         private void применитьОбновлениеToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            openFileDialog1.FileName = "";
+            загрузитьToolStripMenuItem_Click(sender, e);
+            if (openFileDialog1.FileName == "")
+                return;
+            VersionManager vm = new VersionManager();
+            UpdatePackageInfo info = vm.GetSinglePackageInfo(openFileDialog1.FileName);
+            string restart = vm.KillModuleProcesses();
+            string[] names = virtualFolder1.AllVirtualFilesList;
+            string[] files = virtualFolder1.AllRealList;
+            for (int j = 0; j < names.Length; ++j)
+            {
+                string target = Sets.GlobSet.AppPath + names[j];
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(files[j], target, true);
+            }
+            foreach (string prog in restart.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                Process.Start(prog.Substring("StartProg=".Length));
+            VDB.SetSystemValue("LastSetUpdate", info.Version);
+            System.Collections.Hashtable ht = new System.Collections.Hashtable();
+            ht.Add("cVersion", info.Version);
+            ht.Add("dDate", DateTime.Now);
+            VDB.InsertInto("Updates", ref ht);
+            MsgBox.MsgBox.Show(this, "Обновление " + info.Version + " установлено");
+        }
 
+        private void закрытьToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Close();
         }
 
         private void анализToolStripMenuItem_Click(object sender, EventArgs e)
@@ -743,6 +776,7 @@ namespace Common.Versions
             this.закрытьToolStripMenuItem.Name = "закрытьToolStripMenuItem";
             this.закрытьToolStripMenuItem.Size = new System.Drawing.Size(207, 22);
             this.закрытьToolStripMenuItem.Text = "Закрыть";
+            this.закрытьToolStripMenuItem.Click += new System.EventHandler(this.закрытьToolStripMenuItem_Click);
             // 
             // UpdateMakerForm
             // 

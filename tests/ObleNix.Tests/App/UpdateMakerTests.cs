@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Common.CustomControls.VirtualFolder;
+using Common.Versions;
+using DataBaseSQLite;
+using ObleNix.Tests.CommonServices;
+using ObleNix.Tests.CommonUI;
+using Sets;
+using Xunit;
+
+namespace ObleNix.Tests.App
+{
+    public class UpdateMakerTests
+    {
+        private static void Click(Form form, string menuText)
+        {
+            form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Text == menuText).PerformClick();
+        }
+
+        /// <summary>
+        /// Сервис → Сборка пакета обновления: two files are added and one of them removed
+        /// ("Удалить"), the package is saved and applied ("Применить обновление"): its file lands
+        /// in the program folder and its version is recorded; "Закрыть" closes the window.
+        /// </summary>
+        [Fact]
+        public void APackageMadeInTheMakerIsAppliedToTheProgramFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
+            File.WriteAllText(kept, "новый файл");
+            File.WriteAllText(removed, "лишний файл");
+            string package = Path.Combine(folder, "update.upd");
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(kept, removed, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
+                    Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == "removed.txt").Selected = true;
+                    maker.Find<Button>("btnRemoveFile").PerformClick();
+                    Click(maker, "Сохранить");
+                    Click(maker, "Применить обновление");
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+            }
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+            Assert.False(File.Exists(GlobSet.AppPath + "removed.txt"));
+            Assert.Equal("1.0.1.0", VDB.GetSystemValue("LastSetUpdate", null));
+            Assert.Equal("1.0.1.0", VDB.SQLExec("select cVersion from Updates").GCstring(0, "cVersion"));
+        }
+    }
+}
