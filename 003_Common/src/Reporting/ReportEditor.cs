@@ -682,16 +682,17 @@ namespace Common.Reporting
 
         private void удалитьToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // After removal the tree moves the selection, and the folder of the newly selected
-            // node is renumbered.
+            // The folder the entry is removed from is renumbered after the removal. The node
+            // removes itself: under Mono the tree's top-level collection removes only its own
+            // nodes, not a report inside a folder.
             if (treeUser.SelectedNode != null && MessageBox.Show("Вы действительно хотите удалить:  " + treeUser.SelectedNode.Text, "Удаление", MessageBoxButtons.YesNo,
                     MessageBoxIcon.Warning) == DialogResult.Yes)
             {
-                treeUser.Nodes.Remove(treeUser.SelectedNode);
+                TreeNode i = treeUser.SelectedNode.Parent;
+                treeUser.SelectedNode.Remove();
 
                 if (treeUser.Nodes.Count != 0)
                 {
-                    TreeNode i = treeUser.SelectedNode.Parent;
                     if (i != null)
                     {
                         TreeSortIndex(i);
