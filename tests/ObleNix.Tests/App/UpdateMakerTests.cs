@@ -41,7 +41,8 @@ namespace ObleNix.Tests.App
                     maker.Find<Button>("btnAddFile").PerformClick();
                     maker.Find<Button>("btnAddFile").PerformClick();
                     VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
-                    Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == "removed.txt").Selected = true;
+                    ListViewItem item = Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == "removed.txt");
+                    UserInput.Click(files, new System.Drawing.Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + 5));
                     maker.Find<Button>("btnRemoveFile").PerformClick();
                     Click(maker, "Сохранить");
                     Click(maker, "Применить обновление");

@@ -21,6 +21,12 @@ namespace ObleNix.Tests.App
             Run(control, "key --delay 30 " + string.Join(" ", keys));
         }
 
+        /// <summary> Clicks the control with the mouse at a point of its own area. </summary>
+        public static void Click(Control control, System.Drawing.Point point)
+        {
+            Run(control, "mousemove --window " + control.Handle.ToInt64() + " " + point.X + " " + point.Y + " click 1");
+        }
+
         private static void Run(Control control, string command)
         {
             Control window = control.TopLevelControl ?? control;

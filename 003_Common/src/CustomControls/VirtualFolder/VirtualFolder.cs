@@ -221,9 +221,15 @@ namespace Common.CustomControls.VirtualFolder
 
         private void VirtualFolder_VirtualItemsSelectionRangeChanged(object sender, ListViewVirtualItemsSelectionRangeChangedEventArgs e)
         {
-            // A deselected range clears the whole tracked selection.
+            // A deselected range drops the tracked items in it that are no longer selected (Mono
+            // raises one for the whole list right after a click has selected an item).
             if (!e.IsSelected)
-                _selItems.Clear();
+                for (int i = _selItems.Count - 1; i >= 0; i--)
+                {
+                    int index = _tempItems.IndexOf(_selItems[i]);
+                    if (index >= e.StartIndex && index <= e.EndIndex && !SelectedIndices.Contains(index))
+                        _selItems.RemoveAt(i);
+                }
         }
 
         public void Clear()
