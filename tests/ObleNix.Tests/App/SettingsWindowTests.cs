@@ -21,12 +21,13 @@ namespace ObleNix.Tests.App
             {
                 UiHost.When<SettingsForm>(f =>
                 {
-                    NumericUpDown numYear = f.Find<NumericUpDown>("numYear");
-                    // the year's text box inside the up-down box
-                    TextBox yearText = numYear.Controls.OfType<TextBox>().Single();
+                    // once shown, the window selects its first page (and moves the focus)
+                    UserInput.Pump(500);
+                    // the year's text box inside the up-down box; Return commits the year typed
+                    TextBox yearText = f.Find<NumericUpDown>("numYear").Controls.OfType<TextBox>().Single();
                     UserInput.Keys(yearText, "End", "BackSpace", "BackSpace", "BackSpace", "BackSpace");
                     UserInput.Type(yearText, year);
-                    UserInput.Keys(yearText, "Tab");
+                    UserInput.Keys(yearText, "Return");
                     f.Find<Button>("SaveBtn").PerformClick();
                 });
                 UserInput.Menu(frm, "settingsMenu");
