@@ -760,6 +760,10 @@ namespace Common
             else
                 ids.Add(CurrentRow.Cells[key].Value);
 
+            // Удаление из формы журналируется в сессии работы с данными формы, как правка
+            SimpleForm caller = FindForm() as SimpleForm;
+            if (caller != null && caller.CurrentLogSession == null)
+                caller.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
             string error = null;
             VDB.begin();
             try
@@ -768,6 +772,9 @@ namespace Common
                 foreach (object id in ids)
                     using (SQLiteCommand cmd = new SQLiteCommand("delete from " + TableName + " where " + key + " = @id", tr.Connection, tr))
                     {
+                        // Запись об удалении в журнал; ключевые поля читаются из записи до удаления
+                        LogSystem.AddRec(LogAboutEditing.RemovedRecord, AliaseName, Convert.ToString(id), caller == null ? null : caller.CurrentLogSession.SessionID,
+                            LogSystem.EncodeKeyValuesForLogStore(TableName, Convert.ToString(id)));
                         cmd.Parameters.Add(new SQLiteParameter("@id", id));
                         cmd.ExecuteNonQuery();
                     }

@@ -171,13 +171,27 @@ namespace ObleNix
                 // Answering No leaves the record in place and moves on to the next selected row.
                 if (MsgBox.MsgBox.Show(this, str, IMsgBox.MsgBoxType.Question, IMsgBox.MsgBoxBtns.YesNo) == IMsgBox.MsgBoxResult.Yes)
                 {
+                    JournalRemoved(SelectedRow);
                     VDB.deleteWhere("avia_4", "pri_kpri = '" + Prinad + "' and ter = '" + Ter + "' and alo='" + Alo + "' and nYear = '" + Year + "'");
                 }
             }
             else
             {
+                JournalRemoved(SelectedRow);
                 VDB.deleteWhere("avia_4", "pri_kpri = '" + Prinad + "' and ter = '" + Ter + "' and alo='" + Alo + "' and nYear = '" + Year + "'");
             }
+        }
+
+        /// <summary>
+        /// Запись об удалении выделенной строки в журнал (до удаления: ключевые поля читаются из
+        /// записи), в сессии работы с данными формы, как удаление в гриде.
+        /// </summary>
+        private void JournalRemoved(int SelectedRow)
+        {
+            string id = Fires_cmplx.MainDataGrid.SelectedRows[SelectedRow].Cells["id"].Value.ToString();
+            if (CurrentLogSession == null)
+                CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
+            LogSystem.AddRec(LogAboutEditing.RemovedRecord, "avia_4", id, CurrentLogSession.SessionID, LogSystem.EncodeKeyValuesForLogStore("avia_4", id));
         }
 
         private void Avia_4_HelpRequested(object sender, HelpEventArgs hlpevent)

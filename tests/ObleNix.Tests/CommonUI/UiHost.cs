@@ -43,12 +43,8 @@ namespace ObleNix.Tests.CommonUI
             ini.Load(System.IO.Path.Combine(GlobSet.XMLSPath, "ini.xml"));
             XMLService.SetXML("ini", ini);
             if (CMFC == null)
-            {
                 CMFC = new CommonMainFormComponent();
-                _timer = new Timer { Interval = 50 };
-                _timer.Tick += Answer;
-                _timer.Start();
-            }
+            AnswerDialogs();
             if (Main == null || Main.IsDisposed)
                 MakeMainWindow();
             CMFC.TheForm = Main;
@@ -142,7 +138,18 @@ namespace ObleNix.Tests.CommonUI
         /// </summary>
         public static void When<T>(Action<T> act) where T : Form
         {
+            AnswerDialogs();
             Answers.Enqueue(Tuple.Create(typeof(T), (Action<Form>)(f => act((T)f))));
+        }
+
+        /// <summary> Starts answering dialogs, once: at UiHost.Start or, in a test of the program (AppEnvironment), at the first When. </summary>
+        private static void AnswerDialogs()
+        {
+            if (_timer != null)
+                return;
+            _timer = new Timer { Interval = 50 };
+            _timer.Tick += Answer;
+            _timer.Start();
         }
 
         private static Form _unexpected;

@@ -275,16 +275,29 @@ namespace ObleNix.Forms.User
                     }
                 }
             }
+            // Для журнала: запись до сохранения (нет - добавление)
+            string id = hash["id"].ToString();
+            MyDataTable oldValues = VDB.SQLExec(this.FireEditor.RECI.EditAliase, new[] { "id" }, new object[] { id });
             // Commits and closes with OK only when UpdateItem succeeds. Otherwise it rolls back
             // and returns with the form still open.
             VDB.begin(System.Data.IsolationLevel.ReadUncommitted);
-            if (!VDB.UpdateItem(this.FireEditor.RECI.EditAliase, ref hash, hash["id"].ToString()))
+            if (!VDB.UpdateItem(this.FireEditor.RECI.EditAliase, ref hash, id))
             {
                 FireEditor.ParseException(FireEditor, VDB.getLastError());
                 MsgBox.Show(this, VDB.DecodeException(true), MsgBoxType.Error);
                 VDB.rollback();
                 return;
             }
+            // Новые значения - как записаны (VDB очищает hash), тех же типов, что и прежние
+            Hashtable newValues = new Hashtable();
+            MyDataTable saved = VDB.SQLExec(this.FireEditor.RECI.EditAliase, new[] { "id" }, new object[] { id });
+            foreach (System.Data.DataColumn column in saved.Columns)
+                newValues[column.ColumnName] = saved.Rows[0][column];
+            // Запись в журнал в сессии работы с данными формы (одна на форму), как у RowEditForm
+            if (fForm.CurrentLogSession == null)
+                fForm.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
+            LogSystem.AddRec(oldValues.Rows.Count > 0 ? LogAboutEditing.EditedRecord : LogAboutEditing.AddedRecord, this.FireEditor.RECI.EditAliase, id,
+                fForm.CurrentLogSession.SessionID, LogSystem.EncodeKeyValuesForLogStore(this.FireEditor.RECI.EditAliase, new Hashtable(newValues)), oldValues, newValues);
             VDB.commit();
             base.DialogResult = System.Windows.Forms.DialogResult.OK;
             base.Close();
