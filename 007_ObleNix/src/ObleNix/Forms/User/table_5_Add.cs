@@ -144,7 +144,7 @@ namespace ObleNix.Forms.User
                     if (FireEditor.RECI.EditState == CommonEnums.RowEditorState.Insert)
                     {
                         // Quotes are doubled because the value is put directly into the SQL text.
-                        pf_Rg = " AND table_5.id <> '" + FireEditor.RECI.MyVals.ByName("id").Value.ToString().Replace("'", "''") + "'";
+                        pf_Rg = " AND table_5.id <> '" + Convert.ToString(FireEditor.RECI.MyVals.ByName("id").Value).Replace("'", "''") + "'";
                     }
                     string terValue = Convert.ToString((FireEditor.RECI.MyControls["ter"] as RowEdit).GetValue()).Replace("'", "''");
                     MyDataTable t_Mdt1 = VDB.SQLExec(String.Format("SELECT SUM(nOsmPl) as Summ FROM table_5 WHERE ter = '{0}' {1}", terValue, pf_Rg));
