@@ -36,6 +36,7 @@ namespace Common
         public RowEditForm()
         {
             InitializeComponent();
+            panel2.Controls.Add(MainEditor);
         }
 
         public RowEditForm(CommonEnums.RowEditorState State,IClassEdit ClassEd)

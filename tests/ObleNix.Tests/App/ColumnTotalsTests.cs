@@ -1,0 +1,32 @@
+using Common;
+using Common.DataGrid;
+using DataBaseSQLite;
+using ObleNix.Tests.CommonUI;
+using Sets;
+using Xunit;
+
+namespace ObleNix.Tests.App
+{
+    public class ColumnTotalsTests
+    {
+        [Fact]
+        public void TheTotalsDialogShowsTheColumnsAndTheChosenTotalAppears()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5), ('R000000002', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 7)");
+                MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
+                UiHost.Until(() => grid.RowCount == 2);
+                UiHost.When<GridCalcEditorForm>(f =>
+                {
+                    // the column's list: (Нет операции), Суммирование, Среднее значение
+                    UserInput.Keys(((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThis")).ComboBox, "End", "Up");
+                    UiHost.Press(f, "SaveBtn");
+                });
+                grid.contextMenugrid.Items["mnuCalcs"].PerformClick();
+                Assert.Contains("Сумма 'nThis' - " + 12m.ToString("N"), ((MyDataGridComplex)grid.Parent.Parent).AdditionalMainHeaderText);
+            }
+        }
+    }
+}
