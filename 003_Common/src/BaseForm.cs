@@ -386,12 +386,27 @@ namespace Common.Forms
             // opens without an owner. TopMost is cleared only in this overload.
             if ((owner != null) && (owner is Form) && ((owner as Form).IsHandleCreated))
             {
-                return base.ShowDialog(owner);
+                DialogResult result = base.ShowDialog(owner);
+                FocusOwner(owner as Form);
+                return result;
             }
             else
             {
                 return base.ShowDialog();
             }
+        }
+
+        /// <summary>
+        /// Mono with no window manager hands the focus back to no window when a modal window
+        /// closes (Windows activates its owner), and a click then moves none: the owner's active
+        /// control (in an MDI owner, its active child's) takes it again.
+        /// </summary>
+        internal static void FocusOwner(Form owner)
+        {
+            Control active = owner.ActiveMdiChild ?? owner;
+            while ((active is ContainerControl) && ((active as ContainerControl).ActiveControl != null))
+                active = (active as ContainerControl).ActiveControl;
+            active.Focus();
         }
         #endregion
 

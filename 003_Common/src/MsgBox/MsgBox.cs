@@ -54,7 +54,10 @@ namespace Common.MsgBox
                 if (Picture != null)
                     ((PictureBox)box.Controls[0]).Image = Picture;
                 if (MsgParent != null && MsgParent.IsHandleCreated && !MsgParent.IsDisposed)
+                {
                     box.ShowDialog(MsgParent);
+                    Forms.BaseForm.FocusOwner(MsgParent);
+                }
                 else
                     box.ShowDialog();
                 return box.Result;

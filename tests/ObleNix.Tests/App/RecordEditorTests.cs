@@ -19,10 +19,10 @@ namespace ObleNix.Tests.App
     public class RecordEditorTests
     {
         /// <summary>
-        /// Presses Add for the screen's grid; the editor is modal, so fill runs on it inside its
-        /// loop once it shows.
+        /// Presses Add on the tool bar with the focus where the program left it (it acts on the
+        /// focused grid); the editor is modal, so fill runs on it inside its loop once it shows.
         /// </summary>
-        private static void Add(main_frm frm, MyDataGrid grid, Action<SellaBex_Add> fill)
+        private static void Add(main_frm frm, Action<SellaBex_Add> fill)
         {
             using (var timer = new Timer { Interval = 100 })
             {
@@ -36,7 +36,6 @@ namespace ObleNix.Tests.App
                     editor.SaveBtn.PerformClick();
                 };
                 timer.Start();
-                UserInput.Keys(grid, "Home");
                 PluginTests.Find<ToolStrip>(frm).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Name == "AddRecBtn").PerformClick();
                 UserInput.Pump(300);
             }
@@ -57,7 +56,9 @@ namespace ObleNix.Tests.App
         private static MyDataGrid Open(main_frm frm, string alias)
         {
             UserInput.Menu(frm, alias);
-            return PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First();
+            MyDataGrid grid = PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First();
+            UserInput.Keys(grid, "Home");
+            return grid;
         }
 
         private static void Reference()
@@ -73,10 +74,26 @@ namespace ObleNix.Tests.App
             {
                 Reference();
                 VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Руководители', '1', " + SystemSet.CurrentYear + ")");
-                MyDataGrid grid = Open(frm, "table_1");
-                Add(frm, grid, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
-                Add(frm, grid, editor => { Choose(editor); Type(editor, "nThis", "34"); });
+                Open(frm, "table_1");
+                Add(frm, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
+                Add(frm, editor => { Choose(editor); Type(editor, "nThis", "34"); });
                 Assert.Equal(2, VDB.SQLExec("select * from table_1").Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void TheScreenTakesInputAgainAfterTheDeleteQuestion()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Руководители', '1', " + SystemSet.CurrentYear + ")");
+                MyDataGrid grid = Open(frm, "table_1");
+                Add(frm, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
+                using (new DialogDriver())
+                    UserInput.Keys(grid, "Delete");
+                Add(frm, editor => { Choose(editor); Type(editor, "nThis", "34"); });
+                Assert.Equal("34", Convert.ToString(VDB.SQLExec("select group_concat(nThis) from table_1").GC(0, 0)));
             }
         }
 
@@ -86,8 +103,8 @@ namespace ObleNix.Tests.App
             using (main_frm frm = AppEnvironment.Start())
             {
                 Reference();
-                MyDataGrid grid = Open(frm, "avia_4");
-                Add(frm, grid, editor => { Choose(editor); Type(editor, "nVoznKol", "1234"); });
+                Open(frm, "avia_4");
+                Add(frm, editor => { Choose(editor); Type(editor, "nVoznKol", "1234"); });
                 Assert.Equal(1234m, Convert.ToDecimal(VDB.SQLExec("select nVoznKol from avia_4").GC(0, "nVoznKol")));
             }
         }
@@ -102,7 +119,7 @@ namespace ObleNix.Tests.App
                 foreach (string alias in new[] { "avia_7", "avia_8", "avia_14", "avia_15" })
                 {
                     MyDataGrid grid = Open(frm, alias);
-                    Add(frm, grid, Choose);
+                    Add(frm, Choose);
                     Assert.True(NetCoreTests.Pump(() => grid.DisplayedRowCount(false) == 1), alias);
                 }
             }
