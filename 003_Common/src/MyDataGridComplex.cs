@@ -143,7 +143,7 @@ namespace Common
         {
             base.Dispose(disposing);
 
-            if (MainDataGrid != null)
+            if (disposing && MainDataGrid != null)
             {
 #region Event's detachment
                 MainHeader.Click -= MainHeader_Click;

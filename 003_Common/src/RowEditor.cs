@@ -1289,7 +1289,8 @@ namespace Common
                 components.Dispose();
             }
 
-            if (RECI != null && RECI.ControlCollect != null)
+            // the field controls are disposed with the editor, not from its finalizer's thread
+            if (disposing && RECI != null && RECI.ControlCollect != null)
                 foreach (RowEdit TemplVar in RECI.ControlCollect)
                     TemplVar.Dispose();
 

@@ -80,13 +80,37 @@ namespace ObleNix.Tests.App
                 }
         }
 
+        /// <summary> The program's shown windows of that title. </summary>
+        private static string[] Windows(string title)
+        {
+            return Xdotool("search --onlyvisible --name .").Split('\n').Where(w => w != "" && Xdotool("getwindowname " + w) == title).ToArray();
+        }
+
+        /// <summary>
+        /// A session's windows closed before the end: Таблица 1 from the menu (Данные, its second
+        /// entry's first one), its record editor opened with Insert and cancelled with Esc from a
+        /// field, several times.
+        /// </summary>
         [Fact]
         public void FileExitEndsTheProgramWithExitCode0()
         {
             Ends(AppEnvironment.Folder(updateSource: "http://127.0.0.1:1/ObleNix/version"), () =>
             {
+                string main = Window("ObleNix");
+                Xdotool("mousemove --window " + main + " 110 14 click 1");
+                UserInput.Pump(1000);
+                Xdotool("key --delay 300 Down Down Right Return");
+                string[] table = { Window("Таблица 1: Структура личного состава") };
+                for (int i = 0; i < 8; i++)
+                {
+                    Xdotool("mousemove --window " + table[0] + " 300 300 click 1 key Insert");
+                    UserInput.Pump(2500);
+                    string editor = Windows("Таблица 1: Структура личного состава").Except(table).Single();
+                    Xdotool("mousemove --window " + editor + " 350 40 click 1 key Escape");
+                    UserInput.Pump(1500);
+                }
                 // Файл, the menu's first entry, and its last entry, Выход
-                Xdotool("mousemove --window " + Window("ObleNix") + " 38 14 click 1");
+                Xdotool("mousemove --window " + main + " 38 14 click 1");
                 UserInput.Pump(1000);
                 Xdotool("key --delay 300 Up Return");
             });
