@@ -88,9 +88,8 @@ namespace Common.Forms
 		}
 		private void profile_frm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			// Runs only after OK was pressed. If validation failed, the close is cancelled so the
-			// dialog stays open even though OKBtn has DialogResult.OK. The flag is then reset so a
-			// later close goes through.
+			// Runs only after OK passed its checks. If saving failed, the close is cancelled so the
+			// dialog stays open. The flag is then reset so a later close goes through.
 			if (!cancel)
 			{
 				if (!success)
@@ -195,8 +194,7 @@ namespace Common.Forms
 		private void OKBtn_Click(object sender, System.EventArgs e)
 		{
 			success = true;
-			cancel = false;
-			if (user_id == null) return;
+			if (user_id == null) { DialogResult = DialogResult.OK; return; }
             
 			if (tb_login.Enabled)
 			{
@@ -260,6 +258,7 @@ namespace Common.Forms
 				ht.Add("pwd", GlobSet.encode(tb_pwd.Text));
 			}
 
+			cancel = false;
 			bool reportsCopied = false;
             switch(Common.MsgBox.MsgBox.Show(this, Vacab.changeUserProfileConfirm, IMsgBox.MsgBoxType.YesNo, IMsgBox.MsgBoxBtns.YesNo))
             {
@@ -290,6 +289,7 @@ namespace Common.Forms
                             reportsCopied = VDB.InsertInto("_XML_Reports",ref ht2);
                         }
                     }
+                    DialogResult = DialogResult.OK;
                     Close();
                 }
                     break;
@@ -559,7 +559,6 @@ namespace Common.Forms
 			// 
 			this.OKBtn.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.OKBtn.AutoEllipsis = true;
-			this.OKBtn.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.OKBtn.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.OKBtn.Image = global::Common.MediaResource.MediaResource.yes16x16_24_bit;
 			this.OKBtn.Location = new System.Drawing.Point(124, 375);

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Common.Forms;
 using Common.MsgBox;
 using DataBaseSQLite;
+using ObleNix.Tests.CommonServices;
 using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
@@ -13,7 +14,8 @@ namespace ObleNix.Tests.App
     {
         /// <summary>
         /// Сервис → Пользователи: the administrator adds an operator (login, name, role and
-        /// password typed) and then changes its name, role (to guest) and password.
+        /// password typed; OK with the login still empty is refused with its message and the dialog
+        /// stays open) and then changes its name, role (to guest) and password.
         /// </summary>
         [Fact]
         public void TheAdministratorAddsAUserAndChangesItsNameRoleAndPassword()
@@ -26,6 +28,15 @@ namespace ObleNix.Tests.App
                     {
                         // the fields of a new user are open to the administrator
                         Assert.True(p.tb_login.Enabled && p.tb_fio.Enabled && p.Find<ComboBox>("cbStatus").Enabled);
+                        using (var driver = new DialogDriver())
+                        {
+                            p.Find<Button>("OKBtn").PerformClick();
+                            Assert.Equal("Логин и ФИО пользователя должны быть заданы.", driver.Messages.Single());
+                        }
+                    });
+                    // the refused dialog stays open when its own loop runs again
+                    UiHost.When<profile_frm>(p =>
+                    {
                         UserInput.Type(p.tb_login, "oper1");
                         UserInput.Type(p.tb_fio, "Petrov");
                         UserInput.Keys(p.Find<ComboBox>("cbStatus"), "Up");
@@ -36,6 +47,7 @@ namespace ObleNix.Tests.App
                     });
                     users.Find<Button>("btn_add").PerformClick();
                     Assert.Equal(1, UiHost.Count("select count(*) from _users where login = 'oper1' and fio = 'Petrov' and status = 1"));
+                    Assert.DoesNotContain(users.Find<ListView>("lvUsers").Items.Cast<ListViewItem>(), i => i.Text == "");
 
                     users.Find<ListView>("lvUsers").Items.Cast<ListViewItem>().First(i => i.Text == "oper1").Selected = true;
                     UiHost.When<profile_frm>(p =>
