@@ -56,7 +56,21 @@ namespace TestPlugins
             ini.LoadXml(@"<all><Plugins><Plugin Name=""Эхо"" LoadMode=""AutoStart""><Settings><Setting Name=""Greeting"" Value=""Привет"" /></Settings></Plugin></Plugins></all>");
 
             PluginManager.InitPluginManager(folder, ini, PluginContext.Client);
+            try
+            {
+                Loaded(ini);
+            }
+            finally
+            {
+                // the process's plugins end with it: the programs that later tests start load none
+                PluginManager.DestroyAllPlugins();
+                PluginManager.DeinitPluginManager();
+                PluginManager.PluginArrayList.Clear();
+            }
+        }
 
+        private static void Loaded(XmlDocument ini)
+        {
             PluginBase plugin = PluginManager.PluginArrayList.Cast<PluginBase>().Single(p => p.GetPluginInfo().Name == "Эхо");
             Assert.True(plugin.IsInitialized);
             Assert.Equal(PluginLoadMode.AutoStart, plugin.LoadMode);
