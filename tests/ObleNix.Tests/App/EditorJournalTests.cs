@@ -34,7 +34,12 @@ namespace ObleNix.Tests.App
         /// <summary> The box of the editor's field that the user types into (a list: its combo box). </summary>
         internal static Control Field(SellaBex_Add editor, string name)
         {
-            Control field = (Control)editor.FireEditor.RECI.MyControls[name];
+            return Field(editor.FireEditor, name);
+        }
+
+        internal static Control Field(RowEditor editor, string name)
+        {
+            Control field = (Control)editor.RECI.MyControls[name];
             return field is RowEditComboBox ? ((RowEditComboBox)field).ComboBox : (Control)UiHost.FirstOf<TextBox>(field);
         }
 

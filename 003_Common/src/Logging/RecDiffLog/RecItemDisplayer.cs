@@ -78,6 +78,10 @@ namespace Common.Logging.RecDiffLog
                     // the row is rebound.
                     RowEditor Editor = DisplayStatus.EditorView = new RowEditor();
                     DisplayStatus.EditorView.Associate(Data.ChangeVals);
+                    // Associate leaves the fields at their defaults; each shows its old or new
+                    // value once set, as LoadValsByID sets an edited record's.
+                    foreach (RowEdit Row in Editor.RECI.ControlCollect)
+                        Row.SetValue(Row.SrcVal.Value);
                     Editor.Parent = this;
                     // The editor sits just under the header row, which is CollapsedHeight tall.
                     Editor.Location = new Point(20, DisplayStatus.CollapsedHeight);
