@@ -22,9 +22,8 @@ namespace ObleNix
         {
             InitializeComponent();
 
-            // Refreshes go through the grid's fire-event path so the custom handlers below take
-            // effect.
-            Fires_cmplx.MainDataGrid.UpdateMechanism = MyDataGridRefreshMechanism.ExecFireEvent;
+            // The grid is refilled after a change, so a deleted row leaves it at once.
+            Fires_cmplx.MainDataGrid.UpdateMechanism = MyDataGridRefreshMechanism.RefreshData;
 
             Fires_cmplx.MainDataGrid.OnCustomAdd += MainDataGrid_OnCustomAdd;
             Fires_cmplx.MainDataGrid.OnCustomEdit += this.MainDataGrid_OnCustomEdit;
