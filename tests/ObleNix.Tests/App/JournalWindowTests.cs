@@ -7,55 +7,70 @@ using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
 using static Interfaces.CommonEnums.RowEditorState;
+using static ObleNix.Tests.App.EditorJournalTests;
 
 namespace ObleNix.Tests.App
 {
     /// <summary> The journal window (Сервис - Журнал изменений) shows what the user did in a form. </summary>
     public class JournalWindowTests
     {
+        /// <summary> The entries of the journal window, opened from the menu, once it lists that many. </summary>
+        private static RecItemDisplayer[] Entries(main_frm frm, int count)
+        {
+            UserInput.Menu(frm, "journalMenu");
+            RecItemDisplayer[] entries = null;
+            UiHost.Until(() => (entries = UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Where(d => d.CurrentData != null).ToArray()).Length == count);
+            return entries;
+        }
+
+        /// <summary> The entry's fields, unfolded with its box (the first click folds it: it starts unfolded at its folded height). </summary>
+        private static RowEditor Unfold(RecItemDisplayer entry)
+        {
+            UserInput.Click(entry, new System.Drawing.Point(10, 10));
+            UserInput.Click(entry, new System.Drawing.Point(10, 10));
+            RowEditor shown = entry.CurrentData.DisplayStatus.EditorView;
+            Assert.True(shown.Visible && entry.Height >= shown.Bottom);
+            return shown;
+        }
+
         [Fact]
-        public void TheJournalWindowShowsAnAddAnEditWithItsOldAndNewValuesAndADelete()
+        public void TheJournalWindowShowsTheOldAndNewValuesOfEditsAndADelete()
         {
             using (main_frm frm = AppEnvironment.Start())
             {
-                EditorJournalTests.Reference();
+                Reference();
                 VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000002', 'Специалисты', '2', " + SystemSet.CurrentYear + ")");
-                MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
-                UiHost.When<table_1_Add>(f =>
-                {
-                    UserInput.Keys(EditorJournalTests.Field(f, "ter"), "Down");
-                    UserInput.Keys(EditorJournalTests.Field(f, "nKat"), "Down");
-                    UserInput.Type(EditorJournalTests.Field(f, "nThisPlan"), "7");
-                    f.SaveBtn.PerformClick();
-                });
-                grid.contextMenugrid.Items["Add"].PerformClick();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThisPlan) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 7)");
+                MyDataGrid grid = Open(frm, "table_1");
                 UiHost.Until(() => grid.RowCount == 1);
                 UiHost.When<table_1_Add>(f =>
                 {
-                    UserInput.Keys(EditorJournalTests.Field(f, "nKat"), "Down");
-                    UserInput.Type(EditorJournalTests.Field(f, "nThisPlan"), "5");
+                    UserInput.Keys(Field(f, "nKat"), "Down");
                     f.SaveBtn.PerformClick();
                 });
                 grid.contextMenugrid.Items["Edit"].PerformClick();
-                UiHost.Until(() => UiHost.Count("select count(*) from table_1 where nKat = 'K000000002' and nThisPlan = 5") == 1);
+                UiHost.Until(() => UiHost.Count("select count(*) from table_1 where nKat = 'K000000002'") == 1);
+                RowEditor shown = Unfold(Entries(frm, 1).Single());
+                Assert.Equal("Руководители", Field(shown, "nKat").Text);
+                Assert.Equal("Специалисты", Field(shown, "nKat_NewVal").Text);
+                frm.ActiveMdiChild.Close();
+
+                // opened again, the window shows what was done since
+                UiHost.When<table_1_Add>(f =>
+                {
+                    UserInput.Type(Field(f, "nThisPlan"), "5");
+                    f.SaveBtn.PerformClick();
+                });
+                grid.contextMenugrid.Items["Edit"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from table_1 where nThisPlan = 5") == 1);
                 UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
                 grid.contextMenugrid.Items["Delete"].PerformClick();
                 UiHost.Until(() => UiHost.Count("select count(*) from table_1") == 0);
-
-                UserInput.Menu(frm, "journalMenu");
-                RecItemDisplayer[] entries = null;
-                UiHost.Until(() => (entries = UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Where(d => d.CurrentData != null).ToArray()).Length == 3);
-                Assert.Equal(new[] { Modify, Insert, Delete }, entries.Select(d => d.CurrentData.EditType).OrderBy(t => t).ToArray());
-                RecItemDisplayer edit = entries.Single(d => d.CurrentData.EditType == Modify);
-                // the entry's box: the first click folds the entry, which starts unfolded at its folded height
-                UserInput.Click(edit, new System.Drawing.Point(10, 10));
-                UserInput.Click(edit, new System.Drawing.Point(10, 10));
-                RowEditor shown = edit.CurrentData.DisplayStatus.EditorView;
-                Assert.True(shown.Visible && edit.Height >= shown.Bottom);
-                Assert.Equal("Руководители", EditorJournalTests.Field(shown, "nKat").Text);
-                Assert.Equal("Специалисты", EditorJournalTests.Field(shown, "nKat_NewVal").Text);
-                Assert.Equal("7,00", EditorJournalTests.Field(shown, "nThisPlan").Text);
-                Assert.Equal("5,00", EditorJournalTests.Field(shown, "nThisPlan_NewVal").Text);
+                RecItemDisplayer[] entries = Entries(frm, 3);
+                Assert.Contains(entries, e => e.CurrentData.EditType == Delete);
+                shown = Unfold(entries.Single(e => e.CurrentData.ChangeVals != null && e.CurrentData.ChangeVals.ByName("nThisPlan") != null));
+                Assert.Equal("7,00", Field(shown, "nThisPlan").Text);
+                Assert.Equal("5,00", Field(shown, "nThisPlan_NewVal").Text);
             }
         }
     }

@@ -372,23 +372,6 @@ namespace Common.Logging.RecDiffLog
                         }
                     }
 
-                    // When this is the last ID still pending, the static caches are released so
-                    // the next load queries fresh data.
-                    if (AllIDs.Count == 1 && AliaseList != null)
-                    {
-                        if (RecordDifferences != null)
-                        {
-                            RecordDifferences.Dispose();
-                            RecordDifferences = null;
-                        }
-
-                        if (AliaseList != null)
-                        {
-                            AliaseList.Dispose();
-                            AliaseList = null;
-                        }
-                    }
-
                     this.TableCaption = LocInstance.GetTableCaption(ChildEditedTable);
                     // Deleting is allowed only while the record still exists in its table.
                     MyDataTable delTable = VDB.SQLExec("select id from " + ChildEditedTable + " where id = '" + EscapeSqlString(CurRow["cID"].ToString()) + "'");
@@ -580,6 +563,22 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                                 this.EditType = CommonEnums.RowEditorState.Delete;
                             }
 
+                    // When this is the last ID still pending, the static caches are released (after
+                    // its differences are read), so the next load queries fresh data.
+                    if (AllIDs.Count == 1 && AliaseList != null)
+                    {
+                        if (RecordDifferences != null)
+                        {
+                            RecordDifferences.Dispose();
+                            RecordDifferences = null;
+                        }
+
+                        if (AliaseList != null)
+                        {
+                            AliaseList.Dispose();
+                            AliaseList = null;
+                        }
+                    }
                 }
 
                 // The processed ID is removed from the shared list, so the list also records which
