@@ -73,5 +73,36 @@ namespace ObleNix.Tests.App
                 Assert.Equal("5,00", Field(shown, "nThisPlan_NewVal").Text);
             }
         }
+
+        [Fact]
+        public void Form5AviaShowsItsAddAndItsEditWithTheChangedFieldInTheJournalWindow()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                MyDataGrid grid = Open(frm, "avia_5_2016");
+                UiHost.When<avia_5_2016>(f =>
+                {
+                    UserInput.Keys(Field(f, "terId"), "Down");
+                    UserInput.Type(Field(f, "quantity"), "3");
+                    f.SaveBtn.PerformClick();
+                });
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                UiHost.Until(() => grid.RowCount == 1);
+                UiHost.When<avia_5_2016>(f =>
+                {
+                    UserInput.Type(Field(f, "quantity"), "4");
+                    f.SaveBtn.PerformClick();
+                });
+                grid.contextMenugrid.Items["Edit"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from avia_5_2016 where quantity = 4") == 1);
+
+                RecItemData[] entries = Entries(frm, 2).Select(d => d.CurrentData).ToArray();
+                Assert.Contains(entries, e => e.EditType == Insert);
+                MyValCollection changed = entries.Single(e => e.EditType == Modify).ChangeVals;
+                Assert.Equal(3, System.Convert.ToInt32(changed.ByName("quantity").Value));
+                Assert.Equal(4, System.Convert.ToInt32(changed.ByName("quantity_NewVal").Value));
+            }
+        }
     }
 }

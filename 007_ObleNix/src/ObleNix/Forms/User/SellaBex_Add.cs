@@ -242,6 +242,8 @@ namespace ObleNix.Forms.User
         {
             if (FireEditor.Apl())
             {
+                fForm.CurrentLogSession.ActionID = FireEditor.LogActionID;
+                LogSystem.LogAction(FireEditor, fForm.CurrentLogSession);
                 base.DialogResult = DialogResult.OK;
                 base.Close();
             }
@@ -294,9 +296,7 @@ namespace ObleNix.Forms.User
             MyDataTable saved = VDB.SQLExec(this.FireEditor.RECI.EditAliase, new[] { "id" }, new object[] { id });
             foreach (System.Data.DataColumn column in saved.Columns)
                 newValues[column.ColumnName] = saved.Rows[0][column];
-            // Запись в журнал в сессии работы с данными формы (одна на форму), как у RowEditForm
-            if (fForm.CurrentLogSession == null)
-                fForm.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
+            // Запись в журнал в сессии работы с данными формы (открыта при загрузке формы)
             LogSystem.AddRec(oldValues.Rows.Count > 0 ? LogAboutEditing.EditedRecord : LogAboutEditing.AddedRecord, this.FireEditor.RECI.EditAliase, id,
                 fForm.CurrentLogSession.SessionID, LogSystem.EncodeKeyValuesForLogStore(this.FireEditor.RECI.EditAliase, new Hashtable(newValues)), oldValues, newValues);
             VDB.commit();
@@ -610,6 +610,12 @@ namespace ObleNix.Forms.User
         private void SellaBex_Add_Load(object sender, EventArgs e)
         {
             FireEditor.HasChanges = false;
+            // Журнал, как у RowEditForm: сессия работы с данными формы (одна на форму) и снимок
+            // значений полей, с которым LogSystem.LogAction сравнит сохраненные значения
+            if (fForm.CurrentLogSession == null)
+                fForm.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
+            FireEditor.RECI.CurrentSessionID = fForm.CurrentLogSession.SessionID;
+            LogSystem.AttachToEditForm(FireEditor);
         }
 
         private void SellaBex_Add_HelpRequested(object sender, HelpEventArgs hlpevent)
