@@ -89,7 +89,7 @@ namespace ObleNix.Tests.App
         /// <summary>
         /// A session's windows closed before the end: Таблица 1 from the menu (Данные, its second
         /// entry's first one), its record editor opened with Insert and cancelled with Esc from a
-        /// field, several times.
+        /// field, several times; then the journal window (Сервис, its fourth entry) is left open.
         /// </summary>
         [Fact]
         public void FileExitEndsTheProgramWithExitCode0()
@@ -109,6 +109,10 @@ namespace ObleNix.Tests.App
                     Xdotool("mousemove --window " + editor + " 350 40 click 1 key Escape");
                     UserInput.Pump(1500);
                 }
+                Xdotool("mousemove --window " + main + " 269 14 click 1");
+                UserInput.Pump(1000);
+                Xdotool("key --delay 300 Down Down Down Down Return");
+                Window("Мониторинг изменения записей и системных событий");
                 // Файл, the menu's first entry, and its last entry, Выход
                 Xdotool("mousemove --window " + main + " 38 14 click 1");
                 UserInput.Pump(1000);

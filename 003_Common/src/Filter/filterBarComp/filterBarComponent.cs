@@ -312,8 +312,9 @@ namespace Common.Filter.filterBarComp
             {
                 components.Dispose();
             }
-            // BFC is disposed even when disposing is false.
-            BFC.Dispose();
+            // BFC clears the bar's controls: only when disposed, not from the finalizer's thread
+            if (disposing)
+                BFC.Dispose();
             _LastElement = null;
             base.Dispose(disposing);
         }
