@@ -762,8 +762,6 @@ namespace Common
 
             // Удаление из формы журналируется в сессии работы с данными формы, как правка
             SimpleForm caller = FindForm() as SimpleForm;
-            if (caller != null && caller.CurrentLogSession == null)
-                caller.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
             string error = null;
             VDB.begin();
             try

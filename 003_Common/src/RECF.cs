@@ -297,8 +297,6 @@ namespace Common
                 SimpleForm caller = CallerForm as SimpleForm;
                 if (caller != null)
                 {
-                    if (caller.CurrentLogSession == null)
-                        caller.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
                     MainEditor.RECI.CurrentSessionID = caller.CurrentLogSession.SessionID;
                     LogSystem.AttachToEditForm(MainEditor);
                 }

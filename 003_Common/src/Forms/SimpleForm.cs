@@ -80,6 +80,9 @@ namespace Common.Forms
          {
          get
             {
+            // Сессия работы с данными формы (одна на форму) открывается при первом обращении
+            if (_CurrentLogSession == null)
+               _CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
             return _CurrentLogSession;
             }
 

@@ -189,8 +189,6 @@ namespace ObleNix
         private void JournalRemoved(int SelectedRow)
         {
             string id = Fires_cmplx.MainDataGrid.SelectedRows[SelectedRow].Cells["id"].Value.ToString();
-            if (CurrentLogSession == null)
-                CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
             LogSystem.AddRec(LogAboutEditing.RemovedRecord, "avia_4", id, CurrentLogSession.SessionID, LogSystem.EncodeKeyValuesForLogStore("avia_4", id));
         }
 

@@ -612,8 +612,6 @@ namespace ObleNix.Forms.User
             FireEditor.HasChanges = false;
             // Журнал, как у RowEditForm: сессия работы с данными формы (одна на форму) и снимок
             // значений полей, с которым LogSystem.LogAction сравнит сохраненные значения
-            if (fForm.CurrentLogSession == null)
-                fForm.CurrentLogSession = LogSystem.NewLogSection("Data.Session.Start");
             FireEditor.RECI.CurrentSessionID = fForm.CurrentLogSession.SessionID;
             LogSystem.AttachToEditForm(FireEditor);
         }
