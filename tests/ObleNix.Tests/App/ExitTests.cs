@@ -2,10 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using ObleNix.Tests.CommonServices;
 using Xunit;
 
 namespace ObleNix.Tests.App
@@ -123,13 +120,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void UpdateEndsTheProgramWithExitCode0()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string uri = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/ObleNix/version";
-            probe.Stop();
-            // a newer build's package: a library, which the program starts and which ends at once
-            string newer = ServicesEnvironment.Compile("[assembly: System.Reflection.AssemblyFileVersion(\"99.0.0.0\")]",
-                Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"), "ObleNix.exe"));
+            string newer = UpdateTests.NewerBuild(out string uri);
             using (var server = new UpdateServer.UpdateServer(newer, uri))
             {
                 server.Start();

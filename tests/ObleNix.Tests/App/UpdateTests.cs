@@ -14,15 +14,24 @@ namespace ObleNix.Tests.App
 {
     public class UpdateTests
     {
-        [Fact]
-        public void ANewerVersionAtTheUpdateSourceIsOfferedAtStartAndTheSameOneIsNot()
+        /// <summary>
+        /// A newer build (a library, which ends at once when started) and a free update-source
+        /// address on this machine to serve it at.
+        /// </summary>
+        internal static string NewerBuild(out string uri)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            string uri = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/ObleNix/version";
+            uri = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/ObleNix/version";
             probe.Stop();
-            string newer = ServicesEnvironment.Compile("[assembly: System.Reflection.AssemblyFileVersion(\"99.0.0.0\")]",
+            return ServicesEnvironment.Compile("[assembly: System.Reflection.AssemblyFileVersion(\"99.0.0.0\")]",
                 Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"), "ObleNix.exe"));
+        }
+
+        [Fact]
+        public void ANewerVersionAtTheUpdateSourceIsOfferedAtStartAndTheSameOneIsNot()
+        {
+            string newer = NewerBuild(out string uri);
             // the check answers on the UI thread, as under Application.Run; the offer is modal
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             string offer = null;
