@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Windows.Forms;
 using Common;
+using Common.Filter.FilterElements;
 using Common.Logging.RecDiffLog;
 using DataBaseSQLite;
 using ObleNix.Forms.User;
@@ -14,12 +16,18 @@ namespace ObleNix.Tests.App
     /// <summary> The journal window (Сервис - Журнал изменений) shows what the user did in a form. </summary>
     public class JournalWindowTests
     {
+        /// <summary> The entries the journal window lists. </summary>
+        private static RecItemDisplayer[] Shown(main_frm frm)
+        {
+            return UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Where(d => d.CurrentData != null).ToArray();
+        }
+
         /// <summary> The entries of the journal window, opened from the menu, once it lists that many. </summary>
         private static RecItemDisplayer[] Entries(main_frm frm, int count)
         {
             UserInput.Menu(frm, "journalMenu");
             RecItemDisplayer[] entries = null;
-            UiHost.Until(() => (entries = UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Where(d => d.CurrentData != null).ToArray()).Length == count);
+            UiHost.Until(() => (entries = Shown(frm)).Length == count);
             return entries;
         }
 
@@ -71,6 +79,31 @@ namespace ObleNix.Tests.App
                 shown = Unfold(entries.Single(e => e.CurrentData.ChangeVals != null && e.CurrentData.ChangeVals.ByName("nThisPlan") != null));
                 Assert.Equal("7,00", Field(shown, "nThisPlan").Text);
                 Assert.Equal("5,00", Field(shown, "nThisPlan_NewVal").Text);
+            }
+        }
+
+        [Fact]
+        public void TheDataTypeChoiceOfAFormListsThatFormsEntriesOnlyAndAllListsAll()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5)");
+                VDB.SQLExec("insert into avia_4 (id, nYear, ter, alo, pri_kpri) values ('F000000001', " + SystemSet.CurrentYear + ", 'T000000001', '0000000002', '0000000001')");
+                MyDataGrid grid = Open(frm, "table_1");
+                UiHost.Until(() => grid.RowCount == 1);
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+                grid.contextMenugrid.Items["Delete"].PerformClick();
+                grid = Open(frm, "avia_4");
+                UiHost.Until(() => grid.RowCount == 1);
+                grid.contextMenugrid.Items["Delete"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from table_1") + UiHost.Count("select count(*) from avia_4") == 0);
+                Entries(frm, 2);
+                ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+                UserInput.Keys(type, Enumerable.Repeat("Down", type.FindString("Форма 4-авиа")).ToArray());
+                UiHost.Until(() => Shown(frm).Select(d => d.CurrentData.TableName).SequenceEqual(new[] { "avia_4" }));
+                UserInput.Keys(type, "Home");
+                UiHost.Until(() => Shown(frm).Length == 2);
             }
         }
 
