@@ -108,6 +108,20 @@ namespace ObleNix.Tests.App
         }
 
         [Fact]
+        public void TheEventJournalsDataTypeListNamesTheForms()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                UserInput.Menu(frm, "journalMenu");
+                TreeView pages = UiHost.FirstOf<TreeView>(frm.ActiveMdiChild);
+                System.Drawing.Rectangle events = pages.Nodes[1].Bounds;
+                UserInput.Click(pages, new System.Drawing.Point(events.X + 5, events.Y + events.Height / 2));
+                ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+                Assert.Contains("Таблица 1: Структура личного состава", type.Items.Cast<object>().Select(type.GetItemText));
+            }
+        }
+
+        [Fact]
         public void Form5AviaShowsItsAddAndItsEditWithTheChangedFieldInTheJournalWindow()
         {
             using (main_frm frm = AppEnvironment.Start())
