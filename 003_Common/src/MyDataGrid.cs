@@ -612,8 +612,9 @@ namespace Common
                 case MyDataGridRefreshMechanism.OnAddEditCopyPaste:
                     if (action == DToolBoxButton.Remove)
                     {
-                        if (CurrentRow != null)
-                            Rows.Remove(CurrentRow);
+                        foreach (DataGridViewRow row in new ArrayList(SelectedRows.Count > 0 ? (ICollection)SelectedRows : new[] { CurrentRow }))
+                            ((DataTable)DataSource).Rows.Remove(((DataRowView)row.DataBoundItem).Row);
+                        OnDataBindingComplete(new DataGridViewBindingCompleteEventArgs(ListChangedType.Reset));
                         RowIndexChange();
                         return;
                     }

@@ -1,4 +1,5 @@
 using Common;
+using Common.DataGrid;
 using DataBaseSQLite;
 using ObleNix.Tests.CommonUI;
 using Sets;
@@ -23,6 +24,31 @@ namespace ObleNix.Tests.App
                 grid.contextMenugrid.Items["Delete"].PerformClick();
                 Assert.Equal(0, UiHost.Count("select count(*) from " + form));
                 UiHost.Until(() => grid.RowCount == 0, 5000);
+            }
+        }
+
+        [Fact]
+        public void TheFirstOfThreeRowsDeletedInTable1LeavesTheOtherTwoAndTheirTotal()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 125), ('R000000002', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 64), ('R000000003', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 30)");
+                MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
+                UiHost.Until(() => grid.RowCount == 3);
+                UiHost.When<GridCalcEditorForm>(f =>
+                {
+                    UserInput.Keys(((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThis")).ComboBox, "End", "Up");
+                    UiHost.Press(f, "SaveBtn");
+                });
+                grid.contextMenugrid.Items["mnuCalcs"].PerformClick();
+                string first = grid.Rows[0].Cells["id"].Value.ToString();
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+                grid.contextMenugrid.Items["Delete"].PerformClick();
+                Assert.Equal(2, grid.RowCount);
+                Assert.DoesNotContain(first, new[] { grid.Rows[0].Cells["id"].Value.ToString(), grid.Rows[1].Cells["id"].Value.ToString() });
+                decimal rest = UiHost.Count("select sum(nThis) from table_1");
+                Assert.Contains("Сумма 'nThis' - " + rest.ToString("N"), ((MyDataGridComplex)grid.Parent.Parent).AdditionalMainHeaderText);
             }
         }
     }
