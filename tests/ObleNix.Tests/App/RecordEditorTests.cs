@@ -6,6 +6,7 @@ using Common.NumEdit;
 using DataBaseSQLite;
 using ObleNix.Forms.User;
 using ObleNix.Tests.CommonServices;
+using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
 
@@ -122,6 +123,31 @@ namespace ObleNix.Tests.App
                     Add(frm, Choose);
                     Assert.True(NetCoreTests.Pump(() => grid.DisplayedRowCount(false) == 1), alias);
                 }
+            }
+        }
+
+        [Fact]
+        public void CancelAfterTypingAsksYesNoNoKeepsTheEditorYesClosesItWithoutSaving()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                MyDataGrid grid = Open(frm, "table_1");
+                string kept = null;
+                DialogResult closed = DialogResult.None;
+                UiHost.When<table_1_Add>(f =>
+                {
+                    UserInput.Type(EditorJournalTests.Field(f, "nThisPlan"), "7");
+                    f.CancelBtn.PerformClick();
+                    kept = f.Visible ? EditorJournalTests.Field(f, "nThisPlan").Text : null;
+                    f.CancelBtn.PerformClick();
+                    closed = f.DialogResult;
+                });
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbNo"));
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                Assert.Equal("7", kept);
+                Assert.Equal(DialogResult.Cancel, closed);
+                Assert.Equal(0, UiHost.Count("select count(*) from table_1"));
             }
         }
     }

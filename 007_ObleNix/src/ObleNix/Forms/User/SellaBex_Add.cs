@@ -206,7 +206,7 @@ namespace ObleNix.Forms.User
 
                 if (this.FireEditor.HasChanges)
                 {
-                    if (MsgBox.Show(this, DialogMessage, MsgBoxType.YesNo, MsgBoxBtns.No) == MsgBoxResult.Yes)
+                    if (MsgBox.Show(this, DialogMessage, MsgBoxType.YesNo, MsgBoxBtns.YesNo) == MsgBoxResult.Yes)
                     {
                         base.OnClosing(e);
                         return;
@@ -472,7 +472,6 @@ namespace ObleNix.Forms.User
             // CancelBtn
             // 
             this.CancelBtn.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.CancelBtn.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.CancelBtn.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
             this.CancelBtn.Image = ((System.Drawing.Image)(resources.GetObject("CancelBtn.Image")));
             this.CancelBtn.Location = new System.Drawing.Point(449, 319);
@@ -604,7 +603,7 @@ namespace ObleNix.Forms.User
 
         private void CancelBtn_Click(object sender, EventArgs e)
         {
-            base.Close();
+            DialogResult = DialogResult.Cancel;
         }
 
         private void SellaBex_Add_Load(object sender, EventArgs e)
