@@ -666,6 +666,15 @@ namespace Common
 		}
 		#endregion
 
+		// Mono's TextBox sends no reflected command when its text changes (a typed year stayed
+		// unread): the change is checked as that command checks it
+		protected override void OnTextChanged(EventArgs e)
+		{
+			Message m = Message.Create(IntPtr.Zero, OCM_COMMAND, IntPtr.Zero, IntPtr.Zero);
+			WndProc(ref m);
+			base.OnTextChanged(e);
+		}
+
 		protected override void WndProc(ref Message m)
 		{
   			// The reflected command message is handled here and not passed to the base class. The

@@ -7,6 +7,7 @@ using DataBaseSQLite;
 using Interfaces;
 using ObleNix.Forms.User;
 using ObleNix.Tests.CommonServices;
+using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
 
@@ -114,6 +115,26 @@ namespace ObleNix.Tests.App
                     Assert.NotEqual(DialogResult.OK, editor.DialogResult);
                 }
                 Assert.Equal(0, VDB.SQLExec("select * from table_1").Rows.Count);
+            }
+        }
+
+        /// <summary> Dates typed with a day above 12, as the Russian culture reads them (dd.MM.yyyy). </summary>
+        [Fact]
+        public void Form14AviaSavesAPersonBornOnADayAbove12()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                MyDataGrid grid = EditorJournalTests.Open(frm, "avia_14");
+                UiHost.When<Avia_14_Add>(f =>
+                {
+                    UserInput.Type(EditorJournalTests.Field(f, "FIO"), "Ivanov");
+                    // an arrow key shows the empty date field's date (today), Home goes to its start,
+                    // the digits overwrite it; Tab goes on to the next date
+                    UserInput.Send(EditorJournalTests.Field(f, "nDrYear").Parent, "key --delay 30 Left Home 1 4 0 4 1 9 8 0 Tab Left Home 0 1 0 7 2 0 0 0 mousemove --window " + f.SaveBtn.Handle.ToInt64() + " 10 10 click 1");
+                });
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from avia_14 where date(nDrYear) = '1980-04-14' and date(dVypusk) = '2000-07-01'") == 1);
             }
         }
 

@@ -27,6 +27,20 @@ namespace ObleNix.Tests.App
             Run(control, "mousemove --window " + control.Handle.ToInt64() + " " + point.X + " " + point.Y + " click 1");
         }
 
+        /// <summary>
+        /// Sends the xdotool command to the control's window and leaves its input to the program's
+        /// own message loop: keys that a control reads in ProcessCmdKey (the date box) pass there,
+        /// not through Application.DoEvents, which Mono runs without that step.
+        /// </summary>
+        public static void Send(Control control, string command)
+        {
+            Control window = control.TopLevelControl ?? control;
+            ((Form)window).Activate();
+            control.Focus();
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", "windowfocus --sync " + window.Handle.ToInt64() + " " + command) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
         private static void Run(Control control, string command)
         {
             Control window = control.TopLevelControl ?? control;
