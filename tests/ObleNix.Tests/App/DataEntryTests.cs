@@ -138,6 +138,24 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary> The tallest editor's Добавить is clicked with the mouse: the screen must hold it. </summary>
+        [Fact]
+        public void Form3AviaEditorSavesARowWithItsAddButtonClicked()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                MyDataGrid grid = EditorJournalTests.Open(frm, "avia_3");
+                UiHost.When<Avia_3_Add>(f =>
+                {
+                    UserInput.Type(EditorJournalTests.Field(f, "nObslPl"), "5");
+                    UserInput.Click(f.SaveBtn, new System.Drawing.Point(10, 10));
+                });
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from avia_3 where nObslPl = 5") == 1);
+            }
+        }
+
         [Fact]
         public void PrintPutsTheGridsCaptionHeadersAndRowsIntoExcel()
         {
