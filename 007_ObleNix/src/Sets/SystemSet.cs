@@ -19,7 +19,8 @@ namespace Sets
 
         public static string ControlDepartment { get => _ControlDepartment; set => _ControlDepartment = value; }
         public static string SubjectCode { get => _SubjectCode; set => _SubjectCode = value; }
-        public static int CurrentYear { get => _CurrentYear; set => _CurrentYear = value; }
+        /// <summary> The working year, which GetSetting[ТекущийГод] gives once it is set. </summary>
+        public static int CurrentYear { get => _CurrentYear; set { _CurrentYear = value; GlobSet.TheSystemIDs["ТекущийГод"] = value.ToString(); } }
 		/// <summary>
 		/// Подразделение
 		/// </summary>

@@ -20,6 +20,8 @@ namespace ObleNix.Tests.App
         {
             VDB.SQLExec("insert into Ter (id, year, name, cod) values ('T000000001', " + SystemSet.CurrentYear + ", 'Субъект', '01')");
             VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Руководители', '1', " + SystemSet.CurrentYear + ")");
+            // the lists give the working year's rows: the seed's air base and division have no year
+            VDB.SQLExec("insert into ALO (id, cod, sokr, year) values ('A000000001', '010100', 'АО', " + SystemSet.CurrentYear + ")");
         }
 
         /// <summary> The form of that main-menu entry, its grid filled. </summary>

@@ -6,6 +6,7 @@ using Common.NumEdit;
 using DataBaseSQLite;
 using ObleNix.Forms.User;
 using ObleNix.Tests.CommonServices;
+using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
 
@@ -65,6 +66,8 @@ namespace ObleNix.Tests.App
         {
             VDB.SQLExec("insert into Ter (id, year, name, cod) values ('T000000001', " + SystemSet.CurrentYear + ", 'Субъект', '01')");
             VDB.SQLExec("insert into Prinad (id, name, cod, year) values ('P000000001', 'Лесничество', '01', " + SystemSet.CurrentYear + ")");
+            // the lists give the working year's rows: the seed's air base and division have no year
+            VDB.SQLExec("insert into ALO (id, cod, sokr, year) values ('A000000001', '010100', 'АО', " + SystemSet.CurrentYear + ")");
         }
 
         [Fact]
@@ -78,6 +81,30 @@ namespace ObleNix.Tests.App
                 Add(frm, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
                 Add(frm, editor => { Choose(editor); Type(editor, "nThis", "34"); });
                 Assert.Equal(2, VDB.SQLExec("select * from table_1").Rows.Count);
+            }
+        }
+
+        /// <summary>
+        /// With rows of two years, the lists give the working year's: last year, chosen in the
+        /// settings (the seed's subject; this year's sorts first by name).
+        /// </summary>
+        [Fact]
+        public void TheListsOfferTheWorkingYearsRowsOnly()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Летнабы', '1', " + SystemSet.CurrentYear + "), ('K000000002', 'Руководители', '1', " + (SystemSet.CurrentYear - 1) + ")");
+                UiHost.When<Common.Settings.SettingsForm>(f =>
+                {
+                    UserInput.Pump(500);
+                    UserInput.Keys(f.Find<NumericUpDown>("numYear"), "Down");
+                    f.Find<Button>("SaveBtn").PerformClick();
+                });
+                UserInput.Menu(frm, "settingsMenu");
+                Open(frm, "table_1");
+                Add(frm, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
+                Assert.Equal("0000000001 K000000002", Convert.ToString(VDB.SQLExec("select ter || ' ' || nKat from table_1").GC(0, 0)));
             }
         }
 

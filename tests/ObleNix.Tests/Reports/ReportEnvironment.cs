@@ -11,8 +11,9 @@ namespace ObleNix.Tests.Reports
 {
     /// <summary>
     /// What a report reads, as the program sets it: a fresh database with the subject's territory,
-    /// the program folder (its Templates), the subject and control department of SystemSet, the
-    /// Russian culture. Cell() reads the workbook the last report left shown in the Excel stand-in.
+    /// the program folder (its Templates), the subject, control department and working year (this
+    /// year) of SystemSet, the Russian culture. Cell() reads the workbook the last report left
+    /// shown in the Excel stand-in.
     /// </summary>
     public static class ReportEnvironment
     {
@@ -35,6 +36,7 @@ namespace ObleNix.Tests.Reports
             GlobSet.AppPath = TestDatabase.Bin;
             SystemSet.SubjectCode = Subject;
             SystemSet.ControlDepartment = Department;
+            SystemSet.CurrentYear = DateTime.Now.Year;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
             lock (ExcelObject.Shown)
                 ExcelObject.Shown.Clear();
