@@ -57,7 +57,7 @@ namespace ObleNix.Tests.App
         private static MyDataGrid Open(main_frm frm, string alias)
         {
             UserInput.Menu(frm, alias);
-            MyDataGrid grid = PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First();
+            MyDataGrid grid = PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First(g => g.AliaseName == alias);
             UserInput.Keys(grid, "Home");
             return grid;
         }
@@ -133,6 +133,37 @@ namespace ObleNix.Tests.App
                 Open(frm, "avia_4");
                 Add(frm, editor => { Choose(editor); Type(editor, "nVoznKol", "1234"); });
                 Assert.Equal(1234m, Convert.ToDecimal(VDB.SQLExec("select nVoznKol from avia_4").GC(0, "nVoznKol")));
+            }
+        }
+
+        /// <summary>
+        /// Форма 2-1- and 13-авиа's editors: a number typed into the fields their Save used to drop
+        /// (if the editor shows them) is saved.
+        /// </summary>
+        [Fact]
+        public void Forms2_1And13AviaSaveTheNumbersTyped()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                foreach (string alias in new[] { "avia_2_1", "avia_13" })
+                {
+                    var typed = new System.Collections.Generic.List<string> { "nYear > 0" };
+                    Open(frm, alias);
+                    Add(frm, editor =>
+                    {
+                        Choose(editor);
+                        foreach (string field in new[] { "nOther", "nOpozd", "nNalAll", "nNalBorba", "nNalProch" })
+                            if (editor.FireEditor.RECI.MyControls[field] is RowEditNumBox)
+                            {
+                                Type(editor, field, "7");
+                                typed.Add(field + " = 7");
+                            }
+                        if (alias == "avia_13")
+                            UserInput.Type(EditorJournalTests.Field(editor, "cPodr"), "Otryad");
+                    });
+                    Assert.Equal(1, UiHost.Count("select count(*) from " + alias + " where " + string.Join(" and ", typed)));
+                }
             }
         }
 
