@@ -379,7 +379,7 @@ CREATE TABLE avia_15 (
     nPr numeric(12,2) NULL,
     nSp numeric(12,2) NULL,
     cVs varchar(500) NULL,
-    nNal numeric(12,2) NULL
+    nNal int NULL
 );
 
 CREATE TABLE avia_2_1 (

@@ -167,6 +167,22 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary> A row of Форма 15-авиа saved with no aircraft type and no hours is edited and saved again. </summary>
+        [Fact]
+        public void Form15AviaEditsARowSavedWithoutAircraft()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                MyDataGrid grid = Open(frm, "avia_15");
+                Add(frm, Choose);
+                UiHost.Until(() => grid.RowCount == 1);
+                UiHost.When<Avia_15_Add>(f => { Type(f, "nSp", "5"); f.SaveBtn.PerformClick(); });
+                grid.contextMenugrid.Items["Edit"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from avia_15 where nSp = 5 and nNal = 0") == 1);
+            }
+        }
+
         [Fact]
         public void Forms7_8_14_15ShowTheirGridAndTheRowAdded()
         {
