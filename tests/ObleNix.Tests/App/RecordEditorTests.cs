@@ -57,7 +57,7 @@ namespace ObleNix.Tests.App
         private static MyDataGrid Open(main_frm frm, string alias)
         {
             UserInput.Menu(frm, alias);
-            MyDataGrid grid = PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First();
+            MyDataGrid grid = PluginTests.Find<MyDataGrid>(frm.ActiveMdiChild).First(g => g.AliaseName == alias);
             UserInput.Keys(grid, "Home");
             return grid;
         }
@@ -66,6 +66,8 @@ namespace ObleNix.Tests.App
         {
             VDB.SQLExec("insert into Ter (id, year, name, cod) values ('T000000001', " + SystemSet.CurrentYear + ", 'Субъект', '01')");
             VDB.SQLExec("insert into Prinad (id, name, cod, year) values ('P000000001', 'Лесничество', '01', " + SystemSet.CurrentYear + ")");
+            // the lists give the working year's rows: the seed's air base and division have no year
+            VDB.SQLExec("insert into ALO (id, cod, sokr, year) values ('A000000001', '010100', 'АО', " + SystemSet.CurrentYear + ")");
         }
 
         [Fact]
@@ -79,6 +81,30 @@ namespace ObleNix.Tests.App
                 Add(frm, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
                 Add(frm, editor => { Choose(editor); Type(editor, "nThis", "34"); });
                 Assert.Equal(2, VDB.SQLExec("select * from table_1").Rows.Count);
+            }
+        }
+
+        /// <summary>
+        /// With rows of two years, the lists give the working year's: last year, chosen in the
+        /// settings (the seed's subject; this year's sorts first by name).
+        /// </summary>
+        [Fact]
+        public void TheListsOfferTheWorkingYearsRowsOnly()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into KatDolgTable1 (id, name, cod, Year) values ('K000000001', 'Летнабы', '1', " + SystemSet.CurrentYear + "), ('K000000002', 'Руководители', '1', " + (SystemSet.CurrentYear - 1) + ")");
+                UiHost.When<Common.Settings.SettingsForm>(f =>
+                {
+                    UserInput.Pump(500);
+                    UserInput.Keys(f.Find<NumericUpDown>("numYear"), "Down");
+                    f.Find<Button>("SaveBtn").PerformClick();
+                });
+                UserInput.Menu(frm, "settingsMenu");
+                Open(frm, "table_1");
+                Add(frm, editor => { Choose(editor); Type(editor, "nThisPlan", "12"); });
+                Assert.Equal("0000000001 K000000002", Convert.ToString(VDB.SQLExec("select ter || ' ' || nKat from table_1").GC(0, 0)));
             }
         }
 
@@ -107,6 +133,53 @@ namespace ObleNix.Tests.App
                 Open(frm, "avia_4");
                 Add(frm, editor => { Choose(editor); Type(editor, "nVoznKol", "1234"); });
                 Assert.Equal(1234m, Convert.ToDecimal(VDB.SQLExec("select nVoznKol from avia_4").GC(0, "nVoznKol")));
+            }
+        }
+
+        /// <summary>
+        /// Форма 2-1- and 13-авиа's editors: a number typed into the fields their Save used to drop
+        /// (if the editor shows them) is saved.
+        /// </summary>
+        [Fact]
+        public void Forms2_1And13AviaSaveTheNumbersTyped()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                foreach (string alias in new[] { "avia_2_1", "avia_13" })
+                {
+                    var typed = new System.Collections.Generic.List<string> { "nYear > 0" };
+                    Open(frm, alias);
+                    Add(frm, editor =>
+                    {
+                        Choose(editor);
+                        foreach (string field in new[] { "nOther", "nOpozd", "nNalAll", "nNalBorba", "nNalProch" })
+                            if (editor.FireEditor.RECI.MyControls[field] is RowEditNumBox)
+                            {
+                                Type(editor, field, "7");
+                                typed.Add(field + " = 7");
+                            }
+                        if (alias == "avia_13")
+                            UserInput.Type(EditorJournalTests.Field(editor, "cPodr"), "Otryad");
+                    });
+                    Assert.Equal(1, UiHost.Count("select count(*) from " + alias + " where " + string.Join(" and ", typed)));
+                }
+            }
+        }
+
+        /// <summary> A row of Форма 15-авиа saved with no aircraft type and no hours is edited and saved again. </summary>
+        [Fact]
+        public void Form15AviaEditsARowSavedWithoutAircraft()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                MyDataGrid grid = Open(frm, "avia_15");
+                Add(frm, Choose);
+                UiHost.Until(() => grid.RowCount == 1);
+                UiHost.When<Avia_15_Add>(f => { Type(f, "nSp", "5"); f.SaveBtn.PerformClick(); });
+                grid.contextMenugrid.Items["Edit"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from avia_15 where nSp = 5 and nNal = 0") == 1);
             }
         }
 
