@@ -294,14 +294,14 @@ and cName = 'IsOpenReportAfterBuilding'";
                         {
                             if ((tempNode.ParentNode) != null)
                                 tempNode.ParentNode.RemoveChild(tempNode);
+                            // The parent is read before the removal, after which Mono selects nothing.
+                            TreeNode tempTN = reportsInReportSetTree.SelectedNode.Parent;
                             reportsInReportSetTree.Nodes.Remove(reportsInReportSetTree.SelectedNode);
-                            // After the last node is removed there is no selection left to
-                            // renumber from.
+                            // After the last node is removed there is nothing left to renumber.
                             if (reportsInReportSetTree.Nodes.Count == 0)
                                 break;
                             // Only children of a parent node are renumbered; top-level nodes have
                             // no parent, so their text is left as it is.
-                            TreeNode tempTN = reportsInReportSetTree.SelectedNode.Parent;
                             if (tempTN != null)
                                 TreeSortIndex(tempTN);
                         }
@@ -1136,10 +1136,11 @@ and cName = 'IsOpenReportAfterBuilding'";
                         break;
                     }
                 }
+                // Read before the removal, after which Mono selects nothing.
+                TreeNode tempTn = reportSetTree.SelectedNode.Parent;
                 reportSetTree.Nodes.Remove(reportSetTree.SelectedNode);
                 if (reportSetTree.Nodes.Count == 0) 
                     return;
-                TreeNode tempTn = reportSetTree.SelectedNode.Parent;
                 if (tempTn != null)
                     TreeSortIndex(tempTn);
             }

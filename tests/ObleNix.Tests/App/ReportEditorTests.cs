@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Common.Reporting;
+using DataBaseSQLite;
 using ObleNix.Tests.CommonUI;
 using Xunit;
 
@@ -40,6 +41,39 @@ namespace ObleNix.Tests.App
                 UserInput.Menu(frm, "reportEditorMenu");
                 Assert.Equal("  1. " + second, first);
                 Assert.Equal(folders - 1, left);
+            }
+        }
+
+        /// <summary>
+        /// Отчеты → Наборы отчетов: of two sets, the last report of the first set is deleted, then
+        /// the last set, and the change is saved.
+        /// </summary>
+        [Fact]
+        public void TheLastReportOfASetAndTheLastSetAreDeletedAndSaved()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                VDB.SQLExec("insert into _XML_ReportSet (userId, xml) values ('system', '<ReportSetNode Name=\"Наборы\" Type=\"Container\"><ReportSetNode Name=\"A\" Type=\"ReportSet\">" +
+                    "<ReportInReportSet ID=\"1\" Container=\"Авиационные формы\" ReportName=\"Форма 1-авиа\" /><ReportInReportSet ID=\"2\" Container=\"Авиационные формы\" ReportName=\"Форма 3-авиа\" />" +
+                    "</ReportSetNode><ReportSetNode Name=\"B\" Type=\"ReportSet\" /></ReportSetNode>')");
+                UiHost.When<ReportSetEditor>(editor =>
+                {
+                    TreeView sets = editor.Find<TreeView>("reportSetTree");
+                    TreeView reports = editor.Find<TreeView>("reportsInReportSetTree");
+                    sets.SelectedNode = sets.Nodes[0];
+                    reports.SelectedNode = reports.Nodes[1];
+                    UiHost.When<Form>(m => m.PressResult(DialogResult.Yes));
+                    editor.Find<Button>("button1").PerformClick();
+                    sets.SelectedNode = sets.Nodes[1];
+                    UiHost.When<Form>(m => m.PressResult(DialogResult.Yes));
+                    editor.Find<Button>("removeReportSetBtn").PerformClick();
+                    editor.Find<Button>("btnSave").PerformClick();
+                });
+                UserInput.Menu(frm, "reportSetEditorMenu");
+                string xml = VDB.SQLExec("select xml from _XML_ReportSet").GC(0, 0).ToString();
+                Assert.Contains("Форма 1-авиа", xml);
+                Assert.DoesNotContain("Форма 3-авиа", xml);
+                Assert.DoesNotContain("\"B\"", xml);
             }
         }
     }
