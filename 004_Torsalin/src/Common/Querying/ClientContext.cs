@@ -503,6 +503,10 @@ namespace Torsalin.Common.Querying
                 }
                 break;
             }
+            // Mono's WCF client leaves an ambient transaction on the thread that opens its channel,
+            // here the timer's pool thread; a database connection opened later on that thread
+            // would enlist in it and hold the database's write lock for good.
+            System.Transactions.Transaction.Current = null;
         }
 
         /// <summary>
