@@ -18,15 +18,21 @@ namespace ObleNix.Tests.App
                 VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5), ('R000000002', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 7)");
                 MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
                 UiHost.Until(() => grid.RowCount == 2);
-                UiHost.When<GridCalcEditorForm>(f =>
-                {
-                    // the column's list: (Нет операции), Суммирование, Среднее значение
-                    UserInput.Keys(((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThis")).ComboBox, "End", "Up");
-                    UiHost.Press(f, "SaveBtn");
-                });
-                grid.contextMenugrid.Items["mnuCalcs"].PerformClick();
+                ChooseTheSumOfNThis(grid);
                 Assert.Contains("Сумма 'nThis' - " + 12m.ToString("N"), ((MyDataGridComplex)grid.Parent.Parent).AdditionalMainHeaderText);
             }
+        }
+
+        /// <summary> Chooses Суммирование for nThis in the grid's totals dialog and saves it. </summary>
+        internal static void ChooseTheSumOfNThis(MyDataGrid grid)
+        {
+            UiHost.When<GridCalcEditorForm>(f =>
+            {
+                // the column's list: (Нет операции), Суммирование, Среднее значение
+                UserInput.Keys(((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThis")).ComboBox, "End", "Up");
+                UiHost.Press(f, "SaveBtn");
+            });
+            grid.contextMenugrid.Items["mnuCalcs"].PerformClick();
         }
     }
 }

@@ -36,12 +36,7 @@ namespace ObleNix.Tests.App
                 VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 125), ('R000000002', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 64), ('R000000003', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 30)");
                 MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
                 UiHost.Until(() => grid.RowCount == 3);
-                UiHost.When<GridCalcEditorForm>(f =>
-                {
-                    UserInput.Keys(((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThis")).ComboBox, "End", "Up");
-                    UiHost.Press(f, "SaveBtn");
-                });
-                grid.contextMenugrid.Items["mnuCalcs"].PerformClick();
+                ColumnTotalsTests.ChooseTheSumOfNThis(grid);
                 string first = grid.Rows[0].Cells["id"].Value.ToString();
                 UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
                 grid.contextMenugrid.Items["Delete"].PerformClick();
