@@ -401,7 +401,9 @@ namespace DataBaseSQLite
             string p_pass,
             int p_uselp)
         {
-            var conn = "Data Source=" + p_dataSource;
+            // the program's connections take no part in an ambient transaction: Mono's WCF client leaves one
+            // on its pool threads, and a connection enlisted in it would hold the write lock for good
+            var conn = "Data Source=" + p_dataSource + ";Enlist=false";
             return conn; 
         }
         #endregion

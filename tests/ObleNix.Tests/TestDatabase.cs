@@ -56,7 +56,8 @@ namespace ObleNix.Tests
             if (!RC.IsRegistered<ILog>())
                 RC.Register<ILog>(new Nlogger());
             VDB.MainThread = Thread.CurrentThread;
-            if (!VDB.InitInstance("Data Source=" + path))
+            // the program's connection string (main_frm's, without its ini.xml)
+            if (!VDB.InitInstance(VDB.GetConnString(path, null, null, 5, null, null, 1)))
                 throw new InvalidOperationException("VDB: " + VDB.getLastError());
             return path;
         }

@@ -19,6 +19,9 @@ namespace ObleNix.Tests.App
         /// <summary> The entries the journal window lists. </summary>
         private static RecItemDisplayer[] Shown(main_frm frm)
         {
+            // while a window is opened or closed, no child may be active
+            if (frm.ActiveMdiChild == null)
+                return new RecItemDisplayer[0];
             return UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Where(d => d.CurrentData != null).ToArray();
         }
 

@@ -6,11 +6,13 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Common;
+using Common.Forms;
 using DataBaseSQLite;
 using Interfaces;
 using ObleNix.Controls.Settings;
 using ObleNix.Forms.User;
 using ObleNix.Tests.CommonServices;
+using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
 
@@ -142,6 +144,54 @@ namespace ObleNix.Tests.App
                     }
                 }
                 Assert.Equal(2, Convert.ToInt32(VDB.SQLExec("select count(*) from Ter where year = " + DateTime.Today.Year).GC(0, 0)));
+            }
+        }
+
+        /// <summary>
+        /// A download, then one with the server stopped (its error shown, while the connection's
+        /// ping tries the server again); then an edit in Чартерные рейсы saves at once.
+        /// </summary>
+        [Fact]
+        public void AfterADownloadWithTheServerStoppedAnEditSavesAtOnce()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver())
+            {
+                using (var host = new Form())
+                {
+                    var tab = new MACommonSets();
+                    host.Controls.Add(tab);
+                    host.Show();
+                    Button data = Find<Button>(tab, "btnDownloadData");
+                    using (Process server = DownloadTests.StartServer(Ias, 8733))
+                    {
+                        Assert.True(DownloadThisYearsSubjects(tab));
+                        data.PerformClick();
+                        bool done = NetCoreTests.Pump(() => data.Enabled);
+                        server.Kill();
+                        server.WaitForExit();
+                        Assert.True(done);
+                    }
+                    data.PerformClick();
+                    UiHost.Until(() => driver.Messages.Count == 1, 300000);
+                }
+                VDB.SQLExec("insert into CharterFlight values ('C000000001', " + SystemSet.CurrentYear + ", '1000000001', '2025-07-14', 'Route', 'Team', 'Charterer', 'Company', '1000000001', 3, 100)");
+                MyDataGrid grid = EditorJournalTests.Open(frm, "CharterFlight");
+                // each fill runs on a pool thread, the next one on another: refreshed, the grid is
+                // filled by the threads that the ping used too
+                for (int i = 0; i < 8; i++)
+                {
+                    grid.contextMenugrid.Items["Refresh"].PerformClick();
+                    UiHost.Until(() => grid.AsyncFillingState != AsyncFillingStateEnum.Filling);
+                }
+                UiHost.Until(() => grid.RowCount == 1);
+                UiHost.When<CharterFlight>(f =>
+                {
+                    UserInput.Type(EditorJournalTests.Field(f, "Route"), "2");
+                    f.SaveBtn.PerformClick();
+                });
+                grid.contextMenugrid.Items["Edit"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from CharterFlight where Route <> 'Route'") == 1, 3000);
             }
         }
     }

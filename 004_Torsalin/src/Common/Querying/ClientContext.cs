@@ -36,6 +36,7 @@ namespace Torsalin.Common.Querying
     {
         private object _lockObject = new object();
         private object pingLockObject = new object();
+        private object notifyLockObject = new object();
         private int pingTimerPeriod = 26000;
         Type _clientServiceType = null;
         IUser _currentUser;
@@ -503,10 +504,6 @@ namespace Torsalin.Common.Querying
                 }
                 break;
             }
-            // Mono's WCF client leaves an ambient transaction on the thread that opens its channel,
-            // here the timer's pool thread; a database connection opened later on that thread
-            // would enlist in it and hold the database's write lock for good.
-            System.Transactions.Transaction.Current = null;
         }
 
         /// <summary>
@@ -1731,21 +1728,26 @@ namespace Torsalin.Common.Querying
 
         private void Start()
         {
-            if (notifyThread != null)
-                return;
+            // Start (under _lockObject) and Stop (under pingLockObject) run on different threads:
+            // the notify thread is created and stopped under a lock of its own
+            lock (notifyLockObject)
+            {
+                if (notifyThread != null)
+                    return;
 
-            notifyThread = new Thread(NotifyThreadProc);
-            notifyThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            try
-            {
-                notifyThread.Start();
+                notifyThread = new Thread(NotifyThreadProc);
+                notifyThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+                try
+                {
+                    notifyThread.Start();
+                }
+                catch (Exception)
+                {
+                    notifyThread = null;
+                    throw;
+                }
+                this.stopEvent.Reset();
             }
-            catch (Exception)
-            {
-                notifyThread = null;
-                throw;
-            }
-            this.stopEvent.Reset();
         }
 
 
@@ -1754,14 +1756,17 @@ namespace Torsalin.Common.Querying
             if (stopEvent == null)
                 return;
 
-            this.stopEvent.Set();
-            if (this.notifyThread != null)
+            lock (notifyLockObject)
             {
-                if(!notifyThread.Join(waitTimeout))
+                this.stopEvent.Set();
+                if (this.notifyThread != null)
                 {
-                    notifyThread.Abort();
+                    if(!notifyThread.Join(waitTimeout))
+                    {
+                        notifyThread.Abort();
+                    }
+                    this.notifyThread = null;
                 }
-                this.notifyThread = null;
             }
             if (unSubscribe)
             {
