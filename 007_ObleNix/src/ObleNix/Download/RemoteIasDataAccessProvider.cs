@@ -86,9 +86,6 @@ namespace ObleNix.Download
             }
             finally
             {
-                // Mono's WCF client leaves an ambient transaction on the calling thread; a database
-                // connection opened later on this (pool) thread would enlist in it and never commit.
-                System.Transactions.Transaction.Current = null;
                 if (FinishConnecting != null)
                     FinishConnecting(isOpen);
             }
@@ -156,10 +153,6 @@ namespace ObleNix.Download
             {
                 RC.Get<Torsalin.Interfaces.Logging.ILog>().Error(e);
                 throw new TorsalinException("Нераспознанная ошибка при закачке данных.", e);
-            }
-            finally
-            {
-                System.Transactions.Transaction.Current = null;
             }
         }
 
