@@ -17,6 +17,17 @@ namespace ObleNix.Tests.App
     /// </summary>
     public static class AppEnvironment
     {
+        /// <summary>
+        /// Program.Main attaches the program's exception handler, whose dialog lets the user go on.
+        /// With no handler, Mono's WinForms in a process that is not interactive, as the test host
+        /// is, prints the exception and closes every window (Application.Exit), and the tests after
+        /// it find none. The tests print it and go on.
+        /// </summary>
+        static AppEnvironment()
+        {
+            Application.ThreadException += (sender, e) => Console.WriteLine(e.Exception);
+        }
+
         /// <summary> The program folder with its files, ini.xml as the summary above says. </summary>
         public static string Folder(string prinad = "010000", string updateSource = "http://127.0.0.1:8085/ObleNix/version")
         {

@@ -41,6 +41,14 @@ namespace ObleNix.Tests.App
             return server;
         }
 
+        /// <summary> Stops the stand-in unless it has ended: a test's own failure then shows, not Kill's. </summary>
+        internal static void Stop(Process server)
+        {
+            if (!server.HasExited)
+                server.Kill();
+            server.WaitForExit();
+        }
+
         /// <summary>
         /// The settings tab's "download regions" brings the year's regions and subjects; its
         /// "update reference data" then brings the chosen subject's (here its air division).
@@ -77,7 +85,7 @@ namespace ObleNix.Tests.App
                     }
                     finally
                     {
-                        server.Kill();
+                        Stop(server);
                     }
                 }
                 var names = VDB.SQLExec("select name from Okrug order by id");

@@ -83,7 +83,7 @@ namespace ObleNix.Tests.App
                     }
                     finally
                     {
-                        server.Kill();
+                        DownloadTests.Stop(server);
                         map.ExeConfigFilename = own;
                         settings.Reload();
                     }
@@ -126,8 +126,7 @@ namespace ObleNix.Tests.App
                     {
                         Find<Button>(tab, "btnDownloadData").PerformClick();
                         bool shown = NetCoreTests.Pump(() => driver.Messages.Count == 1);
-                        wrong.Kill();
-                        wrong.WaitForExit();
+                        DownloadTests.Stop(wrong);
                         Assert.True(shown);
                     }
                     using (Process server = DownloadTests.StartServer(Ias, 8733))
@@ -139,7 +138,7 @@ namespace ObleNix.Tests.App
                         }
                         finally
                         {
-                            server.Kill();
+                            DownloadTests.Stop(server);
                         }
                     }
                 }
@@ -164,14 +163,16 @@ namespace ObleNix.Tests.App
                     host.Show();
                     Button data = Find<Button>(tab, "btnDownloadData");
                     using (Process server = DownloadTests.StartServer(Ias, 8733))
-                    {
-                        Assert.True(DownloadThisYearsSubjects(tab));
-                        data.PerformClick();
-                        bool done = NetCoreTests.Pump(() => data.Enabled);
-                        server.Kill();
-                        server.WaitForExit();
-                        Assert.True(done);
-                    }
+                        try
+                        {
+                            Assert.True(DownloadThisYearsSubjects(tab));
+                            data.PerformClick();
+                            Assert.True(NetCoreTests.Pump(() => data.Enabled));
+                        }
+                        finally
+                        {
+                            DownloadTests.Stop(server);
+                        }
                     data.PerformClick();
                     UiHost.Until(() => driver.Messages.Count == 1, 300000);
                 }
