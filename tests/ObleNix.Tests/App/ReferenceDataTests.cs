@@ -163,6 +163,7 @@ namespace ObleNix.Tests.App
                     host.Show();
                     Button data = Find<Button>(tab, "btnDownloadData");
                     using (Process server = DownloadTests.StartServer(Ias, 8733))
+                    {
                         try
                         {
                             Assert.True(DownloadThisYearsSubjects(tab));
@@ -173,6 +174,7 @@ namespace ObleNix.Tests.App
                         {
                             DownloadTests.Stop(server);
                         }
+                    }
                     data.PerformClick();
                     UiHost.Until(() => driver.Messages.Count == 1, 300000);
                 }
