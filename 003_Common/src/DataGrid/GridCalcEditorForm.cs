@@ -48,10 +48,10 @@ namespace Common.DataGrid
                     {
                         MyVal val = new MyVal(MyColumnTypes.ctComboBox, val1.Name, val1.Caption, null);
                         // A column with a stored operation starts on that operation, otherwise on
-                        // 0 (no operation).
+                        // 0 (no operation). The editor is in the Update state, which starts a list on defVal.
                         if(Values != null && Values[val1.Name] != null)
-                            val.Value = Convert.ToInt32(Values[val1.Name].Operation);
-                        else val.Value = 0;
+                            val.defVal = Convert.ToInt32(Values[val1.Name].Operation);
+                        else val.defVal = 0;
             		    val.ComboType = RowEditComboBoxType.ComboItems;
                         val.ItemsTable = table;
                         val.DisplayColumn = "Display";

@@ -23,6 +23,32 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary> Opened again, the dialog shows the stored total, and choosing another column's keeps it. </summary>
+        [Fact]
+        public void TheTotalsDialogShowsTheStoredTotalsAndKeepsThemWhenAnotherIsChosen()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThisPlan, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 30, 5), ('R000000002', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 31, 7)");
+                MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
+                UiHost.Until(() => grid.RowCount == 2);
+                ChooseTheSumOfNThis(grid);
+                string shown = null;
+                UiHost.When<GridCalcEditorForm>(f =>
+                {
+                    shown = ((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThis")).ComboBox.Text;
+                    UserInput.Keys(((RowEditComboBox)f.MainEditor.RECI.GetControlRow("nThisPlan")).ComboBox, "End");
+                    UiHost.Press(f, "SaveBtn");
+                });
+                grid.contextMenugrid.Items["mnuCalcs"].PerformClick();
+                Assert.Equal("Суммирование", shown);
+                string header = ((MyDataGridComplex)grid.Parent.Parent).AdditionalMainHeaderText;
+                Assert.Contains("Сумма 'nThis' - " + 12m.ToString("N"), header);
+                Assert.Contains("Среднее 'nThisPlan' - " + 30.5m.ToString("N"), header);
+            }
+        }
+
         /// <summary> Chooses Суммирование for nThis in the grid's totals dialog and saves it. </summary>
         internal static void ChooseTheSumOfNThis(MyDataGrid grid)
         {
