@@ -85,22 +85,49 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary> Deletes a row of Таблица 1 and one of Форма 4-авиа, each from its own screen. </summary>
+        private static void DeleteARowOfTable1AndOfForm4Avia(main_frm frm)
+        {
+            Reference();
+            VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5)");
+            VDB.SQLExec("insert into avia_4 (id, nYear, ter, alo, pri_kpri) values ('F000000001', " + SystemSet.CurrentYear + ", 'T000000001', '0000000002', '0000000001')");
+            MyDataGrid grid = Open(frm, "table_1");
+            UiHost.Until(() => grid.RowCount == 1);
+            UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+            grid.contextMenugrid.Items["Delete"].PerformClick();
+            grid = Open(frm, "avia_4");
+            UiHost.Until(() => grid.RowCount == 1);
+            grid.contextMenugrid.Items["Delete"].PerformClick();
+            UiHost.Until(() => UiHost.Count("select count(*) from table_1") + UiHost.Count("select count(*) from avia_4") == 0);
+        }
+
+        /// <summary> The journal window opened from the menu, its "Журнал событий" page clicked; gives that page's type list. </summary>
+        private static ComboBox EventJournal(main_frm frm)
+        {
+            UserInput.Menu(frm, "journalMenu");
+            TreeView pages = UiHost.FirstOf<TreeView>(frm.ActiveMdiChild);
+            System.Drawing.Rectangle events = pages.Nodes[1].Bounds;
+            UserInput.Click(pages, new System.Drawing.Point(events.X + 5, events.Y + events.Height / 2));
+            return UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+        }
+
+        /// <summary>
+        /// Picks the entry with the mouse: the list's button opens it, the wheel scrolls it to its
+        /// top (it opens at the chosen entry), and the entry is clicked.
+        /// </summary>
+        private static void Pick(ComboBox list, string entry)
+        {
+            int y = list.Height + 1 + list.FindString(entry) * list.ItemHeight + list.ItemHeight / 2;
+            UserInput.Click(list, new System.Drawing.Point(list.Width - 8, list.Height / 2));
+            UserInput.Xdotool("mousemove --window " + list.Handle.ToInt64() + " 20 " + y + " click --repeat 10 4 click 1");
+        }
+
         [Fact]
         public void TheDataTypeChoiceOfAFormListsThatFormsEntriesOnlyAndAllListsAll()
         {
             using (main_frm frm = AppEnvironment.Start())
             {
-                Reference();
-                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5)");
-                VDB.SQLExec("insert into avia_4 (id, nYear, ter, alo, pri_kpri) values ('F000000001', " + SystemSet.CurrentYear + ", 'T000000001', '0000000002', '0000000001')");
-                MyDataGrid grid = Open(frm, "table_1");
-                UiHost.Until(() => grid.RowCount == 1);
-                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
-                grid.contextMenugrid.Items["Delete"].PerformClick();
-                grid = Open(frm, "avia_4");
-                UiHost.Until(() => grid.RowCount == 1);
-                grid.contextMenugrid.Items["Delete"].PerformClick();
-                UiHost.Until(() => UiHost.Count("select count(*) from table_1") + UiHost.Count("select count(*) from avia_4") == 0);
+                DeleteARowOfTable1AndOfForm4Avia(frm);
                 Entries(frm, 2);
                 ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
                 UserInput.Keys(type, Enumerable.Repeat("Down", type.FindString("Форма 4-авиа")).ToArray());
@@ -115,12 +142,24 @@ namespace ObleNix.Tests.App
         {
             using (main_frm frm = AppEnvironment.Start())
             {
-                UserInput.Menu(frm, "journalMenu");
-                TreeView pages = UiHost.FirstOf<TreeView>(frm.ActiveMdiChild);
-                System.Drawing.Rectangle events = pages.Nodes[1].Bounds;
-                UserInput.Click(pages, new System.Drawing.Point(events.X + 5, events.Y + events.Height / 2));
-                ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+                ComboBox type = EventJournal(frm);
                 Assert.Contains("Таблица 1: Структура личного состава", type.Items.Cast<object>().Select(type.GetItemText));
+            }
+        }
+
+        [Fact]
+        public void TheEventJournalsTypePickedWithTheMouseListsThatTypesEventsOnlyAndAllListsAll()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                DeleteARowOfTable1AndOfForm4Avia(frm);
+                ComboBox type = EventJournal(frm);
+                MyDataGrid events = UiHost.All(frm.ActiveMdiChild).OfType<MyDataGrid>().Single(g => g.AliaseName == "JournalTables");
+                System.Func<string[]> tables = () => events.Rows.Cast<DataGridViewRow>().Select(r => System.Convert.ToString(r.Cells["cTableAliase"].Value)).ToArray();
+                Pick(type, "Форма 4-авиа");
+                UiHost.Until(() => tables().SequenceEqual(new[] { "avia_4" }));
+                Pick(type, "(Все)");
+                UiHost.Until(() => tables().Length == UiHost.Count("select count(*) from _Journal"));
             }
         }
 

@@ -47,7 +47,13 @@ namespace ObleNix.Tests.App
             ((Form)window).Activate();
             control.Focus();
             Pump(100);
-            using (Process p = Process.Start(new ProcessStartInfo("xdotool", "windowfocus --sync " + window.Handle.ToInt64() + " " + command) { UseShellExecute = false }))
+            Xdotool("windowfocus --sync " + window.Handle.ToInt64() + " " + command);
+        }
+
+        /// <summary> Runs the xdotool command as it is, with no focus given first (that closes an open list). </summary>
+        public static void Xdotool(string command)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", command) { UseShellExecute = false }))
                 while (!p.HasExited)
                     Pump(10);
             Pump(300);

@@ -793,16 +793,22 @@ namespace Common.Filter.FilterElements
             }
         }
 
+        private int _IndexAtDropDown;
+
         private void cmdList_DropDown(object sender, EventArgs e)
         {
             // The owner is not ready while the list is open, so selection changes made while
             // browsing do not refresh the filter.
             _IsReady = false;
+            _IndexAtDropDown = cmdList.SelectedIndex;
         }
 
         private void cmdList_DropDownClosed(object sender, EventArgs e)
         {
             _IsReady = true;
+            // A choice made while the list was open (under Mono, a mouse pick) refreshes the filter now.
+            if (cmdList.SelectedIndex != _IndexAtDropDown && _bfk != null && !BlockFireEvents && _bfk.IsReady)
+                _bfk.UpdateFilter(FilterChangeSourceEnum.AutoChangeOrLostFocus);
         }
 
         #endregion
