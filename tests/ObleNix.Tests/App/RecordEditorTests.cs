@@ -199,8 +199,11 @@ namespace ObleNix.Tests.App
             }
         }
 
-        [Fact]
-        public void CancelAfterTypingAsksYesNoNoKeepsTheEditorYesClosesItWithoutSaving()
+        /// <summary> Отмена or Escape, after typing, asks; Нет keeps the editor, Да closes it unsaved. </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CancelAfterTypingAsksYesNoNoKeepsTheEditorYesClosesItWithoutSaving(bool escape)
         {
             using (main_frm frm = AppEnvironment.Start())
             {
@@ -209,10 +212,12 @@ namespace ObleNix.Tests.App
                 DialogResult closed = DialogResult.None;
                 UiHost.When<table_1_Add>(f =>
                 {
-                    UserInput.Type(EditorJournalTests.Field(f, "nThisPlan"), "7");
-                    f.CancelBtn.PerformClick();
-                    kept = f.Visible ? EditorJournalTests.Field(f, "nThisPlan").Text : null;
-                    f.CancelBtn.PerformClick();
+                    Control field = EditorJournalTests.Field(f, "nThisPlan");
+                    UserInput.Type(field, "7");
+                    Action cancel = () => { if (escape) UserInput.Keys(field, "Escape"); else f.CancelBtn.PerformClick(); };
+                    cancel();
+                    kept = f.Visible ? field.Text : null;
+                    cancel();
                     closed = f.DialogResult;
                 });
                 UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbNo"));

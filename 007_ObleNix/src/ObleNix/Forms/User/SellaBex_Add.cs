@@ -371,7 +371,7 @@ namespace ObleNix.Forms.User
                     }
                 case Keys.Escape:
                     {
-                        base.Close();
+                        DialogResult = DialogResult.Cancel;
                         return;
                     }
             }
