@@ -137,32 +137,40 @@ namespace ObleNix.Tests.App
         }
 
         /// <summary>
-        /// Форма 2-1- and 13-авиа's editors: a number typed into the fields their Save used to drop
-        /// (if the editor shows them) is saved.
+        /// Editors whose Save drops fields or writes them itself (Форма 2-1-, 13-, 14-авиа, Таблица 20,
+        /// 2012's table 21): a number typed into such a field (if the editor shows it) is saved.
         /// </summary>
         [Fact]
-        public void Forms2_1And13AviaSaveTheNumbersTyped()
+        public void EditorsSaveTheNumbersTyped()
         {
+            var dropped = new System.Collections.Generic.Dictionary<string, string[]>
+            {
+                { "avia_2_1", new[] { "nOther", "nOpozd" } },
+                { "avia_13", new[] { "nNalAll", "nNalBorba", "nNalProch" } },
+                { "avia_14", new[] { "SeatKpk", "SeatVlek" } },
+                { "table_8", new[] { "nSam", "nOsadki" } },
+                { "table_21_2012", new[] { "PortableCount1", "MoveableCount1", "StationaryCount1" } },
+            };
             using (main_frm frm = AppEnvironment.Start())
             {
                 Reference();
-                foreach (string alias in new[] { "avia_2_1", "avia_13" })
+                foreach (var alias in dropped)
                 {
-                    var typed = new System.Collections.Generic.List<string> { "nYear > 0" };
-                    Open(frm, alias);
+                    var typed = new System.Collections.Generic.List<string> { "1 = 1" };
+                    Open(frm, alias.Key);
                     Add(frm, editor =>
                     {
                         Choose(editor);
-                        foreach (string field in new[] { "nOther", "nOpozd", "nNalAll", "nNalBorba", "nNalProch" })
+                        foreach (string field in alias.Value)
                             if (editor.FireEditor.RECI.MyControls[field] is RowEditNumBox)
                             {
                                 Type(editor, field, "7");
                                 typed.Add(field + " = 7");
                             }
-                        if (alias == "avia_13")
+                        if (alias.Key == "avia_13")
                             UserInput.Type(EditorJournalTests.Field(editor, "cPodr"), "Otryad");
                     });
-                    Assert.Equal(1, UiHost.Count("select count(*) from " + alias + " where " + string.Join(" and ", typed)));
+                    Assert.Equal(1, UiHost.Count("select count(*) from " + alias.Key + " where " + string.Join(" and ", typed)));
                 }
             }
         }
