@@ -9,23 +9,12 @@ namespace ObleNix.Tests.App
 {
     public class ColumnTotalsTests
     {
+        /// <summary>
+        /// The total chosen in the dialog appears in the header; opened again, the dialog shows it,
+        /// and choosing another column's keeps it.
+        /// </summary>
         [Fact]
-        public void TheTotalsDialogShowsTheColumnsAndTheChosenTotalAppears()
-        {
-            using (main_frm frm = AppEnvironment.Start())
-            {
-                EditorJournalTests.Reference();
-                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 5), ('R000000002', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 7)");
-                MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
-                UiHost.Until(() => grid.RowCount == 2);
-                ChooseTheSumOfNThis(grid);
-                Assert.Contains("Сумма 'nThis' - " + 12m.ToString("N"), ((MyDataGridComplex)grid.Parent.Parent).AdditionalMainHeaderText);
-            }
-        }
-
-        /// <summary> Opened again, the dialog shows the stored total, and choosing another column's keeps it. </summary>
-        [Fact]
-        public void TheTotalsDialogShowsTheStoredTotalsAndKeepsThemWhenAnotherIsChosen()
+        public void TheChosenTotalAppearsAndTheDialogShowsAndKeepsItWhenAnotherIsChosen()
         {
             using (main_frm frm = AppEnvironment.Start())
             {
@@ -34,6 +23,7 @@ namespace ObleNix.Tests.App
                 MyDataGrid grid = EditorJournalTests.Open(frm, "table_1");
                 UiHost.Until(() => grid.RowCount == 2);
                 ChooseTheSumOfNThis(grid);
+                Assert.Contains("Сумма 'nThis' - " + 12m.ToString("N"), ((MyDataGridComplex)grid.Parent.Parent).AdditionalMainHeaderText);
                 string shown = null;
                 UiHost.When<GridCalcEditorForm>(f =>
                 {
