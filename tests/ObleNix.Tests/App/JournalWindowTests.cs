@@ -41,6 +41,8 @@ namespace ObleNix.Tests.App
             UserInput.Click(entry, new System.Drawing.Point(10, 10));
             RowEditor shown = entry.CurrentData.DisplayStatus.EditorView;
             Assert.True(shown.Visible && entry.Height >= shown.Bottom);
+            // and it is the editor seen there: no other editor covers it
+            Assert.Same(shown, entry.GetChildAtPoint(new System.Drawing.Point(shown.Left + 1, shown.Top + 1)));
             return shown;
         }
 
@@ -82,6 +84,38 @@ namespace ObleNix.Tests.App
                 shown = Unfold(entries.Single(e => e.CurrentData.ChangeVals != null && e.CurrentData.ChangeVals.ByName("nThisPlan") != null));
                 Assert.Equal("7,00", Field(shown, "nThisPlan").Text);
                 Assert.Equal("5,00", Field(shown, "nThisPlan_NewVal").Text);
+            }
+        }
+
+        [Fact]
+        public void AnEntryUnfoldedInALineThatShowedAnotherEntryShowsItsOwnFields()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThis) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 130)");
+                VDB.SQLExec("insert into Prinad (id, name, cod, year) values ('P000000001', 'Лесничество', '01', " + SystemSet.CurrentYear + ")");
+                VDB.SQLExec("insert into avia_4 (id, nYear, ter, alo, pri_kpri, nVoznKol) values ('F000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'A000000001', 'P000000001', 23)");
+                // each edited from its screen, Форма 4-авиа last: its entry is listed first
+                foreach (string[] edit in new[] { new[] { "table_1", "nThis", "137" }, new[] { "avia_4", "nVoznKol", "31" } })
+                {
+                    MyDataGrid grid = Open(frm, edit[0]);
+                    UiHost.Until(() => grid.RowCount == 1);
+                    UiHost.When<SellaBex_Add>(f =>
+                    {
+                        UserInput.Type(Field(f, edit[1]), edit[2]);
+                        f.SaveBtn.PerformClick();
+                    });
+                    grid.contextMenugrid.Items["Edit"].PerformClick();
+                    UiHost.Until(() => UiHost.Count("select count(*) from " + edit[0] + " where " + edit[1] + " = " + edit[2]) == 1);
+                }
+                RecItemDisplayer line = Entries(frm, 2).Single(e => e.CurrentData.TableName == "avia_4");
+                Assert.Equal("23", Field(Unfold(line), "nVoznKol").Text);
+                ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+                UserInput.Keys(type, Enumerable.Repeat("Down", type.FindString("Таблица 1")).ToArray());
+                UiHost.Until(() => Shown(frm).Select(d => d.CurrentData.TableName).SequenceEqual(new[] { "table_1" }));
+                Assert.Same(line, Shown(frm).Single());
+                Assert.Equal("130,00", Field(Unfold(line), "nThis").Text);
             }
         }
 

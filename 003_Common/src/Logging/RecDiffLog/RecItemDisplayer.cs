@@ -68,6 +68,9 @@ namespace Common.Logging.RecDiffLog
         public void SetInfo(RecItemData Data,RecItemDisplayStatus DisplayStatus)
         {
             CurrentData = Data;
+            // A reused row shows only the editor of the record it now holds.
+            foreach (Control Old in new System.Collections.ArrayList(Controls))
+                if (Old is RowEditor && Old != DisplayStatus.EditorView) Old.Parent = null;
 
             if (Data.ChangeVals != null)
             {
