@@ -164,8 +164,14 @@ namespace ObleNix.Tests.App
                 DeleteARowOfTable1AndOfForm4Avia(frm);
                 Entries(frm, 2);
                 ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+                // each type walked past reloads the list, which never grows taller than its lines
+                // (past 32767 pixels it could not be painted any more)
+                MyTablePanel list = UiHost.All(frm.ActiveMdiChild).OfType<MyTablePanel>().Single();
+                int tallest = 0;
+                list.SizeChanged += (sender, e) => tallest = System.Math.Max(tallest, list.Height);
                 UserInput.Keys(type, Enumerable.Repeat("Down", type.FindString("Форма 4-авиа")).ToArray());
                 UiHost.Until(() => Shown(frm).Select(d => d.CurrentData.TableName).SequenceEqual(new[] { "avia_4" }));
+                Assert.InRange(tallest, 1, list.Controls.Cast<Control>().Sum(c => c.Height));
                 UserInput.Keys(type, "Home");
                 UiHost.Until(() => Shown(frm).Length == 2);
             }

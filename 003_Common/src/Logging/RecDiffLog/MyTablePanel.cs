@@ -26,11 +26,12 @@ namespace Common.Logging.RecDiffLog
         }
         /// <summary>
         /// Replays the row placement for every control in collection order, starting again from the
-        /// top.
+        /// top: the panel grows again from no height to the sum of its rows.
         /// </summary>
         public void ResumeLayout(bool b)
         {
             LastPoint = new Point(0, 0);
+            Height = 0;
             foreach (Control c in this.Controls)
             {
                 MyTablePanel_Layout(this, new LayoutEventArgs(c, "Parent"));
