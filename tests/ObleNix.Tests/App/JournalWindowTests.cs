@@ -119,6 +119,84 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary> The journal ids of the entries that the lines show, from the top. </summary>
+        private static string[] Listed(main_frm frm)
+        {
+            return Shown(frm).OrderBy(d => d.Top).Select(d => d.CurrentData.LogID).ToArray();
+        }
+
+        /// <summary>
+        /// Drags the scroll bar's thumb, where it is drawn, to the bottom of the bar with the mouse:
+        /// the lines show the last entries of the list, each once, and nothing under the last,
+        /// which is in view.
+        /// </summary>
+        private static void DragToTheBottom(main_frm frm, string[] list)
+        {
+            ScrollBar bar = UiHost.All(frm.ActiveMdiChild).OfType<VScrollBar>().Single();
+            UiHost.Until(() => bar.Visible);
+            UiHost.Pump();
+            var thumb = (System.Drawing.Rectangle)typeof(ScrollBar).GetField("thumb_pos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bar);
+            string window = "mousemove --window " + bar.Handle.ToInt64() + " " + bar.Width / 2 + " ";
+            UserInput.Xdotool(window + (thumb.Y + thumb.Height / 2) + " mousedown 1 sleep 0.3 " + window + (bar.Height - 1) + " sleep 0.3 mouseup 1");
+            string[] shown = Listed(frm);
+            Assert.InRange(shown.Length, 1, list.Length - 1);
+            Assert.Equal(list.Skip(list.Length - shown.Length), shown);
+            MyTablePanel lines = UiHost.All(frm.ActiveMdiChild).OfType<MyTablePanel>().Single();
+            Assert.InRange(lines.Top + Shown(frm).Max(d => d.Bottom), 1, lines.Parent.Height);
+            // and the lines are as wide as the list beside the scroll bar
+            Assert.All(Shown(frm), d => Assert.Equal(lines.Width, d.Width));
+        }
+
+        [Fact]
+        public void TheThumbDraggedToTheBottomShowsTheLastEntryLastAlsoUnfoldedAndAfterAFilterChange()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into Prinad (id, name, cod, year) values ('P000000001', 'Лесничество', '01', " + SystemSet.CurrentYear + ")");
+                VDB.SQLExec("insert into avia_4 (id, nYear, ter, alo, pri_kpri, nVoznKol) values ('F000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'A000000001', 'P000000001', 0)");
+                MyDataGrid grid = Open(frm, "avia_4");
+                UiHost.Until(() => grid.RowCount == 1);
+                // more edits than the journal window shows lines
+                const int edits = 24;
+                for (int value = 1; value <= edits; value++)
+                {
+                    UiHost.When<SellaBex_Add>(f =>
+                    {
+                        UserInput.Type(Field(f, "nVoznKol"), value.ToString());
+                        f.SaveBtn.PerformClick();
+                    });
+                    grid.contextMenugrid.Items["Edit"].PerformClick();
+                    UiHost.Until(() => UiHost.Count("select count(*) from avia_4 where nVoznKol = " + value) == 1);
+                }
+                Entries(frm, edits);
+                string[] list = Listed(frm);
+                DragToTheBottom(frm, list);
+
+                // the same after the list is loaded again: a form with no entries, this form, all
+                ComboBox type = UiHost.All(frm.ActiveMdiChild).OfType<FilterElementCombo>().Single().ComboElement;
+                foreach (string choice in new[] { "Форма 1-авиа", "Форма 4-авиа", "(Все)" })
+                {
+                    Pick(type, choice);
+                    UiHost.Until(() => type.Text.StartsWith(choice) && Shown(frm).Length == (choice == "Форма 1-авиа" ? 0 : edits));
+                    UiHost.Settle();
+                    list = Listed(frm);
+                    if (list.Length > 0)
+                        DragToTheBottom(frm, list);
+                }
+
+                // in a window where all fit, the list has no scroll bar and shows them from the first
+                frm.ActiveMdiChild.WindowState = FormWindowState.Maximized;
+                UiHost.Until(() => !UiHost.All(frm.ActiveMdiChild).OfType<VScrollBar>().Single().Visible);
+                Assert.Equal(list, Listed(frm));
+
+                // the fields of the first edit (it also set those the row was inserted without),
+                // unfolded near the end, come into view at the bottom
+                Unfold(Shown(frm).OrderBy(d => d.CurrentData.DisplayStatus.EditorView.Height).Last());
+                DragToTheBottom(frm, list);
+            }
+        }
+
         /// <summary> Deletes a row of Таблица 1 and one of Форма 4-авиа, each from its own screen. </summary>
         private static void DeleteARowOfTable1AndOfForm4Avia(main_frm frm)
         {

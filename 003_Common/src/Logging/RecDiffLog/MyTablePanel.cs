@@ -60,6 +60,18 @@ namespace Common.Logging.RecDiffLog
                 }
             }
         }
+        /// <summary>
+        /// The rows stay as wide as the panel when it is resized, as when the scroll bar beside it
+        /// is shown or hidden.
+        /// </summary>
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            foreach (Control c in this.Controls)
+            {
+                c.Width = this.Width;
+            }
+        }
         public void AddControl(Control Ctrl)
         {
             this.Controls.Add(Ctrl);

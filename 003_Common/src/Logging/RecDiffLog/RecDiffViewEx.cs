@@ -135,6 +135,7 @@ namespace Common.Logging.RecDiffLog
                     Displayers[j] = new RecItemDisplayer();
                     tblFlow.Controls.Add(Displayers[j]);
                     Displayers[j].SizeChanged += new System.EventHandler(this.RecDiffViewEx_SizeChanged);
+                    Displayers[j].OnCollapsedChange += item_Resize;
                 }
 
             }
@@ -538,6 +539,7 @@ namespace Common.Logging.RecDiffLog
 
         private void item_Resize(object sender, EventArgs e)
         {
+            MakeSizes();
             OnSizeChanged(null);
         }
 
@@ -559,8 +561,20 @@ namespace Common.Logging.RecDiffLog
             }
         }
 
+        /// <summary>
+        /// The height of the header row and every loaded entry at its current height, which the
+        /// scroll range covers: 40 folded entries give 820. tblFlow keeps the height of the lines
+        /// that show them, since a control taller than 32767 pixels cannot be painted under Mono.
+        /// </summary>
+        private int ItemsHeight;
+
         public void MakeSizes()
         {
+            ItemsHeight = RecItemDisplayer.InitSize.Height;
+            foreach (RecItemData recItemData in DataItems)
+            {
+                ItemsHeight += recItemData.DisplayStatus.CurrentHeight;
+            }
         }
 
         /// <summary>
@@ -575,36 +589,47 @@ namespace Common.Logging.RecDiffLog
             }
             if (PreviousSize.Height != Size.Height)
             {
-                if (panel1.Height < tblFlow.Height)
+                if (panel1.Height < ItemsHeight)
                 {
                     scrollBar.Visible = true;
                     scrollBar.Minimum = 0;
-                    // The range is content minus viewport: tblFlow 2000 and panel1 581 give 1419.
-                    scrollBar.Maximum = tblFlow.Height - panel1.Height;
+                    // The range is content minus viewport: entries 2000 and panel1 581 give 1419.
+                    scrollBar.Maximum = ItemsHeight - panel1.Height;
                 }
                 else
                 {
                     scrollBar.Visible = false;
-                    if (tblFlow.Top != 0)
-                    {
-                        tblFlow.Top = 0;
-                    }
+                    ShowFromTop();
                 }
             }
             if (e == null)
             {
-                if (panel1.Height < tblFlow.Height)
+                if (panel1.Height < ItemsHeight)
                 {
                     scrollBar.Visible = true;
                     scrollBar.Minimum = 0;
-                    scrollBar.Maximum = tblFlow.Height - panel1.Height;
+                    scrollBar.Maximum = ItemsHeight - panel1.Height;
                 }
                 else
                 {
                     scrollBar.Visible = false;
+                    ShowFromTop();
                 }
             }
             PreviousSize = Size;
+        }
+
+        /// <summary>
+        /// A list that fits its panel has no scroll bar, so it is shown from its first entry: the
+        /// lines are bound from it again if they start at a later one or lower.
+        /// </summary>
+        private void ShowFromTop()
+        {
+            if (iStartingDataItem > 0 || tblFlow.Top != 0)
+            {
+                scrollBar.Value = 0;
+                scrollBar_Scroll(scrollBar, new ScrollEventArgs(ScrollEventType.First, 0));
+            }
         }
 
         private void BFC_FilterChanged(object sender, FilterChangeSourceEnum FilterChangeSource, string WhereClause)
@@ -671,12 +696,16 @@ namespace Common.Logging.RecDiffLog
                 tblFlow.Top = -num4;
             }
             // Displayers are rebound only when the first visible item changes, and each is stacked
-            // at the previous one's Bottom. Otherwise only tblFlow.Top moves.
+            // at the previous one's Bottom; those past the last item show none. Otherwise only
+            // tblFlow.Top moves.
             if (num3 != iStartingDataItem)
             {
-                for (int i = num3; i < num3 + Displayers.Length && i < DataItems.Count; i++)
+                for (int i = num3; i < num3 + Displayers.Length; i++)
                 {
-                    Displayers[i - num3].SetInfo(DataItems[i], DataItems[i].DisplayStatus);
+                    if (i < DataItems.Count)
+                        Displayers[i - num3].SetInfo(DataItems[i], DataItems[i].DisplayStatus);
+                    else
+                        Displayers[i - num3].Clear();
                     if (i > num3)
                     {
                         Displayers[i - num3].Top = Displayers[i - num3 - 1].Bottom;

@@ -190,6 +190,10 @@ namespace Common.Logging.RecDiffLog
                 {
                     CurrentData.DisplayStatus.EditorView.Visible = !CurrentData.DisplayStatus.Collapsed;
                 }
+                if (OnCollapsedChange != null)
+                {
+                    OnCollapsedChange(this, EventArgs.Empty);
+                }
             }
         }
 
