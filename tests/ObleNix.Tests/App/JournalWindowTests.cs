@@ -133,13 +133,14 @@ namespace ObleNix.Tests.App
         private static void DragToTheBottom(main_frm frm, string[] list)
         {
             ScrollBar bar = UiHost.All(frm.ActiveMdiChild).OfType<VScrollBar>().Single();
-            UiHost.Until(() => bar.Visible);
+            // shown, and laid out again beside the list
+            UiHost.Until(() => bar.Visible && bar.Bottom == bar.Parent.ClientSize.Height);
             UiHost.Pump();
             var thumb = (System.Drawing.Rectangle)typeof(ScrollBar).GetField("thumb_pos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bar);
             string window = "mousemove --window " + bar.Handle.ToInt64() + " " + bar.Width / 2 + " ";
             UserInput.Xdotool(window + (thumb.Y + thumb.Height / 2) + " mousedown 1 sleep 0.3 " + window + (bar.Height - 1) + " sleep 0.3 mouseup 1");
             string[] shown = Listed(frm);
-            Assert.InRange(shown.Length, 1, list.Length - 1);
+            Assert.True(shown.Length >= 1 && shown.Length < list.Length, "lines " + shown.Length + " at " + bar.Value + " of " + bar.Maximum + ", thumb " + thumb + ", bar " + bar.Bounds);
             Assert.Equal(list.Skip(list.Length - shown.Length), shown);
             MyTablePanel lines = UiHost.All(frm.ActiveMdiChild).OfType<MyTablePanel>().Single();
             Assert.InRange(lines.Top + Shown(frm).Max(d => d.Bottom), 1, lines.Parent.Height);
