@@ -61,6 +61,8 @@ namespace ObleNix.Tests.App
             TestDatabase.DumperIdle();
             // a fresh start: the table parser is made again and fills this start's alias tables
             ((System.Collections.Hashtable)typeof(Common.MyXML.XMLTableParser).GetField("m_Instances", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+            // as are the filters, from this start's files (a test of the services reads its own)
+            ((System.Collections.Hashtable)typeof(Common.Filter.BaseFilterComponent).GetField("FilterXmlHash", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             // and the settings (current year, subject) are read from this start's files, as the
             // process's first start reads them
             typeof(SystemSet).GetField("_SetsDS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);

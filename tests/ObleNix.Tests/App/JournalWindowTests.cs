@@ -186,15 +186,14 @@ namespace ObleNix.Tests.App
                         DragToTheBottom(frm, list);
                 }
 
+                // an entry unfolded near the end comes into view at the bottom (one of a single field)
+                Unfold(Shown(frm).OrderBy(d => d.CurrentData.DisplayStatus.EditorView.Height).ThenByDescending(d => d.Top).First());
+                DragToTheBottom(frm, list);
+
                 // in a window where all fit, the list has no scroll bar and shows them from the first
                 frm.ActiveMdiChild.WindowState = FormWindowState.Maximized;
                 UiHost.Until(() => !UiHost.All(frm.ActiveMdiChild).OfType<VScrollBar>().Single().Visible);
                 Assert.Equal(list, Listed(frm));
-
-                // the fields of the first edit (it also set those the row was inserted without),
-                // unfolded near the end, come into view at the bottom
-                Unfold(Shown(frm).OrderBy(d => d.CurrentData.DisplayStatus.EditorView.Height).Last());
-                DragToTheBottom(frm, list);
             }
         }
 
