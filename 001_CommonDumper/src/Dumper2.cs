@@ -405,12 +405,13 @@ namespace Common.Dumper
 
                 case DumperDataType.Int16:
                     bytesread = 2;
-                    return Convert.ToInt16(streamin.ReadByte() * 256 + streamin.ReadByte());
+                    return unchecked((Int16)(streamin.ReadByte() * 256 + streamin.ReadByte()));
 
                 case DumperDataType.Int32:
                     bytesread = 4;
                     byte[] Buffer = new byte[4];
-                    streamin.Read(Buffer, 0, 4);
+                    int got = 0, n;
+                    while (got < 4 && (n = streamin.Read(Buffer, got, 4 - got)) > 0) got += n;
                     return Convert.ToInt32((Buffer[0] << 24) + 
                                            (Buffer[1] << 16) + 
                                            (Buffer[2] << 8) + 
@@ -419,12 +420,13 @@ namespace Common.Dumper
                 case DumperDataType.Int64:
                     bytesread = 8;
                     byte[] Buffer2 = new byte[8];
-                    streamin.Read(Buffer2, 0, 8);
+                    int got2 = 0, n2;
+                    while (got2 < 8 && (n2 = streamin.Read(Buffer2, got2, 8 - got2)) > 0) got2 += n2;
                     return Convert.ToInt64((((Int64)Buffer2[0]) << 56) +
                                            (((Int64)Buffer2[1]) << 48) +
                                            (((Int64)Buffer2[2]) << 40) +
                                            (((Int64)Buffer2[3]) << 32) +
-                                           (Buffer2[4] << 24) + 
+                                           (((Int64)Buffer2[4]) << 24) + 
                                            (Buffer2[5] << 16) + 
                                            (((Int64)Buffer2[6]) << 8) + 
                                            Buffer2[7]);
@@ -866,7 +868,7 @@ namespace Common.Dumper
                         temparr.Add(tn);
                         Hier.Add(temparr);
                         nexttemparr.AddRange(tables);
-                        while (nexttemparr.Count > 0)
+                        while (nexttemparr.Count > 0 && Hier.Count < tablenames.Length)
                         {
                             Hier.Add(nexttemparr);
                             temparr = nexttemparr;
@@ -3431,7 +3433,7 @@ namespace Common.Dumper
                                         }
                                         if (!WasInThisDump)
                                         {
-                                            m_GetTree(outfile, fk, pk + " = '" + DatarowHash + "'");
+                                            m_GetTree(outfile, fk, pk + " = '" + DatarowHash.Replace("'", "''") + "'");
                                         }
                                     }
                                 }
@@ -3548,6 +3550,7 @@ namespace Common.Dumper
         public static HashTableTypedDouble<string, StringCollection> GetTreeTableNamesAndIDs(string TableName, string ID)
         {
             HashTableTypedDouble<string, StringCollection> Names = new HashTableTypedDouble<string, StringCollection>();
+            TreeWorkedTables.Clear();
             m_GetTreeTableNamesAndIDs(TableName, "id = '" + (ID ?? "").Replace("'", "''") + "'", Names);
             return Names;
         }
@@ -3726,6 +3729,10 @@ namespace Common.Dumper
             catch 
             {
                 return false;
+            }
+            finally
+            {
+                cn.Dispose();
             }
         }
     }
