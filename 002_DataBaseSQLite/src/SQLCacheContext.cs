@@ -11,9 +11,8 @@ namespace DataBaseSQLite
         {
             lock (Cache)
             {
-                // Value is 300000; the name says seconds but the product reads as five minutes in
-                // milliseconds.
-                Cache.DataActualitySeconds = 5 * 60 * 1000;
+                // Value is 300 seconds, five minutes.
+                Cache.DataActualitySeconds = 5 * 60;
             }
         }
 
