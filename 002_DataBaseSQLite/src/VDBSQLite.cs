@@ -742,7 +742,7 @@ namespace DataBaseSQLite
             {
                 if (Connect(_connectionString))
                 {
-                    object loker = "locker";
+                    object loker = _SQLCon;
                     bool acquireLock = false;
                     try
                     {
@@ -1899,8 +1899,11 @@ namespace DataBaseSQLite
                         _SQLCon.Close();
                     }
                 }
-                catch (Exception) // если не выполняется в транзакции
+                catch (Exception ex) // если не выполняется в транзакции
                 {
+                    lastError = ex;
+                    IsError = true;
+                    RC.Get<ILog>().Error(ex);
                     rollback();
                 }
             }
@@ -2022,7 +2025,19 @@ namespace DataBaseSQLite
                         }
                     }
 
-                    SQLiteDataReader HDR = new SQLiteCommand(SqlExpression, LCon).ExecuteReader();
+                    SQLiteCommand cmd = new SQLiteCommand(SqlExpression, LCon);
+                    SQLiteDataReader HDR;
+                    try
+                    {
+                        HDR = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                    }
+                    catch
+                    {
+                        cmd.Dispose();
+                        LCon.Dispose();
+                        throw;
+                    }
+                    cmd.Dispose();
                     ThreadPool.QueueUserWorkItem(CallBack.Invoke, new VDBAsyncResult(HDR, Key));
                 }
                 catch (Exception ex)
