@@ -116,7 +116,7 @@ namespace DataBaseSQLite
                 // Dividing by 100 drops the counter suffix; the result is turned back into ticks
                 // past the start date. Leading spaces are not in the alphabet, so BToNum skips
                 // them.
-                ulong ul = cGuid.BToNum(sGuid.Substring(0, 6)) / 100;
+                ulong ul = cGuid.BToNum(UnicodeToWin(sGuid.Substring(0, 6))) / 100;
                 ul = ul * 10 * 10000;
                 return new System.DateTime(dStartDate_.Ticks + (long)ul); 
             }
