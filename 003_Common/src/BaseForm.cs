@@ -93,9 +93,16 @@ namespace Common.Forms
         /// A form that is not visible when disposed has OnClosed run here with a null argument, so
         /// its bounds are saved and it leaves the controller even if it was never shown. After
         /// dockHandler is nulled below, members that go through DockHandler can no longer be used.
+        /// A form left to the finalizer (disposing false) only gets the base call, as that thread
+        /// must not run OnClosed or touch the controller.
         /// </summary>
-        protected virtual void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
+            if (!disposing)
+            {
+                base.Dispose(disposing);
+                return;
+            }
 
             if (!Visible)
                 OnClosed(null);
@@ -105,11 +112,11 @@ namespace Common.Forms
                 components.Dispose();
             }
 
-            // This goes through the hiding setter above, so it does nothing while advanced docking
-            // is on.
-            MdiParent = null;
+            // The form leaves its MDI parent in base.Dispose; setting MdiParent to null here would
+            // make Mono recreate the closing form's window as a top-level one.
 
-            dockHandler.Dispose();
+            if (dockHandler != null)
+                dockHandler.Dispose();
             dockHandler = null;
 
             base.Dispose(disposing);
