@@ -345,7 +345,8 @@ namespace CSocketComponents {
         /// </summary>
         protected bool createSocket() {
             // A new socket is made when none exists, or when the old one is bound but no longer
-            // connected; otherwise the current socket is shut down and reused.
+            // connected; a connected socket is shut down, closed and replaced; otherwise the
+            // current socket is reused.
             if (h_socket == null || (h_socket.IsBound && !h_socket.Connected)) {
                 try {
                     h_socket = new Socket(addressFamily, socketType, protocolType);
@@ -355,9 +356,20 @@ namespace CSocketComponents {
                 }
             } else {
                 if (h_socket != null) {
+                    bool wasConnected = h_socket.Connected;
                     try {
                         h_socket.Shutdown(SocketShutdown.Both);
                     } catch {
+                    }
+                    if (wasConnected) {
+                        h_socket.Close();
+                        h_socket = null;
+                        try {
+                            h_socket = new Socket(addressFamily, socketType, protocolType);
+                        } catch (SocketException err) {
+                            raiseErrorEvent(err.Message);
+                            return false;
+                        }
                     }
                 }
             }
@@ -639,7 +651,9 @@ namespace CSocketComponents {
                     } catch (Exception) {
                     }
                     raiseErrorEvent("Потеряно соединение с {0}");
-                    Close(false);
+                    if (theSocPkt.m_currentSocket == h_socket) {
+                        Close(true);
+                    }
                 }
             } catch (Exception err) {
                 // Any error here, including a failed EndReceive, is treated as a lost connection
@@ -652,7 +666,9 @@ namespace CSocketComponents {
                 } catch (Exception) {
                 }
                 raiseErrorEvent("Потеряно соединение с {0}");
-                Close(false);
+                if (((SocketPacket)asyn.AsyncState).m_currentSocket == h_socket) {
+                    Close(true);
+                }
             }
         }
         bool stoped = false;
