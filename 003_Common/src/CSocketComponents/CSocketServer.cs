@@ -32,6 +32,7 @@ namespace CSocketComponents
         /// </summary>
         object LockConnectionList = new object();
         private Collection<CSocketItem> _connectionList = new Collection<CSocketItem>();
+        private int _nextKey = 0;
         SStates m_state;
         public CSocketServer()
             : base()
@@ -289,9 +290,9 @@ namespace CSocketComponents
                 if (workerSocket != null)
                 {
                     IPEndPoint point = (IPEndPoint)workerSocket.RemoteEndPoint;
-                    // The key is the list size at accept time. For example, with two clients
-                    // listed, the new one gets "2". Keys are not checked for being unique.
-                    string key = Convert.ToString(_connectionList.Count);
+                    // The key is a running counter that is never reused, so a key stays unique
+                    // after earlier clients have been removed.
+                    string key = Convert.ToString(_nextKey++);
                     CSocketItem connection = new CSocketItem(this, ref workerSocket, key);
                     // Wires the item's events and adds it under the lock before OnClientConnected
                     // is raised.
@@ -374,9 +375,9 @@ namespace CSocketComponents
         }
         private void DoClientReciveMessage(byte[] message, IPEndPoint point, string key)
         {
-            // Drops the key and forwards just the message and endpoint. A handler must be
-            // attached, because there is no null check.
-            OnClientReciveMessage(message, point);
+            // Drops the key and forwards just the message and endpoint. The message is dropped
+            // when no handler is attached.
+            if (OnClientReciveMessage != null) OnClientReciveMessage(message, point);
         }
 
         /// <summary>
@@ -487,7 +488,15 @@ namespace CSocketComponents
         }
         public Boolean Send(byte[] message)
         {
-            return SendTo(null, message);
+            Boolean sent = false;
+            lock (LockConnectionList)
+            {
+                foreach (CSocketItem item in _connectionList)
+                {
+                    if (item != null && item.Connected && item.Send(message)) sent = true;
+                }
+            }
+            return sent;
         }
 
         /// <summary>
