@@ -237,8 +237,7 @@ namespace Common.CustomControls
                         _wlItem.Text = frm.Text;
                         _wlItem.Click += new EventHandler(WindowListItem_Click);
                         _wlItem.Tag = frm;
-                        // Remove builds the same "__WLI_" + Name key to find this menu item, so
-                        // the two must stay in step.
+                        // Remove finds this menu item through its Tag, which holds the form.
                         _wlItem.Name = "__WLI_" + frm.Name;
 
                         _MdiWindowList.DropDownItems.Add(_wlItem);
@@ -295,7 +294,14 @@ namespace Common.CustomControls
 
                     if (_MdiWindowList != null)
                     {
-                        _MdiWindowList.DropDownItems.RemoveByKey("__WLI_" + frm.Name);
+                        for (Int32 i = _MdiWindowList.DropDownItems.Count - 1; i >= 0; --i)
+                        {
+                            if (object.ReferenceEquals(_MdiWindowList.DropDownItems[i].Tag, frm))
+                            {
+                                _MdiWindowList.DropDownItems.RemoveAt(i);
+                                break;
+                            }
+                        }
                     }
 
                     frm.TextChanged -= new EventHandler(frm_TextChanged);
@@ -338,6 +344,8 @@ namespace Common.CustomControls
                     _graph.DrawIcon(_frmIcon, new Rectangle(_x + _iconSize / 2, _y + _iconDrawTop, _iconSize, _iconSize));
 
                 }
+                if (_frmIcon != null)
+                    _frmIcon.Dispose();
 
                 if (string.IsNullOrEmpty(_text) == false)
                 {
