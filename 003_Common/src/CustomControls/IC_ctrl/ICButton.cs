@@ -118,8 +118,7 @@ namespace Common.CustomControls.IC_ctrl
                 {
                     _clArrow = value;
                     // A new brush is created on every colour change; until a colour is set
-                    // _brArrow is null, so an arrow needs ArrowColor assigned before it is
-                    // painted.
+                    // _brArrow is null, so no arrow is painted until ArrowColor is assigned.
                     _brArrow = new SolidBrush(_clArrow);
                     if (_arrowLocation != ArrowLocations.None)
                     {
@@ -162,16 +161,16 @@ namespace Common.CustomControls.IC_ctrl
 
         ~ICButton()
         {
-            // The finalizer calls the brush-disposing method, which throws if the size never
-            // changed and the brushes were never made.
+            // The finalizer calls the brush-disposing method, which skips brushes that were never
+            // made because the size never changed.
             Dispose();
         }
 
         public void Dispose()
         {
-            _brushHoveredButton.Dispose();
-            _brushNormalButton.Dispose();
-            _brushPushedButton.Dispose();
+            if (_brushHoveredButton != null) { _brushHoveredButton.Dispose(); }
+            if (_brushNormalButton != null) { _brushNormalButton.Dispose(); }
+            if (_brushPushedButton != null) { _brushPushedButton.Dispose(); }
         }
 
         public void DoPopUp()
@@ -342,7 +341,7 @@ namespace Common.CustomControls.IC_ctrl
                 return;
             }
 
-            if (_arrowLocation == ArrowLocations.None)
+            if (_arrowLocation == ArrowLocations.None || _brArrow == null)
             {
                 return;
             }
