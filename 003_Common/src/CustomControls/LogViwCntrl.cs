@@ -217,14 +217,15 @@ namespace Common.CustomControls
                                 // Each parameter line adds its wrapped height plus
                                 // _SpaceBetweenStrings; for example three one-line entries at 13
                                 // px give 3 * (13 + 2) = 45.
-                                sum_param += ((int)e.Graphics.MeasureString(DE.Key.ToString(), Font, _ParamWidth).Height) + _SpaceBetweenStrings;
-                                sum_oldv += ((int)e.Graphics.MeasureString(((string[])DE.Value)[0].ToString(), Font, _OldvalWidth).Height) + _SpaceBetweenStrings;
-                                sum_newv += ((int)e.Graphics.MeasureString(((string[])DE.Value)[1].ToString(), Font, _NewvalWidth).Height) + _SpaceBetweenStrings;
+                                int hParam = (int)e.Graphics.MeasureString(DE.Key.ToString(), Font, _ParamWidth).Height;
+                                int hOldval = (int)e.Graphics.MeasureString(((string[])DE.Value)[0].ToString(), Font, _OldvalWidth).Height;
+                                int hNewval = (int)e.Graphics.MeasureString(((string[])DE.Value)[1].ToString(), Font, _NewvalWidth).Height;
+                                sum_param += Math.Max(hParam, Math.Max(hOldval, hNewval)) + _SpaceBetweenStrings;
                             }
                         }
                     }
-                    // The three sub-columns are summed separately and the largest total is used,
-                    // which can differ from the drawing code's per-line maximum.
+                    // Each parameter line counts its tallest sub-column cell, matching the drawing
+                    // code's per-line maximum.
                     int subSum = sum_param;
                     if (subSum < sum_oldv) subSum = sum_oldv;
                     if (subSum < sum_newv) subSum = sum_newv;
