@@ -59,6 +59,7 @@ namespace Common.CustomControls
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
+            base.OnMouseUp(e);
             if (Parent != null)
             {
                 // Passing true repaints the parent's children inside Bounds too, so what lies
