@@ -136,7 +136,10 @@ namespace Common
         private static void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Sets.GlobSet.CMFC.setProgressBar(false, "", ProgressBarStyle.Continuous);
-            MsgBox.MsgBox.Show(Sets.GlobSet.CMFC.TheForm, (String)e.Result, Interfaces.IMsgBox.MsgBoxType.Info);
+            if (e.Error != null)
+                MsgBox.MsgBox.Show(Sets.GlobSet.CMFC.TheForm, e.Error.Message, Interfaces.IMsgBox.MsgBoxType.Error);
+            else
+                MsgBox.MsgBox.Show(Sets.GlobSet.CMFC.TheForm, (String)e.Result, Interfaces.IMsgBox.MsgBoxType.Info);
             (sender as BackgroundWorker).Dispose();
         }
 
