@@ -447,8 +447,8 @@ namespace DataBaseSQLite
                     {
                         // Layout is a 4-byte big-endian length followed by the raw bytes; the
                         // returned size is 4 plus the length.
-                        WriteObject(streamout, ((byte[])obj).Length, true);
-                        for (Int32 i = 0; i < ((byte[])obj).Length; i++)
+                        WriteObject(streamout, ((byte[])obj).Length, ReallyWrite);
+                        for (Int32 i = 0; ReallyWrite && i < ((byte[])obj).Length; i++)
                         {
                             streamout.WriteByte(((byte[])obj)[i]);
                         }
@@ -483,7 +483,7 @@ namespace DataBaseSQLite
                         // bit in the highest position. A partial last byte is shifted left and
                         // padded with zeros, so 10 bits take 4 + 2 bytes, with bits 8 and 9 in the
                         // top two bits of the second byte.
-                        z += WriteObject(streamout, ba.Count, true);
+                        z += WriteObject(streamout, ba.Count, ReallyWrite);
                         if (ba.Count > 0)
                         {
                             for (int i = 0; i < ba.Count; i++)
@@ -492,14 +492,14 @@ namespace DataBaseSQLite
                                 b |= (byte)(ba[i] ? 1 : 0);
                                 if ((i + 1) % 8 == 0)
                                 {
-                                    z += WriteObject(streamout, b, true);
+                                    z += WriteObject(streamout, b, ReallyWrite);
                                     b = 0;
                                 }
                             }
                             if ((ba.Count % 8) != 0)
                             {
                                 b <<= (8 - (ba.Count % 8));
-                                z += WriteObject(streamout, b, true);
+                                z += WriteObject(streamout, b, ReallyWrite);
                                 b = 0;
                             }
                         }
@@ -531,13 +531,13 @@ namespace DataBaseSQLite
                     return Convert.ToByte(streamin.ReadByte());
                 case DumperDataType.Int16:
                     bytesread = 2;
-                    return Convert.ToInt16((streamin.ReadByte() * 0x100) +
-                     (streamin.ReadByte()));
+                    return unchecked((Int16)((streamin.ReadByte() * 0x100) +
+                     (streamin.ReadByte())));
                 case DumperDataType.Int32:
                     {
                         bytesread = 4;
                         byte[] bint = new byte[4];
-                        streamin.Read(bint, 0, 4);
+                        ReadAvailableBytes(streamin, 4).CopyTo(bint, 0);
                         return Convert.ToInt32((bint[0] << 24) +
                             (bint[1] << 16) +
                             (bint[2] << 8) +
@@ -547,13 +547,13 @@ namespace DataBaseSQLite
                     {
                         bytesread = 8;
                         byte[] bint = new byte[8];
-                        streamin.Read(bint, 0, 8);
+                        ReadAvailableBytes(streamin, 8).CopyTo(bint, 0);
                         return Convert.ToInt64(((Int64)bint[0] << 56) +
                             ((Int64)bint[1] << 48) +
                             ((Int64)bint[2] << 40) +
                             ((Int64)bint[3] << 32) +
-                            (bint[4] << 24) +
-                            (bint[5] << 16) +
+                            ((Int64)bint[4] << 24) +
+                            ((Int64)bint[5] << 16) +
                             ((Int64)bint[6] << 8) +
                             (bint[7]));
                     }
