@@ -92,6 +92,8 @@ namespace Common.DataGrid
 
                 // The array is sized by outForeign but filled by inForeign. Parent value i is
                 // written to outForeign column i, so both lists must have the same count.
+                if (MyParentGrid == null)
+                    return;
                 object[] parrentRow = new object[outForeign.Count];
                 for (int i = 0; i < inForeign.Count; i++)
                 {
@@ -134,8 +136,13 @@ namespace Common.DataGrid
 
                         Hashtable hst = new Hashtable();
 
+                        System.Data.DataTable schema = VDB.GetSchemaTable(BuffTableName);
                         for (int j = 0; j < table.Columns.Count; j++)
-                            hst.Add(table.Columns[j].ColumnName, table.Rows[0][j]);
+                        {
+                            DataRow[] rows = schema.Select("ColumnName='" + table.Columns[j].ColumnName + "'");
+                            if (rows.Length > 0 && !((bool)rows[0]["IsExpression"] == true))
+                                hst.Add(table.Columns[j].ColumnName, table.Rows[0][j]);
+                        }
 
                         VDB.ClearAdditionalFields();
                         error = !VDB.InsertInto(BuffTableName, ref hst);
@@ -157,6 +164,7 @@ namespace Common.DataGrid
                                 dbError = VDB.getErrorMessage(orig.Substring(startCKName + 1, endCKName - startCKName - 1));
                             }
 
+                            MessageBox.Show(dbError ?? orig);
                             break;
 
                         }
@@ -234,6 +242,7 @@ namespace Common.DataGrid
                                 dbError = VDB.getErrorMessage(orig.Substring(startCKName + 1, endCKName - startCKName - 1));
                             }
 
+                            MessageBox.Show(dbError ?? orig);
                             break;
 
                         }
