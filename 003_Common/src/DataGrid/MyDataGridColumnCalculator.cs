@@ -73,10 +73,20 @@ namespace Common.DataGrid
             editor.ShowDialog();
 
             GridOperations[ ((sender as ToolStripMenuItem).Tag as MyDataGrid).AliaseName ] = editor.Values;
-            // Dropping the cached totals forces a fresh array, because the operation list may now
-            // have a different length.
+            // Dropping the cached totals of every grid with this alias forces a fresh array,
+            // because the operation list may now have a different length.
+            string alias = ((sender as ToolStripMenuItem).Tag as MyDataGrid).AliaseName;
+            List<MyDataGrid> sameAlias = new List<MyDataGrid>();
+            foreach (System.Collections.DictionaryEntry ent in BuffValues)
+                if (((MyDataGrid)ent.Key).AliaseName == alias)
+                    sameAlias.Add((MyDataGrid)ent.Key);
+            foreach (MyDataGrid g in sameAlias)
+                BuffValues.Remove(g);
             BuffValues.Remove( (sender as ToolStripMenuItem).Tag as MyDataGrid);
             SaveToXML();
+            foreach (MyDataGrid g in sameAlias)
+                if (g != (sender as ToolStripMenuItem).Tag as MyDataGrid)
+                    grid_DataBindingComplete(g, new DataGridViewBindingCompleteEventArgs(ListChangedType.Reset));
             //после изменений сразу будет вызван Paint
             grid_DataBindingComplete((sender as ToolStripMenuItem).Tag as MyDataGrid, new DataGridViewBindingCompleteEventArgs(ListChangedType.Reset));
         }
