@@ -443,7 +443,7 @@ namespace Common
                 catch (System.Exception ex)
                 {
                     RC.Get<ILog>().Error(ex);
-                    var ex2 = ex as System.Runtime.InteropServices.COMException;
+                    var ex2 = (ex as System.Runtime.InteropServices.COMException) ?? (ex.InnerException as System.Runtime.InteropServices.COMException);
                     if (ex2 != null)
                     {
                         if (ex2.ErrorCode == -2147417846)
@@ -474,7 +474,7 @@ namespace Common
                                 waitCount = 0;
                             }
                         }
-                        else
+                        else if (ex2 == ex)
                         {
                             throw ex2;
                         }
@@ -482,9 +482,9 @@ namespace Common
                     // InvokeMember wraps the COM error in TargetInvocationException, so the code
                     // is read from the inner exception. The code checked here is reported as a
                     // missing template after the collections are released. Any other inner COM
-                    // error is rethrown as it is.
+                    // error, except the busy code, is rethrown as it is.
                     ex2 = ex.InnerException as System.Runtime.InteropServices.COMException;
-                    if (ex2 != null)
+                    if (ex2 != null && ex2.ErrorCode != -2147417846)
                     {
                         if (ex2.ErrorCode == -2146827284)
                         {
@@ -2072,7 +2072,7 @@ namespace Common
                     //если 100<= Count < 1000
                     Expand(StartRowIndex, 10 * NumRows, 9);
                     Expand(StartRowIndex, 100 * NumRows, Convert.ToInt32(Math.Floor(Convert.ToDouble((Count - 100) / 100))));
-                    Expand(StartRowIndex, 10 * NumRows, Convert.ToInt32(Math.Floor(Count - Math.Floor(Convert.ToDouble(Count / 100)) * 100) / 10));
+                    Expand(StartRowIndex, 10 * NumRows, Convert.ToInt32(Math.Floor((Count - Math.Floor(Convert.ToDouble(Count / 100)) * 100) / 10)));
                     Expand(StartRowIndex, NumRows, Convert.ToInt32(Count - Math.Floor(Convert.ToDouble(Count / 10)) * 10));
                 }
                 else
