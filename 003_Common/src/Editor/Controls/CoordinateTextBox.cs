@@ -208,9 +208,9 @@ namespace Common.Editor.Controls
 
             if (Format == CoordinatesFormatEnum.Decimal)
             {
-                // Decimal value joins the parts with a comma, so float.Parse reads it right only
-                // where the culture uses a comma as its decimal separator.
-                value = float.Parse(coord[0] + "," + coord[1]);
+                // Decimal value joins the parts with a dot and parses them with the invariant
+                // culture, so the result does not depend on the machine's decimal separator.
+                value = float.Parse(coord[0] + "." + coord[1], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
