@@ -457,9 +457,9 @@ namespace Common.Filter.FilterElements
                 cmdstring = "";
                 return true;
             }
-            // The condition compares the column with itself, so the value reaches the query only
-            // through the "@" parameter of the same name.
-            cmdstring = this.ReturnColumn + " = " + this.ReturnColumn;
+            // The condition compares the column with the "@" parameter of the same name, through
+            // which the value reaches the query.
+            cmdstring = this.ReturnColumn + " = @" + this.ReturnColumn;
             if (this.CanBeNull)
                 cmdstring = "((" + cmdstring + ") or " + this.ReturnColumn + " IS NULL)";
 

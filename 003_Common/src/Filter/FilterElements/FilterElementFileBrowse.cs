@@ -107,7 +107,6 @@ namespace Common.Filter.FilterElements
         {
             objects = new object[] { this.txtPath.Text };
             paramnames = new string[] { "@" + ReturnColumn };
-            // Unlike the combo, the condition already uses the "@" parameter.
             cmdstring = ReturnColumn + "= @" + ReturnColumn;
             return true;
         }
