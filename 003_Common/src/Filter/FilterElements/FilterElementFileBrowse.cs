@@ -59,9 +59,8 @@ namespace Common.Filter.FilterElements
             }
             set
             {
-                // The initial directory is the full path of the value itself, including the file
-                // name.
-                Dialog.InitialDirectory = Path.GetFullPath(value);
+                // The initial directory is the folder that contains the value's file.
+                Dialog.InitialDirectory = string.IsNullOrEmpty(value) ? "" : Path.GetDirectoryName(Path.GetFullPath(value));
                 Dialog.FileName = Path.GetFileName(value);
                 this.txtPath.Text = value;
                 // Raises ElementChanged with null event arguments.
@@ -81,7 +80,7 @@ namespace Common.Filter.FilterElements
 
         public override void LoadFromXml(XmlNode node, FilterTypes fType, ReportStruct rs)
         {
-            base.LoadFromXml(node, fType, default(ReportStruct));
+            base.LoadFromXml(node, fType, rs);
             if (node.Attributes["DialogType"] != null) BrowserType = node.Attributes["DialogType"].Value;
             switch (BrowserType)
             {
