@@ -325,7 +325,8 @@ namespace Common.Filter.FilterElements
     {
       // Dependents are checked before the clamp below. The clamp itself raises this handler again
       // for the other box, and then from equals to, so it stops there.
-      _bfk.CheckFilterDependenceWhenElementChanged(this);
+      if(_bfk!=null)
+        _bfk.CheckFilterDependenceWhenElementChanged(this);
 
       if(sender==dtpFrom)
       {
