@@ -226,7 +226,7 @@ namespace Common.Filter.FilterElements
             }
 			if (ReturnType == typeof (String))
 			{
-				objects = new object[] {val};
+				objects = new object[] {string.IsNullOrEmpty(Mask) ? m_ctrl.Text : val};
 				paramnames = new string[] {"@"+ReturnColumn};
 				cmdstring = ReturnColumn + " = @" + ReturnColumn;
 				return true;
@@ -331,9 +331,9 @@ namespace Common.Filter.FilterElements
                             case TimeEditType.Date:
                                 temp_time = new DateTime(temp_time.Year, temp_time.Month, temp_time.Day, ((ExtDataTimeBox)m_ctrl).TimeValue.Hours.Value,
                                     ((ExtDataTimeBox)m_ctrl).TimeValue.Mins.Value, 0);
-                                // A day is matched as a range from 0:00:01 to 23:59:59 on that
+                                // A day is matched as a range from 0:00:00 to 23:59:59 on that
                                 // date, written month first.
-                                tempStr = String.Format("{0} >= '{1} 0:00:01' and {0} <= '{1} 23:59:59'", Name, temp_time.ToString("MM.dd.yyyy"));
+                                tempStr = String.Format("{0} >= '{1} 0:00:00' and {0} <= '{1} 23:59:59'", Name, temp_time.ToString("MM.dd.yyyy"));
                                 break;
                             case TimeEditType.Time:
                                 tempStr = String.Format("{0}:{1}:00", ((ExtDataTimeBox)m_ctrl).TimeValue.Hours.Value, ((ExtDataTimeBox)m_ctrl as ExtDataTimeBox).TimeValue.Mins.Value);
@@ -396,13 +396,14 @@ namespace Common.Filter.FilterElements
                     else if (end >= 0) op = ">";
                     else op = "=";
 
-                    // rowi stays -1 when there is no digit, and Substring(-1) then throws.
+                    // rowi stays -1 when there is no digit, and the entry then gives no condition.
                     int rowi = -1;
                     for (int i = 0; i < tempStr.Length; i++)
                     {
                         if (tempStr[i] >= '0' && tempStr[i] <= '9') { rowi = i; break; }
                     }
 
+                    if (rowi < 0) return "";
                     tempStr = tempStr.Substring(rowi);
                 }
 
@@ -435,7 +436,7 @@ namespace Common.Filter.FilterElements
             }
             else
             {
-                if (ReturnType == typeof(Int32))
+                if (ReturnType != typeof(DateTime))
                 {
                     return m_ctrl.Text;
                 }
