@@ -88,8 +88,14 @@ namespace Common.Filter
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
-            // The close is always cancelled and the form is hidden instead, so this one instance
-            // is reused after the user closes it.
+            // When the MDI parent or the application closes, the form closes as usual.
+            FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+            if (closingArgs != null && closingArgs.CloseReason != CloseReason.UserClosing)
+            {
+                return;
+            }
+            // A close by the user is cancelled and the form is hidden instead, so this one
+            // instance is reused after the user closes it.
             e.Cancel = true;
             if (Controls.Count > 0)
             {
