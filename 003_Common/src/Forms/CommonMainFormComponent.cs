@@ -130,6 +130,9 @@ namespace Common.Forms
         {
             Form s = sender as Form;
 
+            if (_FilterFrm == null || _FilterFrm.IsDisposed)
+                return;
+
             if (s.WindowState == FormWindowState.Minimized)
             {
                 _FilterFrm.Visible = false;
@@ -625,7 +628,7 @@ namespace Common.Forms
                         unit++;
                 }
 
-                if (unit == 0)
+                if (unit == 0 && TheToolBox.PanelControl.Controls["MainTools"] != null)
                 {
                     int height = TheToolBox.PanelControl.Height;
                     TheToolBox.PanelControl.Controls["MainTools"].Visible = false;
