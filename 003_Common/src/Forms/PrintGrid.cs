@@ -238,13 +238,15 @@ namespace Common.Forms
 					}
 					else if (sKeys.Count > 1)
 					{
-						// With several keys, every key value of every selected row goes into the
-						// same set. Selection is later tested per value, not per combination.
+						// With several keys, the key values of each selected row are joined into
+						// one entry. Selection is later tested per combination.
+						string sCombo = "";
 						sKeys.ForEach(o => {
 							keyValue = dg.SelectedRows[i].Cells[o].Value;
-							if ((keyValue != null) && (!hSelected.ContainsKey(keyValue.ToString())))
-								hSelected.Add(keyValue.ToString(), 1);
+							sCombo += (keyValue != null ? keyValue.ToString() : "") + "\u0001";
 						});
+						if (!hSelected.ContainsKey(sCombo))
+							hSelected.Add(sCombo, 1);
 					}
 
 				}
@@ -538,14 +540,16 @@ namespace Common.Forms
 					bool multipleKeys = sKeys.Count > 1;
 					if (multipleKeys)
 					{
+						string sCombo = "";
 						sKeys.ForEach(o => {
-							multipleKeys = multipleKeys && hSelected.ContainsKey(Tbl.GC(iCurRow, o).ToString());
+							sCombo += Tbl.GC(iCurRow, o).ToString() + "\u0001";
 						});
+						multipleKeys = hSelected.ContainsKey(sCombo);
 					}
 					
 					// A row is printed when everything is requested, or when its single key was
-					// selected, or, with several keys, when every one of its key values is in the
-					// selected set.
+					// selected, or, with several keys, when its combination of key values was
+					// selected.
 					if (bPrintAll || ((hSelected.ContainsKey(Tbl.GC(iCurRow, sKey).ToString())) && sKeys.Count == 1) || multipleKeys)
 					{
 						// The title and header are written only on the first printed row, so a
@@ -752,14 +756,14 @@ namespace Common.Forms
 				if (arbFormat[2][4] == 1) EX.SetOuterInnerBorders(EXL.IntToLetter(Xs) + (Ys).ToString() + ":" + EXL.IntToLetter(iNumKeys - 1 + iXStart) + (iYStart - 1).ToString());
 			}
 
-			// The "@" format is applied to the whole body range once for each text column, before
+			// The "@" format is applied to the body range of each text column, before
 			// the block insert.
 			if (iNumChilds == 0 && tblDataSimpl != null && tblDataSimpl.Count() > 0)
 			{
 				//Выставление формата ячейки в @ (текст), если запись будет числом, то будет воспринято как текст
 				for (int i = 0; i < tblDataSimpl.Columns.Count; i++)
 					if (tblDataSimpl.Columns[i].DataType == typeof(string))
-						EX.SetCellFormat(EXL.IntToLetter(Xs) + (Ys).ToString() + ":" + EXL.IntToLetter(iNumKeys - 1 + iXStart) + (iYStart - 1).ToString(), "@");
+						EX.SetCellFormat(EXL.IntToLetter(Xs + i) + (Ys).ToString() + ":" + EXL.IntToLetter(Xs + i) + (iYStart - 1).ToString(), "@");
 				EX.InsData(EXL.IntToLetter(Xs) + (Ys).ToString(), tblDataSimpl);
 			}
 
@@ -772,9 +776,9 @@ namespace Common.Forms
 			if (Tbl != null)
 				Tbl.Dispose();
 
-			// Clearing the selection means a later Execute on this instance prints nothing unless
-			// bPrintAll is set.
-			if (hSelected != null)
+			// Clearing the selection of the top table means a later Execute on it prints nothing unless
+			// bPrintAll is set. Child tables keep their selection for every parent row.
+			if (hSelected != null && pgParent == null)
 				hSelected.Clear();
 		}
 
