@@ -318,6 +318,7 @@ namespace Common.Forms
             // so an unchanged filter keeps its state.
             if (sFName != null && sFName != this.filterBarComp.BFC.FilterName)
                this.filterBarComp.BFC.LoadFilter(sFName);//первый фильтр
+            this.filterBarComp.Enabled = true;
             }
 
          }
@@ -543,11 +544,13 @@ namespace Common.Forms
       System.ComponentModel.BackgroundWorker bgw = new System.ComponentModel.BackgroundWorker();
       bool boolPrintAll;
       /// <summary>
-      /// The flag is kept in a field because DoWork takes it from there. RunWorkerAsync throws if
+      /// The flag is kept in a field because DoWork takes it from there. Nothing starts while
       /// an export is still running.
       /// </summary>
       public void PrintForm(bool bPrintAll)
          {
+         if (bgw.IsBusy)
+            return;
          boolPrintAll = bPrintAll;
          bgw.RunWorkerAsync();
          }
@@ -776,11 +779,11 @@ namespace Common.Forms
 
                      for (int i = 1; i <= numKeys; i++)
                         {
+                        Letter = EXL.IntToLetter(i);
                         int v = (int)Math.Round(exlog.GetColumnWidth(Letter + ":" + Letter) + 0.2);
                         // Excel does not accept a column width above 255, so the rounded width is
                         // capped.
                         if (v > 255) { v = 255; }
-                        Letter = EXL.IntToLetter(i);
                         exlog.SetColumnWidth(Letter + ":" + Letter, v);
                         // CurSiz collects the final widths of columns 1..numKeys and is compared
                         // with MinSiz below.
