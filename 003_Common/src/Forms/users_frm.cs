@@ -59,7 +59,7 @@ namespace Common.Forms
         private void showProfile(string login)
         {
             profile_frm form = new profile_frm();
-            form.Editable = true;
+            form.Editable = GlobSet.CMFC.CurrentUser.UserState == ObleNixUserType.ADMIN;
 
             bool isNew = false;
 
