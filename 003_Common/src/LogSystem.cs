@@ -820,12 +820,12 @@ namespace Common
                     {
                         try
                         {
-                            // A value that fails conversion is silently dropped from the result
-                            // rather than stored as text.
+                            // A value that fails conversion is stored as its raw text.
                             myret[node.Name] = Convert.ChangeType(node.InnerText, tp);
                         }
                         catch
                         {
+                            myret[node.Name] = node.InnerText;
                         }
                     }
                     else
