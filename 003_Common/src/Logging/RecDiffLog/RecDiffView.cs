@@ -166,6 +166,9 @@ namespace Common.Logging.RecDiffLog {
 
             if (this.chkCurrentOnly.Checked) {
                 if (this.CurrentItem != null) {
+                    // The current list is saved as BASE so that unchecking can restore it without a
+                    // reload.
+                    this.SaveCurrentPage("BASE");
                     this.item_OnItemHistoryRequested(this.CurrentItem, this.CurrentItem.LogID);
                 }
             } else {
@@ -409,9 +412,7 @@ namespace Common.Logging.RecDiffLog {
                 // Checking the box re-enters this method through CheckedChanged, so returning here
                 // avoids loading twice.
                 if (!this.chkCurrentOnly.Checked) { this.chkCurrentOnly.Checked = true; return; /*в методе для чекбокса рекурсия*/}
-                // The current list is saved as BASE so that unchecking can restore it without a
-                // reload.
-                this.SaveCurrentPage("BASE");
+                // BASE is saved by the checkbox handler only when the box becomes checked.
                 this.tblFlow.Height = 0;
 
                 this.tblFlow.ClearControls();
@@ -421,8 +422,8 @@ namespace Common.Logging.RecDiffLog {
                 iCurrentRow = 1;
 
                 LoadCustom(ActCollection, ref iCurrentRow);
-                this.MakeSizes();
-                this.OnSizeChanged(null);
+                this.BeginInvoke(new SimpleDelegate(this.MakeSizes));
+                this.BeginInvoke(new SimpleDelegate(() => this.OnSizeChanged(null)));
             }
         }
 
