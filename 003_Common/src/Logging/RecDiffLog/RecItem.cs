@@ -400,7 +400,7 @@ namespace Common.Logging.RecDiffLog
                                                 // Может так оказаться что запись имеет родителя, который уже был удален из
                                                 // основной таблицы. В этом случае будет проверяться существование записи, и 
                                                 // если ее нет показывать ее в отчете без родителя
-                                                RecItem recParentItem = FindParent(HashVals[ColChild[0][0]].ToString(), ParentAliase, EditType);
+                                                RecItem recParentItem = FindParent(HashVals[ColChild[index][0]].ToString(), ParentAliase, EditType);
                                                 if (recParentItem != null)
                                                 {
                                                     recParentItem.AddChild(id, AllIDs);
