@@ -252,9 +252,8 @@ namespace Common.Logging.RecDiffLog
                                 //создаем фейковую запись
                                 if (parentReqTable != null)
                                 {
-                                    // This branch takes the first link's reference column, not the
-                                    // one matched for this table.
-                                    RecItemData parentItem = FindParent(ht[arrays2[0][0]].ToString(), ParentTable, this.EditType);
+                                    // This branch takes the reference column matched for this table.
+                                    RecItemData parentItem = FindParent(ht[arrays2[indexOfParent][0]].ToString(), ParentTable, this.EditType);
 
                                     if (parentItem != null)
                                     {
@@ -551,6 +550,12 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                         // The edit type is set again from the template after the parent handling,
                         // which may have returned early.
                         this.EditType = CommonEnums.RowEditorState.Modify;
+
+                        if (AllIDs.Count == 1 && RecordDifferences != null)
+                        {
+                            RecordDifferences.Dispose();
+                            RecordDifferences = null;
+                        }
                     }
                     else
                         if (CurRow["cJournalTemplate"].ToString() == "Data.Add")
