@@ -25,7 +25,7 @@ namespace Common
         private bool _DoShow = true;
         private string _SaveToFile = string.Empty;
 		private CultureInfo ci;
-		private int seli = 0;
+		private int seli = -1;
 
 		private const int SW_SHOWMAXIMIZED = 3;
 
@@ -167,7 +167,7 @@ namespace Common
 
                 Sign(oDocument);
             }
-            catch (Exception e) { }
+            catch (Exception) { throw; }
 		}
 
         public void WORDNewDoc(bool DoShow, string DocName)
@@ -415,7 +415,7 @@ namespace Common
                     oDocument,
                     paramslop);
             }
-            catch (Exception e) { }
+            catch (Exception) { throw; }
 		}
 		/// <summary>
 		/// Закрытие документа соответсвенно вызывается при отсутствии режима отображения файла
@@ -433,7 +433,7 @@ namespace Common
                     oDocument,
                     null);
                 // Word is hidden after the document closes; the application object is released
-                // here, and Dispose releases it again.
+                // here and cleared, so Dispose does not release it again.
                 oWord.GetType().InvokeMember(
                     "Visible",
                     BindingFlags.SetProperty,
@@ -441,6 +441,7 @@ namespace Common
                     oWord,
                     paramslop);
                 Marshal.ReleaseComObject(oWord);
+                oWord = null;
                 System.GC.GetTotalMemory(true);
             }
             catch (Exception e) { }
@@ -778,7 +779,7 @@ namespace Common
             oSelection.GetType().InvokeMember("SetRange", BindingFlags.InvokeMethod, null, oSelection, addrang);
 			// Also resets the scan position used by GetTextAfter, so the next table or picture
 			// search starts from the top of the document.
-			seli = 0;
+			seli = -1;
 		}
 		/// <summary>
 		/// Метод осуществляет вставку записей в документе word
@@ -907,14 +908,18 @@ namespace Common
 			object[] paramslop;
 			int lengthOfSource = findtext.Length;
 			bool Finded = false;
+			object content = oDocument.GetType().InvokeMember("Content", BindingFlags.GetProperty, null, oDocument, null);
+			int docEnd = (int)content.GetType().InvokeMember("End", BindingFlags.GetProperty, null, content, null);
 			do
 			{
 				// Walks the selection one character at a time from the current seli, comparing a
-				// window as long as findtext with it. The loop has no upper bound: if findtext
-				// never appears preceded by a space or separator, it does not end. seli is kept
+				// window as long as findtext with it. The loop stops with an exception once the
+				// window passes the end of the document. seli is kept
 				// between calls, so NullSelect must be called to search again from the start of
 				// the document.
 				seli++;
+				if (seli + lengthOfSource > docEnd)
+					throw new Exception("Текст не найден: " + findtext);
 				paramslop = new object[] { 
 					seli,
 					seli + lengthOfSource
@@ -922,6 +927,7 @@ namespace Common
                 oSelection.GetType().InvokeMember("SetRange", BindingFlags.InvokeMethod, null, oSelection, paramslop);
                 if ((string)oSelection.GetType().InvokeMember("Text", BindingFlags.GetProperty, null, oSelection, null) == findtext) //проверяет равен ли текст find
 				{
+					if (seli == 0) { Finded = true; continue; }
 					// On a match, checks the single character just before the hit, so only a
 					// stand-alone occurrence (after a space or separator) counts and a match in
 					// the middle of a word is skipped.
@@ -933,9 +939,9 @@ namespace Common
                         (
                             nz.Contains(" ")
                             ||
-                            nz.Contains("^p")
+                            nz.Contains("\r")
                             ||
-                            nz.Contains("^t")
+                            nz.Contains("\t")
                         )
                         Finded = true;
                     else
