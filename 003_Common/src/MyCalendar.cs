@@ -708,10 +708,9 @@ namespace Common
 
             for (int i = 0; i < DateTime.DaysInMonth(CurrentDate.Year, CurrentDate.Month); i++)
             {
-                // Grid columns here are always Monday-first: Monday is 0 and Sunday is 6, whatever
-                // the culture's FirstDayOfWeek.
-                int j = (int)(dt.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)dt.DayOfWeek);
-                j = j - 1;
+                // Grid columns follow the culture's FirstDayOfWeek, as the day-name header does:
+                // the first day of the week is 0 and the last is 6.
+                int j = ((int)dt.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
                 if (dt == m_CurrentDate)
                 {
                     e.Graphics.FillRectangle(myReverseTitleBrush, new RectangleF(j * RectWidth, bodyTop + rows * RectHeight, RectWidth, RectHeight));
@@ -739,10 +738,11 @@ namespace Common
                     }
                 }
                 dt = dt.AddDays(1);
-                // The row advances when the next day is a Monday. Example: a 31-day month starting
+                // The row advances when the next day is the culture's first day of the week.
+                // Example: with Monday first, a 31-day month starting
                 // on a Sunday puts the 1st alone on row 0 and the 31st on row 5, so six rows (0.3H
                 // to 0.9H) are the most it needs.
-                if (dt.DayOfWeek == DayOfWeek.Monday)
+                if (dt.DayOfWeek == CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)
                     rows++;
             }
         }
