@@ -355,16 +355,16 @@ namespace Common
                 
                 MainDataGrid.Top = CONST_TOPHEIGHT;
                 MainDataGrid.Left = 0;
-                MainDataGrid.Width = Width;
-                // Example: Height 300, header 20, splitter 1, info 0 gives a grid 279 px tall.
-                MainDataGrid.Height = Height - CONST_TOPHEIGHT - SplitterWidth - InfoPanel.Height;
+                MainDataGrid.Width = DataPanel.Width;
+                // Example: data panel 299 px tall, header 20 gives a grid 279 px tall.
+                MainDataGrid.Height = DataPanel.Height - CONST_TOPHEIGHT;
             }
             else
             {
                 MainDataGrid.Top = 0;
                 MainDataGrid.Left = 0;
-                MainDataGrid.Width = Width;
-                MainDataGrid.Height = Height - SplitterWidth - InfoPanel.Height;
+                MainDataGrid.Width = DataPanel.Width;
+                MainDataGrid.Height = DataPanel.Height;
             }
         }
 
@@ -570,10 +570,10 @@ namespace Common
 
                     MainDataGrid.Caption = parser.GetTableCaption(aliasename);
 
-                    // The size comes from the saved MainSize, which SaveSizeState stores. When the
-                    // caption is shown, the header height is subtracted from it.
+                    // The size comes from the saved MainSize, which SaveSizeState stores. It
+                    // already includes the header when the caption is shown.
                     if (ShowCaption)
-                        Height = MainDataGrid.ValCollect.MainSize.Height - CONST_TOPHEIGHT;
+                        Height = MainDataGrid.ValCollect.MainSize.Height;
                     else
                         Height = MainDataGrid.ValCollect.MainSize.Height;
 
