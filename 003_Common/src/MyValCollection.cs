@@ -60,6 +60,7 @@ namespace Common
    htNames.Clear();
    htIndex.Clear();
    sysCount = 0;
+   keyVals = null;
   }
   /// <summary>
   /// Возвращает значения по индексу
@@ -76,7 +77,7 @@ namespace Common
   {
       get
       {
-          // The key list is built on first use and cached. It is not rebuilt when values are later
+          // The key list is built on first use and cached. The cache is reset when values are later
           // added, removed or cleared.
           if (keyVals == null)
           {
@@ -150,6 +151,7 @@ namespace Common
        htNames.Add(Val.Name.ToUpper(), Val);
        htIndex.Add(sysCount, Val);
        sysCount++;
+       keyVals = null;
    }
    // A union parent only creates its group entry. Only non-parent values are collected into the
    // group's list.
@@ -216,6 +218,7 @@ namespace Common
             break;
         }
     htNames.Remove(Name);
+    keyVals = null;
     // Shifts every value above the removed position down by one, so positions stay 0..Count-1
     // without gaps. Count has already been decremented, so the loop runs up to the old last index.
     // Example: with 4 values, removing index 1 copies 2→1 and 3→2.
