@@ -189,6 +189,7 @@ namespace Common.Net
 			if (_serverSocket != null)
 			{
                 _tmrPingAliverEnabled = false;
+				if (ClientSocket != null && ClientSocket.Connected) ClientSocket.Close();
 				return _serverSocket.Close();
 			}
 			return true ;
@@ -756,7 +757,7 @@ namespace Common.Net
 
         public void DeleteClient(ServerClient Client)
         {
-        	lock (ServerClients.SyncRoot)
+        	lock (locker)
 			{
 	            if (ServerClients.Contains(Client))
 				{
