@@ -87,9 +87,11 @@ namespace Common.Net
 
 			if (BufferState == BufferStateEnum.AllGot)
 			{
+				byte[] bts = new byte[NeedDataLen];
+				Array.Copy(buffer, bts, NeedDataLen);
 				CurrentDataLen = 0;
 				BufferState = BufferStateEnum.WaitHeader;
-				return buffer;
+				return bts;
 			}
 			else
 			{
