@@ -78,13 +78,16 @@ namespace Common.Plugin
             if (_messageList == null)
                 InitLogSystem();
 
-            _messageList.Add(new object[] { 
-                                          p_record, 
-                                          p_senderType, 
-                                          p_dateTime, 
-                                          p_logRecordType, 
-                                          p_infoRecord
-            });
+            lock (_syncRoot)
+            {
+                _messageList.Add(new object[] { 
+                                              p_record, 
+                                              p_senderType, 
+                                              p_dateTime, 
+                                              p_logRecordType, 
+                                              p_infoRecord
+                });
+            }
 
             // Once set, the flag is never cleared for the life of the process.
             if (p_logRecordType == LogRecordType.Fail || p_logRecordType == LogRecordType.Error)
@@ -127,22 +130,28 @@ namespace Common.Plugin
                 {
                     // Only one message is handled per pass. With the 10 ms sleep, delivery runs at
                     // roughly 100 messages a second at most.
-                    object nextMessage = _messageList[0];
+                    object nextMessage;
+                    IAdvLogSystemControl[] logControls;
+                    lock (_syncRoot)
+                    {
+                        nextMessage = _messageList[0];
+                        _messageList.RemoveAt(0);
+                        logControls = _logControls.ToArray();
+                    }
                     // Entries that are not object arrays are dropped without being delivered.
                     if (nextMessage is object[] || nextMessage == null)
                     {
-                        lock (_syncRoot)
                         {
-                            object nextMessageToRemove = _messageList[0];
+                            object nextMessageToRemove = nextMessage;
                             object[] msgObj = nextMessageToRemove as object[];
                             if (msgObj != null)
-                                foreach (IAdvLogSystemControl logCtrl in _logControls)
+                                foreach (IAdvLogSystemControl logCtrl in logControls)
                                 {
                                     try
                                     {
                                         Control control = logCtrl as Control;
                                         // Disposed controls, or controls without a handle, miss
-                                        // this message. It is removed after the loop regardless.
+                                        // this message. It was already removed from the queue.
                                         if (control != null && !control.IsDisposed && control.IsHandleCreated)
                                             control.Invoke(new Interfaces.GenericDelegate(() =>
                                             {
@@ -155,12 +164,9 @@ namespace Common.Plugin
 
                                     }
                                 }
-                            _messageList.Remove(nextMessageToRemove);
 
                         }
                     }
-                    else
-                        _messageList.RemoveAt(0);
                 }
                 System.Threading.Thread.Sleep(10);
             }
@@ -177,7 +183,7 @@ namespace Common.Plugin
                 throw new ArgumentNullException(
                     "AddLofControl(IAdvLogSystemControl p_logControl)",
                     new Exception("p_logControl is null"));
-            // ThreadProc walks _logControls under the same lock.
+            // ThreadProc copies _logControls under the same lock.
             lock (_syncRoot)
             {
                 _logControls.Add(p_logControl);
