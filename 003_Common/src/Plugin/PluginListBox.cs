@@ -130,10 +130,11 @@ namespace Common.Plugin
                     if ((e.State & DrawItemState.Selected) != DrawItemState.Selected)
                         g.FillRectangle(new SolidBrush(Color.FromArgb(100, 220, 220, 220)), new Rectangle(2, 2, Width - 4, Height - 4));
 
-                    // The bitmap is drawn at x 0 rather than at e.Bounds.Left, and is not disposed
+                    // The bitmap is drawn at x 0 rather than at e.Bounds.Left, and is disposed
                     // after drawing.
                     e.Graphics.DrawImage(imgItem, 0, y);
                     g.Dispose();
+                    imgItem.Dispose();
                 }
             }
 		}
