@@ -160,10 +160,18 @@ namespace Common.Plugin
 													continue;
 												}
 
-                        // GetTypes throws ReflectionTypeLoadException if any type cannot load,
-                        // which leaves the loop and aborts the scan of all remaining files; the
-                        // outer catch logs it.
-                        Type[] asmTypes = Asm.GetTypes();
+                        // GetTypes throws ReflectionTypeLoadException if any type cannot load;
+                        // it is logged and the types that did load are still scanned.
+                        Type[] asmTypes;
+                        try
+                        {
+                            asmTypes = Asm.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException rex)
+                        {
+                            Torsalin.ReferenceCollector.RC.Get<Torsalin.Interfaces.Logging.ILog>().Error(PluginBase.Vacab.msgReflectionTypeLoadException, rex);
+                            asmTypes = rex.Types.Where(t => t != null).ToArray();
+                        }
 													foreach (Type oneType in asmTypes)
 													{
 														// Interfaces are matched by full name ignoring case
@@ -309,9 +317,9 @@ namespace Common.Plugin
 							}
 							else
 							{
-								// Unlike the client branch, server activity is not checked: same
-								// host and port always return true, even if the server is stopped.
-								if (nc.LocalHost == Host && nc.LocalPort == Port)
+								// A server already running on the same host and port is left alone;
+								// an inactive one with the same endpoint is started again.
+								if (nc.LocalHost == Host && nc.LocalPort == Port && nc.Active == true)
 									return true;
 								
 								nc.WorkingType = Common.Net.NetCoreWorkingTypeEnum.AsServer;
