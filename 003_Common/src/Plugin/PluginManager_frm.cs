@@ -20,6 +20,7 @@ namespace Common.Plugin
         private static NetCoreSettings _pbsf;
 
         LogPage _lpLogPage = null; // закладка с журналом событий
+        private bool _sharedAttached = true;
 
 		public PluginManager_frm()
 		{
@@ -52,6 +53,39 @@ namespace Common.Plugin
                 _lpLogPage.Dispose();
                 _lpLogPage = null;
             }
+        }
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            DetachShared();
+            base.OnFormClosed(e);
+        }
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            if (Visible)
+                AttachShared();
+            base.OnVisibleChanged(e);
+        }
+        private void AttachShared()
+        {
+            if (_sharedAttached)
+                return;
+            _sharedAttached = true;
+            lock (AdvLogSystem._syncRoot)
+                if (AdvLogSystem._logControls != null && _lpLogPage != null)
+                    AdvLogSystem._logControls.Add(_lpLogPage);
+            foreach (PluginBase plugin in PluginManager.PluginArrayList)
+                plugin.OnPluginStateChanged += OnPluginStateChanged;
+        }
+        private void DetachShared()
+        {
+            if (!_sharedAttached)
+                return;
+            _sharedAttached = false;
+            lock (AdvLogSystem._syncRoot)
+                if (AdvLogSystem._logControls != null && _lpLogPage != null)
+                    AdvLogSystem._logControls.Remove(_lpLogPage);
+            foreach (PluginBase plugin in PluginManager.PluginArrayList)
+                plugin.OnPluginStateChanged -= OnPluginStateChanged;
         }
         public void UpdatePluginList()
         {
