@@ -534,8 +534,9 @@ namespace Common.Reporting
             {
                 XmlNode nodegood = xdoc.CreateNode(XmlNodeType.Element, "ReportNode", null);
 
-                // A node with a Tag keeps all attributes of the XmlNode it came from. A folder
-                // without a Tag is written as a new container named by its displayed text.
+                // A node with a Tag keeps all attributes of the XmlNode it came from, and a folder
+                // takes its Name from the displayed text. A folder without a Tag is written as a
+                // new container named by its displayed text.
                 if (node.Tag != null)
                 {
                     foreach (XmlAttribute attribute in (node.Tag as XmlNode).Attributes)
@@ -543,6 +544,10 @@ namespace Common.Reporting
                         XmlAttribute att = xdoc.CreateAttribute(attribute.Name);
                         att.Value = attribute.Value;
                         nodegood.Attributes.Append(att);
+                    }
+                    if (nodegood.Attributes["Type"] != null && nodegood.Attributes["Type"].Value == "Container" && nodegood.Attributes["Name"] != null)
+                    {
+                        nodegood.Attributes["Name"].Value = node.Text;
                     }
                 }
                 //Для папки требуется создать атрибуты
@@ -918,6 +923,8 @@ namespace Common.Reporting
 
         private void переименоватьToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (treeUser.SelectedNode == null)
+                return;
             treeUser.LabelEdit = true;
             treeUser.SelectedNode.BeginEdit();
         }
@@ -1428,6 +1435,7 @@ namespace Common.Reporting
                         SourceTNode.ImageIndex = 1;
                         SourceTNode.SelectedImageIndex = 1;
                         TreeNode n = new TreeNode(SourceTNode.Text, SourceTNode.ImageIndex, SourceTNode.SelectedImageIndex, ChildNodeArray);
+                        n.Tag = SourceTNode.Tag;
 
                         if (SourceTNode.TreeView == null || SourceTNode.TreeView.Name == "treeUser")
                         {
