@@ -1047,7 +1047,7 @@ and cName = 'IsOpenReportAfterBuilding'";
                             flag = false;
                             foreach (XmlElement xmlnode1 in _reportSetXmlDocument.GetElementsByTagName("ReportSetNode"))
                             {
-                                if (xmlnode1.HasAttributes && xmlnode1.HasAttribute("Type")
+                                if (xmlnode1 != xmlnode && xmlnode1.HasAttributes && xmlnode1.HasAttribute("Type")
                                     && xmlnode1.Attributes["Type"].Value == "ReportSet" &&
                                     xmlnode1.HasAttribute("Name") &&
                                     xmlnode1.Attributes["Name"].Value == _currentReportSetName)
