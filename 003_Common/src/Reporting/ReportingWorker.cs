@@ -53,6 +53,7 @@ namespace Common.Reporting
         FilterButtonType FilterCreatingButtonType = FilterButtonType.Custom;
 
         Exception RepException;
+        ReportLog RepLog;
 
 
         public ReportSelectFrm()
@@ -145,6 +146,8 @@ namespace Common.Reporting
                 {
                     x = x.InnerException;
                 }
+
+                RepLog.InvokeReportError(x, null);
             }
             // A null here means no report is being created.
             FilterCreatingReport = null;
@@ -189,6 +192,7 @@ namespace Common.Reporting
                     // Any other failure is stored and flagged as Cancel, so the completed handler
                     // sees Cancelled for a failed report rather than for a user cancel.
                     RepException = x;
+                    RepLog = log;
                     e.Cancel = true;
                 }
 
