@@ -168,6 +168,7 @@ namespace Common.Reporting
                 // Stored so that a cancel from the filter button or from closing the form can
                 // abort this thread.
                 ThreadMakingReport = Thread.CurrentThread;
+                if (bgWorker.CancellationPending) return;
                 object[] lessp = new object[p.Params.Length - 1];
                 for (int i = 0; i < lessp.Length; i++)
                     lessp[i] = p.Params[i];
@@ -192,6 +193,10 @@ namespace Common.Reporting
                     RepException = err;
                     e.Cancel = true;
                 }
+            }
+            finally
+            {
+                ThreadMakingReport = null;
             }
         }
 
@@ -511,7 +516,8 @@ namespace Common.Reporting
             if (this.bgWorker.IsBusy)
             {
                 bgWorker.CancelAsync();
-                ThreadMakingReport.Abort();
+                var reportThread = ThreadMakingReport;
+                if (reportThread != null) reportThread.Abort();
                 return;
             }
             ReportLog RL = new ReportLog(CurrentFilter.BFC.FilterName, GlobSet.CMFC.CurrentUser.GUID.ToString());
@@ -1063,7 +1069,8 @@ namespace Common.Reporting
             if (bgWorker.IsBusy)
             {
                 bgWorker.CancelAsync();
-                ThreadMakingReport.Abort();
+                var reportThread = ThreadMakingReport;
+                if (reportThread != null) reportThread.Abort();
             }
         }
 
