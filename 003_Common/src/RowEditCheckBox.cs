@@ -18,11 +18,11 @@ namespace Common
 		{
 			get
 			{
-				return MyCheckBox.Enabled;
+				return !MyCheckBox.Enabled;
 			}
 			set
 			{
-				MyCheckBox.Enabled = value;
+				MyCheckBox.Enabled = !value;
 			}
 		}
 
