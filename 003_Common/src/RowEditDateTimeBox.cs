@@ -206,6 +206,9 @@ namespace Common
                         DTPicker.GeneralValue = SpecialStringDateEnum.DayBeforeBegin;
                         _IsClear = false;
                         break;
+                    default:
+                        this.SetValue(vVal[0]);
+                        break;
                 }
             }
             else
