@@ -64,6 +64,8 @@ namespace Common
         {
             string get = Convert.ToString(vVal[0]).Trim();            
             numUD.Text = get;                        
+            // Reading Value parses the text now rather than on a later validation.
+            decimal parsed = numUD.Value;
             // Reset after the assignment because ValueChanged has just set it.
             HasChanged = false;
         }
