@@ -74,14 +74,14 @@ namespace Common
             }
 
             // Short results get iLenghtNew + 1 leading spaces, since the loop bound is inclusive.
-            // For "12345" that is 10 - 5 + 1 = 6 spaces, giving 11 characters. A 9-character
+            // For "12345" that is 9 - 5 + 1 = 5 spaces, giving 10 characters. A 9-character
             // number gets one space, and an empty one gets 13.
             if (paramReturn.Length < 10)
             {
                 int iLenghtNew = paramReturn.Length;
                 if (iLenghtNew < 2) iLenghtNew = 12 - iLenghtNew;
                 else if (iLenghtNew < 4) iLenghtNew = 11 - iLenghtNew;
-                else if (iLenghtNew <= 7) iLenghtNew = 10 - iLenghtNew;
+                else if (iLenghtNew <= 7) iLenghtNew = 9 - iLenghtNew;
                 else iLenghtNew = 9 - iLenghtNew;
 
                 for (int i = 0; i <= iLenghtNew; i++)
