@@ -16,12 +16,12 @@ namespace Common
 
         public override bool ReadOnly
         {
-            // The getter reads MyTextBox.Enabled, so a value of true means the field is enabled,
-            // not read-only.
-            get => MyTextBox.Enabled;
+            // The getter reads the inverse of MyTextBox.Enabled, so a value of true means the
+            // field is read-only.
+            get => !MyTextBox.Enabled;
             // The button and the text box are always switched together, so the user cannot open
             // the picker on a disabled field.
-            set => SelectBtn.Enabled = MyTextBox.Enabled = value;
+            set => SelectBtn.Enabled = MyTextBox.Enabled = !value;
         }
 
         private Common.Forms.SimpleGridForm SelectionForm;
