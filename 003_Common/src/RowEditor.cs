@@ -607,7 +607,7 @@ namespace Common
                                 {
                                     if (mv.ColumnType == MyColumnTypes.ctComboBox)
                                     {
-                                        ret[j] = (re as RowEditComboBox).GetValue().ToString();
+                                        ret[j] = mv.Value.ToString();
                                     }
                                     else { ret[j] = mv.Value.ToString(); }
                                 }
@@ -1153,6 +1153,11 @@ namespace Common
             {
                 int first_quote_pos1 = excMsg.IndexOf("\"CK_");
                 int second_quote_pos1 = excMsg.IndexOf("\".", first_quote_pos1 + 1);
+                if (first_quote_pos1 == -1 || second_quote_pos1 == -1)
+                {
+                    VDB.SetLastException(ex);
+                    return;
+                }
                 string consttraint_name = excMsg.Substring(first_quote_pos1 + 1, second_quote_pos1 - first_quote_pos1 - 1);
                 MyDataTable mdt = SQLExec("select definition from sys.check_constraints where name='" + Escape(consttraint_name) + "'");
                 VDB.SetLastException(ex);
