@@ -134,6 +134,8 @@ namespace Common.Screen
 
         void m_screen_FormClosed(object sender, FormClosedEventArgs e)
         {
+            if (OnInitializationCompleted == null)
+                return;
             if (m_Res != null)
             {
                     // Raises OnInitializationCompleted on the main form's thread with the startup
@@ -287,7 +289,7 @@ namespace Common.Screen
             // Holds the splash on screen for at least one second after the work ends, and gives a
             // pending time-out or pause a chance to cancel the run before it completes.
             Thread.Sleep(1000);
-            if ((m_Worker == null) || (m_Worker.CancellationPending))
+            if ((m_Worker != sender) || ((BackgroundWorker)sender).CancellationPending)
             {
                 e.Cancel = true;
                 return;
