@@ -112,7 +112,7 @@ namespace Common.Security
             try
             {
                 SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                RegistryKey key = StartReg.OpenSubKey(Path);
+                RegistryKey key = StartReg.OpenSubKey(Path, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions | RegistryRights.ReadPermissions);
                 RegistrySecurity security = key.GetAccessControl();
                 security.AddAccessRule(new RegistryAccessRule(everyone, RegistryRights.FullControl, AccessControlType.Allow));
                 key.SetAccessControl(security);
