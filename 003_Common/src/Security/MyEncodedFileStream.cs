@@ -20,8 +20,20 @@ namespace Common.Security
             switch (mode)
             {
                 case FileMode.Open: { base.Read(Salt, 0, Salt.Length); break; }
-                case FileMode.CreateNew:
-                case FileMode.OpenOrCreate: { Salt = MyCoding.GetNewSaltBytes(); base.Write(Salt, 0, Salt.Length); break; }
+                case FileMode.OpenOrCreate: { if (base.Length > 0) { base.Read(Salt, 0, Salt.Length); break; } goto case FileMode.CreateNew; }
+                case FileMode.Append:
+                    {
+                        if (base.Length > 0)
+                        {
+                            using (FileStream fs = new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                                fs.Read(Salt, 0, Salt.Length);
+                            break;
+                        }
+                        goto case FileMode.CreateNew;
+                    }
+                case FileMode.Create:
+                case FileMode.Truncate:
+                case FileMode.CreateNew: { Salt = MyCoding.GetNewSaltBytes(); base.Write(Salt, 0, Salt.Length); break; }
             }
             Quant = SaltLength + PassWord.Length;
             EncText = new byte[Quant];
@@ -40,8 +52,10 @@ namespace Common.Security
         public override void Write(byte[] array, int offset, int count)
         {
             long pos = this.Position;
-            MyCoding.EncodeBytes(array, offset, count, EncText, Convert.ToInt32(pos % Quant));
-            base.Write(array, offset, count);
+            byte[] buf = new byte[count];
+            Array.Copy(array, offset, buf, 0, count);
+            MyCoding.EncodeBytes(buf, 0, count, EncText, Convert.ToInt32(pos % Quant));
+            base.Write(buf, 0, count);
         }
         public override long Seek(long offset, SeekOrigin origin)
         {
