@@ -116,7 +116,7 @@ namespace Sets {
                     }
                 }
 
-                return true;
+                return false;
             }
 
             return false;
@@ -154,9 +154,9 @@ namespace Sets {
                 }
             }
 
-            // IsExist is set when any part already existed, not only the last one, so a partly new
-            // path still returns a list.
-            return IsExist ? _xml.GetElementsByTagName(LastNodeName) : null;
+            // Missing parts were created above, so a list is returned even for a path that was
+            // wholly or partly new.
+            return _xml.GetElementsByTagName(LastNodeName);
         }
 
         /// <summary>
@@ -169,6 +169,9 @@ namespace Sets {
             }
 
             if (!String.IsNullOrEmpty(section)) {
+                if (section.IndexOf('\\') >= 0) {
+                    section = section.Substring(section.LastIndexOf('\\') + 1);
+                }
                 // У нас объявлено 2 записи с одним именем(отличающихся регистром).
                 string sec_param = section.Substring(1, section.Length - 1);
                 string section1 = (Convert.ToString(section[0])).ToUpper() + sec_param;
@@ -223,8 +226,8 @@ namespace Sets {
         }
 
         public bool writeInteger(string section, string nodeName, string valName, int value) {
-            // Negative numbers are stored as their absolute value, so -5 is read back as 5.
-            return writeString(section, nodeName, valName, Convert.ToString(Math.Abs(value)));
+            // The value is stored with its sign, so -5 is read back as -5.
+            return writeString(section, nodeName, valName, Convert.ToString(value));
         }
 
         /// <summary>
