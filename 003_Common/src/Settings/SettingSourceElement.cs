@@ -119,9 +119,8 @@ namespace Common.Settings
                 foreach (KeyValuePair<Control, ControlBinding> pair in _Bindings)
                 {
                     object new_val;
-                    if (pair.Value.IsOneWay) continue;
                     SetValueToControl(pair.Key, _Values[pair.Value.PropertyName], out new_val);
-                    if (!object.Equals(_Values[pair.Value.PropertyName], new_val))
+                    if (!pair.Value.IsOneWay && !object.Equals(_Values[pair.Value.PropertyName], new_val))
                     {
                         _Values[pair.Value.PropertyName] = new_val;
                         SetValueToControl(pair.Key, _Values[pair.Value.PropertyName], out new_val);
@@ -176,11 +175,12 @@ namespace Common.Settings
             _Bindings[ctr] = new ControlBinding(PropName) { IsOneWay = IsOneWay };
             object new_val;
             SetValueToControl(ctr, _Values[PropName], out new_val);
-            if (!object.Equals(_Values[PropName], new_val))
+            if (!IsOneWay && !object.Equals(_Values[PropName], new_val))
             {
                 _Values[PropName] = new_val;
                 SetValueToControl(ctr, _Values[PropName], out new_val);
             }
+            if (IsOneWay) return;
             if (ctr is TextBox || ctr is MaskedTextBox) ctr.TextChanged += new EventHandler(SetsBase_TextChanged);
             else if (ctr is CheckBox) (ctr as CheckBox).CheckedChanged += new EventHandler(SetsBase_CheckedChanged);
             else if (ctr is ComboBox) (ctr as ComboBox).SelectedIndexChanged += new EventHandler(SetsBase_SelectedIndexChanged);
@@ -265,8 +265,7 @@ namespace Common.Settings
             }
             foreach (DictionaryEntry entry in _Values.Clone() as Hashtable)
             {
-                var v = _Bindings.Values.FirstOrDefault(x => (object)x.PropertyName == entry.Key);
-                if (v != null) SetValueToProperty(v.PropertyName);
+                if (_BindingsOfProperties[entry.Key] != null) SetValueToProperty(Convert.ToString(entry.Key));
             }
             foreach (Control key in keysToRemove)
             {
