@@ -113,6 +113,9 @@ namespace Common {
 					// The value is formatted by VDB.GetString, while the key fields are quoted and
 					// escaped here.
 					DML = "update _Settings set cValue =" + VDB.GetString(re.GetValue()) + " where cName ='" + EscapeSql(re.ReqKey) + "' and set_id ='" + EscapeSql(re.SelfKey) + "'";
+					if (VDB.SQLExec("select * from _Settings where cName ='" + EscapeSql(re.ReqKey) + "' and set_id ='" + EscapeSql(re.SelfKey) + "'").Count() == 0) {
+						DML = "insert into _Settings (cName, cValue, set_id) values ('" + EscapeSql(re.ReqKey) + "', " + VDB.GetString(re.GetValue()) + ", '" + EscapeSql(re.SelfKey) + "')";
+					}
 					if (!string.IsNullOrEmpty(DML)) {
 						VDB.SQLDMLExec(DML);
 					}
@@ -354,7 +357,7 @@ namespace Common {
 				return;
 			}
 			// Only the most recent dated value for the parameter is loaded.
-			MyDataTable tmpData = VDB.SQLExec("select * from " + TableName + " where id_parameters = " + red.ReqKey + " ORDER BY dDate DESC limit 1");
+			MyDataTable tmpData = VDB.SQLExec("select * from " + TableName + " where cName = '" + EscapeSql(red.ReqKey) + "' ORDER BY dDate DESC limit 1");
 			if (tmpData.Rows.Count > 0) {
 				if (red is RowView) {
 					// Unparseable dates clear the row rather than showing raw text.
