@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace Common
@@ -39,7 +40,7 @@ namespace Common
                 qr = qr.Replace("*", "set_id, cName, cValue, cValueType");
                 if (ReqType == MyColumnTypes.ctDateBox)
                 {
-                    qr = qr.Replace("cValue", "cast( cValue as datetime) as cValue");
+                    qr = Regex.Replace(qr, @"\bcValue\b", "cast( cValue as datetime) as cValue");
                     // Keeps only rows whose value is a date, which the cast needs. A query without
                     // a lowercase "where " gets no filter.
                     qr = qr.Replace("where ", "where IsDate(cValue) = 1 and ");
@@ -68,7 +69,7 @@ namespace Common
             if(this.myDataGridComplex1.MainDataGrid.Rows.Count > 1)
             {
                 DataBaseSQLite.VDB
-                    .SQLExec("delete from _Settings where cName='" + e.ByName("cName").Value.ToString().Replace("'", "''") + "'");
+                    .SQLExec("delete from _Settings where set_id='" + e.ByName("set_id").Value.ToString().Replace("'", "''") + "' and cName='" + e.ByName("cName").Value.ToString().Replace("'", "''") + "'");
                 this.myDataGridComplex1.MainDataGrid.ExecFillQuery(true);
             }
             else
