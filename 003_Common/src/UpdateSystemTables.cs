@@ -83,11 +83,13 @@ namespace Common
 	            bool HitFlag = false;
 	            for (int TableNum = 0; TableNum <= TableFunctions.GetUpperBound(0); TableNum++)
 	            {
-	                // Steps run in table order, and each one writes its own version number. So a
-	                // step that fails still lets the later steps run.
+	                // Steps run in table order, and each one writes its own version number. A
+	                // step that logs an error stops the later steps.
 	                if (HitFlag)
 	                {
 	                    ((SimpleDelegate)TableFunctions[TableNum, 1])();
+	                    if (IsThereErrors)
+	                        break;
 	                }
 	                else
 	                {
@@ -99,8 +101,8 @@ namespace Common
 	            }				
 			}
 			
-			// Most steps count their failures locally and never add them to the list, so this can
-			// be false even after a rolled-back step.
+			// Steps 1.2 to 1.7 count their failures locally and never add them to the list, so this
+			// can be false even after a failed statement there.
 			return IsThereErrors;
         }
 
@@ -111,7 +113,7 @@ namespace Common
 
         public static bool IsThereErrors
         {
-            // Only entries added to Exceptions count here, and only Version11 adds any.
+            // Only entries added to Exceptions count here, and steps 1.2 to 1.7 add none.
             get { return Exceptions.Count > 0; }
         }
 
@@ -169,6 +171,7 @@ ALTER TABLE _QueueChannel ADD	ChangedFields xml NULL
 	                // one fails so the count is complete.
 	                if (VDB.getLastError() != null)
 	                {
+	                    LogException(VDB.getLastError());
 	                    ++res;
 	                }
 	            }
@@ -218,6 +221,7 @@ update _DataOwner set Name='ao' where cColumnName1='alo_bzo'
 	                VDB.SQLExec(s);
 	                if (VDB.getLastError() != null)
 	                {
+	                    LogException(VDB.getLastError());
 	                    ++res;
 	                }
 	            }
@@ -268,6 +272,7 @@ update _DataOwner set Name='ao' where cColumnName1='alo_bzo'
 	                VDB.SQLExec(s);
 	                if (VDB.getLastError() != null)
 	                {
+	                    LogException(VDB.getLastError());
 	                    ++res;
 	                }
 	            }
@@ -321,6 +326,7 @@ VALUES ('Mark', 'Метка', 1)";
 	                VDB.SQLExec(cmdtext);
 	                if (VDB.getLastError() != null)
 	                {
+	                    LogException(VDB.getLastError());
 	                    ++err;
 	                }
 	            }
@@ -365,6 +371,7 @@ Go
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -470,6 +477,7 @@ GO
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -498,6 +506,7 @@ GO
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -528,6 +537,7 @@ GO
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -573,6 +583,7 @@ END
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -599,6 +610,7 @@ END
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -647,6 +659,7 @@ update _JournalOperation set cName = 'Удаление записи' where id =3
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
+                    LogException(VDB.getLastError());
                     ++err;
                 }
             }
@@ -694,7 +707,10 @@ update _JournalOperation set cName = 'Удаление записи' where id =3
             // Rolls back whatever is open when any step failed, so the version stays below 1.8 and
             // the step reruns next time.
             if (VDB.isError())
+            {
+                LogException(VDB.getLastError());
                 VDB.rollback();
+            }
 
 
         }
@@ -851,7 +867,7 @@ ALTER TABLE _Settings ADD cValueType varchar(50) NULL")
                 VDB.SQLExec(cmdtext);
                 if (VDB.getLastError() != null)
                 {
-                    // This is the only step that feeds errors into Exceptions and so into
+                    // This step feeds errors into Exceptions and so into
                     // IsThereErrors.
                     Exceptions.Add(VDB.getLastError());
                 }
