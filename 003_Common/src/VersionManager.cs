@@ -171,7 +171,8 @@ namespace Common
 
         public string GetCurrentVersion()
         {
-            return GetVersionByDirectory(GlobSet.AppPath).ToString();
+            Version version = GetVersionByDirectory(GlobSet.AppPath);
+            return version != null ? version.ToString() : null;
         }
 
         /// <summary>
