@@ -503,11 +503,11 @@ namespace Common.Versions
                                     }
                                 }
 
-                                // Cuts the dir1 prefix and the separator after it. This assumes
-                                // dir1 was typed without a trailing backslash, e.g. "C:\new" and
+                                // Cuts the dir1 prefix and the separator after it. A trailing
+                                // backslash on dir1 is ignored, e.g. "C:\new" and
                                 // "C:\new\bin\a.dll" give "bin\a.dll", and with dir2 "C:\old\" the
                                 // counterpart is "C:\old\bin\a.dll".
-                                var corelfile = v1.Substring(dir1.Length + 1);
+                                var corelfile = v1.Substring(dir1.TrimEnd('\\').Length + 1);
                                 string v2 = dir2 + corelfile;
 
                                 // A file present only in dir1 counts as changed.
@@ -570,12 +570,12 @@ namespace Common.Versions
                         }
                     }
 
-                    MsgBox.MsgBox.Show(this, "Версия работающей системы: " + updversion.ToString() + "\nВерсия кандидата: " + origversion.ToString() + "\n\nУстановите необходимую версию и нажмите ок");
+                    MsgBox.MsgBox.Show(this, "Версия работающей системы: " + Convert.ToString(updversion) + "\nВерсия кандидата: " + Convert.ToString(origversion) + "\n\nУстановите необходимую версию и нажмите ок");
 
                     var vm = new VersionManager();
                     var v2v = vm.GetVersionByDirectory(dir1);
-                    MsgBox.MsgBox.Show(this, "Новая версия - " + v2v.ToString());
-                    txtDescriptionXML.Text = txtDescriptionXML.Text.Replace("<Version></Version>", "<Version>" + v2v.ToString() + "</Version>");
+                    MsgBox.MsgBox.Show(this, "Новая версия - " + Convert.ToString(v2v));
+                    txtDescriptionXML.Text = txtDescriptionXML.Text.Replace("<Version></Version>", "<Version>" + Convert.ToString(v2v) + "</Version>");
                 }
             }
         }
