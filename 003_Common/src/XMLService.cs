@@ -65,19 +65,19 @@ namespace Common
 
                     }
                     else
-                        if (System.IO.File.GetLastWriteTime(GlobSet.XMLSPath + d.Key.ToString() + ".xml") < (System.DateTime)_OpenXmlTimes[d.Key])
+                        if (System.IO.File.GetLastWriteTime(GlobSet.XMLSPath + d.Key.ToString() + (d.Key.ToString().EndsWith(".xml") ? string.Empty : ".xml")) < (System.DateTime)_OpenXmlTimes[d.Key])
                         {
                             if (XMLIsStoringToDisk != null)
                             {
                                 XMLIsStoringToDisk((d.Key.ToString()), (d.Value as XmlDocument));
                             }
 
-                            (d.Value as XmlDocument).Save(UserDataPath + @"\" + d.Key.ToString() + ".xml");
+                            (d.Value as XmlDocument).Save(UserDataPath + @"\" + d.Key.ToString() + (d.Key.ToString().EndsWith(".xml") ? string.Empty : ".xml"));
                         }
                         else
                         {
-                            (d.Value as XmlDocument).Load(GlobSet.XMLSPath + d.Key.ToString() + ".xml");
-                            (d.Value as XmlDocument).Save(UserDataPath + @"\" + d.Key.ToString() + ".xml");
+                            (d.Value as XmlDocument).Load(GlobSet.XMLSPath + d.Key.ToString() + (d.Key.ToString().EndsWith(".xml") ? string.Empty : ".xml"));
+                            (d.Value as XmlDocument).Save(UserDataPath + @"\" + d.Key.ToString() + (d.Key.ToString().EndsWith(".xml") ? string.Empty : ".xml"));
 
                         }
                 }
@@ -208,7 +208,7 @@ namespace Common
                     {
                         // When the plain XML file is missing, the encoded .slx variant of the same
                         // candidate is tried instead.
-                        var files = st.Substring(0,st.Length-3) + ".slx";
+                        var files = st.Substring(0,st.Length-4) + ".slx";
                         if (System.IO.File.Exists(files))
                         {
                             Common.Security.BaseActions.SetWriteAccessToAllSids(files);
