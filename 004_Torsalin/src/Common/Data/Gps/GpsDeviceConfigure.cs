@@ -55,7 +55,15 @@ namespace Torsalin.Common.Data.Gps
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      switch (this.Type)
+      {
+        case GpsSourceType.ComPort:
+          return Type.GetHashCode() ^ (Port == null ? 0 : Port.ToUpper().GetHashCode()) ^ Speed;
+        case GpsSourceType.Bluetooth:
+          return Type.GetHashCode() ^ (BluetoothAddress == null ? 0 : BluetoothAddress.GetHashCode());
+        default:
+          return Type.GetHashCode();
+      }
     }
 
     /// <summary>
