@@ -72,6 +72,8 @@ namespace Torsalin.Common.Data
     static public ulong TickCountn()
     {
       ulong ic = cGuid.TickCount();
+      if (ic < iLastTick_)
+        ic = iLastTick_;
       // Если прежний тик
       if (ic == iLastTick_)
       {
@@ -84,6 +86,8 @@ namespace Torsalin.Common.Data
           {
             System.Threading.Thread.Sleep(10);
             ic = cGuid.TickCount();
+            if (ic < iLastTick_)
+              ic = iLastTick_ + 1;
           }
           iCnt_ = 0;
         }
@@ -114,7 +118,7 @@ namespace Torsalin.Common.Data
         // Dividing by 100 drops the per-tick counter, and multiplying by 100000 turns units back
         // into ticks. For example, 1234567 gives 12345 units, or 1234500000 ticks after the start
         // date.
-        ulong iTcgu = cGuid.BToNum(sGuid.Substring(0, 6)) / 100;
+        ulong iTcgu = cGuid.BToNum(UnicodeToWin(sGuid.Substring(0, 6))) / 100;
         iTcgu = iTcgu * 100000;
         return new DateTime(dStartDate_.Ticks + (long)iTcgu);
       }
