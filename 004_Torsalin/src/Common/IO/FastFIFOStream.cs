@@ -13,6 +13,7 @@ namespace Torsalin.Common.IO
         public long length=0;
         private const int defaulyBlockCount=512; // по умолчанию блоков 512
         FastSyncQueue internalQueue=null;
+        byte[] pendingTail=null;
 
         bool disposed=false;
         bool queueOwner=false;
@@ -104,11 +105,12 @@ namespace Torsalin.Common.IO
 
 
         /// <summary>
-        /// Close only calls Flush, which does nothing here.
+        /// Close calls Flush, which does nothing here, and then releases the stream.
         /// </summary>
         override public void Close()
         {
             Flush();
+            base.Close();
         }
 
         override public void Flush()
@@ -130,19 +132,25 @@ namespace Torsalin.Common.IO
             byte[] extracted=null;
 
             // Extract returning null means no block is available, and Read returns 0.
-            extracted=(byte[])this.internalQueue.Extract();
+            extracted=pendingTail;
+            pendingTail=null;
+            if(extracted==null) extracted=(byte[])this.internalQueue.Extract();
             if(extracted==null) return 0;
 
-            // The whole block is subtracted, then the unread tail is added back through Write. For
+            // The whole block is subtracted, then the unread tail is added back when it is kept. For
             // example, a 100-byte block read with count 40 gives -100 then +60, a net -40.
             length -= extracted.Length;
             Array.Copy(extracted, 0, buf, ofs, Math.Min(extracted.Length, count)); // copy to look-ahead buffer
 
             int returnValue=Math.Min(extracted.Length, count); // actual number of bytes returned is up to count bytes
 
-            // The unread tail goes back into the queue as a new block.
+            // The unread tail is kept and served first by the next Read.
             if (extracted.Length > count)  // if we did not use all available bytes in this request
-                Write(extracted, count, extracted.Length-count);  // return bytes back into ringbuffer to be served to the next client
+            {
+                pendingTail=new byte[extracted.Length-count];
+                Array.Copy(extracted, count, pendingTail, 0, pendingTail.Length);
+                length += pendingTail.Length;
+            }
 
             return returnValue;
         }
