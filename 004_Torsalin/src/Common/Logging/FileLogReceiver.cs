@@ -171,7 +171,11 @@ namespace Torsalin.Common.Logging
 
             try
             {
-                System.IO.StreamWriter file = this.GetFile();
+                System.IO.StreamWriter file;
+                lock (lockObject)
+                {
+                    file = this.GetFile();
+                }
                 if (file != null)
                 {
                     string logDateTime = string.Format("{0}", DateTime.Now.ToString("HH:mm:ss.ff"));
@@ -182,6 +186,7 @@ namespace Torsalin.Common.Logging
                     lock (lockObject)
                     {
                         #region запись в файл
+                        file = this.GetFile();
                         file.Write(logDateTime);
                         file.Write(" | ");
                         file.Write(logtTrace);
