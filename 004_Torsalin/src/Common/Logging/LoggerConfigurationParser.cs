@@ -308,8 +308,8 @@ namespace Torsalin.Common.Logging
                     logResiverDataAttr.Value = logResiverInfo.DefaultResiver.ToString();
                     logResiverData.Attributes.Append(logResiverDataAttr);
 
-                    // Both Journal and Prefix parameters are always written, even when the value
-                    // is null.
+                    // Journal and Prefix parameters are written only when their value is not
+                    // null or empty.
                     parameterData
                         = doc.CreateNode(XmlNodeType.Element, parameterXmlNode,
                         null);
@@ -319,7 +319,10 @@ namespace Torsalin.Common.Logging
                     logResiverDataAttr = doc.CreateAttribute(valueXmlAttr);
                     logResiverDataAttr.Value = logResiverInfo.JournalName;
                     parameterData.Attributes.Append(logResiverDataAttr);
-                    logResiverData.AppendChild(parameterData);
+                    if (!string.IsNullOrEmpty(logResiverInfo.JournalName))
+                    {
+                        logResiverData.AppendChild(parameterData);
+                    }
 
                     parameterData
                         = doc.CreateNode(XmlNodeType.Element, parameterXmlNode,
@@ -330,7 +333,10 @@ namespace Torsalin.Common.Logging
                     logResiverDataAttr = doc.CreateAttribute(valueXmlAttr);
                     logResiverDataAttr.Value = logResiverInfo.JournalPrefix;
                     parameterData.Attributes.Append(logResiverDataAttr);
-                    logResiverData.AppendChild(parameterData);
+                    if (!string.IsNullOrEmpty(logResiverInfo.JournalPrefix))
+                    {
+                        logResiverData.AppendChild(parameterData);
+                    }
 
                     // Receivers are written before writers, matching the order Parse needs to
                     // resolve refs.
