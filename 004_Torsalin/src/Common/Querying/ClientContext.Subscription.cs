@@ -473,6 +473,7 @@ namespace Torsalin.Common.Querying
 
 			this.conditionTypeName = conditionTypeNameArg;
 			this.conditionParameters = conditionParametersArg;
+			DisposeLongLiveCondition();
 
 			typeString = null;
 			rawType = null;
