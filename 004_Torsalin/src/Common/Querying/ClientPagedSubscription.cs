@@ -28,6 +28,7 @@ namespace Torsalin.Common.Querying
 		private ManualResetEvent stopEvent = new ManualResetEvent(false);								// событие остановки потока отправки извещений
 		private AutoResetEvent updateEvent = new AutoResetEvent(false);									// событие обновления очереди событий изменения объекта
 		private Thread notifyThread;																	// поток отправки извещений
+		private static readonly object initSyncObject = new object();									// объект синхронизации создания очереди и потока
 		private bool disposed;
 	    /// <summary>
 	    /// Idle wait in milliseconds; it drops to 10 ms while the queue still holds entries after a
@@ -55,9 +56,9 @@ namespace Torsalin.Common.Querying
 			owner = true;
 
 			this.pageSize = pageSize;
-	        // Clamps to the range 0..100; a pageSize of 0 passes and would make every page empty,
-	        // so nothing would ever be sent.
-	        if ((this.pageSize < 0) || (this.pageSize > this.pageSizeDefault))
+	        // Clamps to the range 1..100; a pageSize of 0 or less falls back to the default so that
+	        // pages are never empty.
+	        if ((this.pageSize <= 0) || (this.pageSize > this.pageSizeDefault))
 	        {
 	            this.pageSize = pageSizeDefault;
 	        }
@@ -75,7 +76,7 @@ namespace Torsalin.Common.Querying
 
 			owner = true;
             this.pageSize = pageSize;
-            if ((this.pageSize < 0) || (this.pageSize > this.pageSizeDefault))
+            if ((this.pageSize <= 0) || (this.pageSize > this.pageSizeDefault))
             {
                 this.pageSize = pageSizeDefault;
             }
@@ -167,16 +168,19 @@ namespace Torsalin.Common.Querying
 				{
 					// так пришла пачка, и все переходят в режим когда все сидит на месте
 					// или поток стоит и так пришел 1 элемент - добавляется в очередь, и ставится в очедь на обраблтку
-					if (null == notifyThread && !broken)
+					lock (initSyncObject)
 					{
-						stopEvent = new ManualResetEvent(false);
-						updateEvent = new AutoResetEvent(false);
-						changeEvents = new List<EntityStateEntry>();
-						changeEventsSyncObject = new object();
-                        log = new Logger(this.GetType().Name);
+						if (null == notifyThread && !broken)
+						{
+							stopEvent = new ManualResetEvent(false);
+							updateEvent = new AutoResetEvent(false);
+							changeEvents = new List<EntityStateEntry>();
+							changeEventsSyncObject = new object();
+							log = new Logger(this.GetType().Name);
 
-						owner = false;
-						StartInternalThread();
+							owner = false;
+							StartInternalThread();
+						}
 					}
 
 					lock (changeEventsSyncObject)
@@ -204,6 +208,10 @@ namespace Torsalin.Common.Querying
 		{
 			if (null != notifyThread)
 				return;
+            if (this.stopEvent != null)
+            {
+                this.stopEvent.Reset();
+            }
 			notifyThread = new Thread(NotifyThreadProc);
 			// The notify thread inherits the caller's UI culture so its log messages stay in the
 			// same language.
@@ -219,10 +227,6 @@ namespace Torsalin.Common.Querying
 				throw;
 			}
 
-            if (this.stopEvent != null)
-            {
-                this.stopEvent.Reset();
-            }
 		}
 
 		/// <summary>
