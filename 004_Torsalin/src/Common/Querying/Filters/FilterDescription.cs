@@ -145,7 +145,6 @@ namespace Torsalin.Common.Querying.Filters
 							{
 								if (left.Type.GetInterfaces().Contains(typeof(IList)))
 								{
-									FD.Condition = FilterCondition.Contains;
 #pragma warning disable 1591
 #pragma warning disable 1513
 									Type type = left.Type.GetInterfaces().Where(x => x.Name.StartsWith("IList") && x.IsGenericType).FirstOrDefault().GetProperty("Item").PropertyType;
@@ -173,6 +172,7 @@ namespace Torsalin.Common.Querying.Filters
 
 						Expression lower;
 						Expression right;
+						if (be == null)
 						switch (FD.Condition)
 						{
 							case FilterCondition.Equal:
@@ -288,7 +288,7 @@ namespace Torsalin.Common.Querying.Filters
 									var condition = FD.Values.Select(v => v.ToString()).ToList();
 #pragma warning disable 1591
 #pragma warning disable 1513
-									be = Expression.Call(containsMethod, Expression.Constant(condition), Expression.TypeAs(left, typeof(string)));
+									be = Expression.Call(containsMethod, Expression.Constant(condition), left.Type == typeof(string) ? (Expression)Expression.TypeAs(left, typeof(string)) : Expression.Call(left, "ToString", Type.EmptyTypes));
 #pragma warning restore 1591
 #pragma warning restore 1513
 								}
