@@ -110,6 +110,7 @@ namespace Torsalin.Common.Querying
 		/// </summary>
 		/// <param name="data"></param>
 		public Message(Object data)
+			: this()
 		{
 			this.Data = data;
 		}
