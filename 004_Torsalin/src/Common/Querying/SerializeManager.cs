@@ -554,6 +554,36 @@ namespace Torsalin.Common.Querying
 			}
 		}
 
+		/// <summary>
+		/// Ограничивает набор типов, допустимых при чтении JSON
+		/// </summary>
+		private class QueryTypeBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = base.BindToType(assemblyName, typeName);
+				if (type == null || !IsAllowed(type))
+				{
+					throw new Newtonsoft.Json.JsonSerializationException("Недопустимый тип: " + typeName);
+				}
+				return type;
+			}
+
+			private static bool IsAllowed(Type type)
+			{
+				if (type.IsArray)
+					return IsAllowed(type.GetElementType());
+				if (type.IsGenericType && !type.IsGenericTypeDefinition)
+					return IsAllowed(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAllowed);
+				return type.Assembly == typeof(EditableExpression).Assembly
+					|| type.IsPrimitive || type.IsEnum
+					|| type == typeof(string) || type == typeof(decimal) || type == typeof(Guid)
+					|| type == typeof(DateTime) || type == typeof(DateTimeOffset) || type == typeof(TimeSpan)
+					|| type == typeof(Nullable<>)
+					|| (type.Namespace == "System.Collections.Generic" && type.Assembly == typeof(List<>).Assembly);
+			}
+		}
+
 		private static Newtonsoft.Json.JsonSerializerSettings _jsonSerializerSettings;
 
 		/// <summary>
@@ -571,6 +601,9 @@ namespace Torsalin.Common.Querying
 					ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore,
 					NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore,
 					TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Auto,
+#pragma warning disable 618
+					Binder = new QueryTypeBinder(),
+#pragma warning restore 618
 					ContractResolver = new MyContractResolver(),
 				};
 				_jsonSerializerSettings = settings;
