@@ -301,7 +301,7 @@ namespace Torsalin.Common.Scheduling
             // schedule.
             if ((this.EndDate != null && checkTime.Date > this.EndDate.Value) ||
                 ((this.EndDate != null && this.EndTime != null) && (checkTime.Date > this.EndDate.Value)) ||
-                (this.EndDate != null && this.EndTime != null && checkTime.Date == this.EndDate.Value && checkTime.TimeOfDay >= this.EndTime.Value))
+                (this.EndDate != null && this.EndTime != null && checkTime.Date == this.EndDate.Value.Date && checkTime.TimeOfDay >= this.EndTime.Value))
                 return true;
             return false;
         }
@@ -372,13 +372,13 @@ namespace Torsalin.Common.Scheduling
             }
             else if (dtStart != null)
             {
-                // Day numbers run from the start day across every day of the span, and values
-                // above 31 wrap. Starting on the 30th with a stop four days later gives
-                // 30,31,1,2,3.
-                enumeratorDay = enumeratorDay.Concat(Enumerable.Range(dtStart.Value.Day, (dtStop.Value - dtStart.Value).Days + 1).ToList().Select(x => { return (x <= 31) ? x : (x % 31); }));
-                // Months wrap the same way. Mid-November to late February spans 3 whole months,
+                // Day numbers run from the start day across every day of the span, following the
+                // real calendar. Starting on the 30th of a 31-day month with a stop four days later
+                // gives 30,31,1,2,3.
+                enumeratorDay = enumeratorDay.Concat(Enumerable.Range(0, (dtStop.Value - dtStart.Value).Days + 1).ToList().Select(x => { return dtStart.Value.AddDays(x).Day; }));
+                // Months above 12 wrap. Mid-November to late February is 3 calendar months apart,
                 // giving 11,12,1,2.
-                enumeratorMonth = enumeratorMonth.Concat(Enumerable.Range(dtStart.Value.Month, GetMonthsBetween(dtStart.Value, dtStop.Value) + 1).ToList().Select(x => { return (x <= 12) ? x : (x % 12); }));
+                enumeratorMonth = enumeratorMonth.Concat(Enumerable.Range(dtStart.Value.Month, (dtStop.Value.Year - dtStart.Value.Year) * 12 + dtStop.Value.Month - dtStart.Value.Month + 1).ToList().Select(x => { return (x <= 12) ? x : (x % 12); }));
             }
             // если нет расписания по дням недели, то все дни включены
             string weekDaysCronStr = (days != null && days.Any<DayOfWeek>()) ? String.Join(",", days.Cast<int>()) : "*";           
