@@ -102,10 +102,13 @@ namespace Torsalin.Common.Scheduling
 			if (days.Count > 0)
 			{
 				// Steps forward one day at a time to the first selected weekday, resetting to
-				// midnight. The loop ends because the table has at least one DayOfWeek key when
-				// Count is above zero.
+				// midnight. The loop stops after a full week when no key matches a DayOfWeek,
+				// and then there is no next run.
+				int steps = 0;
 				while (!Days.Contains(dt.Value.Date.DayOfWeek))
 				{
+					if (++steps > 6)
+						return null;
 					dt = dt.Value.Date.AddDays(1);
 				}
 			}
