@@ -425,8 +425,8 @@ namespace Torsalin.Common.Threading
 		// управляющий метод для реализации рабочих потоков пула
 		private void ThreadProc( )
 		{
-			// Any exception, including a failed AddThread, ends the control loop silently, and no
-			// more workers are created after that.
+			// A failed AddThread stops the current round of worker creation, and the next signal
+			// tries again. Any other exception ends the control loop silently.
 			try
 			{
 				WaitHandle[] handles = new WaitHandle[ ] { newTaskEvent, workerDoneEvent, stopEvent };
@@ -449,7 +449,14 @@ namespace Torsalin.Common.Threading
                             {
 								// A null task makes the new worker pull its jobs from the queue
 								// through GetTask.
-								AddThread( null );
+								try
+								{
+									AddThread( null );
+								}
+								catch ( ThreadPoolException )
+								{
+									break;
+								}
 							}
 						}
 					}
