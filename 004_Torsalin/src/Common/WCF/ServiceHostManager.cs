@@ -432,15 +432,6 @@ namespace Torsalin.Common.WCF
                 // включаем сервис
                 if (host != null)
                 {
-                    // The host is opened before it is registered, so a host that fails to open
-                    // never enters the table. Hashtable.Add throws on a duplicate addressName
-                    // after the host is already open, and the catch below then closes it.
-                    host.Open();
-                    lock (serviceHosts.SyncRoot)
-                    {
-                        serviceHosts.Add(addressName, host);
-                    }
-
                     //Установки максимального размера передаваемого запроса
                     foreach (ServiceEndpoint endpoint in host.Description.Endpoints)
                     {
@@ -454,6 +445,15 @@ namespace Torsalin.Common.WCF
                                 dataContractBehavior.MaxItemsInObjectGraph = Int32.MaxValue;
                             }
                         }
+                    }
+
+                    // The host is opened before it is registered, so a host that fails to open
+                    // never enters the table. Hashtable.Add throws on a duplicate addressName
+                    // after the host is already open, and the catch below then closes it.
+                    host.Open();
+                    lock (serviceHosts.SyncRoot)
+                    {
+                        serviceHosts.Add(addressName, host);
                     }
 
                     //Вывод инфо в журнал
@@ -485,7 +485,10 @@ namespace Torsalin.Common.WCF
 
                 if (host != null)
                 {
-                    host.Close();
+                    if (host.State == CommunicationState.Faulted)
+                        host.Abort();
+                    else
+                        host.Close();
                     ((IDisposable)host).Dispose();
                 }
                 throw new WCFException(message, ex);
