@@ -47,17 +47,17 @@ namespace Torsalin.MetaData.Configuration
             try
             {
                 ObjectDefinition od;
-                // The cache is read without a lock, while writes take a lock. Two threads missing
-                // the cache at the same time can both read the same DOD, and the second Add then
-                // throws.
-                if (configurationDODs.TryGetValue(name, out od))
-                    return od;
+                // The cache is read and written under a lock. Two threads missing the cache at the
+                // same time can both read the same DOD; the later one simply overwrites the entry.
+                lock (((ICollection)configurationDODs).SyncRoot)
+                    if (configurationDODs.TryGetValue(name, out od))
+                        return od;
 
                  var node = configurationFinder.GetDodNode(name);
                  od = DodReader.ReadDod(node);
 
                 lock (((ICollection)configurationDODs).SyncRoot)
-                    configurationDODs.Add(name, od);
+                    configurationDODs[name] = od;
                 return od;
             }
             catch (GenUIConfigurationFileNotFoundException)
@@ -75,14 +75,15 @@ namespace Torsalin.MetaData.Configuration
             try
             {
                 ViewDefinition vd;
-                if (configurationViews.TryGetValue(name, out vd))
-                    return vd;
+                lock (((ICollection)configurationViews).SyncRoot)
+                    if (configurationViews.TryGetValue(name, out vd))
+                        return vd;
 
                 var node = configurationFinder.GetDodViewNode(name);
                 vd = viewReader.GetConfiguration(node);
 
                 lock (((ICollection)configurationViews).SyncRoot)
-                    configurationViews.Add(name, vd);
+                    configurationViews[name] = vd;
                 return vd;
             }
             catch (GenUIConfigurationException ex)
@@ -98,8 +99,9 @@ namespace Torsalin.MetaData.Configuration
             string hash = dodName + configurationName + ((int)consumer);
 
             IConfiguration reint;
-            if (configurations.TryGetValue(hash, out reint))
-                return reint;
+            lock (((ICollection)configurations).SyncRoot)
+                if (configurations.TryGetValue(hash, out reint))
+                    return reint;
 
             try
             {
