@@ -103,7 +103,7 @@ namespace Torsalin.MetaData.Configuration.DOD.Rules
             {
                 if (((String)value).Length > 0)
                 {
-                    try { decimalValue = decimal.Parse(value.ToString().Replace('.', ',')); }
+                    try { CultureInfo culture = cultureInfo ?? CultureInfo.CurrentCulture; decimalValue = decimal.Parse(value.ToString().Replace(".", culture.NumberFormat.NumberDecimalSeparator), culture); }
                     catch (System.Threading.ThreadAbortException) { throw; }
                     catch (Exception ex) { throw new ValidationException("В строковом поле содержатся некорректные символы. Поле не может быть проверено на диапозон значений.", ex); }
                 }
