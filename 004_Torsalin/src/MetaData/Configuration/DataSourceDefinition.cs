@@ -127,7 +127,8 @@ namespace Torsalin.MetaData.Configuration
                 ret.Parameters.Add(item.Clone());
             }
 
-            // Filters are not copied, so a clone always has an empty Filters list.
+            // Filters are copied into the clone's own list.
+            ret.Filters.AddRange(this.Filters);
             return ret;
         }
 
