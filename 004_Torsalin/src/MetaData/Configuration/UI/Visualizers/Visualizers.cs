@@ -118,12 +118,13 @@ namespace Torsalin.MetaData.Configuration.UI.Visualizers
 
 		/// <summary>
 		/// Copies the base fields and the combo fields. The DisplayMembers list is shared by
-		/// reference, not copied. CanBeNull is not copied, so the clone keeps the default true.
+		/// reference, not copied.
 		/// </summary>
 		public T CloneComboBoxVisualizer<T>() where T : ComboBoxVisualizer, new()
 		{
 			var ret = CloneBaseVisualizer<T>();
 			ret.ValueMember = ValueMember;
+			ret.CanBeNull = CanBeNull;
 			ret.DisplayMembers = DisplayMembers;
 			ret.Dod = Dod;
 			return ret;
