@@ -52,7 +52,9 @@ namespace Torsalin.MetaData.Helpers
                         // First and Last resolve to the type of the indexer "Item" only when the
                         // type implements an interface whose name starts with IList; otherwise the
                         // type stays unchanged.
-                        if (retType.GetInterfaces().FirstOrDefault(x => x.Name.StartsWith("IList")) != null)
+                        if (retType.IsArray)
+                            retType = retType.GetElementType();
+                        else if (retType.GetInterfaces().FirstOrDefault(x => x.Name.StartsWith("IList")) != null)
                             retType = retType.GetProperties().FirstOrDefault(x => x.Name == "Item").PropertyType;
                     }
                     else
@@ -153,13 +155,17 @@ namespace Torsalin.MetaData.Helpers
                 {
                     PropertyInfo rc = t.GetProperties().FirstOrDefault(x => x.Name == Part);
                     if (rc != null)
+                    {
                         obj = rc.GetGetMethod().Invoke(obj, new object[] { });
+                        newTypeT = rc.PropertyType;
+                    }
                     else
                     {
                         FieldInfo f = t.GetField(Part);
                         if (f != null)
                         {
                             obj = f.GetValue(obj);
+                            newTypeT = f.FieldType;
                         }
                         else
                         {
