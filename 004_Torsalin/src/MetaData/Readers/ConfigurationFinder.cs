@@ -90,8 +90,8 @@ namespace Torsalin.MetaData.Readers
             if (nameToFileName.ContainsKey(key))
             {
                 // The file is reloaded on each call and the element matched by case-insensitive
-                // Name; an element without Name makes this throw.
-                return XDocument.Load(nameToFileName[key]).Root.Elements().FirstOrDefault(x => x.Attribute("Name").Value.ToLower() == configurationName.ToLower());
+                // Name and Dod; an element without Name makes this throw.
+                return XDocument.Load(nameToFileName[key]).Root.Elements().FirstOrDefault(x => x.Attribute("Name").Value.ToLower() == configurationName.ToLower() && x.Attribute("Dod").SafeValue().ToLower() == dodName.ToLower());
             }
             else
             {
