@@ -85,7 +85,7 @@ namespace Torsalin.MetaData.Readers
                             // The literal text "null" yields a null value instead of being
                             // converted.
                             if (strValue != "null")
-                                convertedValue = Convert.ChangeType(strValue, convertedType);
+                                convertedValue = Convert.ChangeType(strValue, convertedType, CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex)
                         {
