@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Torsalin.MetaData.Configuration;
@@ -135,7 +136,7 @@ namespace Torsalin.MetaData.Readers
 					case "numericbox":
 						NumericBoxVisualizer nb = new NumericBoxVisualizer()
 						{
-							Incrememt = (visElem.Attribute("Increment") == null ? 1 : (double)Convert.ChangeType((visElem.Attribute("Increment").Value).Replace('.', ','), typeof(double))),
+							Incrememt = (visElem.Attribute("Increment") == null ? 1 : (double)Convert.ChangeType((visElem.Attribute("Increment").Value).Replace(',', '.'), typeof(double), CultureInfo.InvariantCulture)),
 							FormatString = (visElem.Attribute("FormatString") == null ? null : (String)visElem.Attribute("FormatString").Value)
 						};
 						visualizer = (IVisualizer)nb;
@@ -249,7 +250,7 @@ namespace Torsalin.MetaData.Readers
 				}
 				// --------------------
 
-				IList<IRule> allRules = ruleParser.MergeRules(ruleParser.GetRuleList(visElem.Element("Rules"), ref dodProp), parentRules);
+				IList<IRule> allRules = ruleParser.MergeRules(ruleParser.GetRuleList(visElem.Element("Rules"), ref dodProp), parentRules == null ? null : parentRules.ToList());
 				// Visualizer rules override the merged property rules of the same type; the result
 				// is appended to whatever Rules already holds.
 				visualizer.Rules.AddRange(allRules);
