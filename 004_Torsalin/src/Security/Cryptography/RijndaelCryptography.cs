@@ -122,10 +122,13 @@ namespace Torsalin.Security.Cryptography
             {
                 using (CryptoStream decStream = new CryptoStream(memoryStream, dec, CryptoStreamMode.Read))
                 {
-                    // The result has the ciphertext's length, which is never shorter than the
-                    // plaintext. For example, 32 bytes of ciphertext give a 32-byte result.
+                    // The buffer has the ciphertext's length, which is never shorter than the
+                    // plaintext; the result is then cut to the bytes actually decoded.
                     byte[] result = new byte[data.Length];
-                    decStream.Read(result, 0, result.Length);
+                    int total = 0, read;
+                    while ((read = decStream.Read(result, total, result.Length - total)) > 0)
+                        total += read;
+                    Array.Resize<byte>(ref result, total);
 
                     return result;
                 }
