@@ -311,7 +311,7 @@ namespace Torsalin.Security.Dongle.Services
            {
                sqlCommand.Connection = getConnection ();
                // The adapter sees an already open connection and leaves it open after Fill;
-               // nothing in this method disposes that connection.
+               // the finally block disposes that connection.
                sqlCommand.Connection.Open();
 
                DataTable dataTable = new DataTable();
@@ -330,7 +330,8 @@ namespace Torsalin.Security.Dongle.Services
            }
            finally
            {
-                // Only the command is disposed here, not its connection.
+                // Both the connection and the command are disposed here.
+                sqlCommand.Connection.Dispose ();
                 sqlCommand.Dispose();
            }
        }
