@@ -17,7 +17,7 @@ namespace Torsalin.Security
             int length;
             using (MD5 md5 = new MD5CryptoServiceProvider())
             {
-                 hash = md5.ComputeHash(new System.Text.ASCIIEncoding().GetBytes(intput));
+                 hash = md5.ComputeHash(new System.Text.UTF8Encoding().GetBytes(intput));
                  length = hash.Length;
             }
 
