@@ -32,6 +32,7 @@ namespace Torsalin.Statistic
             string key = String.Format("{0}{1}{2}", eventSourceName, Delimeter, sourceID);
             StatisticInfo si;
 
+            lock(((ICollection)lsi).SyncRoot)
             if(!lsi.TryGetValue(key, out si))
             {
                 lock(((ICollection)lsi).SyncRoot)
@@ -57,6 +58,7 @@ namespace Torsalin.Statistic
             string matchKey = String.Format("{0}{1}", eventSourceName, Delimeter);
             XElement root = new XElement("root");
 
+            lock(((ICollection)lsi).SyncRoot)
             foreach(var pair in lsi.Where(it => it.Key.StartsWith(matchKey)))
             {
                 root.Add(pair.Value.GetEvents());
@@ -153,6 +155,7 @@ namespace Torsalin.Statistic
                 throw new TorsalinException(String.Format("EventSourceName={0} SourceID={1}", this.EventSourceName, this.SourceID), ex);
             }
 
+            lock (((ICollection)events).SyncRoot)
             foreach(var e in this.events)
             {
                 element.Add(new XElement("Event", 
