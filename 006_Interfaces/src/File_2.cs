@@ -162,7 +162,7 @@ namespace Interfaces
             #region old approach
             if (FonWorker != null)
             {
-                if (FonWorker.h_Worker.CancellationPending) FonWorker.h_Worker.CancelAsync();
+                if (FonWorker.h_Worker.IsBusy && !FonWorker.h_Worker.CancellationPending) FonWorker.h_Worker.CancelAsync();
                 FonWorker.h_Worker.Dispose();
                 h_listhBackgroundWorker.Remove(FonWorker);
             }
