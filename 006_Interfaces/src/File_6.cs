@@ -16,7 +16,7 @@ namespace Interfaces
 	public class ISPacketCommand : Hashtable
 	{
 		/// <summary>
-		/// Reads until the buffered text ends with "\n\n", then splits it into packets. Text after
+		/// Reads until the buffered text ends with "\n\n" or the stream ends, then splits it into packets. Text after
 		/// the last separator stays in the static PrevCache, which GetFromBytes shares. That text
 		/// is prepended to the next read.
 		/// </summary>
@@ -29,8 +29,9 @@ namespace Interfaces
             {
                 Len = Stream.Read(AllBts, 0, AllBts.Length);
                 if (Len > 0) prev.Append(Encoding.Default.GetString(AllBts, 0, Len));
+                else break;
             }
-            while (prev[prev.Length - 1] != '\n' || prev[prev.Length - 2] != '\n');
+            while (prev.Length < 2 || prev[prev.Length - 1] != '\n' || prev[prev.Length - 2] != '\n');
             String All = prev.ToString();
             String[] Pieces = All.Split(new String[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -41,7 +42,7 @@ namespace Interfaces
             PrevCache.Length = 0;
             // Example: "A:1\n\nB:2" yields one packet from "A:1" and keeps "B:2" for the next
             // call.
-            if (!All.EndsWith("\n\n"))
+            if (!All.EndsWith("\n\n") && Pieces.Length > 0)
             {
                 --frez;
                 PrevCache.Append(Pieces[Pieces.Length - 1]);
@@ -67,7 +68,7 @@ namespace Interfaces
             String[] Pieces = All.Split(new String[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries);
             int frez = Pieces.Length;
             prev.Length = 0;
-            if (!All.EndsWith("\n\n"))
+            if (!All.EndsWith("\n\n") && Pieces.Length > 0)
             {
                 --frez;
                 prev.Append(Pieces[Pieces.Length - 1]);
@@ -185,7 +186,7 @@ namespace Interfaces
                     using (MemoryStream ms = new MemoryStream())
                     {
                         x.Serialize(ms, obj);
-                        return obj.GetType().ToString() + "\x1E" + Convert.ToBase64String(ms.GetBuffer());
+                        return obj.GetType().ToString() + "\x1E" + Convert.ToBase64String(ms.ToArray());
                     }
                 }
                 catch (Exception ex)
@@ -274,7 +275,8 @@ namespace Interfaces
                 {
                     if (this.ContainsKey("Error-Information"))
                     {
-                        _ISPError = (ISPError)this.GetObject("Error-Information");
+                        String s = this["Error-Information"];
+                        _ISPError = s.IndexOf('\x1E') < 0 ? new ISPError(s) : (ISPError)this.GetObject("Error-Information");
                         return _ISPError;
                     }
                     else
