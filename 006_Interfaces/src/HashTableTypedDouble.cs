@@ -123,15 +123,21 @@ namespace Interfaces
             }
             set
             {
-                base[key] = value;
-                hashTimes[key] = DateTime.Now;
+                lock (hashTimes.SyncRoot)
+                {
+                    base[key] = value;
+                    hashTimes[key] = DateTime.Now;
+                }
             }
         }
 
         public void Add(TParam key, TResult value)
         {
-            hashTimes[key] = DateTime.Now;
-            base.Add(key, value);
+            lock (hashTimes.SyncRoot)
+            {
+                hashTimes[key] = DateTime.Now;
+                base.Add(key, value);
+            }
         }
 
         
