@@ -88,7 +88,8 @@ namespace Interfaces
                         }
                         catch (Exception ex)
                         { 
-                            raiseErrorEvent(ex.Message); 
+                            if (!Equals(method, OnErrorOccurs))
+                                raiseErrorEvent(ex.Message); 
                         }
                     }
                     else
@@ -131,7 +132,8 @@ namespace Interfaces
             {
                 // DynamicInvoke wraps a handler's exception in TargetInvocationException, so the
                 // inner exception holds the real error.
-                MessageBox.Show("Ошибка:\n" + e.InnerException.Message + "\n" + e.InnerException.Source + "\n" + e.InnerException.StackTrace);
+                Exception inner = e.InnerException ?? e;
+                MessageBox.Show("Ошибка:\n" + inner.Message + "\n" + inner.Source + "\n" + inner.StackTrace);
             }
         }
 
