@@ -120,6 +120,7 @@ namespace ObleNix
             base.TabText = "Форма 14-авиа: Список летного состава";
             this.Text = "Форма 14-авиа: Список летного состава";
             this.HelpRequested += new HelpEventHandler(this.Avia_14_HelpRequested);
+            base.Load += new EventHandler(this.Avia_14_Load);
             base.Controls.SetChildIndex(this.Fires_cmplx, 0);
             base.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);
