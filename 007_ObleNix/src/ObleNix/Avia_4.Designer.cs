@@ -59,6 +59,7 @@ namespace ObleNix
             this.TabText = "Форма 4-авиа: Сведения о возникших пожарах, обнаруженных и потушенных с применением авиации и самостоятельно силами ПДПС";
             this.Text = "Форма 4-авиа: Сведения о возникших пожарах, обнаруженных и потушенных с применением авиации и самостоятельно силами ПДПС";
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.Avia_4_HelpRequested);
+            this.Load += new System.EventHandler(this.Avia_4_Load);
             this.Controls.SetChildIndex(this.Fires_cmplx, 0);
             this.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);
