@@ -122,6 +122,7 @@ namespace ObleNix
             base.TabText = "Форма 7-авиа: Сведения о распределении лесных и тундровых пожаров, обнаруженных пилотируемой авиацией, по площади ликвидации и времени, затраченному на их тушение";
             this.Text = "Форма 7-авиа: Сведения о распределении лесных и тундровых пожаров, обнаруженных пилотируемой авиацией, по площади ликвидации и времени, затраченному на их тушение";
             this.HelpRequested += new HelpEventHandler(this.Avia_7_HelpRequested);
+            base.Load += new EventHandler(this.Avia_7_Load);
             base.Controls.SetChildIndex(this.Fires_cmplx, 0);
             base.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);
