@@ -120,6 +120,7 @@ namespace ObleNix
             base.TabText = "Форма 8-авиа: Сведения о работе парашютной и десантно-пожарной службы по тушению лесных пожаров";
             this.Text = "Форма 8-авиа: Сведения о работе парашютной и десантно-пожарной службы по тушению лесных пожаров";
             this.HelpRequested += new HelpEventHandler(this.Avia_8_HelpRequested);
+            base.Load += new EventHandler(this.Avia_7_Load);
             base.Controls.SetChildIndex(this.Fires_cmplx, 0);
             base.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);
