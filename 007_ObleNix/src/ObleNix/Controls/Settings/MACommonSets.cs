@@ -81,7 +81,7 @@ namespace ObleNix.Controls.Settings
       // The handler is detached while Minimum and Maximum change, because raising Minimum can
       // shift Value and fire a query against the database too early.
       numYear.ValueChanged -= numYear_ValueChanged;
-      if (dtYear != null && dtYear.Count() > 0)
+      if (dtYear != null && dtYear.Count() > 0 && !Convert.IsDBNull(dtYear.GC(0, 0)))
       {
         // The lowest year in the ter table becomes the earliest selectable year. If the table is
         // empty, the designer range stays in place.
