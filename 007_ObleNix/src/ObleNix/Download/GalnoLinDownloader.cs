@@ -162,16 +162,16 @@ namespace ObleNix.Download
 							(x, y) => x.id == y.id,
 							(newObj, locObj) => newObj.id = locObj.id,
 							"Авиаотделение");
-					// Only the chosen region's row is asked for, and only when its ALO is loaded
-					// and lies in the same region. The local filter has no ALO condition, so it
-					// covers every local row for that year and region.
+					// Only the chosen region's row is asked for; its ALO link is kept only when the
+					// ALO is loaded and lies in the same region. The local filter has no ALO condition,
+					// so it covers every local row for that year and region.
 					downloader.Register<Ter, Data.SellaBex.Model.Ter>(
-							q => q.Include("ALO").Where(x => x.year == year && x.id == regionId && x.ALO != null && x.ALO.id_ter == regionId),
+							q => q.Include("ALO").Where(x => x.year == year && x.id == regionId),
 							x => x.year == year && x.id == regionId,
 							rem => new Data.SellaBex.Model.Ter()
 							{
 								id = rem.id,
-								id_alo = rem.id_alo,
+								id_alo = (rem.ALO != null && rem.ALO.id_ter == regionId) ? rem.id_alo : null,
 								id_okrug = rem.id_okrug,
 								year = rem.year,
 								cod = rem.cod,
