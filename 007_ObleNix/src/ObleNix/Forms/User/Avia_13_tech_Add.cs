@@ -179,9 +179,8 @@ namespace ObleNix.Forms.User
                         {
                             Hashtable ht = new Hashtable();
 
-                            // Every field is read inside the transaction; only a failed update
-                            // rolls it back.
-                            VDB.begin(System.Data.IsolationLevel.ReadUncommitted);
+                            // Every field is read before the transaction begins; only a failed
+                            // update rolls it back.
                             
                             // ****************** 1. Получение идентификатора записи ******************
                             if (string.IsNullOrEmpty(System.Convert.ToString(FireEditor.RECI.MyVals.ByName("id").Value)))
@@ -206,11 +205,11 @@ namespace ObleNix.Forms.User
                             ht["cTipVs"] = (FireEditor.RECI.MyControls["cTipVs"] as RowEdit)
                                 .GetValue();
                             // ****************** 4. Получение значения для поля dtBegTech(гр.2.1) ******************
-                            ht["dtBegTech"] = ((System.DateTime)(FireEditor.RECI.MyControls["dtBegTech"] as RowEdit)
-                                .GetValue()).ToString("s").Replace('T', ' ');
+                            object dtBegVal = (FireEditor.RECI.MyControls["dtBegTech"] as RowEdit).GetValue();
+                            ht["dtBegTech"] = dtBegVal == null ? null : ((System.DateTime)dtBegVal).ToString("s").Replace('T', ' ');
                             // ****************** 5. Получение значения для поля dtEndTech (гр.2.2) ******************
-                            ht["dtEndTech"] = ((System.DateTime)(FireEditor.RECI.MyControls["dtEndTech"] as RowEdit)
-                                .GetValue()).ToString("s").Replace('T', ' ');
+                            object dtEndVal = (FireEditor.RECI.MyControls["dtEndTech"] as RowEdit).GetValue();
+                            ht["dtEndTech"] = dtEndVal == null ? null : ((System.DateTime)dtEndVal).ToString("s").Replace('T', ' ');
                             // ****************** 6. Получение значения для поля nKolTech (гр.3) ******************
                             ht["nKolTech"] = (FireEditor.RECI.MyControls["nKolTech"] as RowEdit)
                                 .GetValue();
@@ -228,6 +227,7 @@ namespace ObleNix.Forms.User
                                 .GetValue();
 
                             // The same call writes both new and existing rows, keyed by id.
+                            VDB.begin(System.Data.IsolationLevel.ReadUncommitted);
                             if (!VDB.UpdateItem("avia_13_tech", ref ht, ht["id"].ToString()))
                             {
                                 MsgBox.Show(this, VDB.DecodeException(true), Interfaces.IMsgBox.MsgBoxType.Error, Interfaces.IMsgBox.MsgBoxBtns.OK);
