@@ -495,6 +495,7 @@ namespace ObleNix.Forms.User
                 {
                     bw.Remove(MessageBuffer_11);
                 }
+                bw.Remove("если указан тип ВС - необходимо указать количество часов налета и наоборот");
                 Errors_Change();
 
                 Errors_Change();
@@ -520,7 +521,7 @@ namespace ObleNix.Forms.User
                 Boolean2 = false;
 
             //1. Если указан тип ВС - необходимо указать количество часов налета и наоборот.
-            if ((FireEditor.RECI.MyControls["nNal"] is RowEdit) && (FireEditor.RECI.MyControls["nNal"] as RowEdit).GetValue().ToString() != "0")
+            if ((FireEditor.RECI.MyControls["nNal"] is RowEdit) && Convert.ToString((FireEditor.RECI.MyControls["nNal"] as RowEdit).GetValue()) != "0")
             {
                 // Flying hours count as missing only when their text is exactly "0". Any other
                 // text, including an empty value, counts as given.
