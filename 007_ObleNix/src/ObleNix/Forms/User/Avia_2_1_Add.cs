@@ -167,7 +167,7 @@ namespace ObleNix.Forms.User
                 }
                 else
                 {
-                    if (result[0] != 0 && (result[3] >= 0 || result[5] >= 0 || result[6] >= 0) ||
+                    if (result[0] != 0 && (result[3] != 0 || result[5] != 0 || result[6] != 0) ||
                         result[0] == 0 && result[3] == 0 && result[5] == 0 && result[6] == 0)
                     {
                         q16_ok = true;
