@@ -41,6 +41,7 @@ namespace ObleNix.Forms.User
             (FireEditor.RECI.MyControls["ter"] as RowEdit).FieldCaption.ForeColor = Color.Blue;
             (FireEditor.RECI.MyControls["alo"] as RowEdit).FieldCaption.ForeColor = Color.Blue;
 
+            (FireEditor.RECI.MyControls["nYear"] as RowEdit).OnValueChanged += new EventHandler(Avia_6_LogControl1);
             (FireEditor.RECI.MyControls["nFiresKPO1"] as RowEdit).OnValueChanged += new EventHandler(Avia_6_LogControl5);
             (FireEditor.RECI.MyControls["nFiresKPO2"] as RowEdit).OnValueChanged += new EventHandler(Avia_6_LogControl5);
             (FireEditor.RECI.MyControls["nFiresKPO3"] as RowEdit).OnValueChanged += new EventHandler(Avia_6_LogControl5);
