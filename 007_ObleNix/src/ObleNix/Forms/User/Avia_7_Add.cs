@@ -23,6 +23,11 @@ namespace ObleNix.Forms.User
 		/// save-time messages alone do not keep the Save button disabled.
 		/// </summary>
 		private int saveErrorscount;
+		/// <summary>
+		/// Set once the live check has run, so later changes are checked even when every field is
+		/// back at its loaded value.
+		/// </summary>
+		private bool liveCheckRan;
 		private System.ComponentModel.IContainer components;
 		[SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]
 		public Avia_7_Add(Avia_7 avia_7, CommonEnums.RowEditorState EditState)
@@ -616,9 +621,11 @@ namespace ObleNix.Forms.User
 		[SuppressMessage("Microsoft.Performance", "CA1809:AvoidExcessiveLocals")]
 		private void Avia_7_LogControlPart1(object sender, EventArgs e)
 		{
-			// Skips the whole check unless some numeric field differs from its loaded value, so
-			// opening an untouched row leaves the captions and the messages as they are.
-			if ((FireEditor.RECI.MyControls["nKolTill1"] as RowEdit).HasChanged ||
+			// Skips the whole check unless some numeric field differs from its loaded value or an
+			// earlier check has run, so opening an untouched row leaves the captions and the
+			// messages as they are.
+			if (this.liveCheckRan ||
+				(FireEditor.RECI.MyControls["nKolTill1"] as RowEdit).HasChanged ||
 				(FireEditor.RECI.MyControls["nKolTill1Ass"] as RowEdit).HasChanged ||
 				(FireEditor.RECI.MyControls["nKolFrom1"] as RowEdit).HasChanged ||
 				(FireEditor.RECI.MyControls["nKolFrom1Ass"] as RowEdit).HasChanged ||
@@ -666,6 +673,7 @@ namespace ObleNix.Forms.User
 				// the nine size classes, 18-29 are the counts for the six periods, and 30-41 are
 				// the areas for the same six periods.
 				decimal[] checkArr;
+				this.liveCheckRan = true;
 				// Every flag starts false, which means "rule fails". Each if below sets it true
 				// only when its rule holds.
 				bool 
