@@ -149,8 +149,9 @@ where pri_kpri = '" + EscapeSql(pri_kpri) + @"' and ter = '" + EscapeSql(ter) + 
                 string[] arr = new string[10];
 
                 // The error list is cleared on every save attempt. Messages from the live field
-                // checks are rebuilt only when a field changes again.
+                // checks are rebuilt straight away, so they also block the save.
                 bw.Clear();
+                Avia_8_LogControlPart1(this, EventArgs.Empty);
                 Errors_Change();
 
                 #region Логический контроль
