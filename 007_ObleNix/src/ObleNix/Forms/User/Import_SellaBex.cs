@@ -150,10 +150,11 @@ namespace ObleNix.Forms.User {
             int                                                                                     nProgress = 0;
 
             XmlDocument xdoc = new XmlDocument();
+            bool inTransaction = false;
             try {
                 xdoc.Load(tbPath.Text);
 
-                var fileVersionInfo = FileVersionInfo.GetVersionInfo("Data.SellaBex.Importer.dll");
+                var fileVersionInfo = FileVersionInfo.GetVersionInfo(GlobSet.AppPath + "Data.SellaBex.Importer.dll");
                 var version = new Version(fileVersionInfo.FileVersion);
 
                 xdoc = XmlConverter.ConvertXmlToActualVersion(xdoc, new Version(version.Major, version.Minor, 0, 0));
@@ -166,6 +167,7 @@ namespace ObleNix.Forms.User {
                 // All tables are written in one transaction. A cancel rolls it back, so a stopped
                 // import leaves none of its rows.
                 VDB.begin();
+                inTransaction = true;
                 foreach (XmlNode table in tables) {
                     if (!bgw.CancellationPending) {
                         string tableName = "";
@@ -247,7 +249,11 @@ namespace ObleNix.Forms.User {
 
                 VDB.commit();
             } catch (Exception ex) {
+                if (inTransaction) {
+                    VDB.rollback();
+                }
                 RC.Get<ILog>().Error(ex);
+                throw;
             }
         }
 
@@ -259,7 +265,9 @@ namespace ObleNix.Forms.User {
             bDeleteGodTables.Enabled = true;
             progressBarWithTimer1.Stop();
             lbLog.Items.Add("");
-            if (!e.Cancelled) {
+            if (e.Error != null) {
+                lbLog.Items.Add("Операция импорта прервана из-за ошибки. Подробности в логе. " + System.DateTime.Now.ToString());
+            } else if (!e.Cancelled) {
                 lbLog.Items.Add("Операция импорта завершена. " + System.DateTime.Now.ToString());
                 progressBarWithTimer1.SetProgressBar(100);
             } else {
@@ -294,8 +302,8 @@ namespace ObleNix.Forms.User {
             StreamWriter sw = null;
             try {
                 // The log is written in Windows-1251 and overwrites any existing file.
-                sw = new StreamWriter(this.saveFileDialog1.FileName, false, Encoding.GetEncoding(1251));
                 try {
+                    sw = new StreamWriter(this.saveFileDialog1.FileName, false, Encoding.GetEncoding(1251));
                     for (int i = 0; i < lbLog.Items.Count; i++) {
                         sw.WriteLine(lbLog.Items[i]);
                     }
