@@ -215,6 +215,7 @@ namespace ObleNix.Forms.User {
             {
                 int year = 0;
                 bool YearIsValid = false;
+                _сustomLifeTimeIds.Clear();
                 year = Convert.ToInt32((FireEditor.RECI.MyControls["Year"] as RowEdit).GetValue());
                 // Both bounds are exclusive, so only 1901 through 2078 pass. For example, 1900 and
                 // 2079 are rejected.
@@ -243,7 +244,7 @@ namespace ObleNix.Forms.User {
             {
                 // The ids of specially marked systems are loaded only when the list is empty.
                 // These are ParachuteProp rows for the entered year whose name contains '*'. Once
-                // loaded, the list is reused for later changes. If the query finds no rows, it
+                // loaded, the list is reused until the year changes. If the query finds no rows, it
                 // runs again on the next change.
                 if (_сustomLifeTimeIds == null || !_сustomLifeTimeIds.Any())
                 {
