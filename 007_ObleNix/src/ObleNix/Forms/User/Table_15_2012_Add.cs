@@ -176,6 +176,14 @@ namespace ObleNix.Forms.User
                     this.SaveBtn.Enabled = this.bw.Count == 0;
                 }
                
+                else
+                {
+                    this.bw.Remove("Год даты начала командировки должен соответствовать году записи");
+                    this.bw.Remove("Дата начала командировки не может быть больше текущей даты");
+                    this.bw.Remove("Дата окончания командировки не установлена");
+                    this.SaveBtn.Enabled = this.bw.Count == 0;
+                }
+
                 if (this.FireEditor.RECI.GetControlValue("FinishMissionDate") != null)
                 {
                     DateTime dd = (DateTime)this.FireEditor.RECI.GetControlValue("FinishMissionDate");
@@ -231,6 +239,12 @@ namespace ObleNix.Forms.User
                             this.bw.Remove(msg);
                         this.SaveBtn.Enabled = this.bw.Count == 0;
                     }
+                }
+
+                else
+                {
+                    this.bw.Remove("Дата начала командировки должна быть меньше даты окончания командировки");
+                    this.SaveBtn.Enabled = this.bw.Count == 0;
                 }
 
                 // A caption turns pink when its own last check failed or when the start date falls
