@@ -21,7 +21,7 @@ namespace ObleNix.Forms.User
     {
         /// <summary>
         /// Form for aircraft counts and flight hours by territory and aircraft model; it only
-        /// requires Year and TerId to be present before saving.
+        /// requires Year, TerId and MarkaId to be present before saving.
         /// </summary>
         private System.ComponentModel.IContainer components;
 
@@ -78,7 +78,7 @@ namespace ObleNix.Forms.User
         private void FireEditor_OnEditorEndLoad(object sender, EventArgs e)
         {
             // Everything is made nullable, then Year, TerId and MarkaId are set back to required.
-            // Save itself checks only Year and TerId.
+            // Save itself checks Year, TerId and MarkaId.
             for (int i = 0; i < this.FireEditor.RECI.MyVals.Count; i++)
             { this.FireEditor.RECI.MyVals.ByIndex(i).IsNullable = true; }
 
@@ -103,7 +103,8 @@ namespace ObleNix.Forms.User
         private bool table_7_LogControl2()
         {
             return ((this.FireEditor.RECI.MyControls["Year"] as RowEdit).GetValue() != null
-                && (this.FireEditor.RECI.MyControls["TerId"] as RowEdit).GetValue() != null);
+                && (this.FireEditor.RECI.MyControls["TerId"] as RowEdit).GetValue() != null
+                && (this.FireEditor.RECI.MyControls["MarkaId"] as RowEdit).GetValue() != null);
         }
 
 
