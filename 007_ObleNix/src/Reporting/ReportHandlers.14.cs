@@ -666,8 +666,9 @@ namespace Reporting
 
 						//Refurbishment notes
                         var CMD = "select ParachuteProp.Name, table_13_2012.RefurbishmentInfo from table_13_2012" +
+                         " INNER JOIN Ter ON table_13_2012.TerId = Ter.id" +
                          " INNER JOIN ParachuteProp on ParachuteProp.ParachutePropId = table_13_2012.ParachutePropId" +
-						 " where table_13_2012.TerId = '" + Sets.SystemSet.SubjectCode + "' " +
+						 " where (Ter.cod = (SELECT cod FROM Ter WHERE id = '" + Sets.SystemSet.SubjectCode + "' limit 1)) " +
                          String.Format("and table_13_2012.Year='{0}' ", year) +
                          "and table_13_2012.RefurbishmentInfo is not null";
 
