@@ -295,7 +295,7 @@ terid, syear));
                             //Получаем данные по таблице
                             MyDataTable table15_data = DataBaseSQLite.VDB.SQLExec(
                                 @"SELECT (substr(StartMissionDate, 9, 2)||'.'|| substr(StartMissionDate, 6, 2)||'.'||substr(StartMissionDate, 1, 4)||' - '||substr(FinishMissionDate, 9, 2)||'.'|| substr(FinishMissionDate, 6, 2)||'.'||substr(FinishMissionDate, 1, 4)), MissionTime, Pdps , LpsWorkerCount, (case when Pdps <> 0 then ALO.sokr end), (case when LpsWorkerCount <> 0 then ALO.sokr end), DestroyedFire, DestroyedFiresLps, Jump, Descent, FirefightingTime FROM table_15_2012 INNER JOIN ALO ON table_15_2012.Alo = ALO.id " +
-    String.Format("where (table_15_2012.OuterAlo = '{0}') ORDER BY Alo.sokr", tableOuterAlo.GC(oi, "id")));
+    String.Format("where (table_15_2012.OuterAlo = '{0}') and (ALO.id_ter = '{1}') and (table_15_2012.Year = '{2}') ORDER BY Alo.sokr", tableOuterAlo.GC(oi, "id"), terid, syear));
 
                             //если есть данные начинаем строить таблицу
                             if (table15_data.Rows.Count > 0)
