@@ -148,7 +148,7 @@ public partial class ReportHandlers
                    
                     // Rows of the same avia_13 record share one cell in E, F and G. E is written
                     // only on the first row, and later rows extend the merge from str_mp_dop.
-                    if (dt2.GC(j, "id").ToString() != old_id)
+                    if (dt2.GC(j, "id").ToString() != old_id || string.IsNullOrEmpty(dt2.GC(j, "id").ToString()))
                     {
                         query = dt2.GC(j, "cPodr").ToString();
                         if (!string.IsNullOrEmpty(dt2.GC(j, "dtBegRab").ToString()) & !string.IsNullOrEmpty(dt2.GC(j, "dtEndRab").ToString())) 
