@@ -153,18 +153,18 @@ namespace Reporting
                 exl = new EXL(GlobSet.TemplPath + "table_3.xlt", true);
                 //Подготовка кадров
                 var KadrTable = VDB.SQLExec(
-                    $"SELECT Dolg.cName, table_3.nKadrPlan, table_3.nKadrFact, table_3.nKadrPotr FROM table_3 INNER JOIN Dolg ON table_3.nDolgSpec = Dolg.id WHERE ((table_3.nKadrPlan <> 0) OR (table_3.nKadrFact <> 0) OR (table_3.nKadrPotr <> 0)) AND (ter = (SELECT id FROM Ter WHERE (year = {SystemSet.CurrentYear}) AND (cod = (select cod from Ter WHERE id = '{subjectCode}')) limit 1)) and (nYear ='{y}')");
+                    $"SELECT Dolg.cName, table_3.nKadrPlan, table_3.nKadrFact, table_3.nKadrPotr FROM table_3 INNER JOIN Dolg ON table_3.nDolgSpec = Dolg.id WHERE ((table_3.nKadrPlan <> 0) OR (table_3.nKadrFact <> 0) OR (table_3.nKadrPotr <> 0)) AND (ter = (SELECT id FROM Ter WHERE (year = '{y}') AND (cod = (select cod from Ter WHERE id = '{subjectCode}')) limit 1)) and (nYear ='{y}')");
                 // An empty section still takes one row of zeros, so its row count is at least 1.
                 if (KadrTable.Rows.Count != 0) c1 = KadrTable.Rows.Count;
                 else c1 = 1;
                 //Повышение квалификации
                 var KvalTable = VDB.SQLExec(
-                    $"SELECT Dolg.cName, table_3.nKvalPlan, table_3.nKvalFact, table_3.nKvalPotr FROM table_3 INNER JOIN Dolg ON table_3.nDolgSpec = Dolg.id WHERE ((table_3.nKvalPlan <> 0) OR (table_3.nKvalFact <> 0) OR (table_3.nKvalPotr <> 0)) AND (ter = (SELECT id FROM Ter WHERE (year = {SystemSet.CurrentYear}) AND (cod = (select cod from Ter WHERE id = '{subjectCode}')) limit 1)) and (nYear ='{y}')");
+                    $"SELECT Dolg.cName, table_3.nKvalPlan, table_3.nKvalFact, table_3.nKvalPotr FROM table_3 INNER JOIN Dolg ON table_3.nDolgSpec = Dolg.id WHERE ((table_3.nKvalPlan <> 0) OR (table_3.nKvalFact <> 0) OR (table_3.nKvalPotr <> 0)) AND (ter = (SELECT id FROM Ter WHERE (year = '{y}') AND (cod = (select cod from Ter WHERE id = '{subjectCode}')) limit 1)) and (nYear ='{y}')");
                 if (KvalTable.Rows.Count != 0) c2 = KvalTable.Rows.Count;
                 else c2 = 1;
                 //По дополнительным специальностям
                 var SpecTable = VDB.SQLExec(
-                    $"SELECT Dolg.cName, table_3.nDopPlan, table_3.nDopFact, table_3.nDopPotr FROM table_3 INNER JOIN Dolg ON table_3.nDolgSpec = Dolg.id WHERE ((table_3.nDopPlan <> 0) OR (table_3.nDopFact <> 0) OR (table_3.nDopPotr <> 0)) AND (ter = (SELECT id FROM Ter WHERE (year = {SystemSet.CurrentYear}) AND (cod = (select cod from Ter WHERE id = '{subjectCode}')) limit 1)) and (nYear ='{y}')");
+                    $"SELECT Dolg.cName, table_3.nDopPlan, table_3.nDopFact, table_3.nDopPotr FROM table_3 INNER JOIN Dolg ON table_3.nDolgSpec = Dolg.id WHERE ((table_3.nDopPlan <> 0) OR (table_3.nDopFact <> 0) OR (table_3.nDopPotr <> 0)) AND (ter = (SELECT id FROM Ter WHERE (year = '{y}') AND (cod = (select cod from Ter WHERE id = '{subjectCode}')) limit 1)) and (nYear ='{y}')");
                 var table = VDB.SQLExec($"select id, name, cod from Ter where Ter.year = '{y}' and Ter. cod = (select cod from Ter WHERE id = '{subjectCode}')");
                 if (table.Rows.Count != 0)
                 {
@@ -177,7 +177,7 @@ namespace Reporting
                     var line = 11;
                     // Rows for three section headers plus every data row. For example, 4 training
                     // rows, no upgrade rows and 2 specialisation rows give 3 + 4 + 1 + 2 = 10.
-                    exl.Expand(line, 3 + c1 + c2 + SpecTable.Rows.Count);
+                    exl.Expand(line, 3 + c1 + c2 + Math.Max(SpecTable.Rows.Count, 1));
                     exl.Merge($"A{line}:E{line}");
                     exl.Ins($"A{line}", "Подготовка кадров");
                     exl.FontBold($"A{line}", true);
