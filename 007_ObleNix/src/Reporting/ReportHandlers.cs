@@ -39,7 +39,7 @@ namespace Reporting
             pSQLExec = pSQLExec + "declare @v varchar(max), @result varchar(max) ";
             pSQLExec = pSQLExec + "set @v='' ";
             pSQLExec = pSQLExec + "set @result='' ";
-            pSQLExec = pSQLExec + "select  @v=@v+', '+ IFNULL(" + sColName + ",'') from ";
+            pSQLExec = pSQLExec + "select  @v=@v+', '+ ISNULL(" + sColName + ",'') from ";
             pSQLExec = pSQLExec + "(select distinct " + sColName + " from " + sTabName + " where " + sColName +
                        " is not null" + " and nYear = '" + year + "' and ter = '" + QuoteSql(ter) + "') as tab order by " +
                        sColName + " " + "select @result =@result + replace((substring(@v,2,len(@v))), ' ', '') ";
