@@ -150,13 +150,12 @@ namespace Reporting
 
                 _ex = new EXL(Sets.GlobSet.TemplPath + "table_20.xlt", true);
 
-                // The territory row here is picked for Sets.SystemSet.CurrentYear, while records
-                // are filtered by the requested year and the header territory below uses the
-                // requested year. The inner join drops table_10 rows with no TipVs match. Ordering
-                // by nOrder and then id gives the sheet rows a fixed order.
+                // The territory row here is picked for the requested year, like the records and
+                // the header territory below. The inner join drops table_10 rows with no TipVs
+                // match. Ordering by nOrder and then id gives the sheet rows a fixed order.
                 string query = "SELECT TipVs.cName, TipVs.ReportName, TipVs.nOrder, IFNULL(table_10.nNalet,0) as nNalet, IFNULL(table_10.nObslKol,0) as nObslKol, IFNULL(table_10.nObslPl,0) as nObslPl, IFNULL(table_10.nSliv,0) as nSliv, IFNULL(table_10.nVoda,0)  as nVoda, IFNULL(table_10.nRastv,0) as nRastv, IFNULL(table_10.nKrom,0) as nKrom, IFNULL(table_10.nOpor,0)  as nOpor " +
                                 "FROM table_10 INNER JOIN TipVs ON table_10.nVs = TipVs.id " +
-                                "WHERE (ter = (SELECT id FROM Ter WHERE (year = " + Sets.SystemSet.CurrentYear +
+                                "WHERE (ter = (SELECT id FROM Ter WHERE (year = " + par +
                                 ") AND (cod = (select cod from Ter WHERE id = '" + QuoteSqlText(Sets.SystemSet.SubjectCode) +
                                 "')) limit 1)) and (nYear ='" + par + "') ORDER BY TipVs.nOrder, TipVs.id";
                 MyDataTable dtTable_10 = VDB.SQLExec(query);
@@ -201,7 +200,7 @@ namespace Reporting
                     // written above. The query fails unless the connection has a function named
                     // AggregateDecimalSum, which is not built into SQLite.
                     query = "SELECT SUM(IFNULL(nNalet, 0)) AS Nalet, SUM(IFNULL(nObslKol, 0)) AS ObslKol, SUM(IFNULL(nObslPl, 0)) AS ObslPl, SUM(IFNULL(nSliv, 0)) AS Sliv, AggregateDecimalSum(IFNULL(nVoda, 0)) AS Voda, AggregateDecimalSum(IFNULL(nRastv, 0)) AS nRastv, SUM(IFNULL(nKrom, 0)) AS Krom, SUM(IFNULL(nOpor, 0)) AS Opor " +
-                        "FROM table_10 WHERE (ter = (SELECT id FROM Ter WHERE (year = " + Sets.SystemSet.CurrentYear +
+                        "FROM table_10 WHERE (ter = (SELECT id FROM Ter WHERE (year = " + par +
                         ") AND (cod = (select cod from Ter WHERE id = '" + QuoteSqlText(Sets.SystemSet.SubjectCode) +
                         "')) limit 1)) and (nYear ='" + par + "')";
                     MyDataTable dtTable_10_2 = VDB.SQLExec(query);
