@@ -3607,7 +3607,7 @@ namespace Common.Dumper
                                         }
                                         if (!WasInThisDump)
                                         {
-                                            m_GetTreeTableNamesAndIDs(fk, pk + " = '" + DatarowHash + "'", ReturnCollection);
+                                            m_GetTreeTableNamesAndIDs(fk, pk + " = '" + DatarowHash.Replace("'", "''") + "'", ReturnCollection);
                                         }
                                     }
                                 }
