@@ -331,8 +331,8 @@ namespace Common.Dumper
                     return WriteObject(streamout, bytes, ReallyWrite);
 
                 case "Byte[]":
-                    WriteObject(streamout, ((Byte[])obj).Length, true);
-                    for (int cont = 0; cont < ((Byte[])obj).Length; cont++)
+                    WriteObject(streamout, ((Byte[])obj).Length, ReallyWrite);
+                    for (int cont = 0; ReallyWrite && cont < ((Byte[])obj).Length; cont++)
                     {
                         streamout.WriteByte(((Byte[])obj)[cont]);
                     }
@@ -366,7 +366,7 @@ namespace Common.Dumper
                     byte temporaryByte=0;
                     BitArray barr = ((BitArray)obj);
                     int returnValue = 0;
-                    returnValue += WriteObject(streamout, barr.Count, true);
+                    returnValue += WriteObject(streamout, barr.Count, ReallyWrite);
                     if (barr.Count  > 0)
                     {
                         temporaryByte = 0;
@@ -376,14 +376,14 @@ namespace Common.Dumper
                             temporaryByte |= (Byte)(barr[cont]?1:0);
                             if ((cont + 1) % 8 == 0)
                             {
-                                returnValue += WriteObject(streamout, temporaryByte, true);
+                                returnValue += WriteObject(streamout, temporaryByte, ReallyWrite);
                                 temporaryByte = 0;
                             }
                         }
                         if (barr.Count % 8 != 0)
                         {
                             temporaryByte <<= 8 - (barr.Count % 8);
-                            returnValue += WriteObject(streamout, temporaryByte, true);
+                            returnValue += WriteObject(streamout, temporaryByte, ReallyWrite);
                             temporaryByte = 0;
                         }
                     }
