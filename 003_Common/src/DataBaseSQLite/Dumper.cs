@@ -786,7 +786,7 @@ namespace DataBaseSQLite
                 curr.Add(table);
                 hist.Add(curr);
                 next.AddRange(ifts);
-                while (next.Count > 0)
+                while (next.Count > 0 && hist.Count < tablenames.Length)
                 {
                     hist.Add(next);
                     curr = next;
