@@ -23,11 +23,11 @@ namespace ObleNix.Tests.Database
                 "create table _MessageType (id integer primary key, cName varchar(100), cTable varchar(100))",
                 "create table _ExtendedProperties (TableName varchar(128), Name varchar(128), Value varchar(500), primary key (TableName, Name))",
                 "create table Airport (id varchar(10) primary key, cName varchar(50), dOpened datetime, nRunway numeric(10,2), bActive bit, bLogo blob)",
-                "create table Flight (id varchar(10) primary key, Airport_id varchar(10) references Airport(id) on delete cascade, nHours numeric(10,2))",
+                "create table Flight (id varchar(10) primary key, Airport_id varchar(10) references Airport(id) on delete cascade, nHours numeric(10,2), nDelay integer, nGate smallint)",
                 "create unique index IX_Airport_cName on Airport (cName)",
                 "insert into Airport values ('A1', 'Шереметьево', '1998-03-12 09:15:00', 3700.5, 1, X'0102FF')",
                 "insert into Airport (id, cName) values ('A2', 'Внуково')",
-                "insert into Flight values ('F1', 'A1', 2.75)");
+                "insert into Flight values ('F1', 'A1', 2.75, -1, -2)");
             TestDatabase.DumperIdle();
             Dumper2._IsReady = false;
             DateTime until = DateTime.Now.AddSeconds(30);
@@ -60,6 +60,8 @@ namespace ObleNix.Tests.Database
             MyDataTable flights = VDB.SQLExec("select * from Flight");
             Assert.Equal("A1", flights.GCstring(0, "Airport_id"));
             Assert.Equal(2.75m, flights.Rows[0]["nHours"]);
+            Assert.Equal(-1L, flights.Rows[0]["nDelay"]);
+            Assert.Equal((short)-2, flights.Rows[0]["nGate"]);
             // System tables (named with "_") stay out of the dump.
             Assert.Equal("kept", VDB.SQLExec("select cName from _MessageType where cTable = 'Airport'").GCstring(0, "cName"));
             File.Delete(file);
