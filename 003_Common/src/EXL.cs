@@ -670,11 +670,13 @@ namespace Common
                         stop = true;
                         Sign(oWorkbook);
                     }
-                    catch (System.Runtime.InteropServices.COMException ex)
+                    catch (System.Exception exAny)
                     {
-                        // Same busy-wait handling as in EXLInitialization, but only COMException
-                        // is caught here; other exceptions leave the method.
-                        if (ex.ErrorCode == -2147417846)
+                        // Same busy-wait handling as in EXLInitialization: InvokeMember wraps the
+                        // COM error, so the code is read from the inner exception too. Any other
+                        // exception leaves the method.
+                        var ex = (exAny as System.Runtime.InteropServices.COMException) ?? (exAny.InnerException as System.Runtime.InteropServices.COMException);
+                        if (ex != null && ex.ErrorCode == -2147417846)
                         {
                             waitCount++;
                             if (waitCount == 5)
@@ -702,7 +704,7 @@ namespace Common
                         }
                         else
                         {
-                            throw ex;
+                            throw;
                         }
                     }
                 }
