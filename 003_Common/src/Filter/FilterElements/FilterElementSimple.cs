@@ -161,7 +161,8 @@ namespace Common.Filter.FilterElements
 			// a query each time.
 			if (!((ExtDataTimeBox)sender).IsPopupShowed &&_bfk != null && _bfk.TheFilterType != 0)
 				_bfk.UpdateFilter(FilterChangeSourceEnum.ButtonOrF5);
-            _bfk.CheckFilterDependenceWhenElementChanged(this);
+            if (_bfk != null)
+                _bfk.CheckFilterDependenceWhenElementChanged(this);
 		}
 
         
