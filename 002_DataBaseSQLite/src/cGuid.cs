@@ -73,6 +73,8 @@ namespace DataBaseSQLite
         public static ulong TickCountn()
         {
             ulong iTeek = TickCount();
+            if (iTeek < iLastTick_)
+                iTeek = iLastTick_;
             
             // Up to 100 identifiers share one 10 ms count by using a 0-99 suffix; the hundredth
             // call spins until the clock moves on.
@@ -82,7 +84,11 @@ namespace DataBaseSQLite
                 {
                     
                     while (iTeek == iLastTick_)
+                    {
                         iTeek = TickCount();
+                        if (iTeek < iLastTick_)
+                            iTeek = iLastTick_ + 1;
+                    }
 
                     iCnt_ = 0;
                 }
