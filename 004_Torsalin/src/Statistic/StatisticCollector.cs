@@ -72,6 +72,7 @@ namespace Torsalin.Statistic
         {
             var res = new List<string>();
 
+            lock(((ICollection)lsi).SyncRoot)
             foreach(var statistic in lsi)
             {
                 string source = statistic.Key.Remove(statistic.Key.IndexOf(Delimeter));
