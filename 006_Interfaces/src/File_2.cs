@@ -77,7 +77,7 @@ namespace Interfaces
             {
                 if (FreeCloseName || ((h_listhBackgroundWorker[i] as CFonWorker).name != "Close"))
                 {
-                    if ((h_listhBackgroundWorker[i] as CFonWorker).h_Worker.CancellationPending)
+                    if ((h_listhBackgroundWorker[i] as CFonWorker).h_Worker.IsBusy && !(h_listhBackgroundWorker[i] as CFonWorker).h_Worker.CancellationPending)
                         (h_listhBackgroundWorker[i] as CFonWorker).h_Worker.CancelAsync();
                     (h_listhBackgroundWorker[i] as CFonWorker).h_Worker.Dispose();
                 }
