@@ -1,5 +1,6 @@
 using System.Xml.Linq;
 using System;
+using System.Globalization;
 using Torsalin.Exceptions;
 
 namespace Torsalin.Common.Extensions
@@ -54,12 +55,12 @@ namespace Torsalin.Common.Extensions
                 try
                 {
                     // Enums go through Enum.Parse, which accepts member names or numeric text.
-                    // Other types go through Convert.ChangeType, which parses with the current
-                    // culture.
+                    // Other types go through Convert.ChangeType with the invariant culture, so a
+                    // decimal reads "1.5" on any machine.
                     if (typeof(T).IsEnum)
                         return (T)Enum.Parse(typeof(T), attr.Value);
                     else
-                        return (T)Convert.ChangeType(attr.Value, typeof(T));
+                        return (T)Convert.ChangeType(attr.Value, typeof(T), CultureInfo.InvariantCulture);
                 }
                 catch (Exception errorConvert)
                 {
@@ -86,7 +87,7 @@ namespace Torsalin.Common.Extensions
                     if (typeof(T).IsEnum)
                         return (T)Enum.Parse(typeof(T), attr.Value);
                     else
-                        return (T)Convert.ChangeType(attr.Value, typeof(T));
+                        return (T)Convert.ChangeType(attr.Value, typeof(T), CultureInfo.InvariantCulture);
                 }
                 catch (Exception errorConvert)
                 {
