@@ -26,7 +26,7 @@ namespace Reporting
 				string selectYear = year.ToString();
 
 				exl = new EXL(GlobSet.TemplPath + "table_6.xlt", true);
-				// Data rows belong to the territory of the current year whose cod matches the
+				// Data rows belong to the territory of the chosen year whose cod matches the
 				// subject, filtered by the chosen year in nYear. Only the first returned row is
 				// read. The IFNULL calls turn missing large-fire values into 0, so C28, D28, C29
 				// and D29 are always written, but their percentages are skipped.
@@ -36,11 +36,11 @@ namespace Reporting
 					"PercDetectByOtherAvg5Year, nKolOtchVs, nKolSrVs, nPlOtchVs, nPlSrVs, nVerhOtch, nVerhSr, nVerhPlOtch, nVerhPlSr, nTorfOtch, " +
 					"nTorfSr, nTorfPlOtch, nTorfPlSr, IFNULL(nBigOtch, 0) as nBigOtch, IFNULL(nBigSr, 0) as nBigSr, IFNULL(nBigPlOtch, 0) as nBigPlOtch, " +
 					"IFNULL(nBigPlSr, 0) as nBigPlSr " +
-					"FROM table_4 WHERE (ter = (SELECT id FROM Ter WHERE (year = " + SystemSet.CurrentYear.ToString() +
+					"FROM table_4 WHERE (ter = (SELECT id FROM Ter WHERE (year = " + selectYear +
 					") AND (cod = (select cod from Ter WHERE id = '" + SystemSet.SubjectCode +
 					"')) limit 1)) and (nYear ='" + selectYear + "')");
 
-				// The organisation is looked up by the chosen year, not the current one. If none
+				// The organisation is looked up by the chosen year too. If none
 				// is found, the template is still finished with no data filled in.
 				MyDataTable dtOrg = VDB.SQLExec("select id, name, cod from Ter where Ter.year = '" + selectYear +
 					"' and Ter. cod = (select cod from Ter WHERE id = '" + SystemSet.SubjectCode + "')");
@@ -492,7 +492,7 @@ namespace Reporting
 				// NULL, and SQLite puts NULL first in ascending order, so these rows come at the
 				// top.
 				MyDataTable dt = VDB.SQLExec("SELECT ALO.sokr, table_5.nOsmPl, table_5.nRasKr, table_5.nNaznKr, table_5.nFactKr FROM table_5 LEFT OUTER JOIN " +
-													 "ALO ON table_5.alo = ALO.id WHERE (ter = (SELECT id FROM Ter WHERE (year = " + SystemSet.CurrentYear.ToString() +
+													 "ALO ON table_5.alo = ALO.id WHERE (ter = (SELECT id FROM Ter WHERE (year = " + selectYear +
 													 ") AND (cod = (select cod from Ter WHERE id = '" + SystemSet.SubjectCode + "')) limit 1)) and (nYear ='" +
 													 selectYear + "') order by ALO.sokr");
 				// The row count is taken before the sheet is filled and is used both to expand the

@@ -68,7 +68,7 @@ namespace Reporting
 
                                                 " FROM table_6 WHERE " +
                                                      "(ter = (SELECT id FROM Ter WHERE" +
-                                                           " (year = " + Sets.SystemSet.CurrentYear.ToString() + ")" +
+                                                           " (year = " + iNum + ")" +
                                                            " AND " +
                                                            " (cod = (select cod from Ter WHERE id = '" + subjectCode + "')) limit 1)) and " +
                                                            "(nYear ='" + iNum +
@@ -94,8 +94,8 @@ namespace Reporting
                     // The organisation name comes from the territory id of the requested year, not
                     // from the id stored in the settings.
                     exl.Ins("A3", GetOrgName(cUid));  /// название арендатора может быть их несколько
-                    // The title line carries the year passed in, while the territory for the data
-                    // rows is picked using the configured current year.
+                    // The title line carries the year passed in, as does the territory for the data
+                    // rows.
                     exl.Ins("A6", "Работа ПДПС и ЛПС в зоне лесоавиационных работ (без зоны контроля) за " + iNum + " год");
 
                     double dTek = 0, dSr = 0;
@@ -519,7 +519,7 @@ namespace Reporting
                 /// sql
                 dt = DataBaseSQLite.VDB.SQLExec("SELECT cVed, nPl, nZatr, nPoluch FROM table_7 WHERE " +
                                                      "(ter = (SELECT id FROM Ter WHERE" +
-                                                           " (year = " + Sets.SystemSet.CurrentYear.ToString() + ")" +
+                                                           " (year = " + iNum + ")" +
                                                            " AND " +
                                                            " (cod = (select cod from Ter WHERE id = '" + subjectCode + "')) limit 1)) and " +
                                                            "(nYear ='" + iNum +
@@ -602,7 +602,7 @@ namespace Reporting
                 /// sql
                 dt = DataBaseSQLite.VDB.SQLExec("SELECT nMot, nMEmk, nVodosliv, nTr, nBuld, nPm, nSostav, nVhod, nVduv, nSam, nOsadki, nApp, nMotor, nOther FROM table_8 WHERE " +
                                                      "(ter = (SELECT id FROM Ter WHERE" +
-                                                           " (year = " + Sets.SystemSet.CurrentYear.ToString() + ")" +
+                                                           " (year = " + iNum + ")" +
                                                            " AND " +
                                                            " (cod = (select cod from Ter WHERE id = '" + subjectCode + "')) limit 1)) and " +
                                                            "(nYear ='" + iNum +
