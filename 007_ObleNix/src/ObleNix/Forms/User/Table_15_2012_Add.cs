@@ -211,6 +211,13 @@ namespace ObleNix.Forms.User
                             this.bw.Remove(msg);
                     this.SaveBtn.Enabled = this.bw.Count == 0;
                 }
+                else
+                {
+                    this.bw.Remove("Год даты окончания командировки должен соответствовать году записи");
+                    this.bw.Remove("Дата окончания командировки не может быть больше текущей даты");
+                    this.bw.Remove("Дата начала командировки не установлена");
+                    this.SaveBtn.Enabled = this.bw.Count == 0;
+                }
 
                 // Equal start and finish dates pass, so a one-day mission is allowed despite the
                 // message's wording of strictly less.
