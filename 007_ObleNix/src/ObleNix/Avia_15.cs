@@ -120,6 +120,7 @@ namespace ObleNix
             base.TabText = "Форма 15-авиа: Работа в зоне контроля";
             this.Text = "Форма 15-авиа: Работа в зоне контроля";
             this.HelpRequested += new HelpEventHandler(this.Avia_15_HelpRequested);
+            base.Load += new EventHandler(this.Avia_4_Load);
             base.Controls.SetChildIndex(this.Fires_cmplx, 0);
             base.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);

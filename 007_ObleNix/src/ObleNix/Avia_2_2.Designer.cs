@@ -59,6 +59,7 @@ namespace ObleNix
             this.TabText = "Форма 2-2-авиа: Сведения о работе пилотируемых ВС по охране лесов";
             this.Text = "Форма 2-2-авиа: Сведения о работе пилотируемых ВС по охране лесов";
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.Avia_2_2_HelpRequested);
+            this.Load += new System.EventHandler(this.Avia_2_2_Load);
             this.Controls.SetChildIndex(this.Fires_cmplx, 0);
             this.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);

@@ -129,6 +129,7 @@ namespace ObleNix
             this.Text = "Таблица 24: Тушение лесных пожаров с воздуха самолетами-танкерами, вертолетами с В" +
     "СУ-5А";
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.table_10_HelpRequested);
+            this.Load += new System.EventHandler(this.table_10_Load);
             this.Controls.SetChildIndex(this.Fires_cmplx, 0);
             this.Controls.SetChildIndex(this.filterBarComp, 0);
             ((System.ComponentModel.ISupportInitialize)(this.Fires_cmplx)).EndInit();

@@ -129,6 +129,7 @@ namespace ObleNix
             this.TabText = "Таблица 3: Сведения о работниках учреждения";
             this.Text = "Таблица 3: Сведения о работниках учреждения";
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.table_2_HelpRequested);
+            this.Load += new System.EventHandler(this.table_2_Load);
             this.Controls.SetChildIndex(this.Fires_cmplx, 0);
             this.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.ResumeLayout(false);

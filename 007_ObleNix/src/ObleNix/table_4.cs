@@ -135,6 +135,7 @@ namespace ObleNix
             this.TabText = "Таблица 4: Показатели пожароопасного сезона";
             this.Text = "Таблица 4: Показатели пожароопасного сезона";
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.table_4_HelpRequested);
+            this.Load += new System.EventHandler(this.table_1_Load);
             this.Controls.SetChildIndex(this.Fires_cmplx, 0);
             this.Controls.SetChildIndex(this.filterBarComp, 0);
             this.Fires_cmplx.EndInit();

@@ -124,6 +124,7 @@ namespace ObleNix
             this.TabText = "Таблица 11: Работа ПДПС и ЛПС в зоне лесоавиационных работ (без зоны контроля)";
             this.Text = "Таблица 11: Работа ПДПС и ЛПС в зоне лесоавиационных работ (без зоны контроля)";
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.table_6_HelpRequested);
+            this.Load += new System.EventHandler(this.table_6_Load);
             this.Controls.SetChildIndex(this.Fires_cmplx, 0);
             this.Controls.SetChildIndex(this.filterBarComp, 0);
             ((System.ComponentModel.ISupportInitialize)(this.Fires_cmplx)).EndInit();
