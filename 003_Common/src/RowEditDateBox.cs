@@ -38,7 +38,7 @@ namespace Common
             DTPicker.DateValue = DateTime.Now;
             DTPicker.DateValueChanged += new EventHandler(DTPicker_DateValueChanged);
             // The relative-date items are added only in View state. There SetValue and GetValue
-            // exchange the "-0D"/"-1D" tokens and not concrete dates.
+            // also exchange the "-0D"/"-1D" tokens.
             if (RECIe.EditState == RowEditorState.View)
             {
                 MenuItem mnuCurrentDate = new MenuItem("Всегда использовать текущую дату");
@@ -184,8 +184,8 @@ namespace Common
             DateTime Val = DateTime.Now;
 
 
-            // In View state only the tokens "-0D" and "-1D" are recognised. Any other value leaves
-            // the picker and the clear flag as they were.
+            // In View state only the tokens "-0D" and "-1D" are recognised. Any other value goes to
+            // SetValue(object), which takes a DateTime.
             if (RECIe.EditState == RowEditorState.View)
             {
                 switch (vVal[0].ToString())
@@ -197,6 +197,9 @@ namespace Common
                     case "-1D":
                         DTPicker.GeneralValue = SpecialStringDateEnum.DayBefore;
                         _IsClear = false;
+                        break;
+                    default:
+                        this.SetValue(vVal[0]);
                         break;
                 }
             }
