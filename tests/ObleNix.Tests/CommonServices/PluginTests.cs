@@ -1,9 +1,11 @@
+using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Common.Plugin;
 using Interfaces.Plugin;
+using Microsoft.CSharp;
 using Xunit;
 
 namespace ObleNix.Tests.CommonServices
@@ -63,6 +65,35 @@ namespace TestPlugins
             finally
             {
                 // the process's plugins end with it: the programs that later tests start load none
+                PluginManager.DestroyAllPlugins();
+                PluginManager.DeinitPluginManager();
+                PluginManager.PluginArrayList.Clear();
+            }
+        }
+
+        /// <summary>
+        /// A library in the plugin folder whose class derives from a type of an assembly that is
+        /// not there: the plugin beside it is still loaded.
+        /// </summary>
+        [Fact]
+        public void AFileWithATypeThatCannotLoadLeavesTheOtherPluginsLoaded()
+        {
+            string appPath = ServicesEnvironment.Create();
+            string folder = BuildPlugin(Path.Combine(appPath, "Plugins"));
+            string dependency = ServicesEnvironment.Compile("public class MissingBase { }", Path.Combine(appPath, "Gone", "Gone.dll"));
+            var parameters = new CompilerParameters(new[] { dependency }) { OutputAssembly = Path.Combine(folder, "Echo", "Broken.dll") };
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(parameters, "public class Broken : MissingBase { }").Errors.HasErrors);
+            File.Delete(dependency);
+            XmlDocument ini = new XmlDocument();
+            ini.LoadXml(@"<all><Plugins /></all>");
+
+            PluginManager.InitPluginManager(folder, ini, PluginContext.Client);
+            try
+            {
+                Assert.Contains(PluginManager.PluginArrayList.Cast<PluginBase>(), p => p.GetPluginInfo().Name == "Эхо");
+            }
+            finally
+            {
                 PluginManager.DestroyAllPlugins();
                 PluginManager.DeinitPluginManager();
                 PluginManager.PluginArrayList.Clear();
