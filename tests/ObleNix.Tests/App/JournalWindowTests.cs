@@ -108,6 +108,8 @@ namespace ObleNix.Tests.App
                     });
                     grid.contextMenugrid.Items["Edit"].PerformClick();
                     UiHost.Until(() => UiHost.Count("select count(*) from " + edit[0] + " where " + edit[1] + " = " + edit[2]) == 1);
+                    // the journal orders by dDate, which is kept to the second
+                    System.Threading.Thread.Sleep(1000);
                 }
                 RecItemDisplayer line = Entries(frm, 2).Single(e => e.CurrentData.TableName == "avia_4");
                 Assert.Equal("23", Field(Unfold(line), "nVoznKol").Text);
