@@ -1,5 +1,5 @@
 // Stand-in for the LZMA SDK coder (SevenZip.Compression.LZMA.Encoder/Decoder, SevenZip.CoderPropID),
-// written from its callers in 003_Common (UpdateMakerForm, VersionManager). The LZMA SDK is not
+// written from its callers in Common (UpdateMakerForm, VersionManager). The LZMA SDK is not
 // served here; the data is really compressed, handed on to the framework's Deflate. The 5-byte
 // property header keeps the layout the callers read and write (lc/lp/pb byte, dictionary size).
 using System;
