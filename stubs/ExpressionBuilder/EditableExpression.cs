@@ -1,5 +1,5 @@
 // Stand-in for MetaLinq's ExpressionBuilder (not served here), written from the callers in
-// 004_Torsalin (SerializeManager): an expression tree turned into plain data contracts that
+// Torsalin (SerializeManager): an expression tree turned into plain data contracts that
 // DataContractSerializer (XML, JSON) and Json.NET write and read, and back into an expression.
 using System;
 using System.Collections.Generic;
