@@ -1,4 +1,4 @@
--- Reference data of the IAS stand-in (IasServer.cs): run after 007_ObleNix/Data/ObleNix.sql (the
+-- Reference data of the IAS stand-in (IasServer.cs): run after ObleNix/Data/ObleNix.sql (the
 -- schema and seed of ObleNix.db) to make IasServer.db, the database the stand-in serves. Two years,
 -- the previous and the current one: federal districts, subjects with their air bases, divisions and
 -- objects (ALO), forestries and districts, and the lists the editors choose from. Ids starting with 0
