@@ -832,7 +832,7 @@ namespace Common
         {
             object[] Parameters = new Object[1];
             // Parameters is reused, first for the Borders index and then for the weight.
-            Parameters[0] = (int)9;
+            Parameters[0] = 9;
 
             object oRange;
             object oBorder;
@@ -2135,7 +2135,7 @@ namespace Common
             object[] Parameters = new Object[1];
             // Parameters is reused: each step first holds a Borders index, then the LineStyle
             // value. Items 7, 9, 10 and 8 each get a continuous line.
-            Parameters[0] = (int)7;
+            Parameters[0] = 7;
 
             object oRange;
             object oBorder;
@@ -2147,19 +2147,19 @@ namespace Common
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
             ReleaseComObject(oBorder);
-            Parameters[0] = (int)9;
+            Parameters[0] = 9;
             oBorder = oRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, oRange, Parameters);
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
             ReleaseComObject(oBorder);
-            Parameters[0] = (int)10;
+            Parameters[0] = 10;
             oBorder = oRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, oRange, Parameters);
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",
                             BindingFlags.SetProperty, null, oBorder, Parameters);
             ReleaseComObject(oBorder);
-            Parameters[0] = (int)8;
+            Parameters[0] = 8;
             oBorder = oRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, oRange, Parameters);
             Parameters[0] = BORDER_LINESTYLE_CONTINUOS;
             oBorder.GetType().InvokeMember("LineStyle",

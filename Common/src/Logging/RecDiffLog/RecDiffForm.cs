@@ -178,7 +178,7 @@ namespace Common.Logging.RecDiffLog
                     iX = Convert.ToInt32(((float)img.Width / (float)img.Height) * 24);
                     iY = 24;
                 }
-                e.Graphics.DrawImage(img, ((int)24 - (int)iX) / 2 + ((bIsSub) ? x2 : 0) + r.X + x3, (24 - iY) / 2 + r.Y + ht2, (float)iX, (float)iY);
+                e.Graphics.DrawImage(img, (24 - iX) / 2 + ((bIsSub) ? x2 : 0) + r.X + x3, (24 - iY) / 2 + r.Y + ht2, (float)iX, (float)iY);
             }
             e.Graphics.DrawString(e.Node.Text, fnt, brh, ((bIsSub) ? x2 : 0) + r.X + x, r.Y + ht);
         }
