@@ -136,7 +136,7 @@ namespace Common
                     jc_HT["nMessageType"] = di_Start.GC(0, 0).ToString();
                 }
                 jc_HT["nOperationType"] = ((int)EditType).ToString();
-                jc_HT["nRecordGroup"] = ((int)1).ToString();  //system
+                jc_HT["nRecordGroup"] = ((int)RecordCategoriesEnum.System).ToString();  //system
                 jc_HT["cTableAliase"] = TableAliase;
                 jc_HT["cID"] = GUID;
                 jc_HT["cMsg"] = RecordDescriptor;
@@ -204,7 +204,7 @@ namespace Common
                 jc_HT["nMessageType"] = di_Start.GC(0, 0).ToString();
             }
             jc_HT["nOperationType"] = ((int)EditType).ToString();
-            jc_HT["nRecordGroup"] = ((int)1).ToString();  //system
+            jc_HT["nRecordGroup"] = ((int)RecordCategoriesEnum.System).ToString();  //system
             jc_HT["cTableAliase"] = TableAliase;
             jc_HT["cID"] = GUID;
             jc_HT["cMsg"] = RecordDescriptor;
@@ -332,7 +332,7 @@ namespace Common
             var jc_HT = new Hashtable();
             string cIDJournal = cGuid.Guid();
             jc_HT["id"] = cIDJournal;
-            jc_HT["nRecordGroup"] = ((int)1).ToString();
+            jc_HT["nRecordGroup"] = ((int)RecordCategoriesEnum.System).ToString();
             jc_HT["nOperationType"] = 20;
             jc_HT["cMsg"] = cMessage;
             if(Sets.GlobSet.CMFC != null && Sets.GlobSet.CMFC.CurrentUser != null) {
