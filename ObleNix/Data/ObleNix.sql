@@ -5,7 +5,7 @@
 PRAGMA encoding = 'UTF-8';
 BEGIN TRANSACTION;
 
--- System tables (003 Common, 002 DataBaseSQLite)
+-- System tables (Common, DataBaseSQLite)
 
 CREATE TABLE _users (
     id char(10) NOT NULL PRIMARY KEY,
