@@ -1281,8 +1281,7 @@ namespace DataBaseSQLite
                     cmd.CommandText = "Select * From " + sqlTableName + " Limit 0";
                     using (var reader = cmd.ExecuteReader(CommandBehavior.KeyInfo))
                     {
-                        DataTable schemaTable = reader.GetSchemaTable();
-                        return schemaTable;
+                        return reader.GetSchemaTable();
                     }
                 }
             }

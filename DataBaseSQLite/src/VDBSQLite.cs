@@ -403,8 +403,7 @@ namespace DataBaseSQLite
         {
             // the program's connections take no part in an ambient transaction: Mono's WCF client leaves one
             // on its pool threads, and a connection enlisted in it would hold the write lock for good
-            var conn = "Data Source=" + p_dataSource + ";Enlist=false";
-            return conn; 
+            return "Data Source=" + p_dataSource + ";Enlist=false";
         }
         #endregion
 

@@ -78,8 +78,7 @@ namespace Common.Parser
 
 		private string ParseSTag(string InTag)
 		{
-			String S = TagExtra.GetArgString(VCB.sTagS, InTag);
-			return S;
+			return TagExtra.GetArgString(VCB.sTagS, InTag);
 		}
 
 	}

@@ -120,8 +120,7 @@ namespace Torsalin.Common.Querying
 		/// </summary>
 		public Message GetAnswer(TorsalinException ex = null)
 		{
-			Message result = new Message() { Data = this, Exception = ex };
-			return result;
+			return new Message() { Data = this, Exception = ex };
 		}
 	}
 }
