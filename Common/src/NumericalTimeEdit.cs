@@ -715,7 +715,7 @@ namespace Common
 			{
 				string[] sss=TimeString.Split(':');
 
-				// An hour above the limit is replaced by MaxValString. DontDoIt then puts the
+				// An hour above the limit is replaced by MaxValString. RestoreLastInput then puts the
 				// corrected text back and restores the caret.
 				if (Convert.ToInt32(sss[0])>_TheTime.Hours.MaxVal)
 				{
@@ -739,7 +739,7 @@ namespace Common
 						this.bufferText=this.bufferText=TimeString;
 					}
 
-					this.DontDoIt();
+					this.RestoreLastInput();
 				}
 
 				if (Convert.ToInt32(sss[1])>_TheTime.Mins.MaxVal)
@@ -765,7 +765,7 @@ namespace Common
 						this.bufferText=this.bufferText=TimeString;
 					}
 
-					this.DontDoIt();
+					this.RestoreLastInput();
 
 				}
 
@@ -820,7 +820,7 @@ namespace Common
 						this.bufferText=DateString;
 					}
 
-					this.DontDoIt();
+					this.RestoreLastInput();
 				}
 
 
@@ -847,7 +847,7 @@ namespace Common
 						this.bufferText=DateString;
 					}
 
-					this.DontDoIt();
+					this.RestoreLastInput();
 				}
 
 
@@ -873,10 +873,10 @@ namespace Common
 					{
 						this.bufferText=DateString;
 					}
-					this.DontDoIt();
+					this.RestoreLastInput();
 				}
 
-				// The text is read again here because DontDoIt may have replaced it with a
+				// The text is read again here because RestoreLastInput may have replaced it with a
 				// corrected version.
 				string[] ppp=Text.Split('.',' ');
 
@@ -921,12 +921,12 @@ namespace Common
 			Common.NumEdit.User32.GetCaretPos(out ppp);
 
 			// EM_CHARFROMPOS converts the caret's pixel position into a character index. That
-			// index is kept in bufferIndex so DontDoIt can restore the caret.
+			// index is kept in bufferIndex so RestoreLastInput can restore the caret.
 			uint F=(uint)Common.NumEdit.User32.SendMessage(Handle, EM_CHARFROMPOS, IntPtr.Zero, Common.NumEdit.Common.MakeLParam(ppp.x,ppp.y));
 			bufferIndex = (int)F;
 		}
 
-		private void DontDoIt()
+		private void RestoreLastInput()
 		{
 			Text=this.bufferText;
 			// An index of 0 leaves the caret wherever setting Text put it.

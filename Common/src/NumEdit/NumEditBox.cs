@@ -174,7 +174,7 @@ namespace Common.NumEdit
                             
                         }
                         else
-                            DontDoIt();
+                            RestoreLastInput();
  
                     }
                     else
@@ -187,7 +187,7 @@ namespace Common.NumEdit
                                 DoIt();
                             }
                             else
-                                DontDoIt();
+                                RestoreLastInput();
                         }
                
 
@@ -291,7 +291,7 @@ namespace Common.NumEdit
 
         /// <summary>
         /// Records the current text as last accepted. It also records the caret as a character
-        /// index (SelectionStart), so DontDoIt can put the caret back.
+        /// index (SelectionStart), so RestoreLastInput can put the caret back.
         /// </summary>
         private void DoIt()
         {
@@ -470,7 +470,7 @@ namespace Common.NumEdit
         /// Reverts to the last accepted text and caret index. Text is assigned only when it
         /// differs.
         /// </summary>
-        private void DontDoIt()
+        private void RestoreLastInput()
         {
             
             if (Text != bufferText)
