@@ -35,7 +35,7 @@ namespace Common.CustomControls
         {
             _Calendar = new MyCalendar();
             _PoupupConeiner = new PoupupForm();
-            _PoupupConeiner.EatThat(_Calendar);
+            _PoupupConeiner.HostControl(_Calendar);
 
             _Calendar.Location = new Point(0, 0);
 
@@ -217,7 +217,7 @@ namespace Common.CustomControls
         /// <summary>
         /// The given control is reparented into this form and fills it.
         /// </summary>
-        public void EatThat(Control TheControl)
+        public void HostControl(Control TheControl)
         {
             _TheControl = TheControl;
             _TheControl.Parent = this;
