@@ -393,13 +393,13 @@ namespace Common.Reporting
             }
 
             InitializeComponent();
-            Konstruktor();
+            BuildForm();
         }
 
         /// <summary>
         /// Построение формы
         /// </summary>
-        public void Konstruktor()
+        public void BuildForm()
         {
             // The AfterLabelEdit handler wired in InitializeComponent cancels empty names. This
             // one copies a non-empty label to the selected node.
@@ -940,7 +940,7 @@ namespace Common.Reporting
             {
                 LoadXMLToBD(openFileDialogImport.FileName);
                 // Reloads both trees from the database after the import.
-                Konstruktor();
+                BuildForm();
             }
         }
 
