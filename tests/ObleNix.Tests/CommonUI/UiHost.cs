@@ -65,7 +65,7 @@ namespace ObleNix.Tests.CommonUI
         }
 
         /// <summary>
-        /// The main window as main_frm makes it (survey "Main-window contract"): MDI container,
+        /// The main window as main_frm makes it: MDI container,
         /// tool box, forms bar, extended tool box, status strip with its labels and clock, and a
         /// menu whose items carry V tags (Menu["Admin"] for administrators, Menu["All"] for all).
         /// </summary>
