@@ -70,9 +70,8 @@ namespace Common.Plugin
             if (_sharedAttached)
                 return;
             _sharedAttached = true;
-            lock (AdvLogSystem._syncRoot)
-                if (AdvLogSystem._logControls != null && _lpLogPage != null)
-                    AdvLogSystem._logControls.Add(_lpLogPage);
+            if (_lpLogPage != null)
+                AdvLogSystem.AddLogControl(_lpLogPage);
             foreach (PluginBase plugin in PluginManager.PluginArrayList)
                 plugin.OnPluginStateChanged += OnPluginStateChanged;
         }
