@@ -963,7 +963,8 @@ namespace Common.Reporting
 
         private void ReportEditor_KeyUp(object sender, KeyEventArgs e)
         {
-            // Typing J, N, X, T, N in a row shows the import button, and any other key restarts
+            // Typing J, N, X, T, N in a row shows the import button to an administrator (the
+            // import rewrites the catalogue and every user's list), and any other key restarts
             // the sequence. Scroll Lock in KeyDown hides the button again.
             if (e.KeyCode == Keys.J)
             {
@@ -987,7 +988,7 @@ namespace Common.Reporting
             }
             else if (e.KeyCode == Keys.N && lastKEY == Keys.T)
             {
-                btnImportXml.Visible = true;
+                btnImportXml.Visible = GlobSet.CMFC.CurrentUser.UserState == ObleNixUserType.Administrator;
                 return;
             }
             lastKEY = e.KeyCode;

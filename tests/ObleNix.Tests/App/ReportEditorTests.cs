@@ -1,6 +1,8 @@
 using System.Windows.Forms;
 using Common.Reporting;
 using DataBaseSQLite;
+using Interfaces;
+using Sets;
 using ObleNix.Tests.CommonUI;
 using Xunit;
 
@@ -41,6 +43,38 @@ namespace ObleNix.Tests.App
                 UserInput.Menu(frm, "reportEditorMenu");
                 Assert.Equal("  1. " + second, first);
                 Assert.Equal(folders - 1, left);
+            }
+        }
+
+        /// <summary>
+        /// Отчеты → Редактор отчетов: typing J, N, X, T, N in the editor shows the button that
+        /// imports a catalogue over the system list and every user's list to the administrator, but
+        /// not to an operator (the editor keeps each user's own list; the menu here lists it for
+        /// the administrator, so the signed-in user is made an operator as the editor reads it).
+        /// </summary>
+        [Fact]
+        public void TheKeySequenceShowsTheImportButtonOnlyToTheAdministrator()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                bool admin = false, operatorToo = true;
+                UiHost.When<ReportEditor>(editor =>
+                {
+                    UserInput.Keys(editor.Find<TreeView>("treeUser"), "j", "n", "x", "t", "n");
+                    admin = editor.Find<Button>("btnImportXml").Visible;
+                    editor.Close();
+                });
+                UserInput.Menu(frm, "reportEditorMenu");
+                GlobSet.CMFC.CurrentUser.UserState = ObleNixUserType.Operator;
+                UiHost.When<ReportEditor>(editor =>
+                {
+                    UserInput.Keys(editor.Find<TreeView>("treeUser"), "j", "n", "x", "t", "n");
+                    operatorToo = editor.Find<Button>("btnImportXml").Visible;
+                    editor.Close();
+                });
+                UserInput.Menu(frm, "reportEditorMenu");
+                Assert.True(admin);
+                Assert.False(operatorToo);
             }
         }
 
