@@ -32,7 +32,7 @@ namespace Common.Helpers
 			if (documentElement != null)
 			{
 				// Nodes from another XmlDocument cannot be appended directly, so the root and its
-				// attributes are rebuilt in the target document.
+				// attributes are rebuilt in the target document, with its child elements only.
 				XmlNode xmlNodes = xml.CreateElement(documentElement.Name);
 				foreach (XmlAttribute attribute in documentElement.Attributes)
 				{
@@ -44,7 +44,7 @@ namespace Common.Helpers
 						xmlNodes.Attributes.Append(xmlAttributes);
 					}
 				}
-				foreach (XmlNode childNode in documentElement)
+				foreach (XmlNode childNode in documentElement.SelectNodes("*"))
 				{
 					XmlElement xmlElements = Xml.XmlCopy(xml, childNode);
 					xmlNodes.AppendChild(xmlElements);
@@ -61,8 +61,8 @@ namespace Common.Helpers
 
 		/// <summary>
 		/// Recursively rebuilds a node and its attributes as elements owned by the target document.
-		/// The copy takes the node's name and attributes, and every child is rebuilt as an element
-		/// too.
+		/// The copy takes the node's name and attributes, and every child element is rebuilt too;
+		/// text and comments are not copied.
 		/// </summary>
 		public static XmlElement XmlCopy(XmlDocument xml, XmlNode node)
 		{
@@ -82,7 +82,7 @@ namespace Common.Helpers
 			{
 				xmlElements.Attributes.Append(xmlAttributes);
 			}
-			foreach (XmlNode childNode in node.ChildNodes)
+			foreach (XmlNode childNode in node.SelectNodes("*"))
 			{
 				XmlElement xmlElements1 = Xml.XmlCopy(xml, childNode);
 				xmlElements.AppendChild(xmlElements1);

@@ -79,6 +79,31 @@ namespace ObleNix.Tests.App
         }
 
         /// <summary>
+        /// Отчеты → Наборы отчетов: stored sets with a comment among them (as one writes into the
+        /// XML by hand) are shown, and Save keeps them.
+        /// </summary>
+        [Fact]
+        public void StoredSetsWithACommentAreShownAndSaved()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                VDB.SQLExec("insert into _XML_ReportSet (userId, xml) values ('system', '<ReportSetNode Name=\"Наборы\" Type=\"Container\"><!-- sets of the unit -->" +
+                    "<ReportSetNode Name=\"A\" Type=\"ReportSet\"><ReportInReportSet ID=\"1\" Container=\"Авиационные формы\" ReportName=\"Форма 1-авиа\" /></ReportSetNode></ReportSetNode>')");
+                int sets = 0;
+                UiHost.When<ReportSetEditor>(editor =>
+                {
+                    sets = editor.Find<TreeView>("reportSetTree").Nodes.Count;
+                    editor.Find<Button>("btnSave").PerformClick();
+                });
+                UserInput.Menu(frm, "reportSetEditorMenu");
+                Assert.Equal(1, sets);
+                string xml = VDB.SQLExec("select xml from _XML_ReportSet").GC(0, 0).ToString();
+                Assert.Contains("\"A\"", xml);
+                Assert.Contains("Форма 1-авиа", xml);
+            }
+        }
+
+        /// <summary>
         /// Отчеты → Наборы отчетов: of two sets, the last report of the first set is deleted, then
         /// the last set, and the change is saved.
         /// </summary>
