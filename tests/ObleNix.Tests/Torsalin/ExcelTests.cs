@@ -76,5 +76,33 @@ namespace ObleNix.Tests.Torsalin
                 Assert.Equal(BorderStyleValues.Double, b.BottomBorder.Style.Value);
             }
         }
+
+        /// <summary>
+        /// Rows inserted above a formula move its references, three-letter columns too, and a
+        /// function name that ends in digits (LOG10, ATAN2) is no reference: it stays as it is.
+        /// </summary>
+        [Fact]
+        public void InsertedRowsMoveAFormulasReferencesButNotItsFunctionNames()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "rows.xlsx");
+            using (var writer = new ExcelManager().CreateNew(file))
+            {
+                writer.SetCellValue("A", 1, "строка");
+                writer.SetCellValue("A", 12, 100);
+                writer.SetCellValue("B", 12, 4);
+                writer.SetCellFormula("C", 12, "LOG10(A12)/B12+ATAN2(A12,B12)+SUM(AAA12:ABC12)");
+                writer.InsertRows(1, 2);
+                writer.Save();
+            }
+
+            using (var doc = SpreadsheetDocument.Open(file, false))
+            {
+                var sheet = doc.WorkbookPart.WorksheetParts.First().Worksheet;
+                Cell c = sheet.Descendants<Cell>().Single(x => x.CellReference == "C14");
+                Assert.Equal("LOG10(A14)/B14+ATAN2(A14,B14)+SUM(AAA14:ABC14)", c.CellFormula.Text);
+            }
+        }
     }
 }

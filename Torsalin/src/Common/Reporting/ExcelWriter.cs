@@ -1570,10 +1570,11 @@ namespace Torsalin.Common.Reporting
             string formula = " " + template + " ";
 
             // A reference is recognized only between delimiter characters such as operators,
-            // commas, colons, parentheses or spaces. It has one or two column letters, optional $
-            // markers, and a row that does not start with 0. References with three-letter columns
-            // are left as they are.
-            string pattern = @"[,:<>= \(\)\*\+-\\](${0,1}[a-zA-Z]{1,2}${0,1}[1-9][0-9]*)[,:<>= \(\)\+\*-\\]";
+            // commas, colons, parentheses or spaces. It has one to three column letters, optional $
+            // markers, and a row that does not start with 0. Letters and digits are no delimiters,
+            // and no reference is followed by "(", so a function name such as LOG10 or ATAN2 is
+            // left as it is.
+            string pattern = @"[,:<>= \(\)\*\+\-/\\](${0,1}[a-zA-Z]{1,3}${0,1}[1-9][0-9]*)[,:<>= \)\+\*\-/\\]";
 
             var m = Regex.Match(formula, pattern);
             while (m.Success)
