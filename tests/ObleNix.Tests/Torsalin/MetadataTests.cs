@@ -100,6 +100,24 @@ namespace ObleNix.Tests.Torsalin
             }
         }
 
+        /// <summary>
+        /// A path's method segment is called on the object it follows, as GetPropertyTypeByPath
+        /// takes its return type; First() still takes a list's first item.
+        /// </summary>
+        [Fact]
+        public void AValuePathCallsAMethodOnAnObjectAndTakesFirstOfAList()
+        {
+            var helper = typeof(ConfigurationManager).Assembly.GetType("Torsalin.MetaData.Helpers.PropertyHelper");
+            Func<object, Type, string, object> value = (obj, type, path) => helper.GetMethod("GetValueByPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { obj, type, path, true });
+            var person = new Person { Id = 7, Name = "  Иванов " };
+            Assert.Equal(typeof(string), helper.GetMethod("GetPropertyTypeByPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { typeof(Person), "Name.Trim()" }));
+            Assert.Equal("Иванов", value(person, typeof(Person), "Name.Trim()"));
+            Assert.Equal("7", value(person, typeof(Person), "Id.ToString()"));
+            Assert.Equal("  Иванов ", value(new List<Person> { person, new Person() }, typeof(List<Person>), "First().Name"));
+        }
+
         private static string[] Sorted(List<string> names)
         {
             names.Sort(StringComparer.Ordinal);

@@ -130,9 +130,10 @@ namespace Torsalin.MetaData.Helpers
                     string rett = Part.Replace("()", "");
                     if ((L + 1) < R)
                         rett = rett.Substring(0, L);
-                    IList list = obj as IList;
-                    // First, Last and method segments are applied only when the object is a
-                    // non-empty IList; otherwise the segment is skipped and obj stays unchanged.
+                    // An object that is no IList is taken as a one-item list, so a method segment is
+                    // called on it and First and Last leave it as it is, as GetPropertyTypeByPath
+                    // types them. On an empty list or a null object the segment is skipped.
+                    IList list = obj as IList ?? (obj != null ? new object[] { obj } : null);
                     if (list != null && list.Count > 0) if (list[0].GetType() != null)
                         {
                             switch (rett.ToLower())
