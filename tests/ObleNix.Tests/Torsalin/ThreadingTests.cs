@@ -73,6 +73,29 @@ namespace ObleNix.Tests.Torsalin
         }
 
         [Fact]
+        public void ExecutorStartedAgainAfterStopStillNotifiesItsListeners()
+        {
+            var executor = new Executor(1, 10, true);
+            var listener = new Listener();
+            executor.AddTaskStateListener(listener);
+            try
+            {
+                for (int i = 1; i <= 200; i++)
+                {
+                    executor.Start();
+                    executor.Execute(new Job());
+                    WaitFor(() => { lock (listener.States) return listener.States.Count(s => s == TaskState.Completed) == i; });
+                    executor.Stop(1000);
+                }
+            }
+            finally
+            {
+                executor.Stop(1000);
+                executor.Dispose();
+            }
+        }
+
+        [Fact]
         public void SchedulesComputeNextRunTimes()
         {
             var daily = new DailySchedule(null, null, new TimeSpan(10, 0, 0), null, 0, true);

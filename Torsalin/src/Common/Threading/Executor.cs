@@ -262,6 +262,7 @@ namespace Torsalin.Common.Threading
                 // Each real start builds a new owned pool, replacing whatever pool refers to.
                 pool = new ThreadPool(maxPoolSize, maxQueueCapacity);
             }
+            stopEvent.Reset();
             notifyThread = new Thread(NotifyThreadProc);
             // Resources looked up inside listener callbacks use the UI culture of the thread that
             // called Start.
@@ -277,7 +278,6 @@ namespace Torsalin.Common.Threading
             }
             // Execute and Cancel are accepted only after the notify thread is running.
             workingFlag = true;
-            stopEvent.Reset();
         }
 
         /// <summary>
