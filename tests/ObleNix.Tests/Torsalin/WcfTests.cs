@@ -8,7 +8,10 @@ using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.Threading;
 using System.Xml;
+using Data.GalnoLin.Client.WcfGalretiaEntities;
 using Torsalin.Common.Environment;
 using Torsalin.Common.Net;
 using Torsalin.Common.Querying;
@@ -142,6 +145,39 @@ namespace ObleNix.Tests.Torsalin.Wcf
         }
     }
 
+    // Клиент службы контекста без сети: ClientContext вызывает те же члены по именам, что у
+    // клиента WCF с подпиской; уведомления сервера тест передаёт в ClientContextCallback сам.
+    public class SubscribeRequest
+    {
+        public SubscribeRequest(UserInfo user, ClientSubscription subscription) { }
+    }
+
+    public class UnsubscribeAllRequest
+    {
+        public UnsubscribeAllRequest(UserInfo user) { }
+    }
+
+    public class LocalContextClient
+    {
+        public LocalContextClient(InstanceContext callback, Binding binding, EndpointAddress address)
+        {
+            Endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IContextService)), binding, address);
+        }
+        public ServiceEndpoint Endpoint { get; private set; }
+        public CommunicationState State { get; private set; }
+        public void Open() { State = CommunicationState.Opened; }
+        public void Close() { State = CommunicationState.Closed; }
+        public void Abort() { State = CommunicationState.Closed; }
+        public object Subscribe(SubscribeRequest request) { return null; }
+        public object UnsubscribeAll(UnsubscribeAllRequest request) { return null; }
+    }
+
+    public class CountingListener : IContextListener
+    {
+        public int Updates;
+        public void Update(EntityStateEntry entry) { Interlocked.Increment(ref Updates); }
+    }
+
     public class WcfTests
     {
         private static int FreePort()
@@ -151,6 +187,28 @@ namespace ObleNix.Tests.Torsalin.Wcf
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
+        }
+
+        [Fact]
+        public void ClientContextOpenedAgainAfterCloseStillDeliversServerNotifications()
+        {
+            RC.Register<ILog>(new MetadataTests.CapturingLog());
+            var callback = new ClientContextCallback();
+            var listener = new CountingListener();
+            var user = new User { Login = "ias", SessionId = Guid.NewGuid() };
+            using (var context = new ClientContext(typeof(LocalContextClient), "net.tcp://localhost:1/Context", user, callback, (UserInfo)null, false))
+            {
+                for (int i = 1; i <= 200; i++)
+                {
+                    context.Subscribe(listener);
+                    callback.Notify(new List<EntityStateEntry> { new EntityStateEntry(new Item { Id = i }, System.Data.EntityState.Modified) });
+                    for (int wait = 0; wait < 500 && listener.Updates < i; wait++)
+                        Thread.Sleep(10);
+                    Assert.Equal(i, listener.Updates);
+                    context.CloseConnection();
+                    context.Open();
+                }
+            }
         }
 
         [Fact]

@@ -1735,6 +1735,7 @@ namespace Torsalin.Common.Querying
                 if (notifyThread != null)
                     return;
 
+                this.stopEvent.Reset();
                 notifyThread = new Thread(NotifyThreadProc);
                 notifyThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
                 try
@@ -1746,7 +1747,6 @@ namespace Torsalin.Common.Querying
                     notifyThread = null;
                     throw;
                 }
-                this.stopEvent.Reset();
             }
         }
 
