@@ -331,7 +331,9 @@ namespace DataBaseSQLite
                 {
                     // The entry is removed even if Dispose throws, so a failing connection cannot
                     // be retried on every tick. The exception still leaves the timer callback.
-                    try { p.Value.Dispose(); }
+                    // A thread past the limit holds the main thread's connection, which stays open
+                    // for the main thread and the other threads that share it.
+                    try { if (p.Key == MainThread || !_threadCons.ContainsKey(MainThread) || p.Value != _threadCons[MainThread]) p.Value.Dispose(); }
                     finally { _threadCons.Remove(p.Key); }
                 }
             }
@@ -455,8 +457,8 @@ namespace DataBaseSQLite
                     {
                         // This adds the main thread's connection under the current thread's key.
                         // Later lookups from this thread then skip creation and reuse the main
-                        // connection. KillZombieConnections will dispose that shared object once
-                        // this thread stops.
+                        // connection. KillZombieConnections drops the entry once this thread
+                        // stops, leaving the shared connection open.
                         _threadCons.Add(Thread.CurrentThread, vdb);
                     }
                     vdb = _threadCons[Thread.CurrentThread];

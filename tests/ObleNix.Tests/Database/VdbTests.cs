@@ -85,6 +85,44 @@ namespace ObleNix.Tests.Database
         }
 
         [Fact]
+        public void MainThreadsTransactionOutlivesAThreadPastTheConnectionLimit()
+        {
+            SampleDatabase.Open("vdb_limit", FlightsTable);
+            var release = new ManualResetEvent(false);
+            // the main thread holds the first of the connections; the others fill the limit
+            var connected = new CountdownEvent(VDB.CONST_MAX_DATABASECONNECTIONS_COUNT - 1);
+            var holders = new System.Collections.Generic.List<Thread>();
+            for (int i = 1; i < VDB.CONST_MAX_DATABASECONNECTIONS_COUNT; i++)
+            {
+                var holder = new Thread(() => { VDB.SQLExec("select * from Flights"); connected.Signal(); release.WaitOne(); });
+                holder.Start();
+                holders.Add(holder);
+            }
+            try
+            {
+                Assert.True(connected.Wait(30000));
+                VDB.begin();
+                Assert.True(VDB.SQLDMLExec("insert into Flights (id, cName) values ('1', 'Ан-2')"));
+                int rows = -1;
+                Thread extra = new Thread(() => rows = VDB.SQLExec("select * from Flights").Rows.Count);
+                extra.Start();
+                extra.Join();
+                Assert.Equal(1, rows);
+                // stopped threads' connections are collected once a second
+                Thread.Sleep(3 * VDB.CONST_PROCESSENDED_CHECKINTERVAL);
+                VDB.commit();
+
+                Assert.False(VDB.IsInTransaction);
+                Assert.Equal(1, VDB.SQLExec("select * from Flights").Rows.Count);
+            }
+            finally
+            {
+                release.Set();
+                holders.ForEach(h => h.Join());
+            }
+        }
+
+        [Fact]
         public void SqlCacheExecAnswersFromTheCacheUntilTheTableIsMarkedUnactual()
         {
             SampleDatabase.Open("vdb_cache", FlightsTable);
