@@ -56,5 +56,52 @@ namespace ObleNix.Tests.App
             Assert.Equal("1.0.1.0", VDB.GetSystemValue("LastSetUpdate", null));
             Assert.Equal("1.0.1.0", VDB.SQLExec("select cVersion from Updates").GCstring(0, "cVersion"));
         }
+
+        /// <summary> The names the file list shows, each item as the list retrieves it to draw it. </summary>
+        private static string[] Shown(VirtualFolder files)
+        {
+            return Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i].Text).ToArray();
+        }
+
+        private static string TempFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// A file whose name the package already has (kept.txt of another folder) takes that
+        /// entry's place: the list keeps one kept.txt, and the package carries the file added last.
+        /// </summary>
+        [Fact]
+        public void AFileOfANameAlreadyAddedTakesItsPlace()
+        {
+            string folder = TempFolder();
+            string first = Path.Combine(folder, "a", "kept.txt"), second = Path.Combine(folder, "b", "kept.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(first));
+            Directory.CreateDirectory(Path.GetDirectoryName(second));
+            File.WriteAllText(first, "старый файл");
+            File.WriteAllText(second, "новый файл");
+            string package = Path.Combine(folder, "update.upd");
+            string[] shown = null;
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(first, second, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    shown = Shown(maker.Find<VirtualFolder>("virtualFolder1"));
+                    Click(maker, "Сохранить");
+                    Click(maker, "Применить обновление");
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+            }
+            Assert.Equal(new[] { "kept.txt" }, shown);
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+        }
     }
 }

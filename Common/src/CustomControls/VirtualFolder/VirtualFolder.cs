@@ -127,12 +127,15 @@ namespace Common.CustomControls.VirtualFolder
         {
             String RealFileName = FileName;
             FileName = Path.GetFileName(FileName);
-            // The entry takes the real file's name and stores its full real path as content.
+            // The entry takes the real file's name and stores its full real path as content; a
+            // name already in the folder is overwritten and not counted again.
+            bool exists = File.Exists(_TempPath + _CurrentVirtualPath + FileName);
             FileStream fs = File.Create(_TempPath + _CurrentVirtualPath + FileName);
             fs.Write(Encoding.Default.GetBytes(RealFileName), 0, RealFileName.Length);
             fs.Close();
           
-            VirtualListSize++;
+            if (!exists)
+                VirtualListSize++;
         }
 
         public void AddVirtualFile(String VirtualFileName, String RealFileName)
