@@ -63,6 +63,19 @@ namespace ObleNix.Tests.App
             return Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i].Text).ToArray();
         }
 
+        /// <summary> A folder made with the list's "Добавить директорию" and opened with a double click. </summary>
+        private static void OpenNewFolder(VirtualFolder files, string name)
+        {
+            UiHost.When<Form>(box =>
+            {
+                UserInput.Type(box.Find<TextBox>("txtValue"), name);
+                ((Button)box.AcceptButton).PerformClick();
+            });
+            files.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Добавить директорию").PerformClick();
+            ListViewItem item = Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == name);
+            UserInput.Xdotool("mousemove --window " + files.Handle.ToInt64() + " " + (item.Bounds.X + item.Bounds.Width / 2) + " " + (item.Bounds.Y + 5) + " click --repeat 2 --delay 80 1");
+        }
+
         private static string TempFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
@@ -102,6 +115,40 @@ namespace ObleNix.Tests.App
             }
             Assert.Equal(new[] { "kept.txt" }, shown);
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+        }
+
+        /// <summary>
+        /// A package loaded ("Загрузить") while a folder of the list is open: the list shows the
+        /// package's file, at the top of the package, where it goes.
+        /// </summary>
+        [Fact]
+        public void APackageLoadedWhileAFolderIsOpenShowsItsFiles()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "kept.txt");
+            File.WriteAllText(kept, "новый файл");
+            string package = Path.Combine(folder, "update.upd");
+            string[] shown = null;
+            string opened = null;
+            using (main_frm frm = AppEnvironment.Start())
+            using (new DialogDriver(kept, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    Click(maker, "Сохранить");
+                    OpenNewFolder(files, "sub");
+                    opened = files.CurrentDirectory;
+                    Click(maker, "Загрузить");
+                    UserInput.Pump(300);
+                    shown = Shown(files);
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+            }
+            Assert.Equal("\\sub\\", opened);
+            Assert.Equal(new[] { "kept.txt" }, shown);
         }
     }
 }

@@ -141,13 +141,13 @@ namespace Common.CustomControls.VirtualFolder
         public void AddVirtualFile(String VirtualFileName, String RealFileName)
         {
             // The root may have been removed by Clear, so it is recreated. This entry goes under
-            // the root, not the current folder.
+            // the root, not the current folder, so the list then shows the root, counted afresh.
             if (!Directory.Exists(_TempPath))
                 Directory.CreateDirectory(_TempPath);
             FileStream fs = File.Create(_TempPath + @"\" + VirtualFileName);
             fs.Write(Encoding.Default.GetBytes(RealFileName), 0, RealFileName.Length);
             fs.Close();
-            VirtualListSize++;
+            CurrentDirectory = "\\";
         }
 
         private void mnuAddDir_Click(object sender, EventArgs e)
