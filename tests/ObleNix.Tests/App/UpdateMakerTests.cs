@@ -150,5 +150,33 @@ namespace ObleNix.Tests.App
             Assert.Equal("\\sub\\", opened);
             Assert.Equal(new[] { "kept.txt" }, shown);
         }
+
+        /// <summary>
+        /// A package saved ("Сохранить") while a folder of the list is open carries the whole list:
+        /// kept.txt, at its top, is applied.
+        /// </summary>
+        [Fact]
+        public void APackageSavedWhileAFolderIsOpenCarriesTheWholeList()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "kept.txt");
+            File.WriteAllText(kept, "новый файл");
+            string package = Path.Combine(folder, "update.upd");
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(kept, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    OpenNewFolder(maker.Find<VirtualFolder>("virtualFolder1"), "sub");
+                    Click(maker, "Сохранить");
+                    Click(maker, "Применить обновление");
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+            }
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace Common.CustomControls.VirtualFolder
         {
             get
             {
-                String[] Res = Directory.GetFiles(_TempPath + _CurrentVirtualPath, "*.*", SearchOption.AllDirectories);
+                String[] Res = Directory.GetFiles(_TempPath + @"\", "*.*", SearchOption.AllDirectories);
                 for (int i = 0; i < Res.Length; i++)
                     Res[i] = Res[i].Substring(_TempPath.Length + 1);
                 return Res;
@@ -75,7 +75,7 @@ namespace Common.CustomControls.VirtualFolder
         {
             get
             {
-                String[] Res = Directory.GetFiles(_TempPath + _CurrentVirtualPath, "*.*", SearchOption.AllDirectories);
+                String[] Res = Directory.GetFiles(_TempPath + @"\", "*.*", SearchOption.AllDirectories);
                 for (int i = 0; i < Res.Length; i++)
                     Res[i] = File.ReadAllText(Res[i], Encoding.Default);
                 return Res;
