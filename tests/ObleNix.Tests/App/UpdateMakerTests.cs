@@ -178,5 +178,38 @@ namespace ObleNix.Tests.App
             }
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
         }
+
+        /// <summary>
+        /// A package with a folder: kept.txt at its top, and inner.txt in a folder made with
+        /// "Добавить директорию" and opened; saved while that folder is open, it carries both
+        /// files, and applied, it puts inner.txt into that folder of the program folder.
+        /// </summary>
+        [Fact]
+        public void APackageWithAFolderIsSavedWholeAndApplied()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "kept.txt"), inner = Path.Combine(folder, "inner.txt");
+            File.WriteAllText(kept, "новый файл");
+            File.WriteAllText(inner, "файл папки");
+            string package = Path.Combine(folder, "update.upd");
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(kept, inner, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    OpenNewFolder(files, "sub");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    Click(maker, "Сохранить");
+                    Click(maker, "Применить обновление");
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+            }
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+            Assert.Equal("файл папки", File.ReadAllText(GlobSet.AppPath + "sub/inner.txt"));
+        }
     }
 }

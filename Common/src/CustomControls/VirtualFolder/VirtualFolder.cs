@@ -140,10 +140,12 @@ namespace Common.CustomControls.VirtualFolder
 
         public void AddVirtualFile(String VirtualFileName, String RealFileName)
         {
-            // The root may have been removed by Clear, so it is recreated. This entry goes under
-            // the root, not the current folder, so the list then shows the root, counted afresh.
+            // The root may have been removed by Clear, so it is recreated, as is the folder of a
+            // name that has one. This entry goes under the root, not the current folder, so the
+            // list then shows the root, counted afresh.
             if (!Directory.Exists(_TempPath))
                 Directory.CreateDirectory(_TempPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(_TempPath + @"\" + VirtualFileName));
             FileStream fs = File.Create(_TempPath + @"\" + VirtualFileName);
             fs.Write(Encoding.Default.GetBytes(RealFileName), 0, RealFileName.Length);
             fs.Close();
