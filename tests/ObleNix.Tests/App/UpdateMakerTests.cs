@@ -211,5 +211,40 @@ namespace ObleNix.Tests.App
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
             Assert.Equal("файл папки", File.ReadAllText(GlobSet.AppPath + "sub/inner.txt"));
         }
+
+        /// <summary>
+        /// In a folder opened with a double click, the file clicked there is taken off the
+        /// package with "Удалить", and nothing else.
+        /// </summary>
+        [Fact]
+        public void AFileInAnOpenedFolderIsRemoved()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
+            File.WriteAllText(kept, "новый файл");
+            File.WriteAllText(removed, "лишний файл");
+            string package = Path.Combine(folder, "update.upd");
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(kept, removed, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    OpenNewFolder(files, "sub");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    ListViewItem item = Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == "removed.txt");
+                    UserInput.Click(files, new System.Drawing.Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + 5));
+                    maker.Find<Button>("btnRemoveFile").PerformClick();
+                    Click(maker, "Сохранить");
+                    Click(maker, "Применить обновление");
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+            }
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+            Assert.False(File.Exists(GlobSet.AppPath + "sub/removed.txt"));
+        }
     }
 }

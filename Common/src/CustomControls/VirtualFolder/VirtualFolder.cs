@@ -47,9 +47,10 @@ namespace Common.CustomControls.VirtualFolder
                 // backslash, and the root is "\".
                 if (!_CurrentVirtualPath.EndsWith("\\"))
                     _CurrentVirtualPath += "\\";
-                // The cache belongs to one folder, so it is emptied before the new folder is
-                // counted.
+                // The cache and the selected items belong to one folder, so they are emptied
+                // before the new folder is counted.
                 _tempItems.Clear();
+                _selItems.Clear();
                 VirtualListSize = CurrentDirectories.Length + CurrentFiles.Length;
                 // Only subfolders get a "..", added first so it takes index 0, and it is counted
                 // in the list size.
