@@ -246,5 +246,30 @@ namespace ObleNix.Tests.App
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
             Assert.False(File.Exists(GlobSet.AppPath + "sub/removed.txt"));
         }
+
+        /// <summary> A file from a folder named in Russian is packed and applied with its content. </summary>
+        [Fact]
+        public void AFileFromAFolderNamedInRussianIsPackedAndApplied()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "Новая версия", "kept.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(kept));
+            File.WriteAllText(kept, "новый файл");
+            string package = Path.Combine(folder, "update.upd");
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(kept, package, package))
+            {
+                UiHost.When<UpdateMakerForm>(maker =>
+                {
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    Click(maker, "Сохранить");
+                    Click(maker, "Применить обновление");
+                    Click(maker, "Закрыть");
+                });
+                UserInput.Menu(frm, "updateMakerMenu");
+                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+            }
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+        }
     }
 }

@@ -132,7 +132,7 @@ namespace Common.CustomControls.VirtualFolder
             // name already in the folder is overwritten and not counted again.
             bool exists = File.Exists(_TempPath + _CurrentVirtualPath + FileName);
             FileStream fs = File.Create(_TempPath + _CurrentVirtualPath + FileName);
-            fs.Write(Encoding.Default.GetBytes(RealFileName), 0, RealFileName.Length);
+            fs.Write(Encoding.Default.GetBytes(RealFileName), 0, Encoding.Default.GetByteCount(RealFileName));
             fs.Close();
           
             if (!exists)
@@ -148,7 +148,7 @@ namespace Common.CustomControls.VirtualFolder
                 Directory.CreateDirectory(_TempPath);
             Directory.CreateDirectory(Path.GetDirectoryName(_TempPath + @"\" + VirtualFileName));
             FileStream fs = File.Create(_TempPath + @"\" + VirtualFileName);
-            fs.Write(Encoding.Default.GetBytes(RealFileName), 0, RealFileName.Length);
+            fs.Write(Encoding.Default.GetBytes(RealFileName), 0, Encoding.Default.GetByteCount(RealFileName));
             fs.Close();
             CurrentDirectory = "\\";
         }
