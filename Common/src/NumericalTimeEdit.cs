@@ -344,8 +344,10 @@ namespace Common
 				string[] sss=Text.Split('.',' ');
 
 				// UnZ turns a zero field into 1, so "00" as a day, month or year still yields a
-				// date the constructor accepts.
-				_TheDate =new DateTime(this.UnZ(Convert.ToInt32(sss[2])), UnZ(Convert.ToInt32(sss[1])), UnZ(Convert.ToInt32(sss[0])));
+				// date the constructor accepts, and a day past the month's length is capped at it, as
+				// ProcDate caps it: "31.11.2000" gives 30 November.
+				int uY=UnZ(Convert.ToInt32(sss[2])), uM=UnZ(Convert.ToInt32(sss[1]));
+				_TheDate =new DateTime(uY, uM, System.Math.Min(UnZ(Convert.ToInt32(sss[0])), System.DateTime.DaysInMonth(uY,uM)));
 			}
 
 		}

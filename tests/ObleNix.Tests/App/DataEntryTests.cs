@@ -138,6 +138,41 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary>
+        /// A month typed over a date's first month digit (the caret on the dot before it) that is
+        /// shorter than the day (31, then 11): the date takes that month's last day, and the key
+        /// raises no error.
+        /// </summary>
+        [Fact]
+        public void Form14AviaTakesTheLastDayOfATypedMonthShorterThanTheDay()
+        {
+            var errors = new System.Collections.Generic.List<Exception>();
+            System.Threading.ThreadExceptionEventHandler record = (sender, e) => errors.Add(e.Exception);
+            Application.ThreadException += record;
+            try
+            {
+                using (main_frm frm = AppEnvironment.Start())
+                {
+                    EditorJournalTests.Reference();
+                    MyDataGrid grid = EditorJournalTests.Open(frm, "avia_14");
+                    UiHost.When<Avia_14_Add>(f =>
+                    {
+                        UserInput.Type(EditorJournalTests.Field(f, "FIO"), "Ivanov");
+                        // 01.01.1980 first, then 31 over the day and 1 with the caret on the dot;
+                        // Tab goes on to the graduation date
+                        UserInput.Send(EditorJournalTests.Field(f, "nDrYear").Parent, "key --delay 30 Left Home 0 1 0 1 1 9 8 0 Home 3 1 1 Tab Left Home 0 1 0 7 2 0 0 0 mousemove --window " + f.SaveBtn.Handle.ToInt64() + " 10 10 click 1");
+                    });
+                    grid.contextMenugrid.Items["Add"].PerformClick();
+                    UiHost.Until(() => UiHost.Count("select count(*) from avia_14 where date(nDrYear) = '1980-11-30'") == 1);
+                }
+            }
+            finally
+            {
+                Application.ThreadException -= record;
+            }
+            Assert.Empty(errors);
+        }
+
         /// <summary> The tallest editor's Добавить is clicked with the mouse: the screen must hold it. </summary>
         [Fact]
         public void Form3AviaEditorSavesARowWithItsAddButtonClicked()
