@@ -276,12 +276,12 @@ namespace Common.CustomControls
         #region draw
 
         /// <summary>
-        /// Header text offsets are measured once on the first item draw, so HeaderSurface must be
-        /// set by then, and later font or header size changes are not picked up.
+        /// Header text offsets are measured once, on the first item draw with a HeaderSurface set
+        /// (only the header uses them), and later font or header size changes are not picked up.
         /// </summary>
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
-            if (FirstDaraw)
+            if (FirstDaraw && _HeaderSurface != null)
             {
                 _HeaderTextHeight = (int)e.Graphics.MeasureString("A", Font).Height;
                 _HeaderMidTextOffsetY = (_HeaderSurface.Height - _HeaderTextHeight) / 2;

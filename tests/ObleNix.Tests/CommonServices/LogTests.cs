@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Common.CustomControls;
 using Common.Plugin;
 using Common.Plugin.CommonPages;
 using Interfaces.Plugin;
@@ -36,6 +37,42 @@ namespace ObleNix.Tests.CommonServices
                 Assert.Equal(LogRecordType.Warning, record[0]);
                 Assert.Equal("подробности", record[4]);
             }
+        }
+
+        /// <summary>
+        /// The list of logged changes (LogViewControl), given rows and no header surface of its
+        /// own (the surface is optional), draws its rows.
+        /// </summary>
+        [Fact]
+        public void LogViewControlDrawsItsRowsWithoutAHeaderSurface()
+        {
+            var errors = new System.Collections.Generic.List<Exception>();
+            System.Threading.ThreadExceptionEventHandler record = (sender, e) => errors.Add(e.Exception);
+            Application.ThreadException += record;
+            try
+            {
+                System.Data.DataTable log = new System.Data.DataTable();
+                foreach (string column in new[] { "dDate", "cUserID", "cMsg", "cXml" })
+                    log.Columns.Add(column);
+                LogManager changes = new LogManager();
+                changes.AddChangeRecord("nThis", "1", "2");
+                log.Rows.Add("17.12.2026 10:00", "admin", "Изменение", changes.GetXML());
+                using (Form form = new Form { Width = 600, Height = 300 })
+                {
+                    LogViewControl list = new LogViewControl { Dock = DockStyle.Fill, TimeMember = "dDate", AuthorMember = "cUserID", InfoMember = "cMsg", XMLMember = "cXml", TimeWidth = 120, WidthAuthor = 80, InfoWidth = 100, ParamWidth = 100 };
+                    form.Controls.Add(list);
+                    list.LogSource = log;
+                    form.Show();
+                    list.Refresh();
+                    ObleNix.Tests.CommonUI.UiHost.Pump(500);
+                    Assert.Equal(1, list.Items.Count);
+                }
+            }
+            finally
+            {
+                Application.ThreadException -= record;
+            }
+            Assert.Empty(errors);
         }
     }
 }
