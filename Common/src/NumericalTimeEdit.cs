@@ -485,7 +485,7 @@ namespace Common
 					}
 					break;
 
-				case Keys.Left :
+				case Keys.Right :
 					this.SelStart++;
 					if (this.SelStart>Text.Length)
 					{
@@ -494,7 +494,7 @@ namespace Common
 				
 					break;
 
-				case Keys.Right :
+				case Keys.Left :
 					this.SelStart--;
 					if (SelStart<0) 
 					{

@@ -173,6 +173,44 @@ namespace ObleNix.Tests.App
             Assert.Empty(errors);
         }
 
+        /// <summary>
+        /// The caret moved to the month with the arrow keys stays there when a day is picked in
+        /// the calendar: the digits typed next change the month.
+        /// </summary>
+        [Fact]
+        public void Form14AviaTypesTheMonthWhereTheArrowsLeftTheCaretAfterADayIsPicked()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                MyDataGrid grid = EditorJournalTests.Open(frm, "avia_14");
+                var next = new Timer { Interval = 1000 };
+                UiHost.When<Avia_14_Add>(f =>
+                {
+                    UserInput.Type(EditorJournalTests.Field(f, "FIO"), "Ivanov");
+                    Control date = EditorJournalTests.Field(f, "nDrYear");
+                    // 14.04.1980, then Home and three steps right: the caret is on the month
+                    UserInput.Send(date.Parent, "key --delay 30 Left Home 1 4 0 4 1 9 8 0 Home Right Right Right");
+                    next.Tick += (sender, e) =>
+                    {
+                        next.Stop();
+                        // the calendar's button, then its day 20 (Monday-first, six rows below the day names)
+                        UserInput.Click(((Control)f.FireEditor.RECI.MyControls["nDrYear"]).Controls.Find("PoupupBtn", true).First(), new System.Drawing.Point(5, 5));
+                        MyCalendar calendar = Application.OpenForms.Cast<Form>().Where(w => w.Visible).SelectMany(w => PluginTests.Find<MyCalendar>(w)).First();
+                        DateTime first = new DateTime(calendar.CurrentDate.Year, calendar.CurrentDate.Month, 1);
+                        int cell = ((int)first.DayOfWeek - (int)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7 + 19;
+                        UserInput.Click(calendar, new System.Drawing.Point(cell % 7 * (calendar.Width / 7) + calendar.Width / 14, (int)(calendar.Height * (0.35 + 0.1 * (cell / 7)))));
+                        UserInput.Send(date, "key --delay 30 0 5 Tab Left Home 0 1 0 7 2 0 0 0 mousemove --window " + f.SaveBtn.Handle.ToInt64() + " 10 10 click 1");
+                    };
+                    next.Start();
+                });
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from avia_14") == 1);
+                next.Dispose();
+                Assert.Equal("1980-05-20", Convert.ToString(VDB.SQLExec("select date(nDrYear) from avia_14").GC(0, 0)));
+            }
+        }
+
         /// <summary> The tallest editor's Добавить is clicked with the mouse: the screen must hold it. </summary>
         [Fact]
         public void Form3AviaEditorSavesARowWithItsAddButtonClicked()
