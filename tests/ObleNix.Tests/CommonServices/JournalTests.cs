@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Common;
 using DataBaseSQLite;
 using Xunit;
@@ -67,6 +68,29 @@ namespace ObleNix.Tests.CommonServices
                 Assert.True(NetCoreTests.Pump(() => items.Count > 0));
                 Assert.Equal("0000000001", items[0].cID);
                 Assert.Equal(Interfaces.CommonEnums.RowEditorState.Modify, items[0].EditType);
+            }
+        }
+
+        [Fact]
+        public void RecDiffFormWhoseFilterIsTheTypeAloneShowsThatTypesEdit()
+        {
+            // the program's filter with no base condition: a type chosen is the whole filter
+            using (System.Windows.Forms.Form host = ServicesEnvironment.Program("CommonFilters", Filters.Replace(@"ColumnToReturn=""id""", @"ColumnToReturn=""id"" ReturnValueName=""nMessageType""")))
+            {
+                RecordLogSession session = LogSystem.NewLogSection("Data.Session.Start");
+                LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID,
+                    LogSystem.EncodeKeyValuesForLogStore("Appraisal", "0000000001"), VDB.SQLExec("select * from Appraisal where id = '0000000001'"), new Hashtable { { "Name", "Отлично" } });
+                LogSystem.AddRec(LogAboutEditing.EditedRecord, "education", "0000000001", session.SessionID,
+                    LogSystem.EncodeKeyValuesForLogStore("education", "0000000001"), VDB.SQLExec("select * from education where id = '0000000001'"), new Hashtable { { "cName", "Высшее профессиональное" } });
+
+                var form = new Common.Logging.RecDiffLog.RecDiffForm { MdiParent = host };
+                form.Show();
+                var items = (System.Collections.Generic.IList<Common.Logging.RecDiffLog.RecItemData>)typeof(Common.Logging.RecDiffLog.RecDiffViewEx)
+                    .GetField("DataItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form.recDiffView1);
+                Assert.True(NetCoreTests.Pump(() => items.Count == 2));
+                System.Windows.Forms.ComboBox type = ObleNix.Tests.CommonUI.UiHost.All(form).OfType<Common.Filter.FilterElements.FilterElementCombo>().Single().ComboElement;
+                ObleNix.Tests.App.UserInput.Keys(type, Enumerable.Repeat("Down", type.FindString("Оценки")).ToArray());
+                Assert.True(NetCoreTests.Pump(() => type.Text == "Оценки" && items.Count == 1 && items[0].TableName == "Appraisal"));
             }
         }
     }

@@ -303,12 +303,13 @@ namespace Common.Logging.RecDiffLog
             {
                 // Removes the condition through the following "and" (3 characters). If none
                 // follows, the text is cut from index - 4 to drop the preceding " and": "a=1 and
-                // nMessageType=5" becomes "a=1 ".
+                // nMessageType=5" becomes "a=1 ". A condition that is the whole filter leaves
+                // "1 = 1", as an empty filter gives.
                 flt = flt.Remove(index, aindex - index + 3);
             }
             else
             {
-                flt = flt.Remove(index - 4);
+                flt = index >= 4 ? flt.Remove(index - 4) : "1 = 1";
             }
         }
         if (flt.Contains("nOperationType"))
@@ -321,7 +322,7 @@ namespace Common.Logging.RecDiffLog
             }
             else
             {
-                flt = flt.Remove(index - 4);
+                flt = index >= 4 ? flt.Remove(index - 4) : "1 = 1";
             }
         }
         // Only session-start rows that have at least one journal row pointing at them, newest
