@@ -243,7 +243,7 @@ namespace Common.Logging.RecDiffLog {
                 if (IndexOfAnd >= 0)
                     checkwhere = checkwhere.Remove(indexOfParam, IndexOfAnd - indexOfParam + 3);
                 else
-                    checkwhere = checkwhere.Remove(indexOfParam - 4);
+                    checkwhere = indexOfParam >= 4 ? checkwhere.Remove(indexOfParam - 4) : "1 = 1";
             }
             // Only sessions that have at least one journal row pointing to them, newest first.
             MyDataTable Betch = VDB.SQLExec("select MJ.* from _Journal MJ where cJournalTemplate='Data.Session.Start' and " + checkwhere + " and (select count(*) from _Journal J where J.cSessionID = MJ.id ) > 0 order by dDate desc");
