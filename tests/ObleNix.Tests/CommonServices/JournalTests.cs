@@ -72,6 +72,32 @@ namespace ObleNix.Tests.CommonServices
         }
 
         [Fact]
+        public void AListEmptiedAndLoadedAgainHoldsOnlyItsNewRows()
+        {
+            // as RecDiffView loads its list: emptied, rows added while the layout waits, laid out at the end
+            using (var form = new System.Windows.Forms.Form())
+            {
+                var list = new Common.Logging.RecDiffLog.MyTablePanel();
+                form.Controls.Add(list);
+                form.Show();
+                list.SuspendLayout();
+                list.AddControl(new System.Windows.Forms.Control { Height = 20 });
+                list.AddControl(new System.Windows.Forms.Control { Height = 35 });
+                list.ResumeLayout(true);
+                Assert.Equal(55, list.Height);
+                list.ClearControls();
+                list.SuspendLayout();
+                var row = new System.Windows.Forms.Control { Height = 40 };
+                list.AddControl(row);
+                list.ResumeLayout(true);
+                Assert.Equal(40, list.Height);
+                // the rows of the earlier load are let go
+                Hashtable known = (Hashtable)typeof(Common.Logging.RecDiffLog.MyTablePanel).GetField("RowsHash", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
+                Assert.Equal(new object[] { row }, known.Keys.Cast<object>());
+            }
+        }
+
+        [Fact]
         public void RecDiffFormWhoseFilterIsTheTypeAloneShowsThatTypesEdit()
         {
             // the program's filter with no base condition: a type chosen is the whole filter

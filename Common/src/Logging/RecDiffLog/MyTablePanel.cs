@@ -128,6 +128,8 @@ namespace Common.Logging.RecDiffLog
         public void ClearControls()
         {
             this.LastPoint = new Point(0, 0);
+            this.Height = 0;
+            this.RowsHash.Clear();
             this.Controls.Clear();
         }
         protected override void Dispose(bool disposing)
