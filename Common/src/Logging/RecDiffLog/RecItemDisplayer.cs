@@ -184,6 +184,13 @@ namespace Common.Logging.RecDiffLog
                 {
                     CurrentData.DisplayStatus.CurrentHeight = Height = CurrentData.DisplayStatus.CalculateHeight();
                 }
+                // A row that shows the box gets the image of its new state, drawn again at once:
+                // Click repainted the row before this.
+                if (m_PlusMinusImage != null)
+                {
+                    m_PlusMinusImage = CurrentData.DisplayStatus.Collapsed ? MediaResource.MediaResource.box_plus : MediaResource.MediaResource.box_minus;
+                    Invalidate();
+                }
 
 
                 if (CurrentData.DisplayStatus.EditorView != null)
