@@ -254,6 +254,8 @@ namespace ObleNix.Tests.App
                 Assert.InRange(tallest, 1, list.Controls.Cast<Control>().Sum(c => c.Height));
                 UserInput.Keys(type, "Home");
                 UiHost.Until(() => Shown(frm).Length == 2);
+                // and keeps one header row, not one more for each type walked past
+                Assert.Single(list.Controls.OfType<RecHeader>());
             }
         }
 

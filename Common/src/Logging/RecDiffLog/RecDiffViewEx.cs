@@ -271,6 +271,14 @@ namespace Common.Logging.RecDiffLog
                 tblFlow.Top = 0;
                 tblFlow.Height = 0;
                 DataItems.Clear();
+                // The last load's header goes too: each load adds its own (SetHeaders).
+                foreach (Control control in new ArrayList(tblFlow.Controls))
+                {
+                    if (control is RecHeader)
+                    {
+                        control.Dispose();
+                    }
+                }
                 foreach (RecItemDisplayer recItemDisplayer in Displayers)
                 {
                     recItemDisplayer.Clear();
