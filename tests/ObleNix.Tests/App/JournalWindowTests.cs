@@ -215,6 +215,49 @@ namespace ObleNix.Tests.App
             UiHost.Until(() => UiHost.Count("select count(*) from table_1") + UiHost.Count("select count(*) from avia_4") == 0);
         }
 
+        [Fact]
+        public void TheWheelRolledDownAListLongerThanItsLinesShowsItsLastEntry()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                Reference();
+                VDB.SQLExec("insert into table_1 (id, nYear, ter, nKat, nThisPlan) values ('R000000001', " + SystemSet.CurrentYear + ", 'T000000001', 'K000000001', 7)");
+                MyDataGrid grid = Open(frm, "table_1");
+                UiHost.Until(() => grid.RowCount == 1);
+                UiHost.When<table_1_Add>(f =>
+                {
+                    UserInput.Type(Field(f, "nThisPlan"), "5");
+                    f.SaveBtn.PerformClick();
+                });
+                grid.contextMenugrid.Items["Edit"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from table_1 where nThisPlan = 5") == 1);
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+                grid.contextMenugrid.Items["Delete"].PerformClick();
+                UiHost.Until(() => UiHost.Count("select count(*) from table_1") == 0);
+                // more entries than the window has lines: the delete again
+                for (int i = 1; i <= 150; i++)
+                    VDB.SQLExec("insert into _Journal (id, dDate, nOperationType, nRecordGroup, nMessageType, cTableAliase, cID, cMsg, cUserID, cSessionID, cJournalTemplate) " +
+                        "select 'W" + i.ToString("000000000") + "', dDate, nOperationType, nRecordGroup, nMessageType, cTableAliase, cID, cMsg, cUserID, cSessionID, cJournalTemplate " +
+                        "from _Journal where cJournalTemplate = 'Data.Del' and id not like 'W%'");
+                UserInput.Menu(frm, "journalMenu");
+                UiHost.Until(() => frm.ActiveMdiChild != null && Shown(frm).Length == UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Count());
+                ScrollBar bar = UiHost.All(frm.ActiveMdiChild).OfType<VScrollBar>().Single();
+                UiHost.Until(() => bar.Visible);
+                // the wheel goes where the focus is: the edit's line clicked takes it (into its
+                // fields, which the line lets go of when it shows another entry)
+                RecItemDisplayer line = Shown(frm).Single(d => d.CurrentData.ChangeVals != null);
+                UserInput.Click(line, new System.Drawing.Point(200, 10));
+                UserInput.Xdotool("mousemove --window " + line.Handle.ToInt64() + " 200 10 click --repeat 60 --delay 20 5");
+                MyTablePanel lines = UiHost.All(frm.ActiveMdiChild).OfType<MyTablePanel>().Single();
+                RecItemDisplayer[] inView = Shown(frm).Where(d => lines.Top + d.Bottom > 0 && lines.Top + d.Top < lines.Parent.Height).OrderBy(d => d.Top).ToArray();
+                Assert.True(inView.Length > 0, "no entry in view at " + bar.Value + " of " + bar.Maximum + ", list at " + lines.Top);
+                var entries = (System.Collections.Generic.IList<RecItemData>)typeof(RecDiffViewEx).GetField("DataItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(UiHost.All(frm.ActiveMdiChild).OfType<RecDiffViewEx>().Single());
+                Assert.Equal(152, entries.Count);
+                Assert.Equal(entries.Last().LogID, inView.Last().CurrentData.LogID);
+            }
+        }
+
         /// <summary> The journal window opened from the menu, its "Журнал событий" page clicked; gives that page's type list. </summary>
         private static ComboBox EventJournal(main_frm frm)
         {

@@ -174,9 +174,16 @@ namespace Common.Logging.RecDiffLog
                 {
                     num = scrollBar.Maximum;
                 }
-                tblFlow.Top = -num;
+                // The lines are bound from the entry at the new offset, as when the bar is moved.
+                scrollBar_Scroll(scrollBar, new ScrollEventArgs(ScrollEventType.ThumbPosition, scrollBar.Value, num));
                 scrollBar.Value = num;
                 CheckDisplayedItems();
+                // A line bound again lets go of the fields of its last entry; the focus held there
+                // comes back to the list, which the next turn of the wheel goes to.
+                if (!panel1.ContainsFocus)
+                {
+                    panel1.Focus();
+                }
             }
         }
         private void panel1_Scroll(object sender, ScrollEventArgs e)
