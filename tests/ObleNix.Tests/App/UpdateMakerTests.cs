@@ -19,6 +19,36 @@ namespace ObleNix.Tests.App
             form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Text == menuText).PerformClick();
         }
 
+        private static string TempFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary> The item of the file list with that name, as the list retrieves it to draw it. </summary>
+        private static ListViewItem Item(VirtualFolder files, string name)
+        {
+            return Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == name);
+        }
+
+        /// <summary>
+        /// Сервис → Сборка пакета обновления: the list is filled, the package saved and applied
+        /// ("Применить обновление"), and "Закрыть" closes the window; the update is reported installed.
+        /// </summary>
+        private static void MakeAndApply(main_frm frm, DialogDriver driver, Action<UpdateMakerForm> fill)
+        {
+            UiHost.When<UpdateMakerForm>(maker =>
+            {
+                fill(maker);
+                Click(maker, "Сохранить");
+                Click(maker, "Применить обновление");
+                Click(maker, "Закрыть");
+            });
+            UserInput.Menu(frm, "updateMakerMenu");
+            Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
+        }
+
         /// <summary>
         /// Сервис → Сборка пакета обновления: two files are added and one of them removed
         /// ("Удалить"), the package is saved and applied ("Применить обновление"): its file lands
@@ -27,8 +57,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void APackageMadeInTheMakerIsAppliedToTheProgramFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = TempFolder();
             string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
             File.WriteAllText(kept, "новый файл");
             File.WriteAllText(removed, "лишний файл");
@@ -36,20 +65,15 @@ namespace ObleNix.Tests.App
             using (main_frm frm = AppEnvironment.Start())
             using (var driver = new DialogDriver(kept, removed, package, package))
             {
-                UiHost.When<UpdateMakerForm>(maker =>
+                MakeAndApply(frm, driver, maker =>
                 {
                     maker.Find<Button>("btnAddFile").PerformClick();
                     maker.Find<Button>("btnAddFile").PerformClick();
                     VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
-                    ListViewItem item = Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == "removed.txt");
+                    ListViewItem item = Item(files, "removed.txt");
                     UserInput.Click(files, new System.Drawing.Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + 5));
                     maker.Find<Button>("btnRemoveFile").PerformClick();
-                    Click(maker, "Сохранить");
-                    Click(maker, "Применить обновление");
-                    Click(maker, "Закрыть");
                 });
-                UserInput.Menu(frm, "updateMakerMenu");
-                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
             }
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
             Assert.False(File.Exists(GlobSet.AppPath + "removed.txt"));
@@ -72,15 +96,8 @@ namespace ObleNix.Tests.App
                 ((Button)box.AcceptButton).PerformClick();
             });
             files.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Добавить директорию").PerformClick();
-            ListViewItem item = Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == name);
+            ListViewItem item = Item(files, name);
             UserInput.Xdotool("mousemove --window " + files.Handle.ToInt64() + " " + (item.Bounds.X + item.Bounds.Width / 2) + " " + (item.Bounds.Y + 5) + " click --repeat 2 --delay 80 1");
-        }
-
-        private static string TempFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
         }
 
         /// <summary>
@@ -101,17 +118,12 @@ namespace ObleNix.Tests.App
             using (main_frm frm = AppEnvironment.Start())
             using (var driver = new DialogDriver(first, second, package, package))
             {
-                UiHost.When<UpdateMakerForm>(maker =>
+                MakeAndApply(frm, driver, maker =>
                 {
                     maker.Find<Button>("btnAddFile").PerformClick();
                     maker.Find<Button>("btnAddFile").PerformClick();
                     shown = Shown(maker.Find<VirtualFolder>("virtualFolder1"));
-                    Click(maker, "Сохранить");
-                    Click(maker, "Применить обновление");
-                    Click(maker, "Закрыть");
                 });
-                UserInput.Menu(frm, "updateMakerMenu");
-                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
             }
             Assert.Equal(new[] { "kept.txt" }, shown);
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
@@ -152,37 +164,10 @@ namespace ObleNix.Tests.App
         }
 
         /// <summary>
-        /// A package saved ("Сохранить") while a folder of the list is open carries the whole list:
-        /// kept.txt, at its top, is applied.
-        /// </summary>
-        [Fact]
-        public void APackageSavedWhileAFolderIsOpenCarriesTheWholeList()
-        {
-            string folder = TempFolder();
-            string kept = Path.Combine(folder, "kept.txt");
-            File.WriteAllText(kept, "новый файл");
-            string package = Path.Combine(folder, "update.upd");
-            using (main_frm frm = AppEnvironment.Start())
-            using (var driver = new DialogDriver(kept, package, package))
-            {
-                UiHost.When<UpdateMakerForm>(maker =>
-                {
-                    maker.Find<Button>("btnAddFile").PerformClick();
-                    OpenNewFolder(maker.Find<VirtualFolder>("virtualFolder1"), "sub");
-                    Click(maker, "Сохранить");
-                    Click(maker, "Применить обновление");
-                    Click(maker, "Закрыть");
-                });
-                UserInput.Menu(frm, "updateMakerMenu");
-                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
-            }
-            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
-        }
-
-        /// <summary>
         /// A package with a folder: kept.txt at its top, and inner.txt in a folder made with
         /// "Добавить директорию" and opened; saved while that folder is open, it carries both
-        /// files, and applied, it puts inner.txt into that folder of the program folder.
+        /// files, the one outside that folder too, and applied, it puts inner.txt into that
+        /// folder of the program folder.
         /// </summary>
         [Fact]
         public void APackageWithAFolderIsSavedWholeAndApplied()
@@ -195,18 +180,13 @@ namespace ObleNix.Tests.App
             using (main_frm frm = AppEnvironment.Start())
             using (var driver = new DialogDriver(kept, inner, package, package))
             {
-                UiHost.When<UpdateMakerForm>(maker =>
+                MakeAndApply(frm, driver, maker =>
                 {
                     VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
                     maker.Find<Button>("btnAddFile").PerformClick();
                     OpenNewFolder(files, "sub");
                     maker.Find<Button>("btnAddFile").PerformClick();
-                    Click(maker, "Сохранить");
-                    Click(maker, "Применить обновление");
-                    Click(maker, "Закрыть");
                 });
-                UserInput.Menu(frm, "updateMakerMenu");
-                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
             }
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
             Assert.Equal("файл папки", File.ReadAllText(GlobSet.AppPath + "sub/inner.txt"));
@@ -227,21 +207,16 @@ namespace ObleNix.Tests.App
             using (main_frm frm = AppEnvironment.Start())
             using (var driver = new DialogDriver(kept, removed, package, package))
             {
-                UiHost.When<UpdateMakerForm>(maker =>
+                MakeAndApply(frm, driver, maker =>
                 {
                     VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
                     maker.Find<Button>("btnAddFile").PerformClick();
                     OpenNewFolder(files, "sub");
                     maker.Find<Button>("btnAddFile").PerformClick();
-                    ListViewItem item = Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i]).Single(i => i.Text == "removed.txt");
+                    ListViewItem item = Item(files, "removed.txt");
                     UserInput.Click(files, new System.Drawing.Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + 5));
                     maker.Find<Button>("btnRemoveFile").PerformClick();
-                    Click(maker, "Сохранить");
-                    Click(maker, "Применить обновление");
-                    Click(maker, "Закрыть");
                 });
-                UserInput.Menu(frm, "updateMakerMenu");
-                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
             }
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
             Assert.False(File.Exists(GlobSet.AppPath + "sub/removed.txt"));
@@ -259,15 +234,10 @@ namespace ObleNix.Tests.App
             using (main_frm frm = AppEnvironment.Start())
             using (var driver = new DialogDriver(kept, package, package))
             {
-                UiHost.When<UpdateMakerForm>(maker =>
+                MakeAndApply(frm, driver, maker =>
                 {
                     maker.Find<Button>("btnAddFile").PerformClick();
-                    Click(maker, "Сохранить");
-                    Click(maker, "Применить обновление");
-                    Click(maker, "Закрыть");
                 });
-                UserInput.Menu(frm, "updateMakerMenu");
-                Assert.Equal(new[] { "Обновление 1.0.1.0 установлено" }, driver.Messages);
             }
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
         }
