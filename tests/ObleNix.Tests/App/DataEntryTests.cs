@@ -146,10 +146,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void Form14AviaTakesTheLastDayOfATypedMonthShorterThanTheDay()
         {
-            var errors = new System.Collections.Generic.List<Exception>();
-            System.Threading.ThreadExceptionEventHandler record = (sender, e) => errors.Add(e.Exception);
-            Application.ThreadException += record;
-            try
+            Assert.Empty(UiHost.Errors(() =>
             {
                 using (main_frm frm = AppEnvironment.Start())
                 {
@@ -165,12 +162,7 @@ namespace ObleNix.Tests.App
                     grid.contextMenugrid.Items["Add"].PerformClick();
                     UiHost.Until(() => UiHost.Count("select count(*) from avia_14 where date(nDrYear) = '1980-11-30'") == 1);
                 }
-            }
-            finally
-            {
-                Application.ThreadException -= record;
-            }
-            Assert.Empty(errors);
+            }));
         }
 
         /// <summary>

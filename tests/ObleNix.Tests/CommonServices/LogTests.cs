@@ -46,10 +46,7 @@ namespace ObleNix.Tests.CommonServices
         [Fact]
         public void LogViewControlDrawsItsRowsWithoutAHeaderSurface()
         {
-            var errors = new System.Collections.Generic.List<Exception>();
-            System.Threading.ThreadExceptionEventHandler record = (sender, e) => errors.Add(e.Exception);
-            Application.ThreadException += record;
-            try
+            Assert.Empty(ObleNix.Tests.CommonUI.UiHost.Errors(() =>
             {
                 System.Data.DataTable log = new System.Data.DataTable();
                 foreach (string column in new[] { "dDate", "cUserID", "cMsg", "cXml" })
@@ -67,12 +64,7 @@ namespace ObleNix.Tests.CommonServices
                     ObleNix.Tests.CommonUI.UiHost.Pump(500);
                     Assert.Equal(1, list.Items.Count);
                 }
-            }
-            finally
-            {
-                Application.ThreadException -= record;
-            }
-            Assert.Empty(errors);
+            }));
         }
     }
 }

@@ -225,6 +225,23 @@ namespace ObleNix.Tests.CommonUI
             }
         }
 
+        /// <summary> The errors the UI thread raised (Application.ThreadException) while the action ran. </summary>
+        public static List<Exception> Errors(Action act)
+        {
+            var errors = new List<Exception>();
+            System.Threading.ThreadExceptionEventHandler record = (sender, e) => errors.Add(e.Exception);
+            Application.ThreadException += record;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Application.ThreadException -= record;
+            }
+            return errors;
+        }
+
         public static void Pump(int ms = 200)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);
