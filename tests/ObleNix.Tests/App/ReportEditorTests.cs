@@ -57,25 +57,26 @@ namespace ObleNix.Tests.App
         {
             using (main_frm frm = AppEnvironment.Start())
             {
-                bool admin = false, operatorToo = true;
-                UiHost.When<ReportEditor>(editor =>
-                {
-                    UserInput.Keys(editor.Find<TreeView>("treeUser"), "j", "n", "x", "t", "n");
-                    admin = editor.Find<Button>("btnImportXml").Visible;
-                    editor.Close();
-                });
-                UserInput.Menu(frm, "reportEditorMenu");
+                bool admin = ImportShownAfterTheKeySequence(frm);
                 GlobSet.CMFC.CurrentUser.UserState = ObleNixUserType.Operator;
-                UiHost.When<ReportEditor>(editor =>
-                {
-                    UserInput.Keys(editor.Find<TreeView>("treeUser"), "j", "n", "x", "t", "n");
-                    operatorToo = editor.Find<Button>("btnImportXml").Visible;
-                    editor.Close();
-                });
-                UserInput.Menu(frm, "reportEditorMenu");
+                bool operatorToo = ImportShownAfterTheKeySequence(frm);
                 Assert.True(admin);
                 Assert.False(operatorToo);
             }
+        }
+
+        /// <summary> Whether the editor, opened from the menu, shows its import button once J, N, X, T, N are typed. </summary>
+        private static bool ImportShownAfterTheKeySequence(main_frm frm)
+        {
+            bool shown = false;
+            UiHost.When<ReportEditor>(editor =>
+            {
+                UserInput.Keys(editor.Find<TreeView>("treeUser"), "j", "n", "x", "t", "n");
+                shown = editor.Find<Button>("btnImportXml").Visible;
+                editor.Close();
+            });
+            UserInput.Menu(frm, "reportEditorMenu");
+            return shown;
         }
 
         /// <summary>
