@@ -78,8 +78,9 @@ namespace ObleNix.Tests.Torsalin
         }
 
         /// <summary>
-        /// Rows inserted above a formula move its references, three-letter columns too, and a
-        /// function name that ends in digits (LOG10, ATAN2) is no reference: it stays as it is.
+        /// Rows inserted above a formula move its references, three-letter columns and absolute
+        /// ones too (with their $ markers), and a function name that ends in digits (LOG10, ATAN2)
+        /// is no reference: it stays as it is.
         /// </summary>
         [Fact]
         public void InsertedRowsMoveAFormulasReferencesButNotItsFunctionNames()
@@ -92,7 +93,7 @@ namespace ObleNix.Tests.Torsalin
                 writer.SetCellValue("A", 1, "строка");
                 writer.SetCellValue("A", 12, 100);
                 writer.SetCellValue("B", 12, 4);
-                writer.SetCellFormula("C", 12, "LOG10(A12)/B12+ATAN2(A12,B12)+SUM(AAA12:ABC12)");
+                writer.SetCellFormula("C", 12, "LOG10(A12)/B12+ATAN2(A12,B12)+SUM(AAA12:ABC12)+$A$12*A$12");
                 writer.InsertRows(1, 2);
                 writer.Save();
             }

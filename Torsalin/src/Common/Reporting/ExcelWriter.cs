@@ -1574,7 +1574,7 @@ namespace Torsalin.Common.Reporting
             // markers, and a row that does not start with 0. Letters and digits are no delimiters,
             // and no reference is followed by "(", so a function name such as LOG10 or ATAN2 is
             // left as it is.
-            string pattern = @"[,:<>= \(\)\*\+\-/\\](${0,1}[a-zA-Z]{1,3}${0,1}[1-9][0-9]*)[,:<>= \)\+\*\-/\\]";
+            string pattern = @"[,:<>= \(\)\*\+\-/\\](\${0,1}[a-zA-Z]{1,3}\${0,1}[1-9][0-9]*)[,:<>= \)\+\*\-/\\]";
 
             var m = Regex.Match(formula, pattern);
             while (m.Success)
@@ -1588,14 +1588,15 @@ namespace Torsalin.Common.Reporting
                 var colName = this.GetCellColumnName(cr);
                 var rowIndex = this.GetCellRowIndex(cr);
 
-                // References below the insertion point move down by the inserted count. With start
-                // row 5 and 3 inserted rows, =SUM(B6) becomes =SUM(B9). A negative count also
-                // moves a reference that sits on the start row itself.
+                // References below the insertion point move down by the inserted count and keep
+                // their $ markers. With start row 5 and 3 inserted rows, =SUM(B6) becomes
+                // =SUM(B9) and =$B$6 becomes =$B$9. A negative count also moves a reference that
+                // sits on the start row itself.
                 if (rowIndex > startRowIndex || (rowIndex >= startRowIndex && rowsInserted < 0))
                 {
                     rowIndex = rowIndex + rowsInserted;
 
-                    var value = colName + rowIndex.ToString();
+                    var value = m.Groups[1].Value.TrimEnd("0123456789".ToCharArray()) + rowIndex.ToString();
 
                     result += value;
 
