@@ -29,6 +29,8 @@ namespace ObleNix.Tests.Torsalin
                 writer.SetCellValue("A", 3, 2.5);
                 writer.SetCellValue("B", 3, 4);
                 writer.SetCellFormula("C", 3, "A3+B3");
+                writer.SetCellValue("AA", 3, "итог");
+                writer.SetCellValue("D", 3, "после C");
                 writer.SetCellValue("A", 5, "шаблон");
                 uint font = writer.CreateFontStyle("Arial", 12, isBold: true);
                 uint border = writer.CreateBorderStyle(BorderStyle.Thin, BorderStyle.Double);
@@ -62,6 +64,8 @@ namespace ObleNix.Tests.Torsalin
                 Assert.Equal("2024", cell("B2").CellValue.Text);
                 Assert.Equal("A3+B3", cell("C3").CellFormula.Text);
                 Assert.Equal("2.5", cell("A3").CellValue.Text);
+                Assert.Equal(new[] { "A3", "B3", "C3", "D3", "AA3" },
+                    sheet.Descendants<Row>().Single(r => r.RowIndex == 3).Elements<Cell>().Select(c => c.CellReference.Value));
                 Assert.Equal(new[] { "1", "один", "2", "два" },
                     new[] { cell("A5").CellValue.Text, cell("B5").InnerText, cell("A6").CellValue.Text, cell("B6").InnerText });
                 Assert.Equal("A1:C1", sheet.Descendants<MergeCell>().Single().Reference.Value);

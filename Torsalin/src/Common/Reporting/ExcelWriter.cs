@@ -1456,9 +1456,10 @@ namespace Torsalin.Common.Reporting
                 // The column letters are found by deleting the row digits from the reference:
                 // "C12" in row 12 gives "C".
                 var columnRef = c.CellReference.Value.Replace(row.RowIndex.ToString(), "");
-                // A new cell goes before the first cell whose column text sorts after it. When
-                // none is found, InsertBefore with null appends it at the end of the row.
-                if (columnRef.Length >= columnName.Length && string.Compare(columnRef, columnName, true) > 0)
+                // A new cell goes before the first cell whose column comes after it, so B goes
+                // before AA. When none is found, InsertBefore with null appends it at the end of
+                // the row.
+                if (this.ColumnNameToIndex(columnRef) > columnIndex)
                 {
                     previousCell = c;
                     break;
