@@ -106,7 +106,35 @@ namespace ObleNix.Tests.Torsalin
             {
                 var sheet = doc.WorkbookPart.WorksheetParts.First().Worksheet;
                 Cell c = sheet.Descendants<Cell>().Single(x => x.CellReference == "C14");
-                Assert.Equal("LOG10(A14)/B14+ATAN2(A14,B14)+SUM(AAA14:ABC14)", c.CellFormula.Text);
+                Assert.Equal("LOG10(A14)/B14+ATAN2(A14,B14)+SUM(AAA14:ABC14)+$A$14*A$14", c.CellFormula.Text);
+            }
+        }
+
+        /// <summary>
+        /// A large table of objects, one with a null text, fills its rows: the null text gives an
+        /// empty cell.
+        /// </summary>
+        [Fact]
+        public void ALargeTableOfObjectsWithANullTextGivesAnEmptyCell()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "large.xlsx");
+            using (var writer = new ExcelManager().CreateNew(file))
+            {
+                writer.SetCellValue("A", 1, "Отчёт");
+                writer.Save();
+            }
+
+            using (var writer = new ExcelWriter(file))
+            {
+                writer.InsertLargeTable("A", 2, new[] { new Report { Name = "МЧС", Year = 2024 }, new Report { Year = 2025 } }, new[] { "Name", "Year" });
+            }
+
+            using (var doc = SpreadsheetDocument.Open(file, false))
+            {
+                var sheet = doc.WorkbookPart.WorksheetParts.First().Worksheet;
+                Assert.Equal(new[] { "Отчёт", "МЧС", "2024", "", "2025" }, sheet.Descendants<Cell>().Select(c => c.InnerText));
             }
         }
     }

@@ -2179,8 +2179,8 @@ namespace Torsalin.Common.Reporting
                     fillers.Add(new ObjectListCellFiller(propInfo, delegate(Cell curCell, object fieledValue)
                     {
                         curCell.InlineString = new InlineString();
-                        // A null property value makes ToString throw here.
-                        curCell.InlineString.Text = new Text(fieledValue.ToString());
+                        // A null property value gives empty text, as in the DataTable fillers.
+                        curCell.InlineString.Text = new Text(Convert.ToString(fieledValue));
                         curCell.DataType = new EnumValue<CellValues>(CellValues.InlineString);
                     }));
                 }
