@@ -111,11 +111,11 @@ namespace ObleNix.Tests.Torsalin
         }
 
         /// <summary>
-        /// A large table of objects, one with a null text, fills its rows: the null text gives an
-        /// empty cell.
+        /// A template whose sheet has a footer takes a large table of objects, one with a null
+        /// text: the footer keeps its text and the null text gives an empty cell.
         /// </summary>
         [Fact]
-        public void ALargeTableOfObjectsWithANullTextGivesAnEmptyCell()
+        public void ALargeTableKeepsATemplatesFooter()
         {
             string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -124,6 +124,10 @@ namespace ObleNix.Tests.Torsalin
             {
                 writer.SetCellValue("A", 1, "Отчёт");
                 writer.Save();
+            }
+            using (var doc = SpreadsheetDocument.Open(file, true))
+            {
+                doc.WorkbookPart.WorksheetParts.First().Worksheet.Append(new HeaderFooter(new OddFooter("Лист &P")));
             }
 
             using (var writer = new ExcelWriter(file))
@@ -134,6 +138,7 @@ namespace ObleNix.Tests.Torsalin
             using (var doc = SpreadsheetDocument.Open(file, false))
             {
                 var sheet = doc.WorkbookPart.WorksheetParts.First().Worksheet;
+                Assert.Equal("Лист &P", sheet.Descendants<OddFooter>().Single().Text);
                 Assert.Equal(new[] { "Отчёт", "МЧС", "2024", "", "2025" }, sheet.Descendants<Cell>().Select(c => c.InnerText));
             }
         }

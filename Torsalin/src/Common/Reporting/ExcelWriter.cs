@@ -1820,10 +1820,14 @@ namespace Torsalin.Common.Reporting
                             else
                             {
                                 // Outside SheetData, elements are copied as start and end tags
-                                // with their attributes.
+                                // with their attributes and text.
                                 if (reader.IsStartElement)
                                 {
                                     writer.WriteStartElement(reader);
+                                    // A text element, such as a header or footer, keeps its text.
+                                    var text = reader.GetText();
+                                    if (text.Length > 0)
+                                        writer.WriteString(text);
                                 }
                                 else if (reader.IsEndElement)
                                 {
