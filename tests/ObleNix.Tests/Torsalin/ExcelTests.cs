@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Torsalin.Common.Reporting;
 using Xunit;
@@ -111,11 +112,12 @@ namespace ObleNix.Tests.Torsalin
         }
 
         /// <summary>
-        /// A template whose sheet has a footer takes a large table of objects, one with a null
-        /// text: the footer keeps its text and the null text gives an empty cell.
+        /// A template whose sheet has a footer and a drawing takes a large table of objects, one
+        /// with a null text: the file stays valid, the footer keeps its text and the null text
+        /// gives an empty cell.
         /// </summary>
         [Fact]
-        public void ALargeTableKeepsATemplatesFooter()
+        public void ALargeTableKeepsATemplatesFooterAndDrawing()
         {
             string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -127,7 +129,10 @@ namespace ObleNix.Tests.Torsalin
             }
             using (var doc = SpreadsheetDocument.Open(file, true))
             {
-                doc.WorkbookPart.WorksheetParts.First().Worksheet.Append(new HeaderFooter(new OddFooter("Лист &P")));
+                var part = doc.WorkbookPart.WorksheetParts.First();
+                var drawing = part.AddNewPart<DrawingsPart>();
+                drawing.WorksheetDrawing = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
+                part.Worksheet.Append(new HeaderFooter(new OddFooter("Лист &P")), new Drawing { Id = part.GetIdOfPart(drawing) });
             }
 
             using (var writer = new ExcelWriter(file))
@@ -137,6 +142,7 @@ namespace ObleNix.Tests.Torsalin
 
             using (var doc = SpreadsheetDocument.Open(file, false))
             {
+                Assert.Empty(new OpenXmlValidator().Validate(doc).Select(e => e.Description));
                 var sheet = doc.WorkbookPart.WorksheetParts.First().Worksheet;
                 Assert.Equal("Лист &P", sheet.Descendants<OddFooter>().Single().Text);
                 Assert.Equal(new[] { "Отчёт", "МЧС", "2024", "", "2025" }, sheet.Descendants<Cell>().Select(c => c.InnerText));

@@ -1793,6 +1793,14 @@ namespace Torsalin.Common.Reporting
                 // Create a new worksheet part that replaces the previous one.
                 var wsPart = wbPart.AddNewPart<WorksheetPart>();
                 var relationshipId = wbPart.GetIdOfPart(wsPart);
+                // The new part takes over the old part's relationships under their ids, so the
+                // copied drawing, page setup and hyperlink elements still find their parts.
+                foreach (var p in previousWsPart.Parts)
+                    wsPart.AddPart(p.OpenXmlPart, p.RelationshipId);
+                foreach (var r in previousWsPart.HyperlinkRelationships)
+                    wsPart.AddHyperlinkRelationship(r.Uri, r.IsExternal, r.Id);
+                foreach (var r in previousWsPart.ExternalRelationships)
+                    wsPart.AddExternalRelationship(r.RelationshipType, r.Uri, r.Id);
 
                 // Dispose reader and writer at one time
                 using (var reader = OpenXmlReader.Create(previousWsPart))
