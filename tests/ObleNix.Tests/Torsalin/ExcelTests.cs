@@ -112,12 +112,12 @@ namespace ObleNix.Tests.Torsalin
         }
 
         /// <summary>
-        /// A template whose sheet has a footer and a drawing takes a large table of objects, one
-        /// with a null text: the file stays valid, the footer keeps its text and the null text
-        /// gives an empty cell.
+        /// A template whose sheet is protected and has a footer and a drawing takes a merge, a page
+        /// break and a large table of objects, one with a null text: the file stays valid, the
+        /// footer keeps its text and the null text gives an empty cell.
         /// </summary>
         [Fact]
-        public void ALargeTableKeepsATemplatesFooterAndDrawing()
+        public void AMergeAPageBreakAndALargeTableKeepATemplatesProtectionFooterAndDrawing()
         {
             string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -132,11 +132,14 @@ namespace ObleNix.Tests.Torsalin
                 var part = doc.WorkbookPart.WorksheetParts.First();
                 var drawing = part.AddNewPart<DrawingsPart>();
                 drawing.WorksheetDrawing = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
-                part.Worksheet.Append(new HeaderFooter(new OddFooter("Лист &P")), new Drawing { Id = part.GetIdOfPart(drawing) });
+                part.Worksheet.Append(new SheetProtection { Sheet = true }, new HeaderFooter(new OddFooter("Лист &P")),
+                    new Drawing { Id = part.GetIdOfPart(drawing) });
             }
 
             using (var writer = new ExcelWriter(file))
             {
+                writer.MergeCells("A", 1, 2, 1);
+                writer.InsertPageBreak(3);
                 writer.InsertLargeTable("A", 2, new[] { new Report { Name = "МЧС", Year = 2024 }, new Report { Year = 2025 } }, new[] { "Name", "Year" });
             }
 

@@ -1190,7 +1190,9 @@ namespace Torsalin.Common.Reporting
                 pageBreaks.Count = 0;
                 pageBreaks.ManualBreakCount = 0;
                 var sheetData = this.activeWorksheet.Descendants<SheetData>().FirstOrDefault();
-                this.activeWorksheet.Append(pageBreaks);
+                // AddChild puts the breaks where the worksheet schema wants them: after the
+                // header and footer, before a drawing, table parts and other later elements.
+                this.activeWorksheet.AddChild(pageBreaks);
             }
 
             // A break already at this row is left alone, so repeated calls add nothing.
@@ -1230,10 +1232,9 @@ namespace Torsalin.Common.Reporting
             if (mergeCells == null)
             {
                 mergeCells = new MergeCells();
-                var sheetData = this.activeWorksheet.Descendants<SheetData>().FirstOrDefault();
-                // MergeCells is placed directly after SheetData, which it follows in the worksheet
-                // schema.
-                this.activeWorksheet.InsertAfter(mergeCells, sheetData);
+                // MergeCells is placed where the worksheet schema wants it: after SheetData and a
+                // sheet protection or auto filter, before the page setup.
+                this.activeWorksheet.AddChild(mergeCells);
             }
 
             var r1 = column + row;
