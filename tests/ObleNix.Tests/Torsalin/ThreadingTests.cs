@@ -96,6 +96,25 @@ namespace ObleNix.Tests.Torsalin
         }
 
         [Fact]
+        public void PoolDisposedWithoutShutdownStopsItsWorkers()
+        {
+            var pool = new global::Torsalin.Common.Threading.ThreadPool(1, 10);
+            var job = new Job();
+            job.Gate.Reset();
+            try
+            {
+                pool.Execute(job, null);
+                WaitFor(() => pool.Count == 1);
+                pool.Dispose();
+                WaitFor(() => pool.Count == 0);
+            }
+            finally
+            {
+                job.Gate.Set();
+            }
+        }
+
+        [Fact]
         public void SchedulesComputeNextRunTimes()
         {
             var daily = new DailySchedule(null, null, new TimeSpan(10, 0, 0), null, 0, true);

@@ -75,10 +75,12 @@ namespace Torsalin.Common.Threading
 		// Dispose (освобождение ресурсов)
 		private void Dispose( bool disposing )
 		{
-			// Only the wait handles and the queue are closed here. The control thread and the
-			// workers are not stopped.
+			// A pool not shut down yet is shut down first, so the control thread and the workers
+			// stop before the wait handles and the queue are closed.
 			if ( !this.disposed)
 			{
+				if ( disposing && !shutdownFlag )
+					Shutdown( );
 				// очищаем lock-объекты
 				if ( stopEvent != null )
 				{
@@ -90,10 +92,13 @@ namespace Torsalin.Common.Threading
 					newTaskEvent.Close( );
 					newTaskEvent = null;
 				}
-				if ( workerDoneEvent != null )
+				lock ( this )
 				{
-					workerDoneEvent.Close( );
-					workerDoneEvent = null;
+					if ( workerDoneEvent != null )
+					{
+						workerDoneEvent.Close( );
+						workerDoneEvent = null;
+					}
 				}
 				if ( taskQueue != null )
 				{
@@ -371,8 +376,10 @@ namespace Torsalin.Common.Threading
                 worker.Dispose( );
                 // уменьшаем число используемых потоков
                 workersCount--;
-                // говорим, что поток завершил свою работу
-                workerDoneEvent.Set( );
+                // говорим, что поток завершил свою работу; a worker aborted by Dispose may get
+                // here after the event is closed
+                if ( workerDoneEvent != null )
+                    workerDoneEvent.Set( );
             }
         }
 
