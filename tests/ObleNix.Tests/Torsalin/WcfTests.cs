@@ -178,6 +178,11 @@ namespace ObleNix.Tests.Torsalin.Wcf
         public void Update(EntityStateEntry entry) { Interlocked.Increment(ref Updates); }
     }
 
+    public class FailingListener : IContextListener
+    {
+        public void Update(EntityStateEntry entry) { throw new InvalidOperationException("closed"); }
+    }
+
     public class WcfTests
     {
         private static int FreePort()
@@ -207,6 +212,33 @@ namespace ObleNix.Tests.Torsalin.Wcf
                     Assert.Equal(i, listener.Updates);
                     context.CloseConnection();
                     context.Open();
+                }
+            }
+        }
+
+        [Fact]
+        public void ClientContextKeepsNotifyingAfterAListenerFails()
+        {
+            RC.Register<ILog>(new MetadataTests.CapturingLog());
+            var callback = new ClientContextCallback();
+            var listener = new CountingListener();
+            var user = new User { Login = "ias", SessionId = Guid.NewGuid() };
+            using (var context = new ClientContext(typeof(LocalContextClient), "net.tcp://localhost:1/Context", user, callback, (UserInfo)null, false))
+            {
+                // a notification before the first subscription
+                callback.Notify(new List<EntityStateEntry> { new EntityStateEntry(new Item { Id = 1 }, System.Data.EntityState.Modified) });
+                for (int wait = 0; wait < 50 && callback.ChangeEvents.Count > 0; wait++)
+                    Thread.Sleep(10);
+                Thread.Sleep(100);
+                // the failing listener is dropped; its remote unsubscribe fails (the client has no Unsubscribe)
+                context.Subscribe(new FailingListener());
+                context.Subscribe(listener);
+                for (int i = 1; i <= 2; i++)
+                {
+                    callback.Notify(new List<EntityStateEntry> { new EntityStateEntry(new Item { Id = i }, System.Data.EntityState.Modified) });
+                    for (int wait = 0; wait < 500 && listener.Updates < i; wait++)
+                        Thread.Sleep(10);
+                    Assert.Equal(i, listener.Updates);
                 }
             }
         }

@@ -47,7 +47,7 @@ namespace Torsalin.Common.Querying
         internal object _callbackInstance = null;
         internal object Client { get; private set; }
         private readonly object listenersSyncObject = new object();
-        private List<ClientSubscription> tmpSubscribtions;
+        private List<ClientSubscription> tmpSubscribtions = new List<ClientSubscription>();
         private bool needUpdateSubscribtionsList;
         private Thread notifyThread;
         private ManualResetEvent stopEvent = new ManualResetEvent(false);
@@ -1856,6 +1856,11 @@ namespace Torsalin.Common.Querying
                                 try
                                 {
                                     Unsubscribe(clientSubscribe);
+                                }
+                                catch (TorsalinException)
+                                {
+                                    // the subscription is already dropped here; a failed remote
+                                    // unsubscribe must not end the notify thread
                                 }
                                 finally
                                 {
