@@ -15,6 +15,7 @@ using Data.GalnoLin.Client.WcfGalretiaEntities;
 using Torsalin.Common.Environment;
 using Torsalin.Common.Net;
 using Torsalin.Common.Querying;
+using Torsalin.Common.Querying.Condition;
 using Torsalin.Common.WCF;
 using Torsalin.Interfaces.Environment;
 using Torsalin.Interfaces.Logging;
@@ -183,6 +184,11 @@ namespace ObleNix.Tests.Torsalin.Wcf
         public void Update(EntityStateEntry entry) { throw new InvalidOperationException("closed"); }
     }
 
+    public class AnyItem : ICondition
+    {
+        public bool IsSatisfied(object value) { return value is Item; }
+    }
+
     public class WcfTests
     {
         private static int FreePort()
@@ -233,12 +239,18 @@ namespace ObleNix.Tests.Torsalin.Wcf
                 // the failing listener is dropped; its remote unsubscribe fails (the client has no Unsubscribe)
                 context.Subscribe(new FailingListener());
                 context.Subscribe(listener);
+                // a condition subscription set up without parameters
+                var conditioned = new CountingListener();
+                var subscription = new ClientSubscription(conditioned);
+                subscription.SetObjectQuery(typeof(AnyItem).AssemblyQualifiedName, null);
+                context.Subscribe(subscription);
                 for (int i = 1; i <= 2; i++)
                 {
                     callback.Notify(new List<EntityStateEntry> { new EntityStateEntry(new Item { Id = i }, System.Data.EntityState.Modified) });
-                    for (int wait = 0; wait < 500 && listener.Updates < i; wait++)
+                    for (int wait = 0; wait < 500 && (listener.Updates < i || conditioned.Updates < i); wait++)
                         Thread.Sleep(10);
                     Assert.Equal(i, listener.Updates);
+                    Assert.Equal(i, conditioned.Updates);
                 }
             }
         }

@@ -354,7 +354,8 @@ namespace Torsalin.Common.Querying
 								throw new TorsalinException(String.Format("Ошибка при создании реализации объекта для проверки '{0}'.", conditionTypeName));
 							}
 
-							foreach (DictionaryEntry parameter in conditionParameters)
+							// SetObjectQuery takes a null parameter table: it sets no properties.
+							foreach (DictionaryEntry parameter in conditionParameters ?? new Hashtable())
 							{
 								try
 								{
