@@ -64,6 +64,9 @@ namespace ObleNix.Tests.Torsalin.Wcf
         [OperationContract]
         [FaultContract(typeof(AuthenticationFault))]
         GetObjectsResponse GetObjects(GetObjectsRequest request);
+
+        [OperationContract]
+        SaveObjectsResponse SaveObjects(SaveObjectsRequest request);
     }
 
     [MessageContract]
@@ -100,6 +103,21 @@ namespace ObleNix.Tests.Torsalin.Wcf
         [DataMember] public List<object> GetObjectsResult;
     }
 
+    [DataContract(Namespace = "ns")]
+    [KnownType(typeof(Item))]
+    public class SaveObjectsRequest
+    {
+        [DataMember] public UserInfo user;
+        [DataMember] public object obj;
+        public SaveObjectsRequest() { }
+        public SaveObjectsRequest(UserInfo user, object obj) { this.user = user; this.obj = obj; }
+    }
+
+    [DataContract(Namespace = "ns")]
+    public class SaveObjectsResponse
+    {
+    }
+
     public class AuthClient : ClientBase<IAuthService>, IAuthService
     {
         public AuthClient(Binding binding, EndpointAddress address) : base(binding, address) { }
@@ -111,6 +129,7 @@ namespace ObleNix.Tests.Torsalin.Wcf
         public ContextClient(Binding binding, EndpointAddress address) : base(binding, address) { }
         public PingResponse Ping(PingRequest request) { return Channel.Ping(request); }
         public GetObjectsResponse GetObjects(GetObjectsRequest request) { return Channel.GetObjects(request); }
+        public SaveObjectsResponse SaveObjects(SaveObjectsRequest request) { return Channel.SaveObjects(request); }
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
@@ -136,6 +155,12 @@ namespace ObleNix.Tests.Torsalin.Wcf
             var body = new Replace { From = query.Parameters[0], To = source }.Visit(query.Body);
             var result = Expression.Lambda<Func<IQueryable<Item>>>(body).Compile()();
             return new GetObjectsResponse { GetObjectsResult = result.Cast<object>().ToList() };
+        }
+
+        public SaveObjectsResponse SaveObjects(SaveObjectsRequest request)
+        {
+            Items.Add((Item)request.obj);
+            return new SaveObjectsResponse();
         }
 
         private class Replace : ExpressionVisitor
@@ -256,7 +281,7 @@ namespace ObleNix.Tests.Torsalin.Wcf
         }
 
         [Fact]
-        public void ClientAuthenticatesAndQueriesServiceHostedByServiceHostManager()
+        public void ClientAuthenticatesSavesAndQueriesServiceHostedByServiceHostManager()
         {
             // Mono's net.tcp listener does not share a port between hosts: each service gets its own.
             int tcp = FreePort(), tcp2 = FreePort(), http = FreePort(), http2 = FreePort();
@@ -286,9 +311,11 @@ namespace ObleNix.Tests.Torsalin.Wcf
                     string contextRoot = string.Format("net.tcp://localhost:{0}/X", tcp2);
                     using (var context = new ClientContext(typeof(ContextClient), contextRoot + "/Context/Context", user, null, (UserInfo)null, false))
                     {
+                        // Item has no change tracker: the object is saved once
+                        context.SaveObject(new Item { Id = 4, Year = 2024 });
                         int year = 2024;
                         var items = context.GetList<Item>(q => q.Where(i => i.Year == year).OrderByDescending(i => i.Id));
-                        Assert.Equal(new[] { 3, 2 }, items.Select(i => i.Id).ToArray());
+                        Assert.Equal(new[] { 4, 3, 2 }, items.Select(i => i.Id).ToArray());
                     }
                 }
                 finally

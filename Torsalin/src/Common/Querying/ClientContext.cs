@@ -974,11 +974,11 @@ namespace Torsalin.Common.Querying
                         {
                             ApplyHeadersToContext();
                             CallSaveObject(_user, obj);
+                            // An object whose assembly has no change tracker is saved as it is.
                             var methodObj = obj.GetType().Assembly.GetType(obj.GetType().Namespace + ".ObjectWithChangeTrackerExtensions")
-                                .GetMethods().Where(meth => meth.Name == "MarkAsUnchanged").FirstOrDefault();
+                                ?.GetMethods().Where(meth => meth.Name == "MarkAsUnchanged").FirstOrDefault();
                             if (methodObj != null)
-                                methodObj = methodObj.MakeGenericMethod(new Type[] { obj.GetType() });
-                            methodObj.Invoke(null, new object[] { obj });
+                                methodObj.MakeGenericMethod(new Type[] { obj.GetType() }).Invoke(null, new object[] { obj });
                             break;
                         }
                     }
