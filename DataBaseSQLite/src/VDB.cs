@@ -314,11 +314,9 @@ namespace DataBaseSQLite
                 {
                     foreach (KeyValuePair<Thread, IVDB> p in _threadCons)
                     {
-                        // Only threads in exactly Stopped or Aborted state are collected. A
-                        // combined state, such as Stopped together with Background, does not
-                        // compare equal to either value, so those entries stay.
-                        if (p.Key.ThreadState == System.Threading.ThreadState.Stopped ||
-                            p.Key.ThreadState == System.Threading.ThreadState.Aborted)
+                        // Threads whose state has the Stopped or Aborted flag are collected, also
+                        // when it comes with others, such as Background or AbortRequested.
+                        if ((p.Key.ThreadState & (System.Threading.ThreadState.Stopped | System.Threading.ThreadState.Aborted)) != 0)
                         {
                             deleteThreadList.Add(p);
                         }

@@ -64,24 +64,34 @@ namespace ObleNix.Tests.Database
         }
 
         [Fact]
-        public void EachThreadGetsItsOwnConnection()
+        public void EachThreadGetsItsOwnConnectionClosedWhenTheThreadEnds()
         {
             SampleDatabase.Open("vdb_threads", FlightsTable);
             SQLiteConnection main = VDB.SystemSQLConnection;
             SQLiteConnection other = null;
             int rows = -1;
+            var connected = new ManualResetEvent(false);
 
             Thread thread = new Thread(() =>
             {
                 rows = VDB.SQLExec("select * from Flights").Rows.Count;
                 other = VDB.SystemSQLConnection;
+                connected.Set();
+                Thread.Sleep(Timeout.Infinite);
             });
+            // a background thread the pool aborts (ThreadPool.Cancel): its state carries more flags than Stopped
+            thread.IsBackground = true;
             thread.Start();
+            Assert.True(connected.WaitOne(10000));
+            var disposed = new ManualResetEvent(false);
+            other.Disposed += delegate { disposed.Set(); };
+            thread.Abort();
             thread.Join();
 
             Assert.Equal(0, rows);
-            Assert.NotNull(other);
             Assert.NotSame(main, other);
+            // stopped threads' connections are collected once a second
+            Assert.True(disposed.WaitOne(3 * VDB.CONST_PROCESSENDED_CHECKINTERVAL));
         }
 
         [Fact]
