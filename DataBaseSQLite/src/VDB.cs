@@ -643,9 +643,9 @@ namespace DataBaseSQLite
             }
             else if (t == typeof(decimal) || t == typeof(float) || t == typeof(double))
             {
-                // Converts in the current culture after swapping "." for ",". This suits a culture
-                // that uses a comma decimal separator.
-                return Convert.ChangeType(str.Replace('.', ','), t);
+                // Converts in the invariant culture after swapping "," for ".", so "1.5" (as
+                // GetString writes it) and "1,5" both read as one and a half in any culture.
+                return Convert.ChangeType(str.Replace(',', '.'), t, CultureInfo.InvariantCulture);
             }
             else
             {

@@ -1028,7 +1028,9 @@ namespace DataBaseSQLite
             }
             else if (t.IsEnum)
                     return Parse(t, str);
-            return Convert.ChangeType((t == typeof(Decimal) || t == typeof(float))? str.Replace('.', ',') : str, t);
+            if (t == typeof(Decimal) || t == typeof(float))
+                return Convert.ChangeType(str.Replace(',', '.'), t, System.Globalization.CultureInfo.InvariantCulture);
+            return Convert.ChangeType(str, t);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data.SQLite;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using DataBaseSQLite;
@@ -129,6 +130,24 @@ namespace ObleNix.Tests.Database
             {
                 release.Set();
                 holders.ForEach(h => h.Join());
+            }
+        }
+
+        [Fact]
+        public void DecimalTextReadsBackWithItsValueInAnEnglishCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+            try
+            {
+                // GetString writes a decimal with a dot; a Russian ToString gives a comma
+                Assert.Equal(1.5m, VDB.GetObject(VDB.GetString(1.5m).Trim('\''), typeof(decimal)));
+                Assert.Equal(1.5m, VDB.GetObject("1,5", typeof(decimal)));
+                Assert.Equal(0.25, VDB.GetObject("0.25", typeof(double)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 
