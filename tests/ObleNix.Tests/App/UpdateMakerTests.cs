@@ -222,6 +222,22 @@ namespace ObleNix.Tests.App
             Assert.False(File.Exists(GlobSet.AppPath + "sub/removed.txt"));
         }
 
+        /// <summary>
+        /// A file list whose folder no window has set yet takes a file added to it into the top of
+        /// its package.
+        /// </summary>
+        [Fact]
+        public void AFileListWithNoFolderSetTakesAFileIntoItsTop()
+        {
+            string kept = Path.Combine(TempFolder(), "kept.txt");
+            File.WriteAllText(kept, "новый файл");
+            using (var files = new VirtualFolder())
+            {
+                files.AddFile(kept);
+                Assert.Equal(new[] { "kept.txt" }, files.AllVirtualFilesList.Select(Path.GetFileName));
+            }
+        }
+
         /// <summary> A file from a folder named in Russian is packed and applied with its content. </summary>
         [Fact]
         public void AFileFromAFolderNamedInRussianIsPackedAndApplied()

@@ -11,7 +11,7 @@ namespace Common.CustomControls.VirtualFolder
     public class VirtualFolder : ListView
     {
         private String _TempPath;
-        private String _CurrentVirtualPath;
+        private String _CurrentVirtualPath = "\\";
         public String[] CurrentDirectories
         {
             get
