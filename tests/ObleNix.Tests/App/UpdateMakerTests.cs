@@ -223,6 +223,36 @@ namespace ObleNix.Tests.App
         }
 
         /// <summary>
+        /// A package without files loaded ("Загрузить") over a listed file empties the list: the
+        /// file added then is the only one listed, and the package saved then carries it alone.
+        /// </summary>
+        [Fact]
+        public void APackageWithoutFilesLoadedLeavesTheListToTheFilesAddedThen()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
+            File.WriteAllText(kept, "новый файл");
+            File.WriteAllText(removed, "лишний файл");
+            string empty = Path.Combine(folder, "empty.upd"), package = Path.Combine(folder, "update.upd");
+            string[] shown = null;
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(empty, removed, empty, kept, package, package))
+            {
+                MakeAndApply(frm, driver, maker =>
+                {
+                    Click(maker, "Сохранить");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    Click(maker, "Загрузить");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    shown = Shown(maker.Find<VirtualFolder>("virtualFolder1"));
+                });
+            }
+            Assert.Equal(new[] { "kept.txt" }, shown);
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
+            Assert.False(File.Exists(GlobSet.AppPath + "removed.txt"));
+        }
+
+        /// <summary>
         /// A file list whose folder no window has set yet takes a file added to it into the top of
         /// its package.
         /// </summary>

@@ -141,9 +141,9 @@ namespace Common.CustomControls.VirtualFolder
 
         public void AddVirtualFile(String VirtualFileName, String RealFileName)
         {
-            // The root may have been removed by Clear, so it is recreated, as is the folder of a
-            // name that has one. This entry goes under the root, not the current folder, so the
-            // list then shows the root, counted afresh.
+            // The root is recreated if it is missing, as is the folder of a name that has one.
+            // This entry goes under the root, not the current folder, so the list then shows the
+            // root, counted afresh.
             if (!Directory.Exists(_TempPath))
                 Directory.CreateDirectory(_TempPath);
             Directory.CreateDirectory(Path.GetDirectoryName(_TempPath + @"\" + VirtualFileName));
@@ -240,7 +240,11 @@ namespace Common.CustomControls.VirtualFolder
 
         public void Clear()
         {
+            // The emptied root is made again and shown afresh, so the entries added next go into
+            // it and the list forgets the removed ones.
             Dispose();
+            Directory.CreateDirectory(_TempPath);
+            CurrentDirectory = "\\";
         }
 
         public void Delete()
