@@ -87,8 +87,8 @@ namespace ObleNix.Tests.App
             return Enumerable.Range(0, files.VirtualListSize).Select(i => files.Items[i].Text).ToArray();
         }
 
-        /// <summary> A folder made with the list's "Добавить директорию" and opened with a double click. </summary>
-        private static void OpenNewFolder(VirtualFolder files, string name)
+        /// <summary> A folder made with the list's "Добавить директорию". </summary>
+        private static ListViewItem NewFolder(VirtualFolder files, string name)
         {
             UiHost.When<Form>(box =>
             {
@@ -96,7 +96,13 @@ namespace ObleNix.Tests.App
                 ((Button)box.AcceptButton).PerformClick();
             });
             files.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Добавить директорию").PerformClick();
-            ListViewItem item = Item(files, name);
+            return Item(files, name);
+        }
+
+        /// <summary> A folder made with the list's "Добавить директорию" and opened with a double click. </summary>
+        private static void OpenNewFolder(VirtualFolder files, string name)
+        {
+            ListViewItem item = NewFolder(files, name);
             UserInput.Xdotool("mousemove --window " + files.Handle.ToInt64() + " " + (item.Bounds.X + item.Bounds.Width / 2) + " " + (item.Bounds.Y + 5) + " click --repeat 2 --delay 80 1");
         }
 
@@ -220,6 +226,36 @@ namespace ObleNix.Tests.App
             }
             Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
             Assert.False(File.Exists(GlobSet.AppPath + "sub/removed.txt"));
+        }
+
+        /// <summary>
+        /// A folder clicked and removed with "Удалить", which is pressed again: the second press
+        /// removes nothing more, and the file beside the folder stays listed and packed.
+        /// </summary>
+        [Fact]
+        public void UdalitPressedAgainAfterAFolderIsRemovedRemovesNothingMore()
+        {
+            string folder = TempFolder();
+            string kept = Path.Combine(folder, "kept.txt");
+            File.WriteAllText(kept, "новый файл");
+            string package = Path.Combine(folder, "update.upd");
+            string[] shown = null;
+            using (main_frm frm = AppEnvironment.Start())
+            using (var driver = new DialogDriver(kept, package, package))
+            {
+                MakeAndApply(frm, driver, maker =>
+                {
+                    VirtualFolder files = maker.Find<VirtualFolder>("virtualFolder1");
+                    maker.Find<Button>("btnAddFile").PerformClick();
+                    ListViewItem item = NewFolder(files, "sub");
+                    UserInput.Click(files, new System.Drawing.Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + 5));
+                    maker.Find<Button>("btnRemoveFile").PerformClick();
+                    maker.Find<Button>("btnRemoveFile").PerformClick();
+                    shown = Shown(files);
+                });
+            }
+            Assert.Equal(new[] { "kept.txt" }, shown);
+            Assert.Equal("новый файл", File.ReadAllText(GlobSet.AppPath + "kept.txt"));
         }
 
         /// <summary>

@@ -264,6 +264,8 @@ namespace Common.CustomControls.VirtualFolder
                         _tempItems.Remove(li);
                         VirtualListSize--;
                     }
+            // The deleted items are no longer selected, so a second Delete removes nothing more.
+            _selItems.Clear();
         }
 
         private void VirtualFolder_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
