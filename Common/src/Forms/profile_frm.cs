@@ -158,8 +158,12 @@ namespace Common.Forms
 				if (isEditable)
 				{
 					// The stored status is used directly as the combo index, so it must stay
-					// within 0..2 and follow the item order.
-					cbStatus.SelectedIndex = Convert.ToInt32(_tb.Rows[0]["status"]);
+					// within 0..2 and follow the item order. No status (null) selects 2, Гость, as the
+					// read-only branch below shows it.
+					if (_tb.Rows[0]["status"] != DBNull.Value)
+						cbStatus.SelectedIndex = Convert.ToInt32(_tb.Rows[0]["status"]);
+					else
+						cbStatus.SelectedIndex = 2;
 				}
 				else
 				{
