@@ -467,9 +467,8 @@ namespace Common
 
 					}
  
-					// When SelStart is 0 this test reads Text[0], and on an empty Text the indexer
-					// throws.
-					if (Text[this.SelStart] ==':'||Text[this.SelStart] =='.' || Text[this.SelStart]==' ')
+					// An empty Text (the empty special phrase) has no character to test or replace.
+					if (Text.Length!=this.SelStart && (Text[this.SelStart] ==':'||Text[this.SelStart] =='.' || Text[this.SelStart]==' '))
 						this.SelStart=SelStart-1;
 
 					if (Text.Length!=this.SelStart)

@@ -203,6 +203,30 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary>
+        /// Backspace in a date box that holds the empty phrase (no date, as GeneralValue takes
+        /// SpecialStringDateEnum.NULL): the box stays empty, and the key raises no error.
+        /// </summary>
+        [Fact]
+        public void BackspaceInADateBoxThatHoldsTheEmptyPhraseRaisesNoError()
+        {
+            using (AppEnvironment.Start())
+            using (var form = new Form())
+            using (var close = new Timer { Interval = 500 })
+            {
+                var box = new ExtDataTimeBox { GeneralValue = SpecialStringDateEnum.NULL };
+                form.Controls.Add(box);
+                close.Tick += (sender, e) => { close.Stop(); form.Close(); };
+                UiHost.When<Form>(f =>
+                {
+                    UserInput.Send(box.timeEditBox.timeEdit1, "key --delay 30 BackSpace");
+                    close.Start();
+                });
+                Assert.Empty(UiHost.Errors(() => form.ShowDialog()));
+                Assert.Equal("", box.timeEditBox.timeEdit1.Text);
+            }
+        }
+
         /// <summary> The tallest editor's Добавить is clicked with the mouse: the screen must hold it. </summary>
         [Fact]
         public void Form3AviaEditorSavesARowWithItsAddButtonClicked()
