@@ -102,9 +102,10 @@ namespace Common
         {            
             SetValue(vVal[0]);
             // In New state a loaded non-zero value is coloured yellow as auto-set. Commas and dots
-            // are both mapped to the system separator, so "1,5" and "1.5" count alike. Empty or
-            // zero values keep the normal colour.
-            if (RECIe.EditState == CommonEnums.RowEditorState.New && !string.IsNullOrEmpty(Convert.ToString(vVal[0])) && Convert.ToDecimal(vVal[0].ToString().Replace(',', GlobSet.SystemNumberSeparator).Replace('.', GlobSet.SystemNumberSeparator)) != 0)
+            // are both mapped to the system separator, so "1,5" and "1.5" count alike. Empty, zero
+            // or non-number values keep the normal colour.
+            decimal d;
+            if (RECIe.EditState == CommonEnums.RowEditorState.New && !string.IsNullOrEmpty(Convert.ToString(vVal[0])) && decimal.TryParse(vVal[0].ToString().Replace(',', GlobSet.SystemNumberSeparator).Replace('.', GlobSet.SystemNumberSeparator), out d) && d != 0)
             {                
                 MarkAutoSet();
             }

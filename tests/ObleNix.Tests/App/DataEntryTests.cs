@@ -80,6 +80,8 @@ namespace ObleNix.Tests.App
                     Application.DoEvents();
                     ((RowEdit)editor.FireEditor.RECI.MyControls["ter"]).SetValue("T000000001");
                     ((RowEdit)editor.FireEditor.RECI.MyControls["nKat"]).SetValue("K000000001");
+                    // a text that is no number, loaded as a new row's value is loaded, is passed over
+                    ((RowEdit)editor.FireEditor.RECI.MyControls["nThisPlan"]).SetValue(new object[] { "нет" });
                     ((RowEdit)editor.FireEditor.RECI.MyControls["nThisPlan"]).SetValue(12);
                     editor.SaveBtn.PerformClick();
                     Assert.Equal(DialogResult.OK, editor.DialogResult);
