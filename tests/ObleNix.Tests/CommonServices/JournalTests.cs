@@ -71,6 +71,27 @@ namespace ObleNix.Tests.CommonServices
             }
         }
 
+        /// <summary>
+        /// An entry whose text holds no key values (journaled with a plain descriptor), loaded into
+        /// a RecItem as RecDiffView loads its list, is taken out of the set and left without cID,
+        /// so the list goes on to the next entry and does not show it.
+        /// </summary>
+        [Fact]
+        public void ARecItemWhoseEntryFailsToLoadIsTakenOutOfTheSetAndNotShown()
+        {
+            using (ServicesEnvironment.Program())
+            {
+                RecordLogSession session = LogSystem.NewLogSection("Data.Session.Start");
+                MyDataTable oldValues = VDB.SQLExec("select * from Appraisal where id = '0000000001'");
+                string plain = LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID, "Хорошо", oldValues, new Hashtable { { "Name", "Отлично" } });
+                var ids = new System.Collections.Specialized.StringCollection { plain };
+                var item = new Common.Logging.RecDiffLog.RecItem();
+                item.LoadByID(plain, ids, null);
+                Assert.Empty(ids);
+                Assert.Null(item.cID);
+            }
+        }
+
         [Fact]
         public void AListEmptiedAndLoadedAgainHoldsOnlyItsNewRows()
         {

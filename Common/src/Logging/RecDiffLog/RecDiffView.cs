@@ -366,6 +366,9 @@ namespace Common.Logging.RecDiffLog {
             res.OnItemSelectedChanged += this.item_OnItemSelectedChanged;
             res.OnIsDisplayedChanged += this.item_OnIsDisplayedChanged;
             res.LoadByID(param, sc, null);
+            // An entry that failed to load, or went under an item shown already, has no cID.
+            if (res.cID == null)
+                return;
             this.InsertControlInFlow(res, 1);
             this.MakeSizes(); 
             this.OnSizeChanged(null);

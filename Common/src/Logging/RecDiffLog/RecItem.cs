@@ -157,8 +157,8 @@ namespace Common.Logging.RecDiffLog
         /// <param name="AllIDs">Все ID записей журнала которые не видны в логе, просто для проверки всех запись</param>
         public void LoadByID(string id, StringCollection AllIDs, RecItem RecParent)
         {
-            // Any exception ends loading silently. The item keeps whatever had been filled in so
-            // far.
+            // Any exception ends loading: the entry is taken out of AllIDs, cID is left null and
+            // the error is logged (see the catch).
             try
             {
                 // Нужно достать из лога
@@ -361,6 +361,9 @@ namespace Common.Logging.RecDiffLog
                                                     // parent table.
                                                     recChild.LoadByID(id, AllIDs, this);
                                                 }
+                                                // A record that failed to load leaves no branch to show.
+                                                if (recChild.cID == null)
+                                                    return;
 
                                                 // Putting the record first makes TableRecItem run
                                                 // bottom-up, in the same order as SCTablesChain
@@ -470,6 +473,8 @@ namespace Common.Logging.RecDiffLog
                                                     {
                                                         recChild.LoadByID(id, AllIDs, this);
                                                     }
+                                                    if (recChild.cID == null)
+                                                        return;
 
                                                     TableRecItem.Insert(0, recChild);
 
@@ -862,8 +867,13 @@ namespace Common.Logging.RecDiffLog
                 // Collapsing also hides the children and sets the plus/minus image.
                 Collapsed = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // An entry that fails to load is taken out of the set, so the list goes on to the
+                // next one, and is left without cID, so it is not shown; the error is logged.
+                AllIDs.Remove(id);
+                cID = null;
+                Torsalin.ReferenceCollector.RC.Get<Torsalin.Interfaces.Logging.ILog>().Error(ex);
             }
         }
         #endregion
@@ -1287,9 +1297,11 @@ namespace Common.Logging.RecDiffLog
             recChild.OnRealRecordDeleted += recChild_OnRealRecordDeleted;
             recChild.OnItemSelectedChanged += recChild_OnItemSelectedChanged;
             recChild.OnIsDisplayedChanged += recChild_OnIsDisplayedChanged;
-            // The child is loaded before it is added to the panel. Its parent search is skipped
-            // because this item is passed as RecParent.
+            // The child is loaded before it is added to the panel, and one that failed to load is
+            // not added. Its parent search is skipped because this item is passed as RecParent.
             recChild.LoadByID(id, AllIDs, this);
+            if (recChild.cID == null)
+                return;
             flowChilds.Controls.Add(recChild);
 
             int ch = 0;
