@@ -87,6 +87,25 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary>
+        /// An entry whose text holds no key values (journaled with a plain descriptor, as
+        /// LogSystem.AddRec takes one) is left out, and the window lists the entry beside it.
+        /// </summary>
+        [Fact]
+        public void AnEntryThatFailsToLoadIsLeftOutAndTheOtherIsListed()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                RecordLogSession session = LogSystem.NewLogSection("Data.Session.Start");
+                MyDataTable oldValues = VDB.SQLExec("select * from Appraisal where id = '0000000001'");
+                var newValues = new System.Collections.Hashtable { { "Name", "Отлично" } };
+                LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID, "Хорошо", oldValues, newValues);
+                LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID,
+                    LogSystem.EncodeKeyValuesForLogStore("Appraisal", "0000000001"), oldValues, newValues);
+                Assert.Equal("Appraisal", Entries(frm, 1).Single().CurrentData.TableName);
+            }
+        }
+
         [Fact]
         public void AnEntryUnfoldedInALineThatShowedAnotherEntryShowsItsOwnFields()
         {

@@ -69,7 +69,7 @@ namespace Common.Logging.RecDiffLog
         /// Builds this item from the journal row with the given id in ActionRows. If the row has a
         /// parent table but no parent item, the item either joins a logged parent or builds a chain
         /// of placeholder parents, and this instance becomes the top of that chain. Any exception
-        /// is swallowed, leaving the item partly filled.
+        /// ends loading: the entry is taken out of AllIDs, cID is left null and the error is logged.
         /// </summary>
         public void LoadByID(string id, StringCollection AllIDs, RecItemData RecParent, DataRow[] ActionRows)
         {
@@ -593,8 +593,13 @@ where _JournalRecDiff.id_journal in (" + VDB.GetCommaSeparated(AllIDs) + ")");
                 LogID = id;
                 this.cID = CurRow["cID"].ToString();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // An entry that fails to load is taken out of the set, so the list goes on to the
+                // next one, and is left without cID, so it is not shown; the error is logged.
+                AllIDs.Remove(id);
+                cID = null;
+                Torsalin.ReferenceCollector.RC.Get<Torsalin.Interfaces.Logging.ILog>().Error(ex);
             }
         }
 
