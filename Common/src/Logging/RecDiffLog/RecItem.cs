@@ -220,7 +220,7 @@ namespace Common.Logging.RecDiffLog
                                 }
 
                                 // Есть ли у записи родитель?
-                                if (HashVals[ColChild[index][0]] != null)
+                                if (index >= 0 && HashVals[ColChild[index][0]] != null)
                                 {
                                     // это если запись не была удалена, если была удалена делаем другую выборку
                                     // если родитель есть, ищем его в базе
