@@ -72,23 +72,26 @@ namespace ObleNix.Tests.CommonServices
         }
 
         /// <summary>
-        /// Entries loaded one RecItem each, as RecDiffView loads its list: a technique added to a
-        /// unit (a child table that no foreign key links to its parent) is loaded, and an entry
-        /// whose text holds no key values (journaled with a plain descriptor) is taken out of the
-        /// set and left without cID, so the list goes on to the next entry and does not show it.
+        /// Entries loaded one RecItem each, as RecDiffView loads its list: an edit shows its
+        /// changed field, a technique added to a unit (a child table that no foreign key links to
+        /// its parent) is loaded, and an entry whose text holds no key values (journaled with a
+        /// plain descriptor) is taken out of the set and left without cID, so the list goes on
+        /// to the next entry and does not show it.
         /// </summary>
         [Fact]
-        public void RecItemsLoadAChildTablesAddAndLeaveOutAnEntryThatFailsToLoad()
+        public void RecItemsLoadAnEditAndAChildTablesAddAndLeaveOutAnEntryThatFailsToLoad()
         {
             using (ServicesEnvironment.Program())
             {
                 RecordLogSession session = LogSystem.NewLogSection("Data.Session.Start");
                 MyDataTable oldValues = VDB.SQLExec("select * from Appraisal where id = '0000000001'");
                 string plain = LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID, "Хорошо", oldValues, new Hashtable { { "Name", "Отлично" } });
+                string edit = LogSystem.AddRec(LogAboutEditing.EditedRecord, "Appraisal", "0000000001", session.SessionID,
+                    LogSystem.EncodeKeyValuesForLogStore("Appraisal", "0000000001"), oldValues, new Hashtable { { "Name", "Отлично" } });
                 string add = LogSystem.AddRec(LogAboutEditing.AddedRecord, "avia_13_tech", "V000000001", session.SessionID,
                     LogSystem.EncodeKeyValuesForLogStore("avia_13_tech", new Hashtable { { "id", "V000000001" }, { "id_main", "U000000001" } }));
                 var items = new System.Collections.Generic.Dictionary<string, Common.Logging.RecDiffLog.RecItem>();
-                foreach (string id in new[] { plain, add })
+                foreach (string id in new[] { plain, edit, add })
                 {
                     var ids = new System.Collections.Specialized.StringCollection { id };
                     items[id] = new Common.Logging.RecDiffLog.RecItem();
@@ -96,6 +99,10 @@ namespace ObleNix.Tests.CommonServices
                     Assert.Empty(ids);
                 }
                 Assert.Null(items[plain].cID);
+                Assert.Equal("0000000001", items[edit].cID);
+                RowEdit[] fields = ObleNix.Tests.CommonUI.UiHost.All(items[edit]).OfType<RowEdit>().ToArray();
+                Assert.Equal("Хорошо", ObleNix.Tests.CommonUI.UiHost.FirstOf<System.Windows.Forms.TextBox>(fields.Single(f => f.Name == "Name")).Text);
+                Assert.Equal("Отлично", ObleNix.Tests.CommonUI.UiHost.FirstOf<System.Windows.Forms.TextBox>(fields.Single(f => f.Name == "Name_NewVal")).Text);
                 Assert.Equal("V000000001", items[add].cID);
             }
         }

@@ -628,11 +628,11 @@ namespace Common.Logging.RecDiffLog
 
                         if (DataSourse.GC(0, "cJournalTemplate").ToString() == "Data.Edit")
                         {
-                            // Field numbers are mapped to column names through the SQL Server
-                            // catalog for the journal entry's table. A field whose column is gone
-                            // gets a null name and is skipped below.
-                            MyDataTable DiffRows = VDB.SQLExec(@"select _JournalRecDiff.*, sys.columns.name as ColumnName from _JournalRecDiff 
- left join sys.columns on nFieldID = sys.columns.column_id and sys.columns.object_id = (select object_id from sys.objects where name = (select cTableAliase from _Journal where id = id_journal) )
+                            // Field numbers are mapped to column names through the table info of
+                            // the journal entry's table (nFieldID counts from 1). A field whose
+                            // column is gone gets a null name and is skipped below.
+                            MyDataTable DiffRows = VDB.SQLExec(@"select _JournalRecDiff.*, C.name as ColumnName from _JournalRecDiff 
+left join pragma_table_info((select cTableAliase from _Journal where id = id_journal)) C on nFieldID = C.cid + 1
  where _JournalRecDiff.id_journal = '" + SqlText(id) + @"'");
                             if (DiffRows != null)
                             {
@@ -814,10 +814,12 @@ namespace Common.Logging.RecDiffLog
                                     BuffStream.Close();
 
                                     // Every generated field editor is read-only and borderless;
-                                    // the view only displays values.
+                                    // the view only displays values. Associate leaves the fields at
+                                    // their defaults, so each is given its old or new value.
                                     rowView.Associate(AppendMmmm);
                                     foreach (RowEdit re in rowView.RECI.ControlCollect)
                                     {
+                                        re.SetValue(re.SrcVal.Value);
                                         re.ShowLeftBorder = re.ShowRightBorder = false;
                                         re.ReadOnly = true;
                                     }
