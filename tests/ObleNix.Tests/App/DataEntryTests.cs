@@ -229,6 +229,33 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary>
+        /// A month outside 1 to 12 (13) has no day count: Save lists the days rule and saves
+        /// nothing, instead of the day count throwing.
+        /// </summary>
+        [Fact]
+        public void Form6AviaRefusesAMonthOutsideTheYear()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                MyDataGrid grid = EditorJournalTests.Open(frm, "avia_6");
+                string[] listed = null;
+                UiHost.When<Avia_6_Add>(f =>
+                {
+                    UserInput.Type(EditorJournalTests.Field(f, "nMes"), "13");
+                    f.SaveBtn.PerformClick();
+                    listed = f.Find<ListBox>("Errors").Items.Cast<string>().ToArray();
+                    f.CancelBtn.PerformClick();
+                });
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                UiHost.Until(() => listed != null);
+                Assert.Contains(listed, m => m.StartsWith("кол-во дней в указанном месяце"));
+                Assert.Equal(0, UiHost.Count("select count(*) from avia_6"));
+            }
+        }
+
         /// <summary> The tallest editor's Добавить is clicked with the mouse: the screen must hold it. </summary>
         [Fact]
         public void Form3AviaEditorSavesARowWithItsAddButtonClicked()

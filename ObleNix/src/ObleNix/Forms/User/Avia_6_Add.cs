@@ -194,12 +194,13 @@ namespace ObleNix.Forms.User
             // blocks saving the same way an oversized sum does.
             bool b = false;
             decimal[] d;
-            // DateTime.DaysInMonth throws if the year is outside 1 to 9999 or the month outside 1
-            // to 12; OnSave calls this only after the required-field check, so neither value is
-            // null here.
-            int i0 = DateTime.DaysInMonth(
-                Convert.ToInt32((FireEditor.RECI.MyControls["nYear"] as RowEdit).GetValue()),
-                Convert.ToInt32((FireEditor.RECI.MyControls["nMes"] as RowEdit).GetValue()));
+            // OnSave calls this only after the required-field check, so neither value is null
+            // here. A period DateTime.DaysInMonth cannot take (a month outside 1 to 12, a year
+            // outside 1 to 9999) has no day count, so it blocks saving as an oversized sum does.
+            int nYear = Convert.ToInt32((FireEditor.RECI.MyControls["nYear"] as RowEdit).GetValue());
+            int nMes = Convert.ToInt32((FireEditor.RECI.MyControls["nMes"] as RowEdit).GetValue());
+            if (nYear < 1 || nYear > 9999 || nMes < 1 || nMes > 12) return b;
+            int i0 = DateTime.DaysInMonth(nYear, nMes);
 
             if (IsArrayOfNumbersOk(out d,
                 (FireEditor.RECI.MyControls["nDaysKPO1"] as RowEdit).GetValue(),
