@@ -256,6 +256,40 @@ namespace ObleNix.Tests.App
             }
         }
 
+        /// <summary>
+        /// After a Save that Форма 4-авиа's missing data refuses, a field rule broken and then
+        /// mended turns Save off and on again.
+        /// </summary>
+        [Fact]
+        public void Form8AviaSaveButtonFollowsTheFieldRulesAfterARefusedSave()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                EditorJournalTests.Reference();
+                VDB.SQLExec("insert into Prinad (id, name, cod, year) values ('P000000001', 'Лесничество', '01', " + SystemSet.CurrentYear + ")");
+                MyDataGrid grid = EditorJournalTests.Open(frm, "avia_8");
+                bool? broken = null, mended = null;
+                UiHost.When<Avia_8_Add>(f =>
+                {
+                    UserInput.Keys(EditorJournalTests.Field(f, "pri_kpri"), "Down");
+                    UserInput.Type(EditorJournalTests.Field(f, "nPps"), "1");
+                    f.SaveBtn.PerformClick();
+                    // гр.3 всего (nPrAll, 0) below гр.3 в районах АСС
+                    UserInput.Type(EditorJournalTests.Field(f, "nPrAllAss"), "1");
+                    broken = f.SaveBtn.Enabled;
+                    UserInput.Type(EditorJournalTests.Field(f, "nPrAll"), "1");
+                    mended = f.SaveBtn.Enabled;
+                    f.CancelBtn.PerformClick();
+                });
+                UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
+                grid.contextMenugrid.Items["Add"].PerformClick();
+                UiHost.Until(() => mended != null);
+                Assert.False(broken);
+                Assert.True(mended);
+                Assert.Equal(0, UiHost.Count("select count(*) from avia_8"));
+            }
+        }
+
         /// <summary> The tallest editor's Добавить is clicked with the mouse: the screen must hold it. </summary>
         [Fact]
         public void Form3AviaEditorSavesARowWithItsAddButtonClicked()

@@ -358,7 +358,8 @@ where pri_kpri = '" + EscapeSql(pri_kpri) + @"' and ter = '" + EscapeSql(ter) + 
 
                     // Any error blocks the save. The count is kept in saveErrorscount so the live
                     // checks can subtract these errors when deciding whether the save button is
-                    // enabled.
+                    // enabled; from here on they update the button again.
+                    Proverka = false;
                     if (bw.Count != 0)
                     {
                         saveErrorscount = bw.Count;
@@ -484,9 +485,10 @@ where pri_kpri = '" + EscapeSql(pri_kpri) + @"' and ter = '" + EscapeSql(ter) + 
                     Errors_Change();
                 }
 
-                // The stored count includes these messages, which keeps the save button disabled
-                // by the live checks.
+                // The stored count includes these messages, so the live checks, which update the
+                // save button again from here on, do not count them as field errors.
                 saveErrorscount = bw.Count;
+                Proverka = false;
                 #endregion
             }
         }
@@ -502,7 +504,9 @@ where pri_kpri = '" + EscapeSql(pri_kpri) + @"' and ter = '" + EscapeSql(ter) + 
         private bool Avia_8_Log2()
         {
             // Proverka is set to true on entry. It controls whether Avia_8_LogControlPart1 updates
-            // the save button.
+            // the save button: not while a save is checked, nor after an unbalanced save, whose
+            // messages only the next save clears. OnSave sets it back once it has counted its
+            // messages in saveErrorscount.
             Proverka = true;
 
             decimal[] nArray;
@@ -1481,10 +1485,11 @@ where pri_kpri = '" + EscapeSql(pri_kpri) + @"' and ter = '" + EscapeSql(ter) + 
                 Errors_Change();
                 #endregion
 
-                // The save button is updated only while Proverka is false. It is enabled when the
-                // only errors left are the ones counted at the last save attempt.
+                // The save button is updated only while Proverka is false. It is enabled when no
+                // more errors are listed than the last save attempt counted (field errors counted
+                // then and fixed since leave fewer).
                 if (!Proverka)
-                    SaveBtn.Enabled = ((bw.Count - saveErrorscount) == 0);
+                    SaveBtn.Enabled = ((bw.Count - saveErrorscount) <= 0);
 
                 Errors_Change();
 
