@@ -120,10 +120,16 @@ namespace ObleNix.Tests.App
             }
         }
 
-        /// <summary> Dates typed with a day above 12, as the Russian culture reads them (dd.MM.yyyy). </summary>
-        [Fact]
-        public void Form14AviaSavesAPersonBornOnADayAbove12()
+        /// <summary>
+        /// Dates typed with a day above 12, as the Russian culture reads them (dd.MM.yyyy), saved
+        /// on a machine of that culture and on one whose culture puts the month first (en-US).
+        /// </summary>
+        [Theory]
+        [InlineData("ru-RU")]
+        [InlineData("en-US")]
+        public void Form14AviaSavesAPersonBornOnADayAbove12(string culture)
         {
+            System.Globalization.CultureInfo current = System.Threading.Thread.CurrentThread.CurrentCulture;
             using (main_frm frm = AppEnvironment.Start())
             {
                 EditorJournalTests.Reference();
@@ -135,8 +141,17 @@ namespace ObleNix.Tests.App
                     // the digits overwrite it; Tab goes on to the next date
                     UserInput.Send(EditorJournalTests.Field(f, "nDrYear").Parent, "key --delay 30 Left Home 1 4 0 4 1 9 8 0 Tab Left Home 0 1 0 7 2 0 0 0 mousemove --window " + f.SaveBtn.Handle.ToInt64() + " 10 10 click 1");
                 });
-                grid.contextMenugrid.Items["Add"].PerformClick();
-                UiHost.Until(() => UiHost.Count("select count(*) from avia_14 where date(nDrYear) = '1980-04-14' and date(dVypusk) = '2000-07-01'") == 1);
+                // the editor's loop runs on this thread, with its culture
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
+                try
+                {
+                    grid.contextMenugrid.Items["Add"].PerformClick();
+                    UiHost.Until(() => UiHost.Count("select count(*) from avia_14 where date(nDrYear) = '1980-04-14' and date(dVypusk) = '2000-07-01'") == 1);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = current;
+                }
             }
         }
 

@@ -13,6 +13,7 @@ using Data.SellaBex.Model;
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 
 namespace ObleNix.Forms.User
@@ -232,19 +233,18 @@ namespace ObleNix.Forms.User
             string Ferrors = "";
             DateTime d1, d2;
             //переставляем месяц и день местами, получая формат dd.MM.yyyy
-            string t1 = Convert.ToDateTime((FireEditor.RECI.MyControls["nDrYear"] as RowEdit).GetValue()).ToString("MM.dd.yyyy HH:mm:ss");
-            string t2 = Convert.ToDateTime((FireEditor.RECI.MyControls["dVypusk"] as RowEdit).GetValue()).ToString("MM.dd.yyyy HH:mm:ss");
+            string t1 = Convert.ToDateTime((FireEditor.RECI.MyControls["nDrYear"] as RowEdit).GetValue()).ToString("MM.dd.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+            string t2 = Convert.ToDateTime((FireEditor.RECI.MyControls["dVypusk"] as RowEdit).GetValue()).ToString("MM.dd.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             // Swaps the first two fields of "MM.dd.yyyy HH:mm:ss". Example: "03.07.1980 00:00:00"
-            // becomes "07.03.1980 00:00:00" after the insert and remove. The reparse reads it with
-            // the current culture, so the day/month order of d1 and d2 depends on the machine's
-            // date format.
+            // becomes "07.03.1980 00:00:00" after the insert and remove. The reparse reads it as
+            // dd.MM.yyyy whatever the machine's date format, so d1 and d2 are the dates entered.
             t1 = t1.Insert(6, t1.Substring(0, 3));
             t1 = t1.Remove(0, 3);
-            d1 = Convert.ToDateTime(t1);
+            d1 = DateTime.ParseExact(t1, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             // Same swap as for t1, applied to the graduation date.
             t2 = t2.Insert(6, t2.Substring(0, 3));
             t2 = t2.Remove(0, 3);
-            d2 = Convert.ToDateTime(t2);
+            d2 = DateTime.ParseExact(t2, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             // The birth year must be strictly before the current year. The graduation year may
             // equal the current year but not exceed it.
             if (d1.Year >= DateTime.Today.Year || d2.Year > DateTime.Today.Year)
