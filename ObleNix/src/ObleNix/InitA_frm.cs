@@ -30,6 +30,8 @@ namespace ObleNix
             {
                 if (OtdelCheck.Checked)
                 {
+                    // A base with no active units leaves the unit list empty: no unit is chosen.
+                    if (this.KZComboBox.SelectedIndex < 0) return null;
                     string bzo = Convert.ToString(((MyDataTable)this.KZComboBox.DataSource).Rows[this.KZComboBox.SelectedIndex][sAlo_BZO]);
                     // Returns the code exactly as stored for the chosen unit, re-read from the
                     // active rows of alo. An empty query result throws here instead of returning
@@ -240,10 +242,11 @@ namespace ObleNix
 
         private void InitA_frm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // A hidden Cancel button marks the first-start mode. In that mode the form stays open
-            // until RezultPrinad returns a non-empty value. Reading RezultPrinad runs a query, and
-            // it can throw if nothing is selected.
-            if (!CancelBtn.Visible && string.IsNullOrEmpty(RezultPrinad))
+            // A hidden Cancel button marks the first-start mode. In that mode, and on OK in the
+            // other, the form stays open until RezultPrinad returns a non-empty value (it is
+            // empty while the unit box is checked and no unit is chosen). Reading RezultPrinad
+            // runs a query.
+            if ((!CancelBtn.Visible || DialogResult == DialogResult.OK) && string.IsNullOrEmpty(RezultPrinad))
             {
                 e.Cancel = true;
                 MsgBox.Show(this, "Необходимо указать принадлежность!", IMsgBox.MsgBoxType.Default, IMsgBox.MsgBoxBtns.OK);

@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Windows.Forms;
 using Common;
+using DataBaseSQLite;
+using ObleNix.Tests.CommonServices;
+using ObleNix.Tests.CommonUI;
 using Sets;
 using Xunit;
 
@@ -26,6 +29,36 @@ namespace ObleNix.Tests.App
             using (AppEnvironment.Start(""))
             {
                 timer.Dispose();
+                Assert.Equal("010000", SystemSet.Prinad);
+                Assert.Equal("010000", MyIni.ReadIniVal("Prinad"));
+            }
+        }
+
+        /// <summary>
+        /// OK with the unit box checked for a base that has no active units asks for the
+        /// affiliation and keeps the window; Отмена then leaves the affiliation as it was.
+        /// </summary>
+        [Fact]
+        public void OkWithNoUnitOfTheBaseChosenAsksForTheAffiliation()
+        {
+            using (main_frm frm = AppEnvironment.Start())
+            {
+                VDB.SQLExec("insert into ALO (id, cod, act, alo_bzo, alo_sokr, alo_name) values ('0000000003', '020000', 1, '020000', 'АБ № 2', 'Авиабаза № 2')");
+                string asked = null;
+                UiHost.When<InitA_frm>(f =>
+                {
+                    UserInput.Keys(f.Find<ComboBox>("KBComboBox"), "Down");
+                    UserInput.Keys(f.Find<CheckBox>("OtdelCheck"), "space");
+                    f.Find<Button>("OKBtn").PerformClick();
+                });
+                UiHost.When<Common.MsgBox.MsgBox>(f =>
+                {
+                    asked = PluginTests.Find<Label>(f).First().Text;
+                    UiHost.Press(f, "mbOk");
+                });
+                UiHost.When<InitA_frm>(f => f.Find<Button>("CancelBtn").PerformClick());
+                UserInput.Menu(frm, "affiliationMenu");
+                Assert.Equal("Необходимо указать принадлежность!", asked);
                 Assert.Equal("010000", SystemSet.Prinad);
                 Assert.Equal("010000", MyIni.ReadIniVal("Prinad"));
             }
