@@ -130,6 +130,7 @@ namespace ObleNix
             this.KZComboBox.Size = new System.Drawing.Size(276, 21);
             this.KZComboBox.TabIndex = 18;
             this.KZComboBox.Enter += new System.EventHandler(this.KZComboBox_Enter);
+            this.KZComboBox.Leave += new System.EventHandler(this.KZComboBox_Leave);
             // 
             // KBComboBox
             // 

@@ -178,7 +178,8 @@ namespace ObleNix
 
         /// <summary>
         /// Each time the unit list gains focus, it is rebound to KZTbl, which replaces the
-        /// single-row table set on load. The stored unit is then reselected by its short name.
+        /// single-row table set on load. The unit last chosen in it (at first the stored one) is
+        /// then reselected by its short name.
         /// </summary>
         private void KZComboBox_Enter(object sender, EventArgs e)
         {
@@ -193,6 +194,13 @@ namespace ObleNix
                     break;
                 }
             }
+        }
+        /// <summary>
+        /// The unit chosen in the list is the one reselected when the list gains focus again.
+        /// </summary>
+        private void KZComboBox_Leave(object sender, EventArgs e)
+        {
+            _kz_s_name = KZComboBox.Text;
         }
         /// <summary>
         /// This handler runs both on user clicks and when the checkbox is set from code, including

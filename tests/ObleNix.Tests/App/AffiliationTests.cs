@@ -63,5 +63,25 @@ namespace ObleNix.Tests.App
                 Assert.Equal("010000", MyIni.ReadIniVal("Prinad"));
             }
         }
+
+        /// <summary>
+        /// A unit chosen in the list stays chosen when the focus leaves the list and comes back
+        /// (Tab, Shift+Tab), and OK keeps it.
+        /// </summary>
+        [Fact]
+        public void AUnitChosenStaysChosenWhenTheListIsEnteredAgain()
+        {
+            using (main_frm frm = AppEnvironment.Start("010100"))
+            {
+                VDB.SQLExec("insert into ALO (id, cod, act, alo_bzo, alo_sokr, alo_name) values ('0000000003', '010200', 1, '010200', 'АО № 2', 'Авиаотделение № 2 авиабазы № 1')");
+                // the list shows the base's units once it is entered; Down takes the second. Tab
+                // passes through the dialog's own loop, so the keys and the click on OK are sent
+                // for it to read.
+                UiHost.When<InitA_frm>(f => UserInput.Send(f.Find<ComboBox>("KZComboBox"),
+                    "key --delay 30 Tab shift+Tab Down Tab shift+Tab mousemove --window " + f.Find<Button>("OKBtn").Handle.ToInt64() + " 10 10 click 1"));
+                UserInput.Menu(frm, "affiliationMenu");
+                Assert.Equal("010200", SystemSet.Prinad);
+            }
+        }
     }
 }
