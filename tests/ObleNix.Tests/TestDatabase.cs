@@ -24,6 +24,14 @@ namespace ObleNix.Tests
         /// </summary>
         public static readonly string Bin = Path.GetDirectoryName(typeof(TestDatabase).Assembly.Location) + "/";
 
+        /// <summary>Makes a new empty folder under the temporary folder and returns its path.</summary>
+        public static string TempFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
         /// <summary>Makes the database file and returns its path.</summary>
         public static string Create()
         {

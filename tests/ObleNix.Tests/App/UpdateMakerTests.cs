@@ -19,13 +19,6 @@ namespace ObleNix.Tests.App
             form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Text == menuText).PerformClick();
         }
 
-        private static string TempFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "ObleNix-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         /// <summary> The item of the file list with that name, as the list retrieves it to draw it. </summary>
         private static ListViewItem Item(VirtualFolder files, string name)
         {
@@ -57,7 +50,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void APackageMadeInTheMakerIsAppliedToTheProgramFolder()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
             File.WriteAllText(kept, "новый файл");
             File.WriteAllText(removed, "лишний файл");
@@ -113,7 +106,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void AFileOfANameAlreadyAddedTakesItsPlace()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string first = Path.Combine(folder, "a", "kept.txt"), second = Path.Combine(folder, "b", "kept.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(first));
             Directory.CreateDirectory(Path.GetDirectoryName(second));
@@ -142,7 +135,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void APackageLoadedWhileAFolderIsOpenShowsItsFiles()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "kept.txt");
             File.WriteAllText(kept, "новый файл");
             string package = Path.Combine(folder, "update.upd");
@@ -178,7 +171,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void APackageWithAFolderIsSavedWholeAndApplied()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "kept.txt"), inner = Path.Combine(folder, "inner.txt");
             File.WriteAllText(kept, "новый файл");
             File.WriteAllText(inner, "файл папки");
@@ -205,7 +198,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void AFileInAnOpenedFolderIsRemoved()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
             File.WriteAllText(kept, "новый файл");
             File.WriteAllText(removed, "лишний файл");
@@ -235,7 +228,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void UdalitPressedAgainAfterAFolderIsRemovedRemovesNothingMore()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "kept.txt");
             File.WriteAllText(kept, "новый файл");
             string package = Path.Combine(folder, "update.upd");
@@ -265,7 +258,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void APackageWithoutFilesLoadedLeavesTheListToTheFilesAddedThen()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "kept.txt"), removed = Path.Combine(folder, "removed.txt");
             File.WriteAllText(kept, "новый файл");
             File.WriteAllText(removed, "лишний файл");
@@ -295,7 +288,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void AFileListWithNoFolderSetTakesAFileIntoItsTop()
         {
-            string kept = Path.Combine(TempFolder(), "kept.txt");
+            string kept = Path.Combine(TestDatabase.TempFolder(), "kept.txt");
             File.WriteAllText(kept, "новый файл");
             using (var files = new VirtualFolder())
             {
@@ -308,7 +301,7 @@ namespace ObleNix.Tests.App
         [Fact]
         public void AFileFromAFolderNamedInRussianIsPackedAndApplied()
         {
-            string folder = TempFolder();
+            string folder = TestDatabase.TempFolder();
             string kept = Path.Combine(folder, "Новая версия", "kept.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(kept));
             File.WriteAllText(kept, "новый файл");

@@ -19,8 +19,7 @@ namespace ObleNix.Tests.Torsalin
         [Fact]
         public void ExcelWriterWritesWorkbookThatOpenXmlReadsBack()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string dir = TestDatabase.TempFolder();
             var manager = new ExcelManager();
             string template = Path.Combine(dir, "template.xlsx");
             using (var writer = manager.CreateNew(template))
@@ -90,8 +89,7 @@ namespace ObleNix.Tests.Torsalin
         [Fact]
         public void InsertedRowsMoveAFormulasReferencesButNotItsFunctionNames()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string dir = TestDatabase.TempFolder();
             string file = Path.Combine(dir, "rows.xlsx");
             using (var writer = new ExcelManager().CreateNew(file))
             {
@@ -119,8 +117,7 @@ namespace ObleNix.Tests.Torsalin
         [Fact]
         public void AMergeAPageBreakAndALargeTableKeepATemplatesProtectionFooterAndDrawing()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "torsalin-xl-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string dir = TestDatabase.TempFolder();
             string file = Path.Combine(dir, "large.xlsx");
             using (var writer = new ExcelManager().CreateNew(file))
             {
