@@ -253,10 +253,12 @@ namespace ObleNix.Tests.App
                 UiHost.When<Common.MsgBox.MsgBox>(f => UiHost.Press(f, "mbYes"));
                 grid.contextMenugrid.Items["Delete"].PerformClick();
                 UiHost.Until(() => UiHost.Count("select count(*) from table_1") == 0);
-                // more entries than the window has lines: the delete again
+                // more entries than the window has lines: the delete again, a day earlier, so the
+                // list (newest first) keeps the edit in its first lines whether or not the edit and
+                // the delete fell in one second
                 for (int i = 1; i <= 150; i++)
                     VDB.SQLExec("insert into _Journal (id, dDate, nOperationType, nRecordGroup, nMessageType, cTableAliase, cID, cMsg, cUserID, cSessionID, cJournalTemplate) " +
-                        "select 'W" + i.ToString("000000000") + "', dDate, nOperationType, nRecordGroup, nMessageType, cTableAliase, cID, cMsg, cUserID, cSessionID, cJournalTemplate " +
+                        "select 'W" + i.ToString("000000000") + "', datetime(dDate, '-1 day'), nOperationType, nRecordGroup, nMessageType, cTableAliase, cID, cMsg, cUserID, cSessionID, cJournalTemplate " +
                         "from _Journal where cJournalTemplate = 'Data.Del' and id not like 'W%'");
                 UserInput.Menu(frm, "journalMenu");
                 UiHost.Until(() => frm.ActiveMdiChild != null && Shown(frm).Length == UiHost.All(frm.ActiveMdiChild).OfType<RecItemDisplayer>().Count());
