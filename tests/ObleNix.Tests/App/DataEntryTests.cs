@@ -209,6 +209,8 @@ namespace ObleNix.Tests.App
                         DateTime first = new DateTime(calendar.CurrentDate.Year, calendar.CurrentDate.Month, 1);
                         int cell = ((int)first.DayOfWeek - (int)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7 + 19;
                         UserInput.Click(calendar, new System.Drawing.Point(cell % 7 * (calendar.Width / 7) + calendar.Width / 14, (int)(calendar.Height * (0.35 + 0.1 * (cell / 7)))));
+                        // the picked day shows in the box before the month is typed, as a user sees it
+                        UiHost.Until(() => date.Text.StartsWith("20."));
                         UserInput.Send(date, "key --delay 30 0 5 Tab Left Home 0 1 0 7 2 0 0 0 mousemove --window " + f.SaveBtn.Handle.ToInt64() + " 10 10 click 1");
                     };
                     next.Start();
